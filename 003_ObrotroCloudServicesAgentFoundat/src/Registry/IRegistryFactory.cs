@@ -1,0 +1,10 @@
+namespace Obrotro.CloudServices.AgentFoundation.Common.Registry
+{
+    /// <summary>
+    /// Creates a registry abstraction.
+    /// </summary>
+    public interface IRegistryFactory
+    {
+        IRegistry Create();
+    }
+}

@@ -1,0 +1,14 @@
+namespace Obrotro.CloudServices.AgentFoundation.Common.Registry
+{
+    /// <summary>
+    /// Returns a new wrapper over the real registry on each call.
+    /// </summary>
+    public class RegistryFactory : IRegistryFactory
+    {
+        public IRegistry Create()
+        {
+            var registry = new RegistryWrap();
+            return registry;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using Obrotro.CloudServices.AgentFoundation.OnPremiseContracts;
+using Obrotro.CloudServices.AgentHub.ApiClient.HealthData;
+
+namespace Obrotro.CloudServices.AgentFoundation.OnPremiseCommon
+{
+    public interface IConnectorHealthData: IDisposable
+    {
+        ErrorOr<ConnectorHealthDataModel> HealthData();
+    }
+}

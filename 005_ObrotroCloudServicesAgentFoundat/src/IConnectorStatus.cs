@@ -1,0 +1,7 @@
+namespace Obrotro.CloudServices.AgentFoundation.OnPremiseCommon
+{
+    public interface IConnectorStatus
+    {
+        bool InMaintenance { get; }
+    }
+}

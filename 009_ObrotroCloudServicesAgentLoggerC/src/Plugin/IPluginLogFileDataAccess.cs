@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace Obrotro.CloudServices.AgentLogger.Common.Plugin;
+
+public interface IPluginLogFileDataAccess
+{
+    IEnumerable<IPluginLogFile> GetLogFiles();
+}

@@ -1,0 +1,15 @@
+namespace Obrotro.CloudServices.AgentSystem.Logging.Etw
+{
+    using Microsoft.Practices.EnterpriseLibrary.SemanticLogging.Etw;
+
+    /// <summary>
+    /// Configuration element for the EtwLog listener
+    /// </summary>
+    public class EtwLogConfiguration : IEtwLogConfiguration
+    {
+        /// <summary>
+        /// The Filepath to the log file
+        /// </summary>
+        public string FilePath { get; set; }
+    }
+}

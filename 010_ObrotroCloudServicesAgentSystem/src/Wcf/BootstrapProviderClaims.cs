@@ -1,0 +1,13 @@
+using Obrotro.CloudServices.AgentFoundation.Common.Contracts;
+
+namespace Obrotro.CloudServices.AgentSystem.Wcf
+{
+    public class BootstrapProviderClaims : ContractClaimsBase
+    {
+        public BootstrapProviderClaims()
+        {
+            // only trusted sources are allowed to set the epa session token signing key
+            this.Add(ContractClaimType.Resource, "/AgentSystem/Bootstrap/SetSigningKey");
+        }
+    }
+}

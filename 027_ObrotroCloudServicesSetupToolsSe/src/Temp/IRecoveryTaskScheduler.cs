@@ -1,0 +1,10 @@
+namespace Obrotro.CloudServices.SetupTools.Setup.Temp
+{
+    public interface IRecoveryTaskScheduler
+    {
+        /// <summary>
+        /// Schedules the recovery task when it does not already exist.
+        /// </summary>
+        void Run();
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using Obrotro.CloudServices.SignalBus.Client.Authentication;
+
+namespace Obrotro.CloudServices.SignalBus.Client
+{
+    /// <summary>
+    /// Adds a session timeout for streaming; sessions idle past it are handled by the multiplexer.
+    /// </summary>
+    public sealed class StreamingConnectionParameters : ConnectionParameters
+    {
+        private static readonly TimeSpan DefaultStreamTimeout = TimeSpan.FromMinutes(2);
+        private static readonly TimeSpan DefaultReconnectExtraJitter = TimeSpan.FromSeconds(30);
+
+        public TimeSpan SessionTimeout { get; }
+    }
+}

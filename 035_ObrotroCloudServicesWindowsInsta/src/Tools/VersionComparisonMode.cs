@@ -1,0 +1,15 @@
+namespace Obrotro.CloudServices.WindowsInstaller.Tools
+{
+    public enum VersionComparisonMode
+    {
+        /// <summary>
+        /// Compare version as-is
+        /// </summary>
+        Full = 0,
+
+        /// <summary>
+        /// Compare version but revision will be definitely considered 0s
+        /// </summary>
+        MajorMinorBuild= 1
+    }
+}

@@ -1,0 +1,9 @@
+using Obrotro.GroupPolicy.Filters;
+
+namespace Obrotro.GroupPolicy.Gui
+{
+    /// <summary>
+    /// Callback for a double-click on the summary view, given a phase.
+    /// </summary>
+    public delegate void SummaryViewDoubleClick(Phase phase);
+}

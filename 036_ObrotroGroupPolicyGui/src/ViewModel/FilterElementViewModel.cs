@@ -1,0 +1,26 @@
+using Obrotro.GroupPolicy.DataModel;
+using Obrotro.GroupPolicy.Filters;
+using Obrotro.GroupPolicy.Gui.ViewModel.MessageBoxServices;
+using Obrotro.GroupPolicy.Gui.Views.EditControls;
+using Obrotro.GroupPolicy.MXFrameworkBase;
+using Obrotro.GroupPolicy.Utilities;
+using Obrotro.GroupPolicy.Utilities.Transactions;
+using Obrotro.Windows.Input;
+
+namespace Obrotro.GroupPolicy.Gui.ViewModel
+{
+    /// <summary>
+    /// Gives a list row the node together with its definition's localized type name.
+    /// </summary>
+    public sealed class FilterElementViewModel
+    {
+        public FilterElementViewModel(FilterNode filterNode)
+        {
+            FilterNode = filterNode;
+            FilterType = filterNode.Definition.LocalizedName;
+        }
+
+        public FilterNode FilterNode { get; private set; }
+        public string FilterType { get; private set; }
+    }
+}

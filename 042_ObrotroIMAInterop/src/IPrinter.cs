@@ -1,0 +1,176 @@
+using Obrotro.IMA;
+using System;
+
+namespace Obrotro.IMA.Interop
+{
+    #region Interface
+    /// <summary>
+    /// PRINTER codes are a separate space from MFSRV codes. For example, 640 here sets printing
+    /// bandwidth, while on IMFSrv it reads a log setting.
+    /// </summary>
+    [SubSystemInterface(SubSystemId.PRINTER)]
+    public interface IPrinter
+    {
+        [EventHandler(39, Routing = EventRouting.None)]
+        IMAResult GetPrinterServerData(ulong[] serverUids, out ImaNetworkDcpsPrint[] settings);
+
+        [EventHandler(640, Routing = EventRouting.None)]
+        IMAResult SetPrintingBandwidth(PrinterBandwidth[] printers);
+
+        [EventHandler(773, Routing = EventRouting.None)]
+        IMAResult GetPrinterConnections(bool readFromLhc, bool filterDisallowedDrivers, ulong[] uids, out ImaPrinterConnection[] printers);
+
+        [EventHandler(774, Routing = EventRouting.None)]
+        IMAResult SetPrinterConnection(ImaPrinterConnection printer);
+
+        [EventHandler(779, Routing = EventRouting.None)]
+        IMAResult CreatePrinterConnections(ImaPrinterConnectionCreate[] printers, out ImaPrinterConnectionResult[] results);
+
+        [EventHandler(781, Routing = EventRouting.None)]
+        IMAResult DeletePrinterConnections(ulong[] uids);
+
+        [EventHandler(776, Routing = EventRouting.None)]
+        IMAResult CleanupPrinterConnections();
+
+        #region Printer Management Native
+        #region PmMapper
+
+        /// <summary>
+        /// Both uids come back from one lookup. printerUid feeds GetDriverNameForPrinter, and
+        /// driverUid feeds GetDriverInfo2 and ReplicateDrivers.
+        /// </summary>
+        [EventHandler(29, Routing = EventRouting.None)]
+        IMAResult GetPrinterUids(string printer, string server, out ulong printerUid, out ulong driverUid);
+
+        [EventHandler(37, Routing = EventRouting.None)]
+        IMAResult EnumFarmPrinters2(out ImaFarmPrinter[] printers);
+
+        [EventHandler(23, Routing = EventRouting.None)]
+        IMAResult GetDriverNameForPrinter(ulong printerUid, out string driverName);
+
+        [EventHandler(21, Routing = EventRouting.None)]
+        IMAResult UpdatePrintersForServer(ulong serverUid);
+
+        /// <summary>
+        /// Passwords in the printer calls are always byte[], never strings.
+        /// </summary>
+        [EventHandler(1, Routing = EventRouting.None)]
+        IMAResult ConnectNetworkServer(string server, string user, byte[] pwd, string domain);
+
+        [EventHandler(27, Routing = EventRouting.None)]
+        IMAResult DisconnectNetworkServerByName(string server);
+
+        [EventHandler(5, Routing = EventRouting.None)]
+        IMAResult EnumFarmDrivers(out ImaDriverInfo[] drivers);
+
+        [EventHandler(9, Routing = EventRouting.None)]
+        IMAResult EnumDrivers(ulong serverUid, out ImaDriverInfo[] drivers);
+
+        [EventHandler(265, Routing = EventRouting.None)]
+        IMAResult QueryAutoReplicateDriversObjects(out AutoReplicatedDriver[] drivers);
+
+        [EventHandler(33, Routing = EventRouting.None)]
+        IMAResult GetDriverInfo2(ulong driverUid, out string name, out byte os);
+
+        #endregion
+        #region PmClient
+
+        [EventHandler(580, Routing = EventRouting.None)]
+        IMAResult EnumDosAndWinCEClientPrinters(out ClientPrinterInfo[] printers);
+
+        #endregion
+        #region PmSecurity
+
+        [EventHandler(422, Routing = EventRouting.None)]
+        IMAResult QueryDriverSecurityObjects(out ImaDriverSecurityInfo[] drivers);
+
+        #endregion
+        #region PmPrnMap
+
+        [EventHandler(390, Routing = EventRouting.None)]
+        IMAResult QueryPrinterMapping(out PrinterMappingInfo[] printers);
+
+        #endregion
+        #region PmDiscover
+
+        [EventHandler(19, Routing = EventRouting.None)]
+        IMAResult EnumNetworkServers(out NetworkPrintServer[] servers);
+
+        [EventHandler(778, Routing = EventRouting.None)]
+        IMAResult EnumNetworkPrinters(string user, byte[] pwd, string path, byte printerType, out NetworkPrinterEnumInfo[] printers);
+
+        [EventHandler(777, Routing = EventRouting.None)]
+        IMAResult GetPrinterInfo(string user, byte[] pwd, string serverName, string printerName, out string name, out string driver, out string location);
+
+        [EventHandler(15, Routing = EventRouting.None)]
+        IMAResult RefreshNetworkServer(ulong uid, string user, byte[] pwd, string domain);
+
+        #endregion
+        #region PmConfig
+        /// <summary>
+        /// Delete works by uid. Add and edit take the ClientPrinterInfo type that
+        /// EnumDosAndWinCEClientPrinters returns.
+        /// </summary>
+        [EventHandler(564, Routing = EventRouting.None)]
+        IMAResult DeleteClientAutoCreatedPrinters(ulong[] printerUids);
+
+        [EventHandler(562, Routing = EventRouting.None)]
+        IMAResult AddClientAutoCreatedPrinters(ClientPrinterInfo[] printers);
+
+        [EventHandler(566, Routing = EventRouting.None)] 
+        IMAResult EditClientAutoCreatedPrinters(ClientPrinterInfo[] printers);
+
+        [EventHandler(263, Routing = EventRouting.None)]
+        IMAResult RemoveAutoReplicateDriversObject(ulong[] uids);
+
+        [EventHandler(256, Routing = EventRouting.None)]
+        IMAResult ReplicateDrivers(ushort options, ulong driverUid, ulong serverUid, ulong[] destUids);
+
+        /// <summary>
+        /// os is a uint here but a byte in GetDriverInfo2 and the driver security calls. Convert
+        /// when passing a value from one to the other.
+        /// </summary>
+        [EventHandler(35, Routing = EventRouting.None)]
+        IMAResult GetDriverUidByName(string driverName, uint os, out ulong driverUid);
+
+        /// <summary>
+        /// One allowed flag and one os apply to every name in driverNames.
+        /// UpdateDriverSecurityObject changes a single entry by uid.
+        /// </summary>
+        [EventHandler(416, Routing = EventRouting.None)]
+        IMAResult AddDriverSecurityObject(bool allowed, byte os, ImaDriverName[] driverNames);
+
+        [EventHandler(418, Routing = EventRouting.None)]
+        IMAResult UpdateDriverSecurityObject(ulong uid, bool allowed, string driverName, byte os);
+
+        [EventHandler(420, Routing = EventRouting.None)]
+        IMAResult DeleteDriverSecurityObject(ulong[] uids);
+        
+        [EventHandler(388, Routing = EventRouting.None)]
+        IMAResult DeletePrinterMapping(ulong[] uids);
+
+        [EventHandler(384, Routing = EventRouting.None)]
+        IMAResult AddPrinterMapping(PrinterMappingCreate[] drivers);
+
+        /// <summary>
+        /// Update takes the PrinterMappingInfo type that QueryPrinterMapping returns, while Add
+        /// takes PrinterMappingCreate.
+        /// </summary>
+        [EventHandler(386, Routing = EventRouting.None)]
+        IMAResult UpdatePrinterMapping(PrinterMappingInfo driver);
+        #endregion
+        #region PmSiteMgmt
+
+        [EventHandler(17, Routing = EventRouting.None)]
+        IMAResult EnumServersForDriverForAllPlatforms(string driverName, out ImaNode[] servers);
+
+        #endregion
+        #region PmAgent
+
+        [EventHandler(572, Routing = EventRouting.None)]
+        IMAResult ResetClientAutoCreatedPrinterByUid(ulong uid);
+        #endregion
+        #endregion
+    }
+    #endregion
+}

@@ -1,0 +1,23 @@
+namespace Obrotro.XenApp.Commands
+{
+    using System.Management.Automation;
+    using Obrotro.XenApp.Commands;
+    using Obrotro.XenApp.Service;
+
+    /// <summary>
+    /// All work is inherited. This type only chooses Logoff as the operation applied to the
+    /// selected sessions.
+    /// </summary>
+    [CmdletAttribute(VerbsLifecycle.Stop, "XASession", SupportsShouldProcess = true, DefaultParameterSetName = "ByServerName")]
+    [XAOutputTypeAttribute(null)]
+    public class StopSessionCommand : StopSessionBase
+    {
+        internal override SessionOperations SessionOperation 
+        { 
+            get 
+            {
+                return SessionOperations.Logoff;
+            } 
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using Obrotro.XenApp.Commands;
+
+
+namespace Obrotro.XenApp.Service
+{
+}

@@ -1,0 +1,5 @@
+using System.Security.Cryptography.X509Certificates;
+
+namespace Obrotro.XenApp.Service
+{
+}

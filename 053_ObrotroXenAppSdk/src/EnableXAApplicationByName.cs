@@ -1,0 +1,94 @@
+namespace Obrotro.XenApp.Sdk
+{
+    using System;
+    using System.Collections.Generic;
+    using System.CodeDom.Compiler;
+    using System.Management.Automation;
+    using System.Management.Automation.Runspaces;
+    using Obrotro.Management.Automation;
+    using Obrotro.XenApp.Commands;
+    
+    
+    [GeneratedCode("CommandGeneratorGenerator.tt", "1.0.0.0")]
+    public class EnableXAApplicationByName : ShouldProcessCommandGeneratorBase, ICommandGenerator<Obrotro.XenApp.Commands.XAApplication>
+    {
+        
+        private System.String[] _BrowserName;
+        
+        private System.Boolean _BrowserName_set;
+        
+        private System.Boolean? _PassThru;
+        
+        private System.Boolean _PassThru_set;
+        
+        /// <summary>
+        /// Constructor to create the command with mandatory parameters.
+        /// </summary>
+        public EnableXAApplicationByName(System.String[] BrowserName)
+        {
+            this.BrowserName = BrowserName;
+ 
+        }
+        
+        /// <summary>
+        /// 'Browser Name' of the application to enable.
+        /// </summary>
+        public System.String[] BrowserName
+        {
+            get { return this._BrowserName; }
+            set
+            {
+                this._BrowserName_set = true;
+                this._BrowserName = value;
+            }
+        }
+        
+        /// <summary>
+        /// Passes the Application to the pipeline. It is not passed by default.
+        /// </summary>
+        public System.Boolean? PassThru
+        {
+            get { return this._PassThru; }
+            set
+            {
+                this._PassThru_set = true;
+                this._PassThru = value;
+            }
+        }
+        
+        /// <summary>
+        /// Returns the command with current parameters.
+        /// </summary>
+        public override Command Command 
+        { 
+            get 
+            {
+                Command command = new Command(@"Enable-XAApplication");
+                if (this._BrowserName_set) command.Parameters.Add("BrowserName", this.BrowserName);
+                if (this._PassThru_set) command.Parameters.Add("PassThru", this.PassThru);
+                this.AddCommonParameters(command);
+                return command;
+            } 
+        }
+        
+        /// <summary>
+        /// Returns strongly typed instance corresponding to results from command being generated.
+        /// </summary>
+        /// <param name="results">Results from running Command property.</param>
+        /// <returns>Strongly typed enumeration of the result instances.</returns>
+        public IEnumerable<Obrotro.XenApp.Commands.XAApplication> ParseResult(IEnumerable<PSObject> results)
+        {
+            if (results != null)
+            {
+    			foreach (PSObject result in results)
+    			{
+    				Obrotro.XenApp.Commands.XAApplication resultItem = PSObjectHelper.ConvertTo<Obrotro.XenApp.Commands.XAApplication>(result);
+    				if (resultItem != null)
+    				{
+    					yield return resultItem;
+    				}
+    			}
+    		}
+    	}
+    }
+}

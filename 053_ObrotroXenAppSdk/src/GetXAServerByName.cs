@@ -1,0 +1,78 @@
+namespace Obrotro.XenApp.Sdk
+{
+    using Obrotro.Management.Automation;
+    using System;
+    using System.Collections.Generic;
+    using System.CodeDom.Compiler;
+    using System.Management.Automation;
+    using Runspaces = System.Management.Automation.Runspaces;
+
+
+
+	/// <summary>
+	/// Obrotro.XenApp.Sdk.GetXAServerByName command generator
+	/// </summary>
+	[GeneratedCode("CommandGeneratorGenerator.tt", "1.0.0.0")]
+	public class GetXAServerByName : CommandGeneratorBase, ICommandGenerator<Obrotro.XenApp.Commands.XAServer>
+	{
+		private System.String[] _ServerName;		
+		private bool _ServerName_set;
+		private System.Nullable<System.Boolean> _Full;		
+		private bool _Full_set;
+
+		/// <summary>
+		/// sets the value of ServerName parameter
+		/// </summary>
+		public System.String[] ServerName
+		{
+			get{ return _ServerName; }
+			set { _ServerName_set = true; _ServerName = value; }
+		}
+
+		/// <summary>
+		/// sets the value of Full parameter
+		/// </summary>
+		public System.Nullable<System.Boolean> Full
+		{
+			get{ return _Full; }
+			set { _Full_set = true; _Full = value; }
+		}
+
+		/// <summary>
+		/// returns a command object
+		/// </summary>
+		public override Runspaces.Command Command
+		{
+			get 
+			{
+				Runspaces.Command cmd = new Runspaces.Command("Get-XAServer");
+				
+				if(_ServerName_set) { cmd.Parameters.Add("ServerName",ServerName); }
+				if(_Full_set) { cmd.Parameters.Add("Full",Full); }
+
+				AddCommonParameters(cmd);
+				
+				return cmd;
+			}
+		}
+
+		/// <summary>
+		/// returns PSObjects mapped into Obrotro.XenApp.Commands.XAServer objects
+		/// </summary>
+		public IEnumerable<Obrotro.XenApp.Commands.XAServer> ParseResult(IEnumerable<PSObject> results)
+		{
+			if (results == null) { yield break; }
+			foreach (var result in results) 
+			{
+				
+				var item = PSObjectHelper.ConvertTo<Obrotro.XenApp.Commands.XAServer>(result);
+				if(item == null)
+				{
+					continue;
+				}
+				    
+				yield return item;
+			}
+		}
+	}
+}

@@ -1,0 +1,75 @@
+namespace Obrotro.XenApp.Sdk
+{
+    using System;
+    using System.CodeDom.Compiler;
+    using System.Collections.Generic;
+    using System.Management.Automation;
+    using System.Management.Automation.Runspaces;
+    using Obrotro.Management.Automation;
+    using Obrotro.XenApp.Commands;
+
+    /// <summary>
+    /// Remove-XAAdministrator
+    /// </summary>
+    [GeneratedCode("CommandGeneratorGenerator.tt", "1.0.0.0")]
+    public class RemoveXAAdministratorByObject : ShouldProcessCommandGeneratorBase, ICommandGenerator<XAAdministrator>
+    {
+
+        public RemoveXAAdministratorByObject(XAAdministrator[] InputObject)
+        {
+            this.InputObject = InputObject;
+        }
+
+        #region Command Parameters
+        private XAAdministrator[] _InputObject;
+        private bool _InputObject_set;
+        public XAAdministrator[] InputObject
+        {
+            get { return _InputObject; }
+            set { _InputObject_set = true; _InputObject = value; }
+        }
+
+        private Nullable<bool> _PassThru;
+        private bool _PassThru_set;
+        public Nullable<bool> PassThru
+        {
+            get { return _PassThru; }
+            set { _PassThru_set = true; _PassThru = value; }
+        }
+
+        #endregion
+
+        public override Command Command
+        {
+            get
+            {
+                var result = new Command("Remove-XAAdministrator");
+                if (_InputObject_set)
+                {
+                    result.Parameters.Add("InputObject", InputObject);
+                }
+                if (_PassThru_set)
+                {
+                    result.Parameters.Add("PassThru", PassThru);
+                }
+                this.AddCommonParameters(result);
+                return result;
+            }
+        }
+
+        public IEnumerable<XAAdministrator> ParseResult(IEnumerable<PSObject> results)
+        {
+            if (results != null)
+            {
+                foreach(var result in results)
+                {
+                    var info = PSObjectHelper.ConvertTo<XAAdministrator>(result);
+                    if (info != null)
+                    {
+                        yield return info;
+                    }
+                }
+            }
+        }
+    }
+}

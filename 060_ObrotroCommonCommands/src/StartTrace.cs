@@ -1,0 +1,3 @@
+namespace Obrotro.Common.Commands
+{
+}

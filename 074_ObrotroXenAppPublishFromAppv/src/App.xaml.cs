@@ -1,0 +1,10 @@
+namespace Obrotro.XenApp.PublishFromAppv {
+    using System.Windows;
+
+
+    /// <summary>
+    /// Interaction logic for App.xaml
+    /// </summary>
+    public partial class App : Application {
+      }
+}
