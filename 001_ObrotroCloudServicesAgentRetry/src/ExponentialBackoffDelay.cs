@@ -15,9 +15,9 @@ namespace Obrotro.CloudServices.Agent.Retry
 
 		public ExponentialBackoffDelay(TimeSpan unitInterval, TimeSpan maximumInterval)
 		{
-			if(_unitInterval.Ticks < 0) throw new ArgumentOutOfRangeException(nameof(unitInterval));
+			if(unitInterval.Ticks < 0) throw new ArgumentOutOfRangeException(nameof(unitInterval));
 
-			if(_maxInterval.Ticks < 0 ) throw new ArgumentOutOfRangeException(nameof(maximumInterval));
+			if(maximumInterval.Ticks < 0 ) throw new ArgumentOutOfRangeException(nameof(maximumInterval));
 
 			_unitInterval = unitInterval;
 			_maxInterval = maximumInterval;
