@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Resources;
 using System.Runtime.Versioning;
-using Obrotro.Collections.Generic;
 
 namespace Obrotro
 {
