@@ -10,7 +10,7 @@ namespace Obrotro.CloudServices.Core.ApiClient
     public sealed class CoreClientFactory : ICoreClientFactory
     {
         /// <inheritdoc />
-        public ICoreClient CreateClient(Uri serviceUri, RequestSettings settings = null, HttpMessageHandler handler = null, bool disposeHandler = true)
+        public ICoreClient CreateClient(Uri serviceUri, RequestSettings settings = default, HttpMessageHandler handler = null, bool disposeHandler = true)
         {
             // The handler is only disposed with the client when disposeHandler is true, so pass
             // false when one handler is shared across several clients.

@@ -19,7 +19,7 @@ namespace Obrotro.CloudServices.Core.ApiClient
         /// <param name="detail">A more specific description of what went wrong.</param>
         /// <param name="statusCode">The status code, if applicable.</param>
         /// <param name="innerException">The inner exception, if applicable.</param>
-        public CoreException(string reason, string message, string detail, HttpStatusCode? statusCode, Exception innerException)
+        public CoreException(string reason, string message, string detail, HttpStatusCode? statusCode, Exception innerException = null)
             : base(message, innerException)
         {
             Reason = reason;

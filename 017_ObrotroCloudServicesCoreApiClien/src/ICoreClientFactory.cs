@@ -10,7 +10,7 @@ namespace Obrotro.CloudServices.Core.ApiClient
         /// Optional arguments are part of the contract; when disposeHandler is false, the caller
         /// keeps ownership of the handler and must dispose it.
         /// </summary>
-        ICoreClient CreateClient(Uri serviceUri, RequestSettings settings = null,
+        ICoreClient CreateClient(Uri serviceUri, RequestSettings settings = default,
             HttpMessageHandler handler = null, bool disposeHandler = true);
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Obrotro.CloudServices.ApiModels;
 
 namespace Obrotro.CloudServices.Core.ApiClient
 {

@@ -1,4 +1,5 @@
 using Obrotro.CloudServices.AspNetCore.ApiClient;
+using Obrotro.CloudServices.Customers.ApiClient.Models;
 using Obrotro.CloudServices.Customers.ApiClient.Properties;
 using Obrotro.CloudServices.ServiceRuntime.ApiClient;
 using System;

@@ -6,7 +6,10 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using Obrotro.CloudServices.AspNetCore.ApiClient;
+using Obrotro.CloudServices.Customers.ApiClient.Models;
 using Obrotro.CloudServices.Customers.ApiClient.Models.Customers;
+using CustomerInformationModel = Obrotro.CloudServices.Core.ApiClient.Models.Customers.CustomerInformationModel;
+using OnboardingModel = Obrotro.CloudServices.Core.ApiClient.GetOnboardingModel;
 using Obrotro.CloudServices.Customers.ApiClient.Models.CustomerRequests;
 using Obrotro.CloudServices.Customers.ApiClient.Models.DeleteRequests;
 using Obrotro.CloudServices.Customers.ApiClient.Models.DeleteRequests.Exceptions;
@@ -72,6 +75,19 @@ namespace Obrotro.CloudServices.Customers.ApiClient
         }
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="CustomersClient" /> class, as the <see cref="CustomersClientFactory" /> does.
+        /// </summary>
+        /// <param name="serviceUri">Base uri of Tenant Service URL</param>
+        /// <param name="settings">Bearer token, service key, headers, retry count and timeout</param>
+        /// <param name="handler">The message handler, or null for a new one</param>
+        /// <param name="disposeHandler">Whether disposing the client disposes the handler</param>
+        public CustomersClient(Uri serviceUri, RequestSettings settings, HttpMessageHandler handler = null, bool disposeHandler = true)
+            : base(serviceUri, settings, handler, disposeHandler)
+        {
+            _wrapper = new ClientExWrapper<CustomersClient>(this);
+        }
+
+        /// <summary>
         /// Calls the Ping endpoint on Customer Service
         /// </summary>
         public async Task<bool> PingAsync()
@@ -110,7 +126,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
                 .WithConsistencyToken(sessionConsistencyToken)
                 .Build();
 
-            return await _wrapper.AsJsonWithToken<CustomerCreateResult>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await _wrapper.AsJsonWithToken<CustomerCreateResult>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -145,7 +161,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
                 .WithConsistencyToken(sessionConsistencyToken)
                 .Build();
 
-            return await _wrapper.AsJsonWithToken<CustomerCreateResult>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await _wrapper.AsJsonWithToken<CustomerCreateResult>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -167,7 +183,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
                 builder.WithQuery(kv.Key, kv.Value);
 
             var request = builder.Build();
-            return await _wrapper.AsJson<GetCustomersModel>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await _wrapper.AsJson<GetCustomersModel>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -187,7 +203,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
                 builder.WithQuery("serviceprofile", serviceProfile);
 
             var request = builder.Build();
-            return await _wrapper.AsJson<GetCustomersModel>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await _wrapper.AsJson<GetCustomersModel>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -265,7 +281,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
                 .WithConsistencyToken(sessionConsistencyToken)
                 .Build();
 
-            return await ReturnJson<CustomerInformationModel>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await ReturnJson<CustomerInformationModel>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -281,7 +297,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
                .WithConsistencyToken(sessionConsistencyToken)
                .Build();
 
-            return await ReturnJson<GetCustomersModel>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await ReturnJson<GetCustomersModel>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -298,7 +314,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
             var request = ServiceRequest.Get(ItemUri(BaseCustomersUri, id))
                 .WithConsistencyToken(sessionConsistencyToken)
                 .Build();
-            return await _wrapper.AsJson<GetCustomerModel>(request, ignoreNotFound, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await _wrapper.AsJson<GetCustomerModel>(request, ignoreNotFound, token: cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -313,7 +329,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
                 .Build();
 
             // Passing false means a 404 is not ignored and is raised to the caller.
-            return await _wrapper.AsJson<CustomPropertyResultModel>(request, false, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await _wrapper.AsJson<CustomPropertyResultModel>(request, false, token: cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -355,7 +371,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
                 .WithConsistencyToken(sessionConsistencyToken)
                 .Build();
 
-            return await _wrapper.AsJsonWithToken<bool>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await _wrapper.AsJsonWithToken<bool>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -366,7 +382,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
         {
             var uri = UriHelper.BuildUri("customers/$deleteInactive");
             var request = ServiceRequest.Put(uri).Build();
-            return await ReturnJson<CustomerRefreshResult>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await ReturnJson<CustomerRefreshResult>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -402,7 +418,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
             var request = ServiceRequest.Put($"customers/retry/{customerId}")
                 .WithConsistencyToken(sessionConsistencyToken)
                 .Build();
-            return await _wrapper.AsJsonWithToken<CustomerRetryResultModel>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await _wrapper.AsJsonWithToken<CustomerRetryResultModel>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -435,7 +451,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
 
             var request = builder.Build();
 
-            return await _wrapper.AsJsonWithToken<CustomerRetryResultModel>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await _wrapper.AsJsonWithToken<CustomerRetryResultModel>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -460,7 +476,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
                 .WithConsistencyToken(sessionConsistencyToken)
                 .Build();
 
-            return await _wrapper.AsJsonWithToken<bool>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await _wrapper.AsJsonWithToken<bool>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -470,7 +486,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
         public async Task<CustomerRefreshResult> RefreshCompliance(CancellationToken cancellationToken = default(CancellationToken))
         {
             var request = ServiceRequest.Post(ComplianceRefreshUri).Build();
-            return await ReturnJson<CustomerRefreshResult>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await ReturnJson<CustomerRefreshResult>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -491,7 +507,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
         public async Task<bool> ResetCompliance(CancellationToken cancellationToken = default(CancellationToken))
         {
             var request = ServiceRequest.Post(ComplianceResetUri).Build();
-            return await ReturnAs<bool>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await ReturnAs<bool>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -519,7 +535,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
                 .WithConsistencyToken(sessionConsistencyToken)
                 .Build();
 
-            return await _wrapper.AsJsonWithToken<CustomerB2LicensingStatusModel>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await _wrapper.AsJsonWithToken<CustomerB2LicensingStatusModel>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -548,7 +564,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
                 .WithConsistencyToken(sessionConsistencyToken)
                 .Build();
 
-            return await _wrapper.AsJsonWithToken<GetCustomerModel>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await _wrapper.AsJsonWithToken<GetCustomerModel>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -577,7 +593,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
                 .WithConsistencyToken(sessionConsistencyToken)
                 .Build();
 
-            return await _wrapper.AsJsonWithToken<GetCustomerModel>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await _wrapper.AsJsonWithToken<GetCustomerModel>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -610,7 +626,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
                 .WithConsistencyToken(sessionConsistencyToken)
                 .Build();
 
-            return await _wrapper.AsJsonWithToken<GetCustomerModel>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await _wrapper.AsJsonWithToken<GetCustomerModel>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -643,7 +659,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
                 .WithConsistencyToken(sessionConsistencyToken)
                 .Build();
 
-            return await _wrapper.AsJsonWithToken<bool>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await _wrapper.AsJsonWithToken<bool>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -677,7 +693,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
                 .WithConsistencyToken(sessionConsistencyToken)
                 .Build();
 
-            return await _wrapper.AsJsonWithToken<GetCustomerModel>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await _wrapper.AsJsonWithToken<GetCustomerModel>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -693,7 +709,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
             var uri = UriHelper.BuildUri("customers/$delete");
             var serviceRequest = ServiceRequest.Post(uri).WithBodyAsJson(request).Build();
 
-            await _wrapper.AsDiscard(serviceRequest, cancellationToken: cancellationToken).ConfigureAwait(false);
+            await _wrapper.AsDiscard(serviceRequest, token: cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -711,7 +727,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
 
             // Passing true ignores a 404 on create. Following the ignoreNotFound behaviour of the
             // other calls, that case returns null instead of throwing.
-            return await _wrapper.AsJson<UniversalCustomerModel>(request, true, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await _wrapper.AsJson<UniversalCustomerModel>(request, true, token: cancellationToken).ConfigureAwait(false);
         }
 
         [Obsolete("Replaced by GetUniversalCustomersByOrgIdsAsync")]
@@ -749,7 +765,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
 
             var request = builder.Build();
 
-            return await _wrapper.AsJson<PagedResult<UniversalCustomerModel>>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await _wrapper.AsJson<PagedResult<UniversalCustomerModel>>(request, token: cancellationToken).ConfigureAwait(false);
         }
         public async Task<UniversalCustomerModel[]> GetAllUniversalCustomersByOrgIdsAsync(string orgIds, CancellationToken cancellationToken = default(CancellationToken))
         {
@@ -783,7 +799,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
             var uri = UriHelper.BuildUri("customers/universal/total");
             var request = ServiceRequest.Get(uri).Build();
 
-            return await _wrapper.AsValue<int>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await _wrapper.AsValue<int>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
         public async Task<UniversalCustomerModel> GetUniversalCustomer(string id, CancellationToken cancellationToken = default(CancellationToken))
@@ -793,7 +809,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
             var uri = UriHelper.BuildUri("customers/universal/" + id);
             var request = ServiceRequest.Get(uri).Build();
 
-            return await ReturnJson<UniversalCustomerModel>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await ReturnJson<UniversalCustomerModel>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
         public async Task<bool> DeleteUniversalCustomerAsync(string id, CancellationToken cancellationToken = default(CancellationToken))
@@ -803,7 +819,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
             var uri = UriHelper.BuildUri("customers/universal/" + id);
             var request = ServiceRequest.Delete(uri).Build();
 
-            return await _wrapper.AsValue<bool>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await _wrapper.AsValue<bool>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
         public Task<bool> DeleteLogoAsync()
@@ -814,7 +830,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
         public async Task<bool> DeleteLogoAsync(CancellationToken cancellationToken)
         {
             var request = ServiceRequest.Delete(BaseLogoUri).Build();
-            return await ReturnAs<bool>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await ReturnAs<bool>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
         public Task<bool> UploadLogoAsync()
@@ -825,7 +841,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
         public async Task<bool> UploadLogoAsync(CancellationToken cancellationToken)
         {
             var request = ServiceRequest.Post(BaseLogoUri).Build();
-            return await ReturnAs<bool>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await ReturnAs<bool>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
         public Task<bool> UpdateLogoAsync(LogoUpdateModel model)
@@ -847,7 +863,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
                 .WithConsistencyToken(sessionConsistencyToken)
                 .Build();
 
-            return await _wrapper.AsJsonWithToken<bool>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await _wrapper.AsJsonWithToken<bool>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
         public Task<string> GetLogoAsync(string id)
@@ -860,7 +876,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
             var uri = UriHelper.BuildUri("logo/" + id);
             var request = ServiceRequest.Get(uri).Build();
 
-            return await _wrapper.AsValue<string>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await _wrapper.AsValue<string>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
 
@@ -1090,7 +1106,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
                 .WithConsistencyToken(sessionConsistencyToken)
                 .Build();
 
-            return await _wrapper.AsJsonWithToken<OrgIdChangeRequest>(request, cancellationToken: cancellationToken)
+            return await _wrapper.AsJsonWithToken<OrgIdChangeRequest>(request, token: cancellationToken)
                 .ConfigureAwait(false);
         }
 
@@ -1108,7 +1124,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
                 .WithConsistencyToken(sessionConsistencyToken)
                 .Build();
 
-            return await ReturnJson<OrgIdChangeRequest>(request, cancellationToken: cancellationToken)
+            return await ReturnJson<OrgIdChangeRequest>(request, token: cancellationToken)
                 .ConfigureAwait(false);
         }
 
@@ -1125,7 +1141,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
                 .WithQueryIfNotNullOrEmpty("requestStatus", requestStatus.ToString())
                 .Build();
 
-            return await ReturnJson<OrgIdChangeRequestsList>(request, cancellationToken: cancellationToken)
+            return await ReturnJson<OrgIdChangeRequestsList>(request, token: cancellationToken)
                 .ConfigureAwait(false);
         }
 
@@ -1153,7 +1169,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
                 .WithConsistencyToken(sessionConsistencyToken)
                 .Build();
 
-            return await _wrapper.AsJsonWithToken<bool>(request, cancellationToken: cancellationToken).ConfigureAwait(false);
+            return await _wrapper.AsJsonWithToken<bool>(request, token: cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -1181,7 +1197,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
                 .WithConsistencyToken(sessionConsistencyToken)
                 .Build();
 
-            return await _wrapper.AsJsonWithToken<bool>(request, cancellationToken: cancellationToken)
+            return await _wrapper.AsJsonWithToken<bool>(request, token: cancellationToken)
                 .ConfigureAwait(false);
         }
         #endregion

@@ -13,7 +13,7 @@ namespace Obrotro.CloudServices.Customers.ApiClient
         /// Each call builds a new client; with disposeHandler true the client owns and disposes the
         /// handler passed in.
         /// </summary>
-        public ICustomersClient CreateClient(Uri serviceUri, RequestSettings settings = null, HttpMessageHandler handler = null, bool disposeHandler = true)
+        public ICustomersClient CreateClient(Uri serviceUri, RequestSettings settings = default, HttpMessageHandler handler = null, bool disposeHandler = true)
         {
             return new CustomersClient(serviceUri, settings, handler, disposeHandler);
         }

@@ -10,6 +10,6 @@ namespace Obrotro.CloudServices.Customers.ApiClient
         // <summary>
         // Create Customers Client
         // </summary>
-        ICustomersClient CreateClient(Uri serviceUri, RequestSettings settings = null, HttpMessageHandler handler = null, bool disposeHandler = true);
+        ICustomersClient CreateClient(Uri serviceUri, RequestSettings settings = default, HttpMessageHandler handler = null, bool disposeHandler = true);
     }
 }

@@ -39,7 +39,7 @@ internal class ClientExWrapper<TClient> where TClient : ServiceClient<TClient>, 
     /// T must be IConvertible, so this suits scalar results such as a bool read from the status
     /// code.
     /// </summary>
-    public async Task<T> AsValue<T>(IServiceRequest request, ReturnStyle returnStyle = ReturnStyle.None, CancellationToken token = default) where T : IConvertible
+    public async Task<T> AsValue<T>(IServiceRequest request, ReturnStyle returnStyle = ReturnStyle.ExceptionWhenNotSuccessful, CancellationToken token = default) where T : IConvertible
     {
         try
         {
@@ -54,7 +54,7 @@ internal class ClientExWrapper<TClient> where TClient : ServiceClient<TClient>, 
     /// <summary>
     /// Deserialization failures are not HttpRequestException, so they escape unwrapped.
     /// </summary>
-    public async Task<T> AsJson<T>(IServiceRequest request, ReturnStyle returnStyle = ReturnStyle.None, CancellationToken token = default) where T : class
+    public async Task<T> AsJson<T>(IServiceRequest request, ReturnStyle returnStyle = ReturnStyle.ExceptionWhenNotSuccessful, CancellationToken token = default) where T : class
     {
         try
         {

@@ -75,7 +75,7 @@ namespace Obrotro.CloudServices.Registry.Api
             // "changeevents/objecttypes".
             var request = ServiceRequest.Get($"{ChangeEventsPath}/objecttypes")
                 .Build();
-            var result = await _wrapper.AsJson<ChangeEventsObjectTypesResult>(request, ReturnStyle.Value, token).ConfigureAwait(false);
+            var result = await _wrapper.AsJson<ChangeEventsObjectTypesResult>(request, ReturnStyle.ExceptionWhenNotSuccessful, token).ConfigureAwait(false);
             return result;
         }
 
@@ -91,9 +91,9 @@ namespace Obrotro.CloudServices.Registry.Api
             var request = ServiceRequest.Get($"{ChangeEventsPath}/settings")
                 .Build();
 
-            // ValueAllowNotFound tolerates a not-found reply, for a service with no configured
+            // DefaultWhenNotFound tolerates a not-found reply, for a service with no configured
             // publish settings, unlike the Value style used for object types.
-            var result = await _wrapper.AsJson<PublishSettingsModel>(request, ReturnStyle.ValueAllowNotFound, token).ConfigureAwait(false);
+            var result = await _wrapper.AsJson<PublishSettingsModel>(request, ReturnStyle.DefaultWhenNotFound, token).ConfigureAwait(false);
 
             return result;
         }

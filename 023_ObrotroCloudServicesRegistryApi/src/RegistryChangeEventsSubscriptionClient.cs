@@ -129,7 +129,7 @@ namespace Obrotro.CloudServices.Registry.Api
             // clash with this route.
             var request = ServiceRequest.Get($"{SubscriptionPath}/exists/{name}")
                 .Build();
-            var result = await ReturnAs<bool>(request, ReturnStyle.Value, token).ConfigureAwait(false);
+            var result = await ReturnAs<bool>(request, ReturnStyle.ExceptionWhenNotSuccessful, token).ConfigureAwait(false);
             return result;
         }
 
@@ -147,7 +147,7 @@ namespace Obrotro.CloudServices.Registry.Api
                 .Build();
             // The boolean comes straight from the response body, so false is whatever the service
             // returns for an unknown name.
-            var result = await ReturnAs<bool>(request, ReturnStyle.Value, token).ConfigureAwait(false);
+            var result = await ReturnAs<bool>(request, ReturnStyle.ExceptionWhenNotSuccessful, token).ConfigureAwait(false);
             return result;
         }
 
@@ -162,7 +162,7 @@ namespace Obrotro.CloudServices.Registry.Api
             // base ReturnJson because this class holds no wrapper.
             var request = ServiceRequest.Get($"{ChangeEventsPath}/objecttypes")
                 .Build();
-            var result = await ReturnJson<ChangeEventsObjectTypesResult>(request, ReturnStyle.Value, token).ConfigureAwait(false);
+            var result = await ReturnJson<ChangeEventsObjectTypesResult>(request, ReturnStyle.ExceptionWhenNotSuccessful, token).ConfigureAwait(false);
             return result;
         }
     }

@@ -90,7 +90,7 @@ namespace Obrotro.CloudServices.Registry.Api
             var request = ServiceRequest.Put($"resourcelocations/{id}")
                 .WithBodyAsJson(model)
                 .Build();
-            var result = await ReturnJson<ResourceLocationModel>(request, ReturnStyle.Value, token).ConfigureAwait(false);
+            var result = await ReturnJson<ResourceLocationModel>(request, ReturnStyle.ExceptionWhenNotSuccessful, token).ConfigureAwait(false);
             return result;
         }
 
@@ -105,7 +105,7 @@ namespace Obrotro.CloudServices.Registry.Api
         {
             var request = ServiceRequest.Get("resourcelocations")
                 .Build();
-            var result = await ReturnJson<ResourceLocationsResultsModel>(request, ReturnStyle.Value, token).ConfigureAwait(false);
+            var result = await ReturnJson<ResourceLocationsResultsModel>(request, ReturnStyle.ExceptionWhenNotSuccessful, token).ConfigureAwait(false);
             return result;
         }
 
@@ -118,7 +118,7 @@ namespace Obrotro.CloudServices.Registry.Api
         {
             // Separate "resourcelocationscount" endpoint, not a sub-path of "resourcelocations".
             var request = ServiceRequest.Get("resourcelocationscount").Build();
-            var result = await ReturnJson<ResourceLocationsCountResultsModel>(request, ReturnStyle.Value, token).ConfigureAwait(false);
+            var result = await ReturnJson<ResourceLocationsCountResultsModel>(request, ReturnStyle.ExceptionWhenNotSuccessful, token).ConfigureAwait(false);
             return result;
         }
 
@@ -133,7 +133,7 @@ namespace Obrotro.CloudServices.Registry.Api
         {
             var request = ServiceRequest.Get("services")
                 .Build();
-            var result = await ReturnJson<PlatformServicesModel>(request, ReturnStyle.Value, token).ConfigureAwait(false);
+            var result = await ReturnJson<PlatformServicesModel>(request, ReturnStyle.ExceptionWhenNotSuccessful, token).ConfigureAwait(false);
             return result;
         }
 
@@ -150,7 +150,7 @@ namespace Obrotro.CloudServices.Registry.Api
         {
             // The id is not checked, so null produces "featurecustomer/".
             var request = ServiceRequest.Get($"featurecustomer/{id}").Build();
-            var result = await ReturnJson<FeatureCustomer>(request, ReturnStyle.Value, token).ConfigureAwait(false);
+            var result = await ReturnJson<FeatureCustomer>(request, ReturnStyle.ExceptionWhenNotSuccessful, token).ConfigureAwait(false);
             return result;
         }
 
@@ -187,7 +187,7 @@ namespace Obrotro.CloudServices.Registry.Api
             var request = ServiceRequest.Post("route")
                 .WithBodyAsJson(model)
                 .Build();
-            return await _wrapper.AsJson<RouteModel>(request, ReturnStyle.Value, token).ConfigureAwait(false);
+            return await _wrapper.AsJson<RouteModel>(request, ReturnStyle.ExceptionWhenNotSuccessful, token).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -208,7 +208,7 @@ namespace Obrotro.CloudServices.Registry.Api
             // With ignoreNotFound set, a missing route yields an empty RouteModel rather than an
             // error.
             return await _wrapper.AsJson<RouteModel>(request,
-                ignoreNotFound ? ReturnStyle.ValueNewIfNull : ReturnStyle.Value,
+                ignoreNotFound ? ReturnStyle.ValueNewIfNull : ReturnStyle.ExceptionWhenNotSuccessful,
                 token).ConfigureAwait(false);
         }
 
@@ -227,7 +227,7 @@ namespace Obrotro.CloudServices.Registry.Api
                 .WithQuery(nameof(route), route)
                 .WithBodyAsJson(model)
                 .Build();
-            return await _wrapper.AsJson<RouteModel>(request, ReturnStyle.Value, token).ConfigureAwait(false);
+            return await _wrapper.AsJson<RouteModel>(request, ReturnStyle.ExceptionWhenNotSuccessful, token).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -309,8 +309,8 @@ namespace Obrotro.CloudServices.Registry.Api
             // The take value is always sent, including zero or negative values, which are passed
             // through as given.
             var request = builder.WithQuery(nameof(take), take).Build();
-            // ValueAllowNotFound lets a tag with no items come back without an error.
-            var result = await _wrapper.AsJson<TaggedItemsSegment>(request, ReturnStyle.ValueAllowNotFound, token).ConfigureAwait(false);
+            // DefaultWhenNotFound lets a tag with no items come back without an error.
+            var result = await _wrapper.AsJson<TaggedItemsSegment>(request, ReturnStyle.DefaultWhenNotFound, token).ConfigureAwait(false);
             return result;
         }
 
@@ -333,7 +333,7 @@ namespace Obrotro.CloudServices.Registry.Api
             }
 
             var request = builder.WithQuery(nameof(take), take).Build();
-            var result = await _wrapper.AsJson<TaggedItemsSegment>(request, ReturnStyle.ValueAllowNotFound, token).ConfigureAwait(false);
+            var result = await _wrapper.AsJson<TaggedItemsSegment>(request, ReturnStyle.DefaultWhenNotFound, token).ConfigureAwait(false);
             return result;
         }
 
@@ -354,7 +354,7 @@ namespace Obrotro.CloudServices.Registry.Api
                 .WithQuery(nameof(take), take)
                 .Build();
 
-            var result = await _wrapper.AsJson<TaggedItemsSegment>(request, ReturnStyle.ValueAllowNotFound, token).ConfigureAwait(false);
+            var result = await _wrapper.AsJson<TaggedItemsSegment>(request, ReturnStyle.DefaultWhenNotFound, token).ConfigureAwait(false);
             return result;
         }
 

@@ -12,7 +12,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.ApiClient
     using System.Threading;
     using System.Threading.Tasks;
     using Obrotro.CloudServices.ServiceRuntime.ApiClient.Connection;
-    using Obrotro.CloudServices.ServiceRuntime.ApiClient.JsonConverters;
+    using Obrotro.CloudServices.ApiModels.JsonConverters;
     using Obrotro.CloudServices.ServiceRuntime.ApiClient.MediaFormatter;
     using Obrotro.CloudServices.ServiceRuntime.ApiClient.Models;
     using Obrotro.CloudServices.ServiceRuntime.ApiClient.Security;
@@ -235,7 +235,12 @@ namespace Obrotro.CloudServices.ServiceRuntime.ApiClient
             // read from CurrentUICulture once, here, so later culture changes do not reach this
             // client.
             _client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-            _client.DefaultRequestHeaders.AcceptLanguage.Add(new StringWithQualityHeaderValue(CultureInfo.CurrentUICulture.Name));
+            // The invariant culture (no locale set, as on a bare Linux host) has an empty name,
+            // which is no valid language tag; then no Accept-Language is sent.
+            if (!string.IsNullOrEmpty(CultureInfo.CurrentUICulture.Name))
+            {
+                _client.DefaultRequestHeaders.AcceptLanguage.Add(new StringWithQualityHeaderValue(CultureInfo.CurrentUICulture.Name));
+            }
 
             // The timeout is read only here; later SetRequestSettings calls do not change it.
             // Redirect hops run inside the send that received the 302, so a whole redirect chain

@@ -3,7 +3,6 @@ namespace Obrotro.CloudServices.Trust.Api
     using System;
     using System.Net.Http;
     using Obrotro.CloudServices.ServiceRuntime.ApiClient;
-    using Obrotro.CloudServices.Utilities;
 
     /// <summary>
     /// Factory for creating instances of <see cref="ITrustClient"/>
@@ -14,6 +13,6 @@ namespace Obrotro.CloudServices.Trust.Api
         /// Creates a <see cref="ITrustClient"/> with the given service URI and request settings.
         /// </summary>
         /// <returns>A <see cref="ITrustClient"/> with the given service URI and request settings.</returns>
-        ITrustClient CreateClient(Uri serviceUri, RequestSettings settings = null, HttpMessageHandler handler = null, bool disposeHandler = true);
+        ITrustClient CreateClient(Uri serviceUri, RequestSettings settings = default, HttpMessageHandler handler = null, bool disposeHandler = true);
     }
 }

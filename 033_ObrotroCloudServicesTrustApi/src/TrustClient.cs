@@ -29,6 +29,16 @@ namespace Obrotro.CloudServices.Trust.Api
         /// </summary>
         public Uri BaseAddress { get; }
 
+        /// <summary>Create a new client, as the <see cref="TrustClientFactory"/> does</summary>
+        /// <param name="serviceUri">The base URL for the service</param>
+        /// <param name="settings">Bearer token, service key, headers, retry count and timeout</param>
+        /// <param name="handler">The message handler, or null for a new one</param>
+        /// <param name="disposeHandler">Whether disposing the client disposes the handler</param>
+        public TrustClient(Uri serviceUri, ServiceRuntime.ApiClient.RequestSettings settings, HttpMessageHandler handler = null, bool disposeHandler = true)
+            : base(serviceUri, settings, handler, disposeHandler) {
+            BaseAddress = serviceUri;
+        }
+
         /// <summary>Create a new client</summary>
         /// <param name="client">The http client</param>
         public TrustClient(HttpClient client) : base(client) {
@@ -45,8 +55,8 @@ namespace Obrotro.CloudServices.Trust.Api
         public Task<bool> Ping(CancellationToken cancellationToken = default)
         {
             var request = ServiceRequest.Get("ping").Build();
-            // With NullIfNotFound, a missing ping endpoint reads as false rather than throwing.
-            return this.AsValue<bool>(request, ReturnStyle.NullIfNotFound, token: cancellationToken);
+            // With DefaultWhenNotFound, a missing ping endpoint reads as false rather than throwing.
+            return this.AsValue<bool>(request, ReturnStyle.DefaultWhenNotFound, token: cancellationToken);
         }
 
         #endregion
@@ -135,12 +145,12 @@ namespace Obrotro.CloudServices.Trust.Api
             string bearer,
             CancellationToken cancellationToken = default
         ) {
-            // No null check is done on bearer here. With NullIfNotFound, a not-found response
+            // No null check is done on bearer here. With DefaultWhenNotFound, a not-found response
             // gives null rather than an exception.
             var builder = ServiceRequest
                           .Post("/root/tokens/refresh")
                           .WithBodyAsJson(bearer);
-            return this.AsJson<TokenExchangeResult>(builder.Build(), ReturnStyle.NullIfNotFound, token: cancellationToken);
+            return this.AsJson<TokenExchangeResult>(builder.Build(), ReturnStyle.DefaultWhenNotFound, token: cancellationToken);
         }
         /// <summary>
         /// Verify the supplied bearer token.  This method will return original claims and refresh tokens
@@ -156,7 +166,7 @@ namespace Obrotro.CloudServices.Trust.Api
             var builder = ServiceRequest
                           .Post("tokens")
                           .WithHeader("Authorization", "CWSAuth bearer=" + bearer);
-            return this.AsJson<TokenExchangeResult>(builder.Build(), ReturnStyle.NullIfNotFound, token: cancellationToken);
+            return this.AsJson<TokenExchangeResult>(builder.Build(), ReturnStyle.DefaultWhenNotFound, token: cancellationToken);
         }
 
         /// <summary>
@@ -172,9 +182,9 @@ namespace Obrotro.CloudServices.Trust.Api
             var builder = ServiceRequest
                           .Delete("tokens")
                           .WithHeader("Authorization", "CWSAuth bearer=" + bearer);
-            // With NullIfNotFound, a not-found response comes back as the default bool, false,
+            // With DefaultWhenNotFound, a not-found response comes back as the default bool, false,
             // instead of throwing.
-            return AsValue<bool>(builder.Build(), ReturnStyle.NullIfNotFound, token: cancellationToken);
+            return AsValue<bool>(builder.Build(), ReturnStyle.DefaultWhenNotFound, token: cancellationToken);
         }
         #endregion
 
@@ -190,7 +200,7 @@ namespace Obrotro.CloudServices.Trust.Api
             CancellationToken cancellationToken = default
         ) {
             var builder = ServiceRequest.Get("publicKeys");
-            var items = await AsJson<CollectionResultModel<string>>(builder.Build(), ReturnStyle.NullIfNotFound, token: cancellationToken).ConfigureAwait(false);
+            var items = await AsJson<CollectionResultModel<string>>(builder.Build(), ReturnStyle.DefaultWhenNotFound, token: cancellationToken).ConfigureAwait(false);
             // A null result (not found) is passed on as null rather than an empty list.
             return items?.Items;
         }
@@ -231,7 +241,7 @@ namespace Obrotro.CloudServices.Trust.Api
             var builder = ServiceRequest.Get($"serviceProfiles/{serviceProfile}/publicKeys");
             // The unbuilt builder is passed straight in, and serviceProfile is placed into the
             // path as given.
-            return AsJson<ServiceRegistrationCollection>(builder, ReturnStyle.NullIfNotFound, token: cancellationToken);
+            return AsJson<ServiceRegistrationCollection>(builder, ReturnStyle.DefaultWhenNotFound, token: cancellationToken);
         }
 
         /// <summary>
@@ -264,7 +274,7 @@ namespace Obrotro.CloudServices.Trust.Api
             if (includeExpired) {
                 builder.WithQuery("includeExpired", "true");
             }
-            return this.AsJson<PublicKeyCollection>(builder.Build(), ReturnStyle.NullIfNotFound, token: cancellationToken);
+            return this.AsJson<PublicKeyCollection>(builder.Build(), ReturnStyle.DefaultWhenNotFound, token: cancellationToken);
         }
 
         /// <summary>
@@ -287,7 +297,7 @@ namespace Obrotro.CloudServices.Trust.Api
             if (includeExpired) {
                 builder.WithQuery("includeExpired", "true");
             }
-            return this.AsJson<LocalPublicKeyCollection>(builder.Build(), ReturnStyle.NullIfNotFound, token: cancellationToken);
+            return this.AsJson<LocalPublicKeyCollection>(builder.Build(), ReturnStyle.DefaultWhenNotFound, token: cancellationToken);
         }
 
         /// <summary>
@@ -298,7 +308,7 @@ namespace Obrotro.CloudServices.Trust.Api
             CancellationToken cancellationToken = default
         ) {
             var builder = ServiceRequest.Get("publickeys/RegisteredServices");
-            return this.AsJson<AllRegisteredServicesGetResultModel>(builder, ReturnStyle.NullIfNotFound, token: cancellationToken);
+            return this.AsJson<AllRegisteredServicesGetResultModel>(builder, ReturnStyle.DefaultWhenNotFound, token: cancellationToken);
         }
 
         /// <summary>
@@ -336,7 +346,7 @@ namespace Obrotro.CloudServices.Trust.Api
                 builder.WithQuery(item.Key, item.Value);
             }
 
-            return this.AsJson<AllRegisteredServicesGetResultModel>(builder.Build(), ReturnStyle.NullIfNotFound, token: cancellationToken);
+            return this.AsJson<AllRegisteredServicesGetResultModel>(builder.Build(), ReturnStyle.DefaultWhenNotFound, token: cancellationToken);
         }
 
         /// <summary>
@@ -352,10 +362,10 @@ namespace Obrotro.CloudServices.Trust.Api
         ) {
             ThrowIfNullOrEmpty(serviceName, nameof(serviceName));
             // An empty instanceId leaves "publicKeys/RotationDue/{serviceName}/" with a trailing
-            // slash. With NullIfNotFound, a missing registration comes back as the default bool,
+            // slash. With DefaultWhenNotFound, a missing registration comes back as the default bool,
             // not an exception.
             var builder = ServiceRequest.Get($"publicKeys/RotationDue/{serviceName}/{(!string.IsNullOrEmpty(instanceId) ? instanceId : string.Empty)}");
-            return this.AsValue<bool>(builder.Build(), ReturnStyle.NullIfNotFound, token: cancellationToken);
+            return this.AsValue<bool>(builder.Build(), ReturnStyle.DefaultWhenNotFound, token: cancellationToken);
         }
 
         /// <summary>
@@ -406,7 +416,7 @@ namespace Obrotro.CloudServices.Trust.Api
             var builder = ServiceRequest.Put("publickeys/$Disable")
                                         .WithBodyAsJson(model);
             // A not-found response gives false instead of throwing.
-            return this.AsValue<bool>(builder.Build(), ReturnStyle.NullIfNotFound, token: cancellationToken);
+            return this.AsValue<bool>(builder.Build(), ReturnStyle.DefaultWhenNotFound, token: cancellationToken);
         }
 
         /// <summary>
@@ -424,7 +434,7 @@ namespace Obrotro.CloudServices.Trust.Api
             var builder = ServiceRequest.Put("publickeys/$Enable")
                                         .WithBodyAsJson(model);
             // A not-found response gives false instead of throwing.
-            return this.AsValue<bool>(builder.Build(), ReturnStyle.NullIfNotFound, token: cancellationToken);
+            return this.AsValue<bool>(builder.Build(), ReturnStyle.DefaultWhenNotFound, token: cancellationToken);
         }
 
         /// <summary>
@@ -511,7 +521,7 @@ namespace Obrotro.CloudServices.Trust.Api
             var request = ServiceRequest
                           .Get($"publicKeys/contactinfo/{service}/{(!string.IsNullOrEmpty(instance) ? instance : string.Empty)}")
                           .Build();
-            return this.AsJson<ContactInfoModel>(request, ReturnStyle.NullIfNotFound, token: cancellationToken);
+            return this.AsJson<ContactInfoModel>(request, ReturnStyle.DefaultWhenNotFound, token: cancellationToken);
         }
 
         /// <summary>
@@ -550,7 +560,7 @@ namespace Obrotro.CloudServices.Trust.Api
             var request = ServiceRequest
                           .Get($"publicKeys/allowednames/{service}/{(!string.IsNullOrEmpty(instance) ? instance : string.Empty)}")
                           .Build();
-            return this.AsJson<AllowedNamesModel>(request, ReturnStyle.NullIfNotFound, token: cancellationToken);
+            return this.AsJson<AllowedNamesModel>(request, ReturnStyle.DefaultWhenNotFound, token: cancellationToken);
         }
 
         /// <summary>
@@ -704,7 +714,7 @@ namespace Obrotro.CloudServices.Trust.Api
             var urlBuilder = ServiceRequest
                              .Get("publicKeys/registrations")
                              .WithQuery("publicKey", publicKey).Build();
-            return this.AsJson<ServiceRegistrationResult>(urlBuilder, ReturnStyle.NullIfNotFound, token: cancellationToken);
+            return this.AsJson<ServiceRegistrationResult>(urlBuilder, ReturnStyle.DefaultWhenNotFound, token: cancellationToken);
         }
         #endregion
 
@@ -734,7 +744,7 @@ namespace Obrotro.CloudServices.Trust.Api
         public async Task<LinkedCustomersCreateModelResult> GetLinkedCustomers(CancellationToken cancellationToken = default) {
             var urlBuilder = ServiceRequest
                              .Get("links");
-            return await AsJson<LinkedCustomersCreateModelResult>(urlBuilder.Build(), ReturnStyle.NullIfNotFound, token: cancellationToken).ConfigureAwait(false);
+            return await AsJson<LinkedCustomersCreateModelResult>(urlBuilder.Build(), ReturnStyle.DefaultWhenNotFound, token: cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -751,7 +761,7 @@ namespace Obrotro.CloudServices.Trust.Api
             var urlBuilder = ServiceRequest
                              .Delete($"links/{linkedCustomer}");
             // A not-found response gives false instead of throwing.
-            return await AsValue<bool>(urlBuilder, ReturnStyle.NullIfNotFound, token: cancellationToken).ConfigureAwait(false);
+            return await AsValue<bool>(urlBuilder, ReturnStyle.DefaultWhenNotFound, token: cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -762,7 +772,7 @@ namespace Obrotro.CloudServices.Trust.Api
         {
             var urlBuilder = ServiceRequest
                              .Delete($"links");
-            return AsValue<bool>(urlBuilder.Build(), ReturnStyle.NullIfNotFound, token: cancellationToken);
+            return AsValue<bool>(urlBuilder.Build(), ReturnStyle.DefaultWhenNotFound, token: cancellationToken);
         }
 
         #endregion
@@ -776,7 +786,7 @@ namespace Obrotro.CloudServices.Trust.Api
         /// </summary>
         private async Task<T> AsValue<T>(
             IServiceRequest request,
-            ReturnStyle returnsStyle = ReturnStyle.Value,
+            ReturnStyle returnsStyle = ReturnStyle.ExceptionWhenNotSuccessful,
             CancellationToken token = default
         ) where T : IConvertible {
             try {
@@ -792,7 +802,7 @@ namespace Obrotro.CloudServices.Trust.Api
 
         private async Task<T> AsJson<T>(
             IServiceRequest request,
-            ReturnStyle returnsStyle = ReturnStyle.Value,
+            ReturnStyle returnsStyle = ReturnStyle.ExceptionWhenNotSuccessful,
             CancellationToken token = default
         ) where T : class {
             try {

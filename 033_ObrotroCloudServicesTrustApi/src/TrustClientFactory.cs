@@ -3,7 +3,6 @@ namespace Obrotro.CloudServices.Trust.Api
     using System;
     using System.Net.Http;
     using Obrotro.CloudServices.ServiceRuntime.ApiClient;
-    using Obrotro.CloudServices.Utilities;
 
     /// <summary>
     /// Factory for creating instances of <see cref="ITrustClient"/>
@@ -14,7 +13,7 @@ namespace Obrotro.CloudServices.Trust.Api
         /// Creates a <see cref="TrustClient"/> with the given service URI and request settings.
         /// </summary>
         /// <returns>A <see cref="TrustClient"/> with the given service URI and request settings.</returns>
-        public ITrustClient CreateClient(Uri serviceUri, RequestSettings settings = null, HttpMessageHandler handler = null, bool disposeHandler = true)
+        public ITrustClient CreateClient(Uri serviceUri, RequestSettings settings = default, HttpMessageHandler handler = null, bool disposeHandler = true)
         {
             // Every call returns a new client, and settings, handler and disposeHandler pass
             // through unchanged. With disposeHandler true (the default), a shared handler passed

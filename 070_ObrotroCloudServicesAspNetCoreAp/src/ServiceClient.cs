@@ -16,7 +16,7 @@ namespace Obrotro.CloudServices.AspNetCore.ApiClient
     using Polly.Contrib.WaitAndRetry;
     using Polly.Extensions.Http;
     using Polly.Timeout;
-    using Security;
+    using Obrotro.CloudServices.ServiceRuntime.ApiClient.Security;
 
     /// <summary>
     /// <para>
@@ -35,7 +35,7 @@ namespace Obrotro.CloudServices.AspNetCore.ApiClient
     /// HttpClient. Does not need to use thread lock to protect the client now.
     /// </para>
     /// </summary>
-    public abstract class ServiceClient<TClient> : IServiceClientBuilder<TClient>
+    public abstract partial class ServiceClient<TClient> : IServiceClientBuilder<TClient>
         where TClient : ServiceClient<TClient>, IDisposable
     {
         #region Fields for Dependency Injection
@@ -334,6 +334,11 @@ namespace Obrotro.CloudServices.AspNetCore.ApiClient
             {
                 using var response = await ReturnCore(request, token).ConfigureAwait(false);
 
+                if (returnStyle == ReturnStyle.StatusCodeAsBool)
+                {
+                    return (TResponse)Convert.ChangeType(response.IsSuccessStatusCode, typeof(TResponse));
+                }
+
                 if (response.IsSuccessStatusCode)
                 {
                     // A 204 response has no body, so it returns default instead of converting an
@@ -404,11 +409,16 @@ namespace Obrotro.CloudServices.AspNetCore.ApiClient
                 if (response.IsSuccessStatusCode)
                 {
                     // A 204 response maps to null because there is no JSON body to read.
-                    return response.StatusCode == HttpStatusCode.NoContent
+                    var value = response.StatusCode == HttpStatusCode.NoContent
                         ? null
                         : await response.Content
                             .ReadFromJsonAsync<TResponse>(ServiceRequest.JsonOptions, token)
                             .ConfigureAwait(false);
+                    return value ?? (returnStyle == ReturnStyle.ValueNewIfNull ? Activator.CreateInstance<TResponse>() : null);
+                }
+                if (returnStyle == ReturnStyle.ValueNewIfNull && response.StatusCode == HttpStatusCode.NotFound)
+                {
+                    return Activator.CreateInstance<TResponse>();
                 }
                 // DefaultWhenNotSuccessful is checked first, because it also covers 404.
                 if (returnStyle == ReturnStyle.DefaultWhenNotSuccessful)
@@ -559,7 +569,7 @@ namespace Obrotro.CloudServices.AspNetCore.ApiClient
                 _ => sr.Uri.OriginalString.FirstOrDefault() switch
                 {
                     '/' => new Uri(client.BaseAddress, sr.Uri), // Starts with "/", combine with the base address
-                    '?' => new Uri($"{baseAddress}{sr}"), // Starts with "?", no need to slash
+                    '?' => new Uri($"{baseAddress}{sr.Uri}"), // Starts with "?", no need to slash
                     _ => new Uri($"{baseAddress}/{sr.Uri}") // Otherwise append a slash for combining URI
                 }
             };
@@ -691,7 +701,8 @@ namespace Obrotro.CloudServices.AspNetCore.ApiClient
 
             if (disposing)
             {
-                // Dispose for any field that are disposable. Not current needed
+                // Dispose for any field that are disposable. Only a client built from RequestSettings owns its HttpClient.
+                if (_ownsClient) _client.Dispose();
 
                 // set for checking
                 _disposed = true;

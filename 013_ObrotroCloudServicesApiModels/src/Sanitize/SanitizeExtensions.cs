@@ -16,7 +16,8 @@ namespace Obrotro.CloudServices.ApiModels.Sanitize
         /// </summary>
         public static void UseSanitizingJsonInputFormatter(this MvcOptions opts, ILogger logger, ObjectPoolProvider objectPoolProvider)
         {
-            opts.InputFormatters.RemoveType<JsonInputFormatter>();
+            opts.InputFormatters.RemoveType<SystemTextJsonInputFormatter>();
+            opts.InputFormatters.RemoveType<NewtonsoftJsonInputFormatter>();
 
             // Default serializer settings are used here, so any input serializer settings
             // configured elsewhere do not reach this formatter.
@@ -28,14 +29,15 @@ namespace Obrotro.CloudServices.ApiModels.Sanitize
                 ArrayPool<char>.Shared,
                 objectPoolProvider,
                 opts,
-                new MvcJsonOptions());
+                new MvcNewtonsoftJsonOptions());
 
             opts.InputFormatters.Add(sanitizer);
         }
 
         public static void UseSanitizingJsonOutputFormatter(this MvcOptions opts)
         {
-            opts.OutputFormatters.RemoveType<JsonOutputFormatter>();
+            opts.OutputFormatters.RemoveType<SystemTextJsonOutputFormatter>();
+            opts.OutputFormatters.RemoveType<NewtonsoftJsonOutputFormatter>();
 
             // Camel-case names and no indentation, as set here, replace whatever the removed
             // output formatter was using.
@@ -48,7 +50,7 @@ namespace Obrotro.CloudServices.ApiModels.Sanitize
                 }
             };
 
-            var sanitizer = new SanitizingJsonOutputFormatter(serializerSettings, ArrayPool<char>.Shared);
+            var sanitizer = new SanitizingJsonOutputFormatter(serializerSettings, ArrayPool<char>.Shared, opts);
 
             opts.OutputFormatters.Add(sanitizer);
         }

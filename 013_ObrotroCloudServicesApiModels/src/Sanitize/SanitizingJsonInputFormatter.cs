@@ -14,30 +14,11 @@ namespace Obrotro.CloudServices.ApiModels.Sanitize
     /// Deserializes the request body as usual, then sanitizes the bound model in place before it
     /// reaches the action.
     /// </summary>
-    public sealed class SanitizingJsonInputFormatter : JsonInputFormatter
+    public sealed class SanitizingJsonInputFormatter : NewtonsoftJsonInputFormatter
     {
         private readonly JsonSanitizer _sanitizer = new JsonSanitizer();
 
-        /// <summary>
-        /// These overloads only forward to the obsolete base constructors, so they stay obsolete
-        /// too.
-        /// </summary>
-        [Obsolete("Marked obsolete in the base class.")]
-        public SanitizingJsonInputFormatter(ILogger logger, JsonSerializerSettings serializerSettings, ArrayPool<char> charPool, ObjectPoolProvider objectPoolProvider) : base(logger, serializerSettings, charPool, objectPoolProvider)
-        {
-        }
-
-        [Obsolete("Marked obsolete in the base class.")]
-        public SanitizingJsonInputFormatter(ILogger logger, JsonSerializerSettings serializerSettings, ArrayPool<char> charPool, ObjectPoolProvider objectPoolProvider, bool suppressInputFormatterBuffering) : base(logger, serializerSettings, charPool, objectPoolProvider, suppressInputFormatterBuffering)
-        {
-        }
-
-        [Obsolete("Marked obsolete in the base class.")]
-        public SanitizingJsonInputFormatter(ILogger logger, JsonSerializerSettings serializerSettings, ArrayPool<char> charPool, ObjectPoolProvider objectPoolProvider, bool suppressInputFormatterBuffering, bool allowInputFormatterExceptionMessages) : base(logger, serializerSettings, charPool, objectPoolProvider, suppressInputFormatterBuffering, allowInputFormatterExceptionMessages)
-        {
-        }
-
-        public SanitizingJsonInputFormatter(ILogger logger, JsonSerializerSettings serializerSettings, ArrayPool<char> charPool, ObjectPoolProvider objectPoolProvider, MvcOptions options, MvcJsonOptions jsonOptions) : base(logger, serializerSettings, charPool, objectPoolProvider, options, jsonOptions)
+        public SanitizingJsonInputFormatter(ILogger logger, JsonSerializerSettings serializerSettings, ArrayPool<char> charPool, ObjectPoolProvider objectPoolProvider, MvcOptions options, MvcNewtonsoftJsonOptions jsonOptions) : base(logger, serializerSettings, charPool, objectPoolProvider, options, jsonOptions)
         {
         }
 

@@ -16,11 +16,11 @@ namespace Obrotro.CloudServices.ApiModels.Sanitize
     /// Strips listed characters from marked properties of the response object just before it is
     /// serialized.
     /// </summary>
-    public sealed class SanitizingJsonOutputFormatter : JsonOutputFormatter
+    public sealed class SanitizingJsonOutputFormatter : NewtonsoftJsonOutputFormatter
     {
         private readonly JsonSanitizer _sanitizer = new JsonSanitizer();
 
-        public SanitizingJsonOutputFormatter(JsonSerializerSettings serializerSettings, ArrayPool<char> charPool) : base(serializerSettings, charPool)
+        public SanitizingJsonOutputFormatter(JsonSerializerSettings serializerSettings, ArrayPool<char> charPool, MvcOptions mvcOptions) : base(serializerSettings, charPool, mvcOptions)
         {
         }
 

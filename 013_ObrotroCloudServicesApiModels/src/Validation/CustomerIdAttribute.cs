@@ -11,10 +11,17 @@ namespace Obrotro.CloudServices.ApiModels.Validation
         /// </summary>
         private const string CustomerIdAllowWildcardRegEx = @"^[a-zA-Z0-9]{1,12}|\*$";
 
-        public CustomerIdAttribute(bool allowWildcard = false)
+        // 008 passes deeperValidation/isLowerCaseValidationRequired, always as false: the pattern check alone.
+        public CustomerIdAttribute(bool allowWildcard = false, bool deeperValidation = false, bool isLowerCaseValidationRequired = false)
             : base(allowWildcard ? CustomerIdAllowWildcardRegEx : CustomerIdRegEx)
         {
+            DeeperValidation = deeperValidation;
+            IsLowerCaseValidationRequired = isLowerCaseValidationRequired;
         }
+
+        public bool DeeperValidation { get; }
+
+        public bool IsLowerCaseValidationRequired { get; }
 
         protected override ValidationResult IsValid(object value, ValidationContext validationContext) // for API validation
         {

@@ -59,7 +59,7 @@ namespace Obrotro.CloudServices.Registry.Api.Clients
         public async Task<GetEdgeProxyConfigurationResults> GetEdgeProxy(CancellationToken token = default)
         {
             var request = ServiceRequest.Get(EdgeProxyPath).Build();
-            var results = await ReturnJson<GetEdgeProxyConfigurationResults>(request, ReturnStyle.Persistent, token).ConfigureAwait(false);
+            var results = await ReturnJson<GetEdgeProxyConfigurationResults>(request, ReturnStyle.DefaultWhenNotSuccessful, token).ConfigureAwait(false);
             // A null result becomes an empty list marked NotFound, so callers never receive null.
             return results ?? new GetEdgeProxyConfigurationResults() { EdgeProxyConfiguration = new List<EdgeProxyEndpoint>(), HttpStatusCode = HttpStatusCode.NotFound };
         }

@@ -135,9 +135,9 @@ namespace Obrotro.CloudServices.Registry.Api.Clients
         {
             var request = ServiceRequest.Get($"{OverriddenCustomer}/{FeaturesPath}/{feature}").Build();
 
-            // Requested with ReturnStyle.Persistent, unlike GetAllFeatures below, which uses the
+            // Requested with ReturnStyle.DefaultWhenNotSuccessful, unlike GetAllFeatures below, which uses the
             // wrapper's default style.
-            return await _wrapper.AsJson<FeatureState>(request, ReturnStyle.Persistent, token).ConfigureAwait(false);
+            return await _wrapper.AsJson<FeatureState>(request, ReturnStyle.DefaultWhenNotSuccessful, token).ConfigureAwait(false);
         }
 
         /// <summary>

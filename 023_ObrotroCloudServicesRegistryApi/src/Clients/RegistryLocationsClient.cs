@@ -56,7 +56,7 @@ namespace Obrotro.CloudServices.Registry.Api.Clients
 
             // A null result is replaced below with an empty page holding a count of 0 and an empty
             // continuation token.
-            var allResourceLocations = await ReturnJson<ResourceLocationsQueryResult>(request, ReturnStyle.Persistent, token).ConfigureAwait(false);
+            var allResourceLocations = await ReturnJson<ResourceLocationsQueryResult>(request, ReturnStyle.DefaultWhenNotSuccessful, token).ConfigureAwait(false);
 
             // Return as empty result. Do not return null which may be an error.
             allResourceLocations ??= new ResourceLocationsQueryResult
@@ -78,7 +78,7 @@ namespace Obrotro.CloudServices.Registry.Api.Clients
         public async Task<ResourceLocationsResultsModel> GetResourceLocations(CancellationToken token = default)
         {
             var request = ServiceRequest.Get(ResourceLocationsPath).Build();
-            var allLocations = await ReturnJson<ResourceLocationsResultsModel>(request, ReturnStyle.Persistent, token).ConfigureAwait(false);
+            var allLocations = await ReturnJson<ResourceLocationsResultsModel>(request, ReturnStyle.DefaultWhenNotSuccessful, token).ConfigureAwait(false);
             // Callers can enumerate Items without a null check.
             allLocations ??= new ResourceLocationsResultsModel { Items = new List<ResourceLocationModel>() }; // Return as empty result. Do not return null which may be an error.
 

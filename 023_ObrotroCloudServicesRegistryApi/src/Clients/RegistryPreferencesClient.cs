@@ -35,7 +35,7 @@ namespace Obrotro.CloudServices.Registry.Api.Clients
             var request = ServiceRequest.Get($"{PreferencesPath}/HasViewedGlobalTour").Build();
             // Read as a raw bool; a body that does not parse as a boolean fails here rather than
             // returning false.
-            return await ReturnAs<bool>(request, ReturnStyle.Raw, token).ConfigureAwait(false);
+            return await ReturnAs<bool>(request, ReturnStyle.ExceptionWhenNotSuccessful, token).ConfigureAwait(false);
         }
 
         public async Task DeleteHasViewedGlobalTour(CancellationToken token = default(CancellationToken))
@@ -55,7 +55,7 @@ namespace Obrotro.CloudServices.Registry.Api.Clients
             var request = ServiceRequest.Get($"{PreferencesPath}/DefaultDomain").Build();
             // The registry's JSON is mapped straight onto DefaultDomain, so renaming a property on
             // that model changes what is read.
-            var result = await ReturnJson<DefaultDomain>(request, ReturnStyle.Raw, token).ConfigureAwait(false);
+            var result = await ReturnJson<DefaultDomain>(request, ReturnStyle.ExceptionWhenNotSuccessful, token).ConfigureAwait(false);
             return result;
         }
 

@@ -52,7 +52,7 @@ namespace Obrotro.CloudServices.Registry.Api.Clients
         public async Task<CustomersReleaseResultModel> GetReleases(CustomersReleaseModel model, CancellationToken token = default)
         {
             var request = ServiceRequest.Post(ReleasesPath).WithBodyAsJson(model).Build();
-            var result = await ReturnJson<CustomersReleaseResultModel>(request, ReturnStyle.Raw, token).ConfigureAwait(false);
+            var result = await ReturnJson<CustomersReleaseResultModel>(request, ReturnStyle.ExceptionWhenNotSuccessful, token).ConfigureAwait(false);
             return result;
         }
 
@@ -61,7 +61,7 @@ namespace Obrotro.CloudServices.Registry.Api.Clients
             // Fixed path under the releases route; keep in step with ReleasesPath if that ever
             // changes.
             var request = ServiceRequest.Get("releases/current").Build();
-            var result = await ReturnJson<GetCurrentReleaseResultModel>(request, ReturnStyle.Raw, token).ConfigureAwait(false);
+            var result = await ReturnJson<GetCurrentReleaseResultModel>(request, ReturnStyle.ExceptionWhenNotSuccessful, token).ConfigureAwait(false);
             return result;
         }
     }

@@ -28,7 +28,7 @@ namespace Obrotro.CloudServices.Registry.Api.Clients
         public async Task<PlatformServicesModel> GetService(CancellationToken token = default)
         {
             var request = ServiceRequest.Get("services").Build();
-            var result = await ReturnJson<PlatformServicesModel>(request, ReturnStyle.Raw, token).ConfigureAwait(false);
+            var result = await ReturnJson<PlatformServicesModel>(request, ReturnStyle.ExceptionWhenNotSuccessful, token).ConfigureAwait(false);
             return result;
         }
     }

@@ -1,3 +1,5 @@
+using CustomerAdministratorCreateModel = Obrotro.CloudServices.Core.ApiClient.Models.Customers.CustomerAdministratorCreateModel;
+
 namespace Obrotro.CloudServices.Customers.ApiClient.Models.Customers
 {
     /// <summary>
