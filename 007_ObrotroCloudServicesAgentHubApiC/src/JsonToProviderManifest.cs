@@ -1,4 +1,3 @@
-using Obrotro.CloudServices.AgentHub.ApiClient.Model;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.Json.Serialization;

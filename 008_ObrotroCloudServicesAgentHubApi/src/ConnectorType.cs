@@ -13,6 +13,7 @@ namespace Obrotro.CloudServices.AgentHub.Api
         /// </summary>
         Windows,
         Unified,
+        All, // query value for every connector type (EdgeServerQueryModel)
         /// <summary>
         /// Int32.MaxValue keeps the sentinel clear of any value added later.
         /// </summary>

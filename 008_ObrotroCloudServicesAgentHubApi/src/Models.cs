@@ -4,7 +4,6 @@ namespace Obrotro.CloudServices.AgentHub.Api
     using System.Collections.Generic;
     using System.ComponentModel.DataAnnotations;
     using Obrotro.CloudServices.ApiModels.Sanitize;
-    using Obrotro.CloudServices.ApiModels.Serializer;
     using Obrotro.CloudServices.ApiModels.Validation;
     using Newtonsoft.Json;
 

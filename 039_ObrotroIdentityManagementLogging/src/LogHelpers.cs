@@ -73,9 +73,9 @@ namespace Obrotro.IdentityManagement.Logging
 
         public static string ToClassName(string classFilePath)
         {
-            // Splits on backslash only and removes ".cs", e.g. "C:\src\Orders\OrderService.cs"
-            // gives "OrderService".
-            return classFilePath.Split('\\').Last().Replace(".cs", string.Empty);
+            // Splits on backslash and slash and removes ".cs", e.g. "C:\src\Orders\OrderService.cs"
+            // or "/src/Orders/OrderService.cs" gives "OrderService".
+            return classFilePath.Split('\\', '/').Last().Replace(".cs", string.Empty);
         }
 
         public static ISafeLog ToTraceMessage(ISafeLog message, string filePath, string methodName)

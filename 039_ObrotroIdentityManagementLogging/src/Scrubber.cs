@@ -163,7 +163,7 @@ namespace Obrotro.IdentityManagement.Logging
                     RegexOptions.ExplicitCapture | RegexOptions.IgnoreCase | RegexOptions.Compiled)).ToArray();
         }
 
-        public string ScrubSecrets(string content)
+        public static string ScrubSecrets(string content)
         {
             try
             {
@@ -204,7 +204,7 @@ namespace Obrotro.IdentityManagement.Logging
             }
         }
 
-        private string ScrubSecretsInLine(string line)
+        private static string ScrubSecretsInLine(string line)
         {
             try
             {

@@ -1,4 +1,3 @@
-using Obrotro.CloudServices.ApiModels.ActiveDirectory;
 using Obrotro.CloudServices.ApiModels.Sanitize;
 using Obrotro.CloudServices.ApiModels.Validation;
 using Newtonsoft.Json;

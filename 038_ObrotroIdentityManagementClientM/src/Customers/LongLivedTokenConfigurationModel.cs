@@ -12,13 +12,4 @@ namespace Obrotro.IdentityManagement.Client.Models.Customers
         public int AbsoluteExpirySeconds { get; set; }        
         public int SlidingExpirySeconds { get; set; }
     }
-
-    /// <summary>
-    /// Rolling is 1 by implicit numbering; reordering members changes stored values.
-    /// </summary>
-    public enum LongLivedTokenExpiryTypes
-    {
-        Absolute = 0,
-        Rolling
-    }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Obrotro.IdentityManagement.Client.Extensions;
 using Obrotro.IdentityManagement.Client.Models.Customers.Workspace.IdpClientConfiguration;
 using Newtonsoft.Json;
 

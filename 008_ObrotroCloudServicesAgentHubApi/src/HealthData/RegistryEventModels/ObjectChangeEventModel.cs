@@ -28,7 +28,7 @@ namespace Obrotro.CloudServices.AgentHub.Api.HealthData.RegistryEventModels
         public DateTime? TimeStamp { get; set; }
         internal static ObjectChangeEventModel Sample => new ObjectChangeEventModel
         {
-            Type = nameof(ProviderChangeType.Customer),
+            Type = nameof(ChangeEventsObjectType.Customer),
             ChangeType = ChangeEventsChangeType.Delete
         };
     }

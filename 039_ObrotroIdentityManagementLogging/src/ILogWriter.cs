@@ -1,0 +1,10 @@
+namespace Obrotro.IdentityManagement.Logging
+{
+    /// <summary>
+    /// Writes one finished, scrubbed log line.
+    /// </summary>
+    public interface ILogWriter
+    {
+        void Write(string content);
+    }
+}
