@@ -10,19 +10,19 @@ namespace Obrotro.Presentation.Controls.PropertyEditors
     /// </summary>
     public sealed class PropertyEditorButton : ObservableBase
     {
-        internal PropertyEditorButton(PropertyEditorButtonId id, Func<Task> executeAction, bool defaultIsEnabled, bool defaultIsVisible, string defaultText, Action updatedAction)
+        internal PropertyEditorButton(PropertyEditorButtonId id, Func<Task> executeAction, bool isEnabled, bool isVisible, string text, Action action)
         {
             Id = id;
             ExecuteAction = executeAction;
-            DefaultText = defaultText;
-            UpdatedAction = updatedAction;
+            DefaultText = text;
+            UpdatedAction = action;
 
             // The command's can-execute tracks ActualIsEnabled, not IsEnabled, so page and owner
             // overrides decide whether it runs.
             Command = new PropertyEditorCommand(async () => await Execute(), () => ActualIsEnabled);
 
-            IsEnabled = defaultIsEnabled;
-            IsVisible = defaultIsVisible;
+            IsEnabled = isEnabled;
+            IsVisible = isVisible;
 
             // Changes to the requested values go to the owner through UpdatedAction, which
             // recomputes the Actual values.

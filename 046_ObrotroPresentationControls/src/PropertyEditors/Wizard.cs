@@ -62,7 +62,7 @@ namespace Obrotro.Presentation.Controls.PropertyEditors
 
             // PageType and both button arrays are assigned before InitializePages runs and before
             // the index change subscription is made.
-            InitializePages();
+            InitializePages(Array.Empty<WizardPage>());
 
             // Every change of SelectedPageIndex, whatever its source, recomputes IsCompleted on
             // all pages.
