@@ -92,7 +92,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.NamedPipe
                     }
 
                     // Process the request by handler
-                    handler.HandleMessage(request);
+                    await handler.HandleMessage(request).ConfigureAwait(false);
 
                     // The request object itself is written back as the reply, so whatever the
                     // handler changed on it becomes the response. Its MessageId stays the same.

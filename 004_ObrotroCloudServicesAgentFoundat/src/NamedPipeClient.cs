@@ -117,7 +117,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.NamedPipe
 
                 // The read mode can only be set once the pipe is connected. It is needed because
                 // ReadFromPipeAsync depends on IsMessageComplete.
-                requestStream.ReadMode = PipeTransmissionMode.Message;
+                requestStream.ReadMode = Models.NamedPipe.TransmissionMode;
                 Logger?.Information($"[NamedPipeClient: {ClientName}] Established connection on {ServerName}_{ListenPipe} from this client to Server: {ServerName}.");
 
                 // The handshake carries ClientName as its MessageId, the same name the listen pipe
@@ -200,7 +200,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.NamedPipe
                 $"{ClientName}_{ListenPipe}",
                 PipeDirection.InOut,
                 1, // Max allow 1 connection, no need to use 254 from the value: NamedPipeServerStream.MaxAllowedServerInstances
-                 PipeTransmissionMode.Message,
+                 Models.NamedPipe.TransmissionMode,
                 PipeOptions.Asynchronous
             );
         }

@@ -131,7 +131,7 @@ public class NamedPipeServer : NamedPipeBase, IDisposable
                             cancellationToken)
                         .ConfigureAwait(false);
 
-                    requestStream.ReadMode = PipeTransmissionMode.Message;
+                    requestStream.ReadMode = Models.NamedPipe.TransmissionMode;
 
                     Logger?.Information($"[NamedPipeServer: {ServerName}] Established connection via {connectionId}_ListenPipe from this server to Client: {connectionId}.");
 
@@ -193,7 +193,7 @@ public class NamedPipeServer : NamedPipeBase, IDisposable
     /// <returns>NamedPipeServerStream.</returns>
     protected virtual NamedPipeServerStream BuildListenPipe()
     {
-        return new NamedPipeServerStream($"{ServerName}_ListenPipe", PipeDirection.InOut, MaxConnections, PipeTransmissionMode.Message, PipeOptions.Asynchronous);
+        return new NamedPipeServerStream($"{ServerName}_ListenPipe", PipeDirection.InOut, MaxConnections, Models.NamedPipe.TransmissionMode, PipeOptions.Asynchronous);
     }
 
     private async Task StartListeningAsync(NamedPipeConnection connection, CancellationToken cancellationToken)

@@ -87,7 +87,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Clients
         /// The registry parameter exists only on the client side. The service contract operation
         /// takes just the installer type.
         /// </summary>
-        IList<MsiProduct> GetMsiProducts(InstallerType installer = InstallerType.None, IRegistry registry = null);
+        IList<MsiProduct> GetMsiProducts(InstallerType installer = InstallerType.All, IRegistry registry = null);
 
         InstallingSomethingResult IsWindowsUpdateRunningOrInstallingSomething();
 

@@ -121,7 +121,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Clients
         /// <summary>
         /// Only installer reaches the service. The registry argument is ignored here.
         /// </summary>
-        public IList<MsiProduct> GetMsiProducts(InstallerType installer = InstallerType.None, IRegistry registry = null)
+        public IList<MsiProduct> GetMsiProducts(InstallerType installer = InstallerType.All, IRegistry registry = null)
         {
             return InternalCall(() => Channel.GetMsiProducts(installer));
         }

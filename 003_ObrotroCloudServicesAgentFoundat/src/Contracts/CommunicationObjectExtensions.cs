@@ -20,7 +20,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Contracts
         /// Objects that are not communication objects are ignored. Any other exception from Close
         /// is swallowed without aborting, so the channel may stay open.
         /// </summary>
-        public static void DisposeEx<T>(T communicationObject)
+        public static void DisposeEx<T>(this T communicationObject)
         {
             var comminucationObj = communicationObject as ICommunicationObject;
             if (comminucationObj != null)

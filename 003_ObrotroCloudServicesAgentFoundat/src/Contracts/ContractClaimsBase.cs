@@ -28,33 +28,32 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Contracts
             switch (type)
             {
                 case ContractClaimType.Everyone:
-                    // Well-known SIDs are built from WellKnownSidType so the string matches what
-                    // Windows puts in the caller's token, whatever the machine's language.
-                    accountValue = new SecurityIdentifier(WellKnownSidType.WorldSid, null).Value;
+                    // The well-known SID strings are the same on every Windows language; they are
+                    // written out because SecurityIdentifier throws off Windows.
+                    accountValue = "S-1-1-0";
                     break;
                 case ContractClaimType.LocalSystem:
-                    accountValue = new SecurityIdentifier(WellKnownSidType.LocalSystemSid, null).Value;
+                    accountValue = "S-1-5-18";
                     break;
                 case ContractClaimType.BuiltInAdministrators:
-                    accountValue = new SecurityIdentifier(WellKnownSidType.BuiltinAdministratorsSid, null).Value;
+                    accountValue = "S-1-5-32-544";
                     break;
                 case ContractClaimType.NetworkService:
-                    accountValue = new SecurityIdentifier(WellKnownSidType.NetworkServiceSid, null).Value;
+                    accountValue = "S-1-5-20";
                     break;
                 case ContractClaimType.AgentLogger:
                     // Fixed service SIDs (S-1-5-80-...) name the agent's own Windows services.
-                    // Going through SecurityIdentifier checks the format and gives the same
-                    // canonical string used as a key.
-                    accountValue = new SecurityIdentifier(AgentLoggerServiceSid).Value;
+                    // The canonical SID string is used as the key.
+                    accountValue = AgentLoggerServiceSid;
                     break;
                 case ContractClaimType.AgentWatchDog:
-                    accountValue = new SecurityIdentifier(AgentWatchDogServiceSid).Value;
+                    accountValue = AgentWatchDogServiceSid;
                     break;
                 case ContractClaimType.AgentSystem:
-                    accountValue = new SecurityIdentifier(AgentSystemServiceSid).Value;
+                    accountValue = AgentSystemServiceSid;
                     break;
                 case ContractClaimType.StaMessagingPlugin:
-                    accountValue = new SecurityIdentifier(StaMessagingPluginServiceSid).Value;
+                    accountValue = StaMessagingPluginServiceSid;
                     break;
                 default:
                     throw new ArgumentOutOfRangeException("type", type, null);

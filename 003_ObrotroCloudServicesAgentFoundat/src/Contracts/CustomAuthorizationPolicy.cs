@@ -46,8 +46,8 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Contracts
                     // any group the caller is in also apply.
                     foreach (Claim claim in claimset.FindClaims(ClaimTypes.Sid, Rights.PossessProperty))
                     {
-                        SecurityIdentifier sid = new SecurityIdentifier(claim.Resource.ToString());
-                        var endpoints = _allowedOperations.Get(sid.Value);
+                        // The SID's string form is the key; SecurityIdentifier throws off Windows.
+                        var endpoints = _allowedOperations.Get(claim.Resource.ToString());
                         foreach (var endpoint in endpoints)
                             claims.Add(new Claim("http://connector.cloud.com/claims/allowedoperation", endpoint, Rights.PossessProperty));
                     }

@@ -66,7 +66,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Contracts
         /// installer argument.
         /// </summary>
         [OperationContract]
-        IList<MsiProduct> GetMsiProducts(InstallerType installer = InstallerType.None);
+        IList<MsiProduct> GetMsiProducts(InstallerType installer = InstallerType.All);
 
         [OperationContract]
         HealthDataOperationResult<IList<MetricData>> GetMetricsHealthData(TimeSpan timeInterval, IEnumerable<AgentProcess> agentProcessList);

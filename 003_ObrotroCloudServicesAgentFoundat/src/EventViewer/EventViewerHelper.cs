@@ -8,7 +8,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.EventViewer
     public static class EventViewerHelper
     {
         /// <summary>
-        /// Every failure, including invalid arguments, comes back as a Failed result with the
+        /// Every failure, including invalid arguments, comes back as an Error result with the
         /// exception message rather than being thrown.
         /// </summary>
         public static EventViewerResult GetEventViewerEntries(EventViewerCommand command, IEventViewer eventViewer = null)
@@ -55,7 +55,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.EventViewer
                 return new EventViewerResult
                 {
                     OperationMessage = ex.Message,
-                    OperationResult = EventViewerOperationResult.Failed,
+                    OperationResult = EventViewerOperationResult.Error,
                     Value = null
                 };
             }
@@ -70,7 +70,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.EventViewer
             {
                 if (string.IsNullOrEmpty(command.LogName)) throw new ArgumentException("LogName is missing");
                 // Source is not checked here. Writing needs an event source registered on the
-                // machine, and if that fails the error becomes the Failed message.
+                // machine, and if that fails the error becomes the Error message.
                 eventViewer.SetEventLogEntry(command);
 
                 return new EventViewerResult
@@ -85,7 +85,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.EventViewer
                 return new EventViewerResult
                 {
                     OperationMessage = ex.Message,
-                    OperationResult = EventViewerOperationResult.Failed,
+                    OperationResult = EventViewerOperationResult.Error,
                     Value = null
                 };
             }

@@ -55,7 +55,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.FileSystem
             {
                 string fullPath = CombineWithinRoot(rootPath, path);
                 // GetAttributes throws when the path is missing, so deleting a nonexistent path
-                // reports Failed.
+                // reports Error.
                 bool isFile = !File.GetAttributes(fullPath).HasFlag(FileAttributes.Directory);
 
                 if (isFile)
@@ -73,7 +73,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.FileSystem
             }
             catch (Exception exc)
             {
-                result.OperationResult = FileSystemOperationResult.Failed;
+                result.OperationResult = FileSystemOperationResult.Error;
                 result.Message = new List<object>
                 {
                     $"{exc.GetType()} : {exc.Message}."
@@ -115,7 +115,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.FileSystem
             }
             catch (Exception exc)
             {
-                result.OperationResult = FileSystemOperationResult.Failed;
+                result.OperationResult = FileSystemOperationResult.Error;
                 result.Message = new List<object>
                 {
                     $"{exc.GetType()} : {exc.Message}."
@@ -202,7 +202,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.FileSystem
                         {
                             "Reading binary file is not supported at the moment."
                         };
-                        result.OperationResult = FileSystemOperationResult.Failed;
+                        result.OperationResult = FileSystemOperationResult.Error;
                     }
                 }
 
@@ -210,7 +210,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.FileSystem
             }
             catch (Exception exc)
             {
-                result.OperationResult = FileSystemOperationResult.Failed;
+                result.OperationResult = FileSystemOperationResult.Error;
                 result.Message = new List<object>
                 {
                     $"{exc.GetType()} : {exc.Message}."

@@ -1,7 +1,6 @@
 namespace Obrotro.CloudServices.AgentFoundation.Common.Logging
 {
     using System;
-    using System.Runtime.Remoting.Messaging;
     using Serilog;
     using Serilog.Core.Enrichers;
 

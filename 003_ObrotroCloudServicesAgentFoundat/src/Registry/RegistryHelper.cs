@@ -463,7 +463,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Registry
                 return new RegistryResult
                 {
                     Value = e.Message,
-                    OperationResult = RegistryOperationResult.EXCEPTIONRESULT
+                    OperationResult = RegistryOperationResult.Error
                 };
             }
         }
@@ -489,21 +489,21 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Registry
                     return new RegistryResult
                     {
                         Value = "Key do not exist", 
-                        OperationResult = RegistryOperationResult.NOKEYRESULT
+                        OperationResult = RegistryOperationResult.KeyNotFound
                     };
                 }
 
                 var value = regKey.GetValue(name);
-                // A missing value gives NOVALUERESULT with a message string in Value, so callers
+                // A missing value gives ValueNotFound with a message string in Value, so callers
                 // must check OperationResult before using Value.
                 return value != null? new RegistryResult()
                 {
                     Value = value,
-                    OperationResult = RegistryOperationResult.OKRESULT
+                    OperationResult = RegistryOperationResult.Success
                 } : new RegistryResult()
                 {
                     Value = "Value do not exist", 
-                    OperationResult = RegistryOperationResult.NOVALUERESULT
+                    OperationResult = RegistryOperationResult.ValueNotFound
                 };
             }
             catch (Exception e)
@@ -511,7 +511,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Registry
                 return new RegistryResult()
                 {
                     Value = e.Message,
-                    OperationResult = RegistryOperationResult.EXCEPTIONRESULT
+                    OperationResult = RegistryOperationResult.Error
                 };
             }
         }
@@ -540,7 +540,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Registry
                 return new RegistryResult
                 {
                     Value = e.Message,
-                    OperationResult = RegistryOperationResult.EXCEPTIONRESULT
+                    OperationResult = RegistryOperationResult.Error
                 };
             }
         }
@@ -572,7 +572,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Registry
                     return new RegistryResult
                     {
                         Value = "Unable to open or create key",
-                        OperationResult = RegistryOperationResult.EXCEPTIONRESULT
+                        OperationResult = RegistryOperationResult.Error
                     };
                 }
 
@@ -580,7 +580,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Registry
                 return new RegistryResult
                 {
                     Value = "Registry value set",
-                    OperationResult = RegistryOperationResult.OKRESULT
+                    OperationResult = RegistryOperationResult.Success
                 };
             }
             catch (Exception e)
@@ -588,7 +588,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Registry
                 return new RegistryResult
                 {
                     Value = e.Message,
-                    OperationResult = RegistryOperationResult.EXCEPTIONRESULT
+                    OperationResult = RegistryOperationResult.Error
                 };
             }
         }
@@ -613,7 +613,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Registry
                 return new RegistryResult
                 {
                     Value = e.Message,
-                    OperationResult = RegistryOperationResult.EXCEPTIONRESULT
+                    OperationResult = RegistryOperationResult.Error
                 };
             }
         }
@@ -639,17 +639,17 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Registry
                     return new RegistryResult
                     {
                         Value = "Unable to open key", 
-                        OperationResult = RegistryOperationResult.NOKEYRESULT
+                        OperationResult = RegistryOperationResult.KeyNotFound
                     };
                 }
 
                 // Deleting a value that does not exist throws, so it is reported as
-                // EXCEPTIONRESULT rather than NOVALUERESULT.
+                // Error rather than ValueNotFound.
                 regKey.DeleteValue(name);
                 return new RegistryResult()
                 {
                     Value = "Registry value deleted", 
-                    OperationResult = RegistryOperationResult.OKRESULT
+                    OperationResult = RegistryOperationResult.Success
                 };
             }
             catch (Exception e)
@@ -657,7 +657,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Registry
                 return new RegistryResult
                 {
                     Value = e.Message,
-                    OperationResult = RegistryOperationResult.EXCEPTIONRESULT
+                    OperationResult = RegistryOperationResult.Error
                 };
             }
         }
@@ -681,7 +681,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Registry
                 return new RegistryResult
                 {
                     Value = e.Message,
-                    OperationResult = RegistryOperationResult.EXCEPTIONRESULT,
+                    OperationResult = RegistryOperationResult.Error,
                 };
             }
         }
@@ -702,12 +702,12 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Registry
             try
             {
                 // Removes the key with all its subkeys; a missing key throws and comes back as
-                // EXCEPTIONRESULT.
+                // Error.
                 regKey.DeleteSubKeyTree(key);
                 return new RegistryResult()
                 {
                     Value = "Registry key deleted",
-                    OperationResult = RegistryOperationResult.OKRESULT
+                    OperationResult = RegistryOperationResult.Success
                 };
             }
             catch (Exception e)
@@ -715,7 +715,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Registry
                 return new RegistryResult
                 {
                     Value = e.Message,
-                    OperationResult = RegistryOperationResult.EXCEPTIONRESULT,
+                    OperationResult = RegistryOperationResult.Error,
                 };
             }
         }
@@ -741,7 +741,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Registry
                 return new RegistrySubKeyResult
                 {
                     OperationMessage = e.Message, 
-                    OperationResult = RegistryOperationResult.EXCEPTIONRESULT,
+                    OperationResult = RegistryOperationResult.Error,
                     Value = null
                 };
             }
@@ -767,7 +767,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Registry
                 return new RegistrySubKeyResult
                 {
                     OperationMessage = "Success",
-                    OperationResult = RegistryOperationResult.OKRESULT, 
+                    OperationResult = RegistryOperationResult.Success, 
                     Value = subKeys
                 };
             }
@@ -776,7 +776,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Registry
                 return new RegistrySubKeyResult
                 {
                     OperationMessage = e.Message,
-                    OperationResult = RegistryOperationResult.EXCEPTIONRESULT,
+                    OperationResult = RegistryOperationResult.Error,
                     Value = null
                 };
             }
@@ -806,7 +806,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Registry
             using var regKey = registry.OpenBaseKey(hive, RegistryView.Registry64);
             using var subKeyRootKey = regKey.OpenSubKey(path);
             // A missing path makes the whole listing fail, which GetSubKeys turns into
-            // EXCEPTIONRESULT.
+            // Error.
             if (subKeyRootKey == null)
                 throw new Exception($@"Invalid registry path {path} ");
 
