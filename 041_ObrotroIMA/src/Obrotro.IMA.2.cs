@@ -75,6 +75,7 @@ namespace Obrotro.IMA
         Runtime = 0x002D,                        // Runtime Subsystem
         Test = 0x002F,                        // IMA Test SubSystem
         RemoteAccess = 0x0030,                        // Remote Access (via NetScaler VPN)
+        AuthCtx = 0x0031,                        // Authentication context attributes of the dynamic store
         System = 0x0032,                        // IMA System Subsystem
         AlertsHandler = 0x0034,                        // IMA Alerts Handler
         ExternApp = 0x0035,                        // Process Management - External Applications
@@ -753,7 +754,8 @@ namespace Obrotro.IMA
     public enum ThreadPoolType : uint
     {
         IMAThreadPool = 0,
-        ResolutionThreadPool = 1
+        ResolutionThreadPool = 1,
+        RT_Latency = 2
     }
 
 

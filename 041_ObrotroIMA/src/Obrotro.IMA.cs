@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using Obrotro.IMA.Framework;
-using Obrotro.IMA.Common;
 using System.Diagnostics;
 using System.Security.Principal;
 

@@ -4,6 +4,7 @@ using System.Data.SqlClient;
 using System.Data.Common;
 using System.Data.SqlTypes;
 using System.Data;
+using Obrotro.Common.Commands;
 
 namespace Obrotro.IMA.Interop
 {

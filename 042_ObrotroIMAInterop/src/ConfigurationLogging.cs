@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Resources;
 using System.Data;
+using System.Data.SqlClient;
+using Obrotro.Common.Commands;
 
 namespace Obrotro.IMA.Interop
 {
@@ -200,6 +202,39 @@ namespace Obrotro.IMA.Interop
         {
             get { return m_ObjName; }
             set { m_ObjName = value; }
+        }
+
+        /// <summary>
+        /// Reads the configuration log entries from 'from' to 'to' (of UserName, when set) out of
+        /// the logging database into a DataSet holding one table, TADMINEVENT. A failure is added
+        /// to ErrorMessages and leaves the DataSet empty.
+        /// </summary>
+        public DataSet Generate(string connectionString, DateTime from, DateTime to)
+        {
+            DataSet result = new DataSet();
+            try
+            {
+                using (SqlConnection connection = new SqlConnection(connectionString))
+                using (SqlCommand command = connection.CreateCommand())
+                {
+                    command.CommandText = "CtxLog_AdminTask__GetLogEntries";
+                    command.CommandType = CommandType.StoredProcedure;
+                    command.Parameters.AddWithValue("@DateTimeBegin", from.ToUniversalTime());
+                    command.Parameters.AddWithValue("@DateTimeEnd", to.ToUniversalTime());
+                    command.Parameters.AddWithValue("@UserName", m_UserName ?? "");
+                    for (int i = 1; i <= 4; i++)
+                        command.Parameters.AddWithValue("@LogEvent" + i, 0);
+                    using (SqlDataAdapter adapter = new SqlDataAdapter(command))
+                        adapter.Fill(result, "TADMINEVENT");
+                }
+            }
+            catch (Exception e)
+            {
+                if (!(e is SqlException || e is InvalidOperationException || e is ArgumentException))
+                    throw;
+                LogError(e.Message);
+            }
+            return result;
         }
 
         private void LogError(string msg)

@@ -6,15 +6,15 @@ namespace Obrotro.IMA.Interop
     /// <summary> 
     /// Load Management System (LMS) IMA Interface.
     /// </summary>
-    [SubSystemInterface(SubSystemId.Lms)]
+    [SubSystemInterface(SubSystemId.LMS)]
     public interface ILms
     {
         #region Events
 
-        [EventHandler((UInt16)ImaEvents.IMA_EVENT_GET_SHARE_LOAD_INFO_ACROSS_ZONES, Routing = EventRouting.Unicast)]
+        [EventHandler((UInt16)ImaEvents.IMA_EVENT_GET_SHARE_LOAD_INFO_ACROSS_ZONES, Routing = EventRouting.Best)]
         IMAResult GetShareLoadInfoAcrossZones(bool readFromLhc, out bool shareLoadInfo);
 
-        [EventHandler((UInt16)ImaEvents.IMA_EVENT_SET_SHARE_LOAD_INFO_ACROSS_ZONES, Routing = EventRouting.Unicast)]
+        [EventHandler((UInt16)ImaEvents.IMA_EVENT_SET_SHARE_LOAD_INFO_ACROSS_ZONES, Routing = EventRouting.Best)]
         IMAResult SetShareLoadInfoAcrossZones(bool shareLoadInfo);
 
         [EventHandler((UInt16)ImaEvents.IMA_EVENT_LE_ENUM)]   
@@ -39,7 +39,7 @@ namespace Obrotro.IMA.Interop
         /// This is one of the few LMS calls routed ParallelUnion, and it takes a HostId rather than
         /// a uid.
         /// </summary>
-        [EventHandler((UInt16)ImaEvents.IMA_EVENT_LE_REQUEST_EVALUATION, Routing=EventRouting.ParallelUnion)]   
+        [EventHandler((UInt16)ImaEvents.IMA_EVENT_LE_REQUEST_EVALUATION, Routing=EventRouting.ByHostIdParam)]   
         IMAResult RequestEvaluation(HostId id, UInt16 evalNumber, UInt16 scope, UInt16 infoType, UInt64 serverUid, 
             out LMLoadEvaluatorLoad load);
 
@@ -59,16 +59,16 @@ namespace Obrotro.IMA.Interop
         /// <summary>
         /// This is the only call in this interface routed SerialUnion.
         /// </summary>
-        [EventHandler((UInt16)ImaEvents.IMA_EVENT_SET_SERVER_LOADMANAGED_STATE, Routing=EventRouting.SerialUnion)]
+        [EventHandler((UInt16)ImaEvents.IMA_EVENT_SET_SERVER_LOADMANAGED_STATE, Routing=EventRouting.ByHostIdParam)]
         IMAResult SetServerLoadManagedState(HostId hostId, Boolean enable);
 
-        [EventHandler((UInt16)ImaEvents.IMA_EVENT_LE_ADMIN_QUERY, Routing=EventRouting.Unicast)]   
+        [EventHandler((UInt16)ImaEvents.IMA_EVENT_LE_ADMIN_QUERY, Routing=EventRouting.Best)]   
         IMAResult AdminLoadObject(UInt16 scope, UInt64 uid, out UInt16 model, out LMLoadEvaluatorAndRules le);
 
-        [EventHandler((UInt16)ImaEvents.IMA_EVENT_GET_LOADMGS_DISABLED_SVR, Routing=EventRouting.Unicast)]
+        [EventHandler((UInt16)ImaEvents.IMA_EVENT_GET_LOADMGS_DISABLED_SVR, Routing=EventRouting.Best)]
         IMAResult GetLoadManagedDisabledServers(String zone, out ServerHostIdAndName[] servers);
 
-        [EventHandler((UInt16)ImaEvents.IMA_EVENT_LE_ASSIGNMENTS, Routing = EventRouting.Unicast)]   
+        [EventHandler((UInt16)ImaEvents.IMA_EVENT_LE_ASSIGNMENTS, Routing = EventRouting.Best)]   
         IMAResult QueryAssignedLE (UInt64 firstUid, UInt64 secondUid, out UInt64[] leUids);
 
         #endregion

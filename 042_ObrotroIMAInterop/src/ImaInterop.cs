@@ -57,6 +57,8 @@ namespace Obrotro.IMA.Interop
         /// That constructor runs on first access, not here.
         /// </summary>
         internal static readonly TypeSeam<IDirectoryServices> _DirectoryServices = new TypeSeam<IDirectoryServices>(typeof(DirectoryServices));
+        internal static readonly TypeSeam<IBrowser> _Browser = new TypeSeam<IBrowser>(ImaFactory<IBrowser>());
+        internal static readonly TypeSeam<IConfigLogReport> _ConfigLogReport = new TypeSeam<IConfigLogReport>(typeof(ConfigLogReport));
 
         #endregion
 
@@ -185,6 +187,18 @@ namespace Obrotro.IMA.Interop
         {
             [DebuggerStepThrough]
             get { return _DirectoryServices.Instance; }
+        }
+
+        public static IBrowser Browser
+        {
+            [DebuggerStepThrough]
+            get { return _Browser.Instance; }
+        }
+
+        public static IConfigLogReport ConfigLogReport
+        {
+            [DebuggerStepThrough]
+            get { return _ConfigLogReport.Instance; }
         }
         #endregion
 

@@ -748,6 +748,42 @@ namespace Obrotro.IMA.RemoteAccessClient
             CheckAndThrowIMAException(result);
         }
 
+        /// <summary>
+        /// Waits up to a second for the next event of the queue. Returns false when none came; the
+        /// queue reports no version, so events carry the default event version 0x0100.
+        /// </summary>
+        public static bool WaitForEvents(uint handle, out SubSystemId subsystemId, out ushort eventId, out ushort version, out byte[] data)
+        {
+            ushort subsys;
+            uint dataSize;
+            IntPtr dataPtr;
+            int result = UnsafeNativeMethods.IMA_WaitGenericIMAEventQueue(handle, 1000, out subsys, out eventId, out dataSize, out dataPtr);
+            subsystemId = (SubSystemId)subsys;
+            version = 0x0100;
+            data = null;
+            if (result == IMAResult.Timeout.Value)
+            {
+                return false;
+            }
+            CheckAndThrowIMAException(result);
+            try
+            {
+                data = new byte[dataSize];
+                if (dataSize > 0)
+                {
+                    Marshal.Copy(dataPtr, data, 0, (int)dataSize);
+                }
+            }
+            finally
+            {
+                if (dataPtr != IntPtr.Zero)
+                {
+                    UnsafeNativeMethods.IMAFree_RPC_Mem(dataPtr);
+                }
+            }
+            return true;
+        }
+
 
         public static IntPtr OpenTable(string tableName)
         {

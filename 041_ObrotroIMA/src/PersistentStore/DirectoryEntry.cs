@@ -361,7 +361,7 @@ namespace Obrotro.IMA.PersistentStore
             // Must come before serialising: it adds the attributes the class schema declares but
             // the entry lacks, and marks the indexed ones.
             EstablishObjectClassAttributes();
-            byte[] data = ToByteArray(ModificationOperation.Update);
+            byte[] data = ToByteArray(ModificationOperation.Replace);
             // The store takes the notify flag as 1 or 0, not as a bool.
             UInt32 iobjectChange = (notifySubscribers == true ? 1 : (uint)0);
 
@@ -484,7 +484,7 @@ namespace Obrotro.IMA.PersistentStore
 
         internal void Write(MessageWriter writer)
         {
-            Write (writer, ModificationOperation.Auto);
+            Write (writer, ModificationOperation.NoChange);
         }
 
         internal void Write(MessageWriter writer, ModificationOperation op)

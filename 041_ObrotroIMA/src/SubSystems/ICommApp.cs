@@ -19,15 +19,15 @@ namespace Obrotro.IMA.SubSystems
         /// browser name come back as out values.
         /// </summary>
         [EventHandler((ushort)834, Routing = EventRouting.Best)]
-        IMAResult PublishApplication(UInt64 commonAppID, UInt64 appFolderID, ref PNDATA pndata, out UInt64 generatedCommonAppID, out String generatedBrowserName);
+        IMAResult PublishApplication(UInt64 commonAppID, UInt64 appFolderID, ref ImaCommonAppDetails pndata, out UInt64 generatedCommonAppID, out String generatedBrowserName);
         [EventHandler((ushort)848, Routing = EventRouting.Best)]
         IMAResult GetCommonAppIDByAppID(UInt64 applicationID, Boolean readFromLHC, out UInt64 commonAppID);
         [EventHandler((ushort)772, Routing = EventRouting.Best)]
         IMAResult UnPublishApplication(UInt64 applicationID);
         [EventHandler((ushort)849, Routing = EventRouting.Best)]
-        IMAResult PN_GetApplicationDetails(String BrowserName, out PNDATAOUT pnData);
+        IMAResult PN_GetApplicationDetails(String BrowserName, out ImaCommonAppDetails pnData);
         [EventHandler((ushort)846, Routing = EventRouting.Best)]
-        IMAResult EnumAllApplications(Boolean readFromLHC, out List<CommonAppDetails> commAppDetailsList);
+        IMAResult EnumAllApplications(Boolean readFromLHC, out List<ImaCommonAppDetails> commAppDetailsList);
 
         /// <summary>
         /// Reuses event 846 from EnumAllApplications, but routes explicitly to destHost and runs on
@@ -35,17 +35,17 @@ namespace Obrotro.IMA.SubSystems
         /// </summary>
         [EventHandler((ushort)846, Routing = EventRouting.Explicit)]
         [ThreadPool(ThreadPoolType.ResolutionThreadPool)]
-        IMAResult TestResolutionThreadPool(HostId destHost, Boolean readFromLHC, out IList<CommonAppDetails> commAppDeatilsList);
+        IMAResult TestResolutionThreadPool(HostId destHost, Boolean readFromLHC, out IList<ImaCommonAppDetails> commAppDeatilsList);
 
         /// <summary>
         /// Same event number and routing as the call above. Only the thread pool attribute differs.
         /// </summary>
         [EventHandler((ushort)846, Routing = EventRouting.Explicit)]
         [ThreadPool(ThreadPoolType.IMAThreadPool)]
-        IMAResult TestIMAThreadPool(HostId destHost, Boolean readFromLHC, out IList<CommonAppDetails> commAppDeatilsList);
+        IMAResult TestIMAThreadPool(HostId destHost, Boolean readFromLHC, out IList<ImaCommonAppDetails> commAppDeatilsList);
 
         [EventHandler((ushort)836, Routing = EventRouting.Best)]
-        IMAResult UpdatePublishedApplications(UInt64 commonAppID, UInt32 updateFlags, UInt64 newappFolderID, UPDATEPNDATA pndata, out string pGeneratedBrowserName);
+        IMAResult UpdatePublishedApplications(UInt64 commonAppID, UInt32 updateFlags, UInt64 newappFolderID, ImaCommonAppDetails pndata, out string pGeneratedBrowserName);
         [EventHandler((ushort)512, Routing = EventRouting.Best)]
         IMAResult GetRootFolderID(out UInt64 rootFolderUid);
         [EventHandler((ushort)782, Routing = EventRouting.Best)]

@@ -1083,7 +1083,7 @@ namespace Obrotro.IMA
     /// This can make integration with native IMA code hard, 
     /// as there are a lot of non-standard calls.
     /// </summary>
-    class ImaCustomMarshaller : EventMarshaller
+    public class ImaCustomMarshaller : EventMarshaller
     {
         /// <summary>
         /// This method initializes our information about the method, and what the parameters are.

@@ -83,7 +83,7 @@ namespace Obrotro.IMA.RemoteAccessClient.FrameworkImpl
         public override MessageImpl Send(ushort sourcePortId, HostId destHost, ushort destPortId)
         {
             // Replies with no pool choice go through the general thread pool.
-            return Send(sourcePortId, destHost, destPortId, ThreadPoolType.RT_General);
+            return Send(sourcePortId, destHost, destPortId, ThreadPoolType.IMAThreadPool);
         }
 
 
@@ -193,7 +193,7 @@ namespace Obrotro.IMA.RemoteAccessClient.FrameworkImpl
         /// </summary>
         private MessageImpl SendImpl(ushort sourcePortId, HostId destHost, ushort destPortId, bool expectReply)
         {
-            return SendImpl(sourcePortId, destHost, destPortId, expectReply, ThreadPoolType.RT_General);
+            return SendImpl(sourcePortId, destHost, destPortId, expectReply, ThreadPoolType.IMAThreadPool);
         }
 
         /// <summary>

@@ -140,7 +140,7 @@ namespace Obrotro.IMA.RemoteAccessClient.FrameworkImpl
 
                     // This check also runs when no message handle came back, so a shutdown code
                     // alone stops the pump.
-                    if (code == new MessageCode(SubSystemId.RemoteAccessSubSystem, 2) /* Shutdown message */)
+                    if (code == new MessageCode(SubSystemId.RemoteAccess, 2) /* Shutdown message */)
                     {
                         break;
                     }

@@ -34,28 +34,28 @@ namespace Obrotro.IMA.SubSystems
 		/// instead.
 		/// </summary>
 		[Obrotro.IMA.EventHandlerAttribute((ushort)622, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult GetServersInFarmSessionsWSInfo(System.Collections.Generic.IList<ulong> serverUids, out System.Collections.Generic.IList<Obrotro.IMA.SubSystems.WinstationInfo> sessions);
+		Obrotro.IMA.IMAResult GetServersInFarmSessionsWSInfo(System.Collections.Generic.IList<ulong> serverUids, out System.Collections.Generic.IList<Obrotro.IMA.WinstationInfo> sessions);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)624, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult GetServersInFarmSessionsWSClientInfo(System.Collections.Generic.IList<ulong> serverUids, out System.Collections.Generic.IList<Obrotro.IMA.SubSystems.WinstationClientInfo> sessions);
+		Obrotro.IMA.IMAResult GetServersInFarmSessionsWSClientInfo(System.Collections.Generic.IList<ulong> serverUids, out System.Collections.Generic.IList<Obrotro.IMA.WinstationClientInfo> sessions);
 		/// <summary>
 		/// Every call that takes a HostId uses routing 2 or 3. Calls without a host use 0, or 1 for
 		/// the Local queries. Keep the routing consistent with the parameters when adding a call.
 		/// </summary>
 		[Obrotro.IMA.EventHandlerAttribute((ushort)214, Routing = (Obrotro.IMA.EventRouting)2)]
-		Obrotro.IMA.IMAResult EnumerateAllSessionsInfo3(Obrotro.IMA.SubSystems.HostId hostId, out Obrotro.IMA.SubSystems.ImaSession2[] sessions);
+		Obrotro.IMA.IMAResult EnumerateAllSessionsInfo3(Obrotro.IMA.HostId hostId, out Obrotro.IMA.ImaSession2[] sessions);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)36, Routing = (Obrotro.IMA.EventRouting)2)]
-		Obrotro.IMA.IMAResult GetSessionInformation(Obrotro.IMA.SubSystems.HostId hostId, uint sessionId, byte infoType, out Obrotro.IMA.SubSystems.ImaSessionInformation session);
+		Obrotro.IMA.IMAResult GetSessionInformation(Obrotro.IMA.HostId hostId, uint sessionId, byte infoType, out Obrotro.IMA.ImaSessionInformation session);
 		/// <summary>
 		/// The same data as 622, but for one host, and with routing 3 instead of 0.
 		/// </summary>
 		[Obrotro.IMA.EventHandlerAttribute((ushort)621, Routing = (Obrotro.IMA.EventRouting)3)]
-		Obrotro.IMA.IMAResult GetServerSessionsWSInfo(Obrotro.IMA.SubSystems.HostId hostId, out System.Collections.Generic.IList<Obrotro.IMA.SubSystems.WinstationInfo> sessions);
+		Obrotro.IMA.IMAResult GetServerSessionsWSInfo(Obrotro.IMA.HostId hostId, out System.Collections.Generic.IList<Obrotro.IMA.WinstationInfo> sessions);
 		/// <summary>
 		/// sessionId is used together with getOneSession, so both must agree when asking for a
 		/// single session.
 		/// </summary>
 		[Obrotro.IMA.EventHandlerAttribute((ushort)623, Routing = (Obrotro.IMA.EventRouting)3)]
-		Obrotro.IMA.IMAResult GetServerSessionsWSClientInfo(Obrotro.IMA.SubSystems.HostId hostId, uint sessionId, bool getOneSession, out System.Collections.Generic.IList<Obrotro.IMA.SubSystems.WinstationClientInfo> sessions);
+		Obrotro.IMA.IMAResult GetServerSessionsWSClientInfo(Obrotro.IMA.HostId hostId, uint sessionId, bool getOneSession, out System.Collections.Generic.IList<Obrotro.IMA.WinstationClientInfo> sessions);
 		/// <summary>
 		/// Sessions are passed as one XML string rather than as typed ids. title, message, style
 		/// and timeout travel with every operation code, and results come back as a list of uint
@@ -64,13 +64,13 @@ namespace Obrotro.IMA.SubSystems
 		[Obrotro.IMA.EventHandlerAttribute((ushort)777, Routing = (Obrotro.IMA.EventRouting)0)]
 		Obrotro.IMA.IMAResult BatchSessionsOperation(uint operation, System.String xmlSessions, System.String title, System.String message, uint style, uint timeout, out System.Collections.Generic.IList<uint> results);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)97, Routing = (Obrotro.IMA.EventRouting)2)]
-		Obrotro.IMA.IMAResult AdminToolGetSessionStatus(Obrotro.IMA.SubSystems.HostId hostId, uint sessionId, System.String userName, System.String clientName, out Obrotro.IMA.SubSystems.ImaSessionStatus session);
+		Obrotro.IMA.IMAResult AdminToolGetSessionStatus(Obrotro.IMA.HostId hostId, uint sessionId, System.String userName, System.String clientName, out Obrotro.IMA.ImaSessionStatus session);
 		/// <summary>
 		/// The password goes as a raw byte array. The caller owns the buffer and decides how long
 		/// it lives.
 		/// </summary>
 		[Obrotro.IMA.EventHandlerAttribute((ushort)50, Routing = (Obrotro.IMA.EventRouting)2)]
-		Obrotro.IMA.IMAResult ConnectSession(Obrotro.IMA.SubSystems.HostId hostId, uint targetSessionId, uint sourceSessionId, System.String userName, System.String clientName, byte[] pwd, bool wait);
+		Obrotro.IMA.IMAResult ConnectSession(Obrotro.IMA.HostId hostId, uint targetSessionId, uint sourceSessionId, System.String userName, System.String clientName, byte[] pwd, bool wait);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)619, Routing = (Obrotro.IMA.EventRouting)0)]
 		Obrotro.IMA.IMAResult GetFarmSessionCount(out uint count);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)620, Routing = (Obrotro.IMA.EventRouting)0)]
@@ -80,23 +80,23 @@ namespace Obrotro.IMA.SubSystems
 		/// instead of 2). Both event numbers stay live, so both signatures must stay unchanged.
 		/// </summary>
 		[Obrotro.IMA.EventHandlerAttribute((ushort)591, Routing = (Obrotro.IMA.EventRouting)3)]
-		Obrotro.IMA.IMAResult EnumerateAllSessionsInfo4(Obrotro.IMA.SubSystems.HostId hostId, out Obrotro.IMA.SubSystems.ImaSession3[] sessions);
+		Obrotro.IMA.IMAResult EnumerateAllSessionsInfo4(Obrotro.IMA.HostId hostId, out Obrotro.IMA.ImaSession3[] sessions);
 		/// <summary>
 		/// The four server-data lookups form pairs by uid and by name. The Ext forms (629, 630)
 		/// return CpsServerDataExt rather than CpsServerData.
 		/// </summary>
 		[Obrotro.IMA.EventHandlerAttribute((ushort)626, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult GetServerDataByUid(System.Collections.Generic.IList<ulong> serverUids, out Obrotro.IMA.SubSystems.CpsServerData[] servers);
+		Obrotro.IMA.IMAResult GetServerDataByUid(System.Collections.Generic.IList<ulong> serverUids, out Obrotro.IMA.CpsServerData[] servers);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)627, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult GetServerDataByName(System.Collections.Generic.IList<string> serverNames, out Obrotro.IMA.SubSystems.CpsServerData[] servers);
+		Obrotro.IMA.IMAResult GetServerDataByName(System.Collections.Generic.IList<string> serverNames, out Obrotro.IMA.CpsServerData[] servers);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)629, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult GetServerDataByUidExt(System.Collections.Generic.IList<ulong> serverUids, out Obrotro.IMA.SubSystems.CpsServerDataExt[] servers);
+		Obrotro.IMA.IMAResult GetServerDataByUidExt(System.Collections.Generic.IList<ulong> serverUids, out Obrotro.IMA.CpsServerDataExt[] servers);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)630, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult GetServerDataByNameExt(System.Collections.Generic.IList<string> serverNames, out Obrotro.IMA.SubSystems.CpsServerDataExt[] servers);
+		Obrotro.IMA.IMAResult GetServerDataByNameExt(System.Collections.Generic.IList<string> serverNames, out Obrotro.IMA.CpsServerDataExt[] servers);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)632, Routing = (Obrotro.IMA.EventRouting)0)]
 		Obrotro.IMA.IMAResult SetServerData(System.String servers);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)547, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult QueryServerProductLevel2(System.Collections.Generic.IList<ulong> serverUids, out Obrotro.IMA.SubSystems.MFProductLevelInfo2[] prodInfo);
+		Obrotro.IMA.IMAResult QueryServerProductLevel2(System.Collections.Generic.IList<ulong> serverUids, out Obrotro.IMA.MFProductLevelInfo2[] prodInfo);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)28, Routing = (Obrotro.IMA.EventRouting)0)]
 		Obrotro.IMA.IMAResult EnableLogOn(ulong uid, bool enable);
 		/// <summary>
@@ -104,11 +104,11 @@ namespace Obrotro.IMA.SubSystems
 		/// differ.
 		/// </summary>
 		[Obrotro.IMA.EventHandlerAttribute((ushort)781, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult GetServerData2(System.Collections.Generic.IList<Obrotro.IMA.SubSystems.HostId> serverHostIds, out Obrotro.IMA.SubSystems.CpsServerData2[] servers);
+		Obrotro.IMA.IMAResult GetServerData2(System.Collections.Generic.IList<Obrotro.IMA.HostId> serverHostIds, out Obrotro.IMA.CpsServerData2[] servers);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)782, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult GetServerDataByUid2(System.Collections.Generic.IList<ulong> serverUids, out Obrotro.IMA.SubSystems.CpsServerData2[] servers);
+		Obrotro.IMA.IMAResult GetServerDataByUid2(System.Collections.Generic.IList<ulong> serverUids, out Obrotro.IMA.CpsServerData2[] servers);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)783, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult GetServerDataByName2(System.Collections.Generic.IList<string> serverNames, out Obrotro.IMA.SubSystems.CpsServerData2[] servers);
+		Obrotro.IMA.IMAResult GetServerDataByName2(System.Collections.Generic.IList<string> serverNames, out Obrotro.IMA.CpsServerData2[] servers);
 		/// <summary>
 		/// The getters in this group take readFromLhc. Their setters take no such flag, so a read
 		/// with a different flag value may not show a value just written.
@@ -182,7 +182,7 @@ namespace Obrotro.IMA.SubSystems
 		/// RemoveVipRange (558), which work by uid.
 		/// </summary>
 		[Obrotro.IMA.EventHandlerAttribute((ushort)556, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult GetVipSettingsInFarm(out Obrotro.IMA.SubSystems.ImaVipRange[] ranges, out bool logging);
+		Obrotro.IMA.IMAResult GetVipSettingsInFarm(out Obrotro.IMA.ImaVipRange[] ranges, out bool logging);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)560, Routing = (Obrotro.IMA.EventRouting)0)]
 		Obrotro.IMA.IMAResult SetVipLoggingInFarm(bool logging);
 		/// <summary>
@@ -258,7 +258,7 @@ namespace Obrotro.IMA.SubSystems
 		/// accepts.
 		/// </summary>
 		[Obrotro.IMA.EventHandlerAttribute((ushort)557, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult AddVipRange(Obrotro.IMA.SubSystems.ImaVipRangeAdd vip, out ulong uid);
+		Obrotro.IMA.IMAResult AddVipRange(Obrotro.IMA.ImaVipRangeAdd vip, out ulong uid);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)558, Routing = (Obrotro.IMA.EventRouting)0)]
 		Obrotro.IMA.IMAResult RemoveVipRange(ulong uid);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)586, Routing = (Obrotro.IMA.EventRouting)0)]
@@ -266,22 +266,22 @@ namespace Obrotro.IMA.SubSystems
 		[Obrotro.IMA.EventHandlerAttribute((ushort)587, Routing = (Obrotro.IMA.EventRouting)0)]
 		Obrotro.IMA.IMAResult SetCpuMgmtFarmInfo(bool enabled);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)76, Routing = (Obrotro.IMA.EventRouting)2)]
-		Obrotro.IMA.IMAResult AdminToolGetSessionProperty(Obrotro.IMA.SubSystems.HostId hostId, uint sessionId, System.String userName, System.String clientName, out Obrotro.IMA.SubSystems.AdminToolSessionProperty session);
+		Obrotro.IMA.IMAResult AdminToolGetSessionProperty(Obrotro.IMA.HostId hostId, uint sessionId, System.String userName, System.String clientName, out Obrotro.IMA.AdminToolSessionProperty session);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)142, Routing = (Obrotro.IMA.EventRouting)2)]
-		Obrotro.IMA.IMAResult AdminToolGetMinProcessInfo(Obrotro.IMA.SubSystems.HostId hostId, out Obrotro.IMA.SubSystems.ImaProcessMinimum[] procs);
+		Obrotro.IMA.IMAResult AdminToolGetMinProcessInfo(Obrotro.IMA.HostId hostId, out Obrotro.IMA.ImaProcessMinimum[] procs);
 		/// <summary>
 		/// procIds narrows the query within sessionId. EnumerateProcess (44) can supply those ids.
 		/// </summary>
 		[Obrotro.IMA.EventHandlerAttribute((ushort)688, Routing = (Obrotro.IMA.EventRouting)2)]
-		Obrotro.IMA.IMAResult GetProcessInformation2(Obrotro.IMA.SubSystems.HostId hostId, uint sessionId, System.Collections.Generic.IList<uint> procIds, out Obrotro.IMA.SubSystems.ImaProcessList procs);
+		Obrotro.IMA.IMAResult GetProcessInformation2(Obrotro.IMA.HostId hostId, uint sessionId, System.Collections.Generic.IList<uint> procIds, out Obrotro.IMA.ImaProcessList procs);
 		/// <summary>
 		/// The process id comes before the session id here, which is the reverse of most other
 		/// calls.
 		/// </summary>
 		[Obrotro.IMA.EventHandlerAttribute((ushort)690, Routing = (Obrotro.IMA.EventRouting)2)]
-		Obrotro.IMA.IMAResult KillProcess2(Obrotro.IMA.SubSystems.HostId hostId, uint processId, uint sessionId);
+		Obrotro.IMA.IMAResult KillProcess2(Obrotro.IMA.HostId hostId, uint processId, uint sessionId);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)44, Routing = (Obrotro.IMA.EventRouting)2)]
-		Obrotro.IMA.IMAResult EnumerateProcess(Obrotro.IMA.SubSystems.HostId hostId, bool all, uint sessionId, out uint[] processIds);
+		Obrotro.IMA.IMAResult EnumerateProcess(Obrotro.IMA.HostId hostId, bool all, uint sessionId, out uint[] processIds);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)584, Routing = (Obrotro.IMA.EventRouting)0)]
 		Obrotro.IMA.IMAResult GetMemoryOptUserContext(bool readFromLhc, out bool useLocalSystem, out System.String userName);
 		/// <summary>
@@ -291,7 +291,7 @@ namespace Obrotro.IMA.SubSystems
 		[Obrotro.IMA.EventHandlerAttribute((ushort)585, Routing = (Obrotro.IMA.EventRouting)0)]
 		Obrotro.IMA.IMAResult SetMemoryOptUserContext(bool useLocalSystem, System.String userName, System.Collections.Generic.IList<byte> pwd);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)605, Routing = (Obrotro.IMA.EventRouting)3)]
-		Obrotro.IMA.IMAResult MemoryOptSaving(Obrotro.IMA.SubSystems.HostId hostId, out System.String savings);
+		Obrotro.IMA.IMAResult MemoryOptSaving(Obrotro.IMA.HostId hostId, out System.String savings);
 		/// <summary>
 		/// Loopback servers are read and written as a whole list of uids. Setting the list replaces
 		/// it rather than adding to it.
@@ -301,13 +301,13 @@ namespace Obrotro.IMA.SubSystems
 		[Obrotro.IMA.EventHandlerAttribute((ushort)562, Routing = (Obrotro.IMA.EventRouting)0)]
 		Obrotro.IMA.IMAResult SetVLoopbackServersInFarm(System.Collections.Generic.IList<ulong> uids);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)533, Routing = (Obrotro.IMA.EventRouting)3)]
-		Obrotro.IMA.IMAResult GetSmcSessionCounters(Obrotro.IMA.SubSystems.HostId hostId, Obrotro.IMA.SubSystems.SmcSessionCountersRequest req, out Obrotro.IMA.SubSystems.SmcSessionCountersResponse smc);
+		Obrotro.IMA.IMAResult GetSmcSessionCounters(Obrotro.IMA.HostId hostId, Obrotro.IMA.SmcSessionCountersRequest req, out Obrotro.IMA.SmcSessionCountersResponse smc);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)536, Routing = (Obrotro.IMA.EventRouting)3)]
-		Obrotro.IMA.IMAResult SetSmcBandwidthLimits(Obrotro.IMA.SubSystems.HostId hostId, Obrotro.IMA.SubSystems.SmcSessionBandwidthRequest req);
+		Obrotro.IMA.IMAResult SetSmcBandwidthLimits(Obrotro.IMA.HostId hostId, Obrotro.IMA.SmcSessionBandwidthRequest req);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)512, Routing = (Obrotro.IMA.EventRouting)3)]
-		Obrotro.IMA.IMAResult GetSmcServerCounters(Obrotro.IMA.SubSystems.HostId hostId, Obrotro.IMA.SubSystems.SmcServerCountersRequest req, out Obrotro.IMA.SubSystems.SmcServerCountersResponse smc);
+		Obrotro.IMA.IMAResult GetSmcServerCounters(Obrotro.IMA.HostId hostId, Obrotro.IMA.SmcServerCountersRequest req, out Obrotro.IMA.SmcServerCountersResponse smc);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)571, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult GetServerPropertyOffline4(ulong serverUid, byte subset, out Obrotro.IMA.SubSystems.ImaServerProperty4 server);
+		Obrotro.IMA.IMAResult GetServerPropertyOffline4(ulong serverUid, byte subset, out Obrotro.IMA.ImaServerProperty4 server);
 		/// <summary>
 		/// Calls with routing 1 take no host or server argument and have Local in their names or
 		/// act on modes without a target.
@@ -323,12 +323,12 @@ namespace Obrotro.IMA.SubSystems
 		/// resultStatusList, alongside the call's own IMAResult.
 		/// </summary>
 		[Obrotro.IMA.EventHandlerAttribute((ushort)816, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult SetLogonControlMode(System.Collections.Generic.IList<Obrotro.IMA.SubSystems.HostId> hostList, byte logonMode, bool localHostOnly, out System.Collections.Generic.IList<uint> resultStatusList);
+		Obrotro.IMA.IMAResult SetLogonControlMode(System.Collections.Generic.IList<Obrotro.IMA.HostId> hostList, byte logonMode, bool localHostOnly, out System.Collections.Generic.IList<uint> resultStatusList);
 		/// <summary>
 		/// Two out lists are returned, modes and status values, for the given hostList.
 		/// </summary>
 		[Obrotro.IMA.EventHandlerAttribute((ushort)817, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult GetLogonControlMode(System.Collections.Generic.IList<Obrotro.IMA.SubSystems.HostId> hostList, out System.Collections.Generic.IList<byte> logonModeList, out System.Collections.Generic.IList<uint> resultStatusList);
+		Obrotro.IMA.IMAResult GetLogonControlMode(System.Collections.Generic.IList<Obrotro.IMA.HostId> hostList, out System.Collections.Generic.IList<byte> logonModeList, out System.Collections.Generic.IList<uint> resultStatusList);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)818, Routing = (Obrotro.IMA.EventRouting)1)]
 		Obrotro.IMA.IMAResult SetPcmMode(byte nPcmMode);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)819, Routing = (Obrotro.IMA.EventRouting)1)]
@@ -338,7 +338,7 @@ namespace Obrotro.IMA.SubSystems
 		/// type and uses routing 3.
 		/// </summary>
 		[Obrotro.IMA.EventHandlerAttribute((ushort)825, Routing = (Obrotro.IMA.EventRouting)3)]
-		Obrotro.IMA.IMAResult CheckSpoolerHealth(Obrotro.IMA.SubSystems.HostId remoteHostID, out bool isHealthy);
+		Obrotro.IMA.IMAResult CheckSpoolerHealth(Obrotro.IMA.HostId remoteHostID, out bool isHealthy);
 	}
 	/// <summary>
 	/// Printer events are numbered in their own space under subsystem 38. Several numbers match
@@ -348,23 +348,23 @@ namespace Obrotro.IMA.SubSystems
 	public interface IPrinter 
 	{
 		[Obrotro.IMA.EventHandlerAttribute((ushort)39, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult GetPrinterServerData(ulong[] serverUids, out Obrotro.IMA.SubSystems.ImaNetworkDcpsPrint[] settings);
+		Obrotro.IMA.IMAResult GetPrinterServerData(ulong[] serverUids, out Obrotro.IMA.ImaNetworkDcpsPrint[] settings);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)640, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult SetPrintingBandwidth(Obrotro.IMA.SubSystems.PrinterBandwidth[] printers);
+		Obrotro.IMA.IMAResult SetPrintingBandwidth(Obrotro.IMA.PrinterBandwidth[] printers);
 		/// <summary>
 		/// filterDisallowedDrivers and readFromLhc are independent. uids selects which connections
 		/// are read.
 		/// </summary>
 		[Obrotro.IMA.EventHandlerAttribute((ushort)773, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult GetPrinterConnections(bool readFromLhc, bool filterDisallowedDrivers, ulong[] uids, out Obrotro.IMA.SubSystems.ImaPrinterConnection[] printers);
+		Obrotro.IMA.IMAResult GetPrinterConnections(bool readFromLhc, bool filterDisallowedDrivers, ulong[] uids, out Obrotro.IMA.ImaPrinterConnection[] printers);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)774, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult SetPrinterConnection(Obrotro.IMA.SubSystems.ImaPrinterConnection printer);
+		Obrotro.IMA.IMAResult SetPrinterConnection(Obrotro.IMA.ImaPrinterConnection printer);
 		/// <summary>
 		/// Bulk create returns one result array instead of failing on the first item. The overall
 		/// IMAResult and each entry's result must both be checked.
 		/// </summary>
 		[Obrotro.IMA.EventHandlerAttribute((ushort)779, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult CreatePrinterConnections(Obrotro.IMA.SubSystems.ImaPrinterConnectionCreate[] printers, out Obrotro.IMA.SubSystems.ImaPrinterConnectionResult[] results);
+		Obrotro.IMA.IMAResult CreatePrinterConnections(Obrotro.IMA.ImaPrinterConnectionCreate[] printers, out Obrotro.IMA.ImaPrinterConnectionResult[] results);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)781, Routing = (Obrotro.IMA.EventRouting)0)]
 		Obrotro.IMA.IMAResult DeletePrinterConnections(ulong[] uids);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)776, Routing = (Obrotro.IMA.EventRouting)0)]
@@ -375,7 +375,7 @@ namespace Obrotro.IMA.SubSystems
 		[Obrotro.IMA.EventHandlerAttribute((ushort)29, Routing = (Obrotro.IMA.EventRouting)0)]
 		Obrotro.IMA.IMAResult GetPrinterUids(System.String printer, System.String server, out ulong printerUid, out ulong driverUid);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)37, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult EnumFarmPrinters2(out Obrotro.IMA.SubSystems.ImaFarmPrinter[] printers);
+		Obrotro.IMA.IMAResult EnumFarmPrinters2(out Obrotro.IMA.ImaFarmPrinter[] printers);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)23, Routing = (Obrotro.IMA.EventRouting)0)]
 		Obrotro.IMA.IMAResult GetDriverNameForPrinter(ulong printerUid, out System.String driverName);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)21, Routing = (Obrotro.IMA.EventRouting)0)]
@@ -389,11 +389,11 @@ namespace Obrotro.IMA.SubSystems
 		[Obrotro.IMA.EventHandlerAttribute((ushort)27, Routing = (Obrotro.IMA.EventRouting)0)]
 		Obrotro.IMA.IMAResult DisconnectNetworkServerByName(System.String server);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)5, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult EnumFarmDrivers(out Obrotro.IMA.SubSystems.ImaDriverInfo[] drivers);
+		Obrotro.IMA.IMAResult EnumFarmDrivers(out Obrotro.IMA.ImaDriverInfo[] drivers);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)9, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult EnumDrivers(ulong serverUid, out Obrotro.IMA.SubSystems.ImaDriverInfo[] drivers);
+		Obrotro.IMA.IMAResult EnumDrivers(ulong serverUid, out Obrotro.IMA.ImaDriverInfo[] drivers);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)265, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult QueryAutoReplicateDriversObjects(out Obrotro.IMA.SubSystems.AutoReplicatedDriver[] drivers);
+		Obrotro.IMA.IMAResult QueryAutoReplicateDriversObjects(out Obrotro.IMA.AutoReplicatedDriver[] drivers);
 		/// <summary>
 		/// os is a byte here, while GetDriverUidByName (35) takes it as a uint. Conversions between
 		/// them must stay in byte range.
@@ -401,19 +401,19 @@ namespace Obrotro.IMA.SubSystems
 		[Obrotro.IMA.EventHandlerAttribute((ushort)33, Routing = (Obrotro.IMA.EventRouting)0)]
 		Obrotro.IMA.IMAResult GetDriverInfo2(ulong driverUid, out System.String name, out byte os);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)580, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult EnumDosAndWinCEClientPrinters(out Obrotro.IMA.SubSystems.ClientPrinterInfo[] printers);
+		Obrotro.IMA.IMAResult EnumDosAndWinCEClientPrinters(out Obrotro.IMA.ClientPrinterInfo[] printers);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)422, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult QueryDriverSecurityObjects(out Obrotro.IMA.SubSystems.ImaDriverSecurityInfo[] drivers);
+		Obrotro.IMA.IMAResult QueryDriverSecurityObjects(out Obrotro.IMA.ImaDriverSecurityInfo[] drivers);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)390, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult QueryPrinterMapping(out Obrotro.IMA.SubSystems.PrinterMappingInfo[] printers);
+		Obrotro.IMA.IMAResult QueryPrinterMapping(out Obrotro.IMA.PrinterMappingInfo[] printers);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)19, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult EnumNetworkServers(out Obrotro.IMA.SubSystems.NetworkPrintServer[] servers);
+		Obrotro.IMA.IMAResult EnumNetworkServers(out Obrotro.IMA.NetworkPrintServer[] servers);
 		/// <summary>
 		/// Unlike most printer calls, enumeration and GetPrinterInfo carry their own credentials
 		/// per call.
 		/// </summary>
 		[Obrotro.IMA.EventHandlerAttribute((ushort)778, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult EnumNetworkPrinters(System.String user, byte[] pwd, System.String path, byte printerType, out Obrotro.IMA.SubSystems.NetworkPrinterEnumInfo[] printers);
+		Obrotro.IMA.IMAResult EnumNetworkPrinters(System.String user, byte[] pwd, System.String path, byte printerType, out Obrotro.IMA.NetworkPrinterEnumInfo[] printers);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)777, Routing = (Obrotro.IMA.EventRouting)0)]
 		Obrotro.IMA.IMAResult GetPrinterInfo(System.String user, byte[] pwd, System.String serverName, System.String printerName, out System.String name, out System.String driver, out System.String location);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)15, Routing = (Obrotro.IMA.EventRouting)0)]
@@ -421,9 +421,9 @@ namespace Obrotro.IMA.SubSystems
 		[Obrotro.IMA.EventHandlerAttribute((ushort)564, Routing = (Obrotro.IMA.EventRouting)0)]
 		Obrotro.IMA.IMAResult DeleteClientAutoCreatedPrinters(ulong[] printerUids);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)562, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult AddClientAutoCreatedPrinters(Obrotro.IMA.SubSystems.ClientPrinterInfo[] printers);
+		Obrotro.IMA.IMAResult AddClientAutoCreatedPrinters(Obrotro.IMA.ClientPrinterInfo[] printers);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)566, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult EditClientAutoCreatedPrinters(Obrotro.IMA.SubSystems.ClientPrinterInfo[] printers);
+		Obrotro.IMA.IMAResult EditClientAutoCreatedPrinters(Obrotro.IMA.ClientPrinterInfo[] printers);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)263, Routing = (Obrotro.IMA.EventRouting)0)]
 		Obrotro.IMA.IMAResult RemoveAutoReplicateDriversObject(ulong[] uids);
 		/// <summary>
@@ -439,7 +439,7 @@ namespace Obrotro.IMA.SubSystems
 		/// uid with a single name.
 		/// </summary>
 		[Obrotro.IMA.EventHandlerAttribute((ushort)416, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult AddDriverSecurityObject(bool allowed, byte os, Obrotro.IMA.SubSystems.ImaDriverName[] driverNames);
+		Obrotro.IMA.IMAResult AddDriverSecurityObject(bool allowed, byte os, Obrotro.IMA.ImaDriverName[] driverNames);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)418, Routing = (Obrotro.IMA.EventRouting)0)]
 		Obrotro.IMA.IMAResult UpdateDriverSecurityObject(ulong uid, bool allowed, System.String driverName, byte os);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)420, Routing = (Obrotro.IMA.EventRouting)0)]
@@ -447,11 +447,11 @@ namespace Obrotro.IMA.SubSystems
 		[Obrotro.IMA.EventHandlerAttribute((ushort)388, Routing = (Obrotro.IMA.EventRouting)0)]
 		Obrotro.IMA.IMAResult DeletePrinterMapping(ulong[] uids);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)384, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult AddPrinterMapping(Obrotro.IMA.SubSystems.PrinterMappingCreate[] drivers);
+		Obrotro.IMA.IMAResult AddPrinterMapping(Obrotro.IMA.PrinterMappingCreate[] drivers);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)386, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult UpdatePrinterMapping(Obrotro.IMA.SubSystems.PrinterMappingInfo driver);
+		Obrotro.IMA.IMAResult UpdatePrinterMapping(Obrotro.IMA.PrinterMappingInfo driver);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)17, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult EnumServersForDriverForAllPlatforms(System.String driverName, out Obrotro.IMA.SubSystems.ImaNode[] servers);
+		Obrotro.IMA.IMAResult EnumServersForDriverForAllPlatforms(System.String driverName, out Obrotro.IMA.ImaNode[] servers);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)572, Routing = (Obrotro.IMA.EventRouting)0)]
 		Obrotro.IMA.IMAResult ResetClientAutoCreatedPrinterByUid(ulong uid);
 	}
@@ -475,29 +475,29 @@ namespace Obrotro.IMA.SubSystems
 		/// returned uid and browserName for later reads.
 		/// </summary>
 		[Obrotro.IMA.EventHandlerAttribute((ushort)5, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult WriteApplication(ulong appUid, bool notify, Obrotro.IMA.SubSystems.RadeApplication radeApp, Obrotro.IMA.SubSystems.ImaCommonAppDetails comApp, out ulong uid, out System.String browserName);
+		Obrotro.IMA.IMAResult WriteApplication(ulong appUid, bool notify, Obrotro.IMA.RadeApplication radeApp, Obrotro.IMA.ImaCommonAppDetails comApp, out ulong uid, out System.String browserName);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)6, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult WriteRadeOnlyApplicationDetails(ulong appUid, System.String appProtocol, bool notify, Obrotro.IMA.SubSystems.RadeApplication radeApp, out ulong uid, out System.String browserName);
+		Obrotro.IMA.IMAResult WriteRadeOnlyApplicationDetails(ulong appUid, System.String appProtocol, bool notify, Obrotro.IMA.RadeApplication radeApp, out ulong uid, out System.String browserName);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)3, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult ReadRadeOnlyApplicationByBrowserName(System.String browserName, bool readFromLhc, out Obrotro.IMA.SubSystems.RadeApplication radeApp);
+		Obrotro.IMA.IMAResult ReadRadeOnlyApplicationByBrowserName(System.String browserName, bool readFromLhc, out Obrotro.IMA.RadeApplication radeApp);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)4, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult ReadApplicationByBrowserName(System.String browserName, bool readFromLhc, out Obrotro.IMA.SubSystems.RadeApplication radeApp, out Obrotro.IMA.SubSystems.ImaCommonAppDetails comApp);
+		Obrotro.IMA.IMAResult ReadApplicationByBrowserName(System.String browserName, bool readFromLhc, out Obrotro.IMA.RadeApplication radeApp, out Obrotro.IMA.ImaCommonAppDetails comApp);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)2, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult ReadRadeOnlyApplication(ulong uid, bool readFromLhc, out Obrotro.IMA.SubSystems.RadeApplication radeApp);
+		Obrotro.IMA.IMAResult ReadRadeOnlyApplication(ulong uid, bool readFromLhc, out Obrotro.IMA.RadeApplication radeApp);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)1, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult ReadApplication(ulong uid, bool readFromLhc, out Obrotro.IMA.SubSystems.RadeApplication radeApp, out Obrotro.IMA.SubSystems.ImaCommonAppDetails comApp);
+		Obrotro.IMA.IMAResult ReadApplication(ulong uid, bool readFromLhc, out Obrotro.IMA.RadeApplication radeApp, out Obrotro.IMA.ImaCommonAppDetails comApp);
 		/// <summary>
 		/// The V1 write takes the common details first and the uid after the app, in a different
 		/// parameter order from WriteApplication (5).
 		/// </summary>
 		[Obrotro.IMA.EventHandlerAttribute((ushort)28, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult WriteApplicationV1(Obrotro.IMA.SubSystems.ImaCommonAppDetailsV1 comApp, Obrotro.IMA.SubSystems.RadeApplication radeApp, ulong appUid, bool notify, out ulong uid, out System.String browserName);
+		Obrotro.IMA.IMAResult WriteApplicationV1(Obrotro.IMA.ImaCommonAppDetailsV1 comApp, Obrotro.IMA.RadeApplication radeApp, ulong appUid, bool notify, out ulong uid, out System.String browserName);
 		/// <summary>
 		/// V1 and non-V1 reads return different detail types for the same uid, so a record written
 		/// through one pair should be read back through the matching one.
 		/// </summary>
 		[Obrotro.IMA.EventHandlerAttribute((ushort)26, Routing = (Obrotro.IMA.EventRouting)0)]
-		Obrotro.IMA.IMAResult ReadApplicationV1(ulong uid, bool readFromLhc, out Obrotro.IMA.SubSystems.RadeApplication radeApp, out Obrotro.IMA.SubSystems.ImaCommonAppDetailsV1 comApp);
+		Obrotro.IMA.IMAResult ReadApplicationV1(ulong uid, bool readFromLhc, out Obrotro.IMA.RadeApplication radeApp, out Obrotro.IMA.ImaCommonAppDetailsV1 comApp);
 		[Obrotro.IMA.EventHandlerAttribute((ushort)14, Routing = (Obrotro.IMA.EventRouting)0)]
 		Obrotro.IMA.IMAResult GetUidByBrowserName(System.String browserName, out ulong uid);
 	}

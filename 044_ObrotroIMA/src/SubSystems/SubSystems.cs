@@ -14,7 +14,7 @@ namespace Obrotro.IMA.SubSystems
 		#region Methods
 
 		// Returns offline rade licenses
-		[EventHandler ( 15, Routing = EventRouting.Farm)]
+		[EventHandler ( 15, Routing = EventRouting.Best)]
 		IMAResult ListOfflineLicense (string userName, out RadeOfflineLicenseEventObject[] offlineLicenses);
 
 		/// <summary>
@@ -22,7 +22,7 @@ namespace Obrotro.IMA.SubSystems
 		/// then carry no details, so callers should not read per-session fields in that mode. The
 		/// string filters narrow the result when they are supplied.
 		/// </summary>
-		[EventHandler ( 21, Routing = EventRouting.Farm )]
+		[EventHandler ( 21, Routing = EventRouting.Best )]
 		IMAResult EnumSessions( byte sessionType        // Type of session to enumerate.
                               , string clientId         // ClientId filter (if any) to be used
                               , string appBrowserName   // AppBrowserName filter (if any) to be used
@@ -35,7 +35,7 @@ namespace Obrotro.IMA.SubSystems
 		/// <summary>
 		/// Returns the default lease period used for offline licences.
 		/// </summary>
-		[EventHandler ( 22, Routing = EventRouting.Farm )]
+		[EventHandler ( 22, Routing = EventRouting.Best )]
 		IMAResult GetDefaultLicenseLeasePeriod(
 							out uint period			// default lease period
 					);
@@ -43,7 +43,7 @@ namespace Obrotro.IMA.SubSystems
 		/// <summary>
 		/// Gives the allowed lease period range in seconds, with min and max as the bounds.
 		/// </summary>
-		[EventHandler ( 23, Routing = EventRouting.Farm )]
+		[EventHandler ( 23, Routing = EventRouting.Best )]
 		IMAResult GetLicenseLeasePeriodRange(
 							out uint min,			// Minimum lease period in secs.
 							out uint max			// Maximum lease period in secs.
@@ -59,47 +59,47 @@ namespace Obrotro.IMA.SubSystems
 	/// receiver both rely on it. Farm routing sends the request into the farm, while Targeted
 	/// routing goes to the server named by a hostId argument.
 	/// </summary>
-	[SubSystemInterface ( SubSystemId.SESSIONS )]
+	[SubSystemInterface ( SubSystemId.Sessions )]
 	public interface ISessions
 	{
 		#region  Methods
 
 		// Method to return basic session details. 
-		[EventHandler ( 1793, Routing = EventRouting.Farm )]
+		[EventHandler ( 1793, Routing = EventRouting.Best )]
 		IMAResult EnumFarmBasicSessions( 
 				 out BasicSessionInfo[] SessionList
 				 );
 
 		// Method to return basic session details. 
-		[EventHandler ( 1795, Routing = EventRouting.Farm )]
+		[EventHandler ( 1795, Routing = EventRouting.Best )]
 		IMAResult EnumServerBasicSessions(
 				 HostId HostId,
 				 out BasicSessionInfo[] SessionList
 				 );
 
 		// Method to return basic session details. 
-		[EventHandler ( 1797, Routing = EventRouting.Farm )]
+		[EventHandler ( 1797, Routing = EventRouting.Best )]
 		IMAResult EnumServersBasicSessions(
 				 HostId[] ServerHids,
 				 out BasicSessionInfo[] SessionList
 				 );
 
 		// Enumerate sessions and return session details
-		[EventHandler(1799, Routing = EventRouting.Targeted)]
+		[EventHandler(1799, Routing = EventRouting.Explicit)]
 		IMAResult EnumServerDetailedSessions(
 				 HostId hostId,                   // Host ID of the target server
 				 out DetailedSessionInfo[] SessionList
 				 );
 
 		// Enumerate sessions and return session details
-		[EventHandler(1929, Routing = EventRouting.Targeted)]
+		[EventHandler(1929, Routing = EventRouting.Explicit)]
 		IMAResult EnumServerDetailedSessionsWithExtendedData(
 				 HostId hostId,                   // Host ID of the target server
 				 out DetailedSessionInfo[] SessionList
 				 );
 
 		// Enumerate sessions that are disconnected and return basic session details
-		[EventHandler(1803, Routing = EventRouting.Farm)]
+		[EventHandler(1803, Routing = EventRouting.Best)]
 		IMAResult EnumDisconnectedSessions(
 				 string ClientName,               // Client name
 				 string UserName,                 // Client user name
@@ -108,7 +108,7 @@ namespace Obrotro.IMA.SubSystems
 				 );
 
 		// Function to return initial application/command used for a given session
-		[EventHandler(1805, Routing = EventRouting.Farm)]
+		[EventHandler(1805, Routing = EventRouting.Best)]
 		IMAResult EnumAppsBySessionId(
 
 				 uint SessionId,                  // Session whose applications are to be enumerated
@@ -117,14 +117,14 @@ namespace Obrotro.IMA.SubSystems
 
 
 		// Enumerate sessions associated with a Access Session Guid and return basic session details
-		[EventHandler(1807, Routing = EventRouting.Farm)]
+		[EventHandler(1807, Routing = EventRouting.Best)]
 		IMAResult EnumFarmSessionsByAccessSessionGuid(
 				 string SessionGuid,                 // SessionGuid of the user
 				 out BasicSessionInfo[] SessionList
 				 );
 
 		// Find sessions based on credentials and return detailed session information
-		[EventHandler(1901, Routing = EventRouting.Farm)]
+		[EventHandler(1901, Routing = EventRouting.Best)]
 		IMAResult FindSessionsByCredentials(
 				string UserName,           // User name
 				string UserDomain,         // User domain
@@ -134,7 +134,7 @@ namespace Obrotro.IMA.SubSystems
 				);
 
 		// Find sessions based on the supplied filter
-		[EventHandler(1903, Routing = EventRouting.Farm)]
+		[EventHandler(1903, Routing = EventRouting.Best)]
 		IMAResult FindSessions(
 				string[] filter,          // Session properties
 				bool bUseIsolationThreadPool, // Scale the search using Session Isolation threads
@@ -142,7 +142,7 @@ namespace Obrotro.IMA.SubSystems
 				);
 
 		// Find sessions locally based on the supplied filter
-		[EventHandler(1934, Routing = EventRouting.Targeted)]
+		[EventHandler(1934, Routing = EventRouting.Explicit)]
 		IMAResult FindLocalSessions(
 				HostId hostId,              // Host id of the target server
 				string filter,              // session guid
@@ -150,21 +150,21 @@ namespace Obrotro.IMA.SubSystems
 				);
 
 		// Enumerate sessions and return session details
-		[EventHandler(1911, Routing = EventRouting.Farm)]
+		[EventHandler(1911, Routing = EventRouting.Best)]
 		IMAResult FindDetailedSessions(
 				string[] filter,                 // Session properties
 				out DetailedSessionInfo[] SessionList
 				);
 
 		// Enumerate sessions and return session details
-		[EventHandler(1930, Routing = EventRouting.Farm)]
+		[EventHandler(1930, Routing = EventRouting.Best)]
 		IMAResult FindDetailedSessionsWithExtendedData(
 				string[] filter,                 // Session properties
 				out DetailedSessionInfo[] SessionList
 				);
 
 		// Enumerate sessions by guid and return session details
-		[EventHandler(1913, Routing = EventRouting.Targeted)]
+		[EventHandler(1913, Routing = EventRouting.Explicit)]
 		IMAResult GetDetailedSessionsByGuid(
 				HostId hostId,                    // Host id of the target server
 				string[] Guids,                   // Session guids (note: FurthestBefore list)
@@ -173,7 +173,7 @@ namespace Obrotro.IMA.SubSystems
 
 		// Enumerate sessions by guid and return session details
 		// Intended to be used by PIS (emphasize performance over ALL else).
-		[EventHandler(1931, Routing = EventRouting.Targeted)]
+		[EventHandler(1931, Routing = EventRouting.Explicit)]
 		IMAResult GetDetailedSessionsByGuidWithExtendedData(
 				HostId hostId,                    // Host id of the target server
 				string[] Guids,                   // Session guids (note: FurthestBefore list)
@@ -181,7 +181,7 @@ namespace Obrotro.IMA.SubSystems
 				);
 
 		// Get detailed session information
-		[EventHandler(1809, Routing = EventRouting.Targeted)]
+		[EventHandler(1809, Routing = EventRouting.Explicit)]
 		IMAResult GetDetailedSessionInformation(
 				HostId hostId,                    // Host ID of the target server
 				uint SessionId,                   // Session ID for which information is being requested
@@ -189,7 +189,7 @@ namespace Obrotro.IMA.SubSystems
 				);
 
 		// Get detailed session information
-		[EventHandler(1932, Routing = EventRouting.Targeted)]
+		[EventHandler(1932, Routing = EventRouting.Explicit)]
 		IMAResult GetDetailedSessionInformationWithExtendedData(
 				HostId hostId,                    // Host ID of the target server
 				uint SessionId,                   // Session ID for which information is being requested
@@ -197,7 +197,7 @@ namespace Obrotro.IMA.SubSystems
 				);
 
 		// Get session status given its session id
-		[EventHandler(1811, Routing = EventRouting.Targeted)]
+		[EventHandler(1811, Routing = EventRouting.Explicit)]
 		IMAResult GetSessionStatus(
 				HostId hostId,                    // Host id of server
 				uint SessionId,                   // Session Id of session whose status is being queried
@@ -206,7 +206,7 @@ namespace Obrotro.IMA.SubSystems
 				);
 
 		// Function to return initial application/command executed by a session
-		[EventHandler(1909, Routing = EventRouting.Farm)]
+		[EventHandler(1909, Routing = EventRouting.Best)]
 		IMAResult GetInitialAppForSession(
 				 string AppName,                  // Published App Name
 				 string ClientName,               // Client Name
@@ -216,7 +216,7 @@ namespace Obrotro.IMA.SubSystems
 				 );
 
 		// Get the session count (assumes that app name is unique, not duplicable in the farm)
-		[EventHandler(1813, Routing = EventRouting.Farm)]
+		[EventHandler(1813, Routing = EventRouting.Best)]
 		IMAResult GetSessionCountOnServerByAppName(
 				HostId HostId,                    // HostId of the target server (unused)
 				string AppName,                   // Application name
@@ -225,7 +225,7 @@ namespace Obrotro.IMA.SubSystems
 				);
 
 		// Get the session count for the specified server
-		[EventHandler(1815, Routing = EventRouting.Targeted)]
+		[EventHandler(1815, Routing = EventRouting.Explicit)]
 		IMAResult GetSessionCountOnServer(
 				HostId hostId,                  // Host ID of the server 
 				bool bCountDisconnected,        // [in] Should disconnected sessions be included in the count
@@ -233,7 +233,7 @@ namespace Obrotro.IMA.SubSystems
 				);
 
 		// Get the session count for the specified server
-		[EventHandler(1917, Routing = EventRouting.Farm)]
+		[EventHandler(1917, Routing = EventRouting.Best)]
 		IMAResult GetSessionCountForServer(
 				HostId HostId,                    // HostId of the target server
 				bool bCountDisconnected,          // [in] Should disconnected sessions be included in the count
@@ -243,7 +243,7 @@ namespace Obrotro.IMA.SubSystems
 		/// <summary>
 		/// Counts the sessions across the whole farm rather than on one server.
 		/// </summary>
-		[EventHandler(1817, Routing = EventRouting.Farm)]
+		[EventHandler(1817, Routing = EventRouting.Best)]
 		IMAResult GetFarmSessionCount(
 				out uint Count                    // [out] Count of sessions
 				);
@@ -253,7 +253,7 @@ namespace Obrotro.IMA.SubSystems
 		/// the response. Callers that pass an empty value must read the GUID back rather than
 		/// assume their own.
 		/// </summary>
-		[EventHandler(1819, Routing = EventRouting.Farm)]
+		[EventHandler(1819, Routing = EventRouting.Best)]
 		IMAResult LogonNotify(
 				uint SessionId,
 				string SessionGuid               // GUID to associate with this user's sessions.
@@ -265,7 +265,7 @@ namespace Obrotro.IMA.SubSystems
 		/// <summary>
 		/// This is the completion step after LogonNotify for the same SessionId.
 		/// </summary>
-		[EventHandler(1821, Routing = EventRouting.Farm)]
+		[EventHandler(1821, Routing = EventRouting.Best)]
 		IMAResult LogonCompleteNotify(
 				uint SessionId
 				);
@@ -274,7 +274,7 @@ namespace Obrotro.IMA.SubSystems
 		/// <summary>
 		/// SessionGuid identifies the session being logged off, alongside SessionId.
 		/// </summary>
-		[EventHandler(1823, Routing = EventRouting.Farm)]
+		[EventHandler(1823, Routing = EventRouting.Best)]
 		IMAResult LogoffNotify(
 				uint SessionId,
 				string SessionGuid       // guid to uniquely identify the session
@@ -284,7 +284,7 @@ namespace Obrotro.IMA.SubSystems
 		/// <summary>
 		/// Reports that the session with this SessionId has reconnected.
 		/// </summary>
-		[EventHandler(1825, Routing = EventRouting.Farm)]
+		[EventHandler(1825, Routing = EventRouting.Best)]
 		IMAResult ReconnectNotify(
 				uint SessionId
 				);
@@ -293,7 +293,7 @@ namespace Obrotro.IMA.SubSystems
 		/// <summary>
 		/// Reports that the session with this SessionId has disconnected.
 		/// </summary>
-		[EventHandler(1827, Routing = EventRouting.Farm)]
+		[EventHandler(1827, Routing = EventRouting.Best)]
 		IMAResult DisconnectNotify(
 				uint SessionId
 				);
@@ -302,7 +302,7 @@ namespace Obrotro.IMA.SubSystems
 		/// <summary>
 		/// BrowserName identifies the application that was launched in the session.
 		/// </summary>
-		[EventHandler(1829, Routing = EventRouting.Farm)]
+		[EventHandler(1829, Routing = EventRouting.Best)]
 		IMAResult AppLaunchNotify(
 				uint SessionId,
 				string BrowserName
@@ -312,7 +312,7 @@ namespace Obrotro.IMA.SubSystems
 		/// <summary>
 		/// BrowserName identifies the application that ended in the session.
 		/// </summary>
-		[EventHandler(1831, Routing = EventRouting.Farm)]
+		[EventHandler(1831, Routing = EventRouting.Best)]
 		IMAResult AppKilledNotify(
 				uint SessionId,
 				string BrowserName
@@ -321,7 +321,7 @@ namespace Obrotro.IMA.SubSystems
 		/// <summary>
 		/// Reports that the session with this SessionId has entered the linger state.
 		/// </summary>
-		[EventHandler(1919, Routing = EventRouting.Farm)]
+		[EventHandler(1919, Routing = EventRouting.Best)]
 		IMAResult LingerNotify(
 				uint SessionId
 				);
@@ -330,7 +330,7 @@ namespace Obrotro.IMA.SubSystems
 		/// <summary>
 		/// Reports the start of shadowing for the session with this SessionId.
 		/// </summary>
-		[EventHandler(1833, Routing = EventRouting.Farm)]
+		[EventHandler(1833, Routing = EventRouting.Best)]
 		IMAResult ShadowConnectNotify(
 				uint SessionId
 				);
@@ -339,7 +339,7 @@ namespace Obrotro.IMA.SubSystems
 		/// <summary>
 		/// Reports the end of shadowing for the session with this SessionId.
 		/// </summary>
-		[EventHandler(1835, Routing = EventRouting.Farm)]
+		[EventHandler(1835, Routing = EventRouting.Best)]
 		IMAResult ShadowDisconnectNotify(
 				uint SessionId
 				);
@@ -349,7 +349,7 @@ namespace Obrotro.IMA.SubSystems
 		/// bWait makes the call block until every process in the session has ended, so it can take
 		/// as long as the session takes to terminate.
 		/// </summary>
-		[EventHandler(1841, Routing = EventRouting.Targeted)]
+		[EventHandler(1841, Routing = EventRouting.Explicit)]
 		IMAResult DisconnectSession(
 				 HostId hostId,                  // Host id of the target server
 				 uint SessionId,                 // The session id of the session to disconnect
@@ -364,7 +364,7 @@ namespace Obrotro.IMA.SubSystems
 		/// Resets the session identified by SessionId, UserName and ClientName on the target
 		/// server.
 		/// </summary>
-		[EventHandler ( 1843, Routing = EventRouting.Targeted )]
+		[EventHandler ( 1843, Routing = EventRouting.Explicit )]
 		IMAResult ResetSession( 
 				 HostId hostId,                  // Host id of the target server
 				 uint SessionId,                 // The session id of the session to reset
@@ -376,7 +376,7 @@ namespace Obrotro.IMA.SubSystems
 		/// <summary>
 		/// Logs off the session on the target host that matches SessionGuid.
 		/// </summary>
-		[EventHandler(1887, Routing = EventRouting.Targeted)]
+		[EventHandler(1887, Routing = EventRouting.Explicit)]
 		IMAResult LogoffSessionByGuid(
 				 HostId hostId,                    // Host id of the target server
 				 string SessionGuid                // Session guid of specified session to logoff
@@ -385,7 +385,7 @@ namespace Obrotro.IMA.SubSystems
 		/// <summary>
 		/// With bWait set to true, no response arrives until the session has terminated.
 		/// </summary>
-		[EventHandler(1889, Routing = EventRouting.Targeted)]
+		[EventHandler(1889, Routing = EventRouting.Explicit)]
 		IMAResult DisconnectSessionByGuid(
 				 HostId hostId,                    // Host id of the target server
 				 string SessionGuid,               // Session guid of specified session to disconnect
@@ -396,7 +396,7 @@ namespace Obrotro.IMA.SubSystems
 		/// <summary>
 		/// Resets the session on the target host that matches SessionGuid.
 		/// </summary>
-		[EventHandler(1891, Routing = EventRouting.Targeted)]
+		[EventHandler(1891, Routing = EventRouting.Explicit)]
 		IMAResult ResetSessionByGuid(
 				 HostId hostId,                    // Host id of the target server
 				 string SessionGuid                // Session guid of specified session to reset
@@ -407,7 +407,7 @@ namespace Obrotro.IMA.SubSystems
 		/// LogoffSession. Keep the attribute directly above the method signature when editing, so
 		/// that no other member ends up between them.
 		/// </summary>
-		[EventHandler ( 1847, Routing = EventRouting.Targeted )]
+		[EventHandler ( 1847, Routing = EventRouting.Explicit )]
 
 		/*
 		 In general, a client will call this method to logoff one session.  The actual
@@ -429,7 +429,7 @@ namespace Obrotro.IMA.SubSystems
 		/// encoding and decoding of the password while it is in memory. bWait blocks until the
 		/// reconnect has finished.
 		/// </summary>
-		[EventHandler ( 1837, Routing = EventRouting.Targeted )]
+		[EventHandler ( 1837, Routing = EventRouting.Explicit )]
 		IMAResult ConnectSession( 
 				 HostId hostId,                  // Host id of the target server
 				 uint SourceSessionId,           // The session id of the session to reconnect
@@ -448,7 +448,7 @@ namespace Obrotro.IMA.SubSystems
 		/// Timeout is how long the message stays up before it is dismissed automatically. Style
 		/// selects the alignment and buttons.
 		/// </summary>
-		[EventHandler ( 1845, Routing = EventRouting.Targeted )]
+		[EventHandler ( 1845, Routing = EventRouting.Explicit )]
 		IMAResult SendMessageToSession(
 				 HostId hostId,                  // Host id of the target server
 				 uint SessionId,                 // The session id of the session to send message to
@@ -465,7 +465,7 @@ namespace Obrotro.IMA.SubSystems
 		/// SessionIds and GUIDs listed there. Callers map each status back to its session by
 		/// position, so results must never be reordered or skipped.
 		/// </summary>
-		[EventHandler ( 1849, Routing = EventRouting.Farm )]
+		[EventHandler ( 1849, Routing = EventRouting.Best )]
 		IMAResult BatchSessionsOperation(
 				 uint Operation,                 // Operation to be done for this batch of sessions (see SessionApi's SESSION_OPS_XXX constants)
 				 string SessionXmlString,        // XML string containing list of sessions to be operated upon
@@ -481,7 +481,7 @@ namespace Obrotro.IMA.SubSystems
 		/// Results has one entry per SessionTasks element, in the same order. A caller reading
 		/// Results[i] assumes it belongs to SessionTasks[i].
 		/// </summary>
-		[EventHandler ( 1851, Routing = EventRouting.Targeted )]
+		[EventHandler ( 1851, Routing = EventRouting.Explicit )]
 		IMAResult DisconnectServerSessions( 
 				 HostId hostId,                  // Host id of the target server
 				 SessionTask[] SessionTasks,     // List of sessions to operate upon
@@ -492,7 +492,7 @@ namespace Obrotro.IMA.SubSystems
 		/// <summary>
 		/// Results pairs with SessionTasks by index, the same as in DisconnectServerSessions.
 		/// </summary>
-		[EventHandler ( 1853, Routing = EventRouting.Targeted )]
+		[EventHandler ( 1853, Routing = EventRouting.Explicit )]
 		IMAResult ResetServerSessions( 
 				 HostId hostId,                  // Host id of the target server
 				 SessionTask[] SessionTasks,     // List of sessions to operate upon
@@ -505,7 +505,7 @@ namespace Obrotro.IMA.SubSystems
 		/// later through SessionOperationAsyncReply, sent to replyHostID and carrying the same
 		/// Operation and SequenceNumber. Callers match replies to requests by that pair.
 		/// </summary>
-		[EventHandler ( 1855, Routing = EventRouting.Targeted )]
+		[EventHandler ( 1855, Routing = EventRouting.Explicit )]
 		IMAResult SessionOperationAsync(
 				 HostId hostId,                  // Host id of the target server 
                  HostId replyHostID,             // reply to host id
@@ -523,7 +523,7 @@ namespace Obrotro.IMA.SubSystems
 		/// SequenceNumber should echo the request so the waiting caller can pair them. Results here
 		/// is uint[], while the synchronous server batches return int[].
 		/// </summary>
-		[EventHandler ( 1857, Routing = EventRouting.Targeted )]
+		[EventHandler ( 1857, Routing = EventRouting.Explicit )]
 		IMAResult SessionOperationAsyncReply(
 				 HostId hostId,                  // Host id of the target server 
                  HostId replyHostID,             // reply to host id
@@ -539,7 +539,7 @@ namespace Obrotro.IMA.SubSystems
 		/// value that was actually applied, and bLoggingEnabled says whether a limit event should
 		/// be logged.
 		/// </summary>
-		[EventHandler ( 1859, Routing = EventRouting.Farm )]
+		[EventHandler ( 1859, Routing = EventRouting.Best )]
 		IMAResult CheckUserSessionLimit(
 				 string UserName,                // Username of specified user (with possible domain name?)
 				 string AuthType,                // Username type
@@ -559,7 +559,7 @@ namespace Obrotro.IMA.SubSystems
 		/// so the target can account for the logon server's resolution and pending-logon counts.
 		/// nMaxUserSessionLimit is the limit that is compared against.
 		/// </summary>
-		[EventHandler ( 1861, Routing = EventRouting.Targeted )]
+		[EventHandler ( 1861, Routing = EventRouting.Explicit )]
 		IMAResult IsUserSessionLimitMet(
 				 HostId hostId,                   // Host id of the target server
                  string[] filter,
@@ -575,7 +575,7 @@ namespace Obrotro.IMA.SubSystems
 		/// nLimitType reports which kind of limit blocked the logon, if any. nMaxAppInstanceLimit
 		/// returns the limit that was applied.
 		/// </summary>
-		[EventHandler ( 1899, Routing = EventRouting.Farm )]
+		[EventHandler ( 1899, Routing = EventRouting.Best )]
 		IMAResult CheckAppInstanceLimit(
 				 string AppName,                  // Published application name
 				 string UserName,                 // Username of user (with possible domain name?)
@@ -591,7 +591,7 @@ namespace Obrotro.IMA.SubSystems
 		/// supplied so the target does not have to look it up again. bIsMultiInstance changes how
 		/// instances are counted.
 		/// </summary>
-		[EventHandler ( 1897, Routing = EventRouting.Targeted )]
+		[EventHandler ( 1897, Routing = EventRouting.Explicit )]
 		IMAResult IsAppInstanceLimitMet(
 				 HostId hostId,                  // Host id of the target server
                  string[] Filter,
@@ -603,28 +603,28 @@ namespace Obrotro.IMA.SubSystems
 				 );
 
 		// Method to disconnect all user sessions
-		[EventHandler ( 1865, Routing = EventRouting.Farm )]
+		[EventHandler ( 1865, Routing = EventRouting.Best )]
 		IMAResult DisconnectUserSessions(
 				 string UserName,                 // Username 
 				 string UserDomain,               // User Domain (can be null/empty)  
 				 string ClientName,               // Client Hostname
 				 uint ServerType,                 // Server Type (RAS, DMA, PA, CPS etc) (optional)
 				 uint ClientType,                 // Client Type(WEB, PN etc) (optional)
-				 Obrotro.IMA.SubSystems.AccessSessionContext theAccessSessionContext
+				 Obrotro.IMA.AccessSessionContext theAccessSessionContext
 				 );
 
 		// Method to logoff all user sessions
-		[EventHandler ( 1867, Routing = EventRouting.Farm )]
+		[EventHandler ( 1867, Routing = EventRouting.Best )]
 		IMAResult LogoffUserSessions(
 				 string UserName,                 // Username 
 				 string UserDomain,               // User Domain (can be null/empty)  
 				 string ClientName,               // Client Hostname
 				 uint ServerType,                 // Server Type (RAS, DMA, PA, CPS etc) (optional)
 				 uint ClientType,                 // Client Type(WEB, PN etc) (optional)
-				 Obrotro.IMA.SubSystems.AccessSessionContext theAccessSessionContext
+				 Obrotro.IMA.AccessSessionContext theAccessSessionContext
 				 );
 		// Method to reconnect user sessions
-		[EventHandler ( 1869, Routing = EventRouting.Farm )]
+		[EventHandler ( 1869, Routing = EventRouting.Best )]
 		IMAResult ReconnectUserSessions(
 				 string UserName,                 // Username
 				 string UserDomain,               // User domain
@@ -632,14 +632,14 @@ namespace Obrotro.IMA.SubSystems
 				 uint ServerType,                 // server type
 				 uint ClientType,                 // client type
 				 uint SessionType,                // session type - rade or launch
-				 Obrotro.IMA.SubSystems.AccessSessionContext theAccessSessionContext,
-				 out Obrotro.IMA.SubSystems.WscMiniSessionInfo[] WscSessions
+				 Obrotro.IMA.AccessSessionContext theAccessSessionContext,
+				 out Obrotro.IMA.WscMiniSessionInfo[] WscSessions
 				 );
 
 		/// <summary>
 		/// Identifies the instant session by SessionId, UserName and ClientName.
 		/// </summary>
-		[EventHandler ( 1895, Routing = EventRouting.Farm )]
+		[EventHandler ( 1895, Routing = EventRouting.Best )]
 		IMAResult VerifyWorkspaceControlLogoffSession( 
 				 uint SessionId,                  // Instant session that the logoff event
 				 string UserName,                 // Username of the instant session
@@ -650,7 +650,7 @@ namespace Obrotro.IMA.SubSystems
 		/// Ages the resolution entries kept for the logon host, which bears on the value
 		/// GetResolutionCount reports.
 		/// </summary>
-		[EventHandler(1871, Routing = EventRouting.Targeted)]
+		[EventHandler(1871, Routing = EventRouting.Explicit)]
 		IMAResult AgeResolutionEntries(
                  HostId hostId                   // logon host id
 				 );
@@ -658,7 +658,7 @@ namespace Obrotro.IMA.SubSystems
 		/// <summary>
 		/// Reads the current resolution count for the logon host.
 		/// </summary>
-		[EventHandler(1873, Routing = EventRouting.Targeted)]
+		[EventHandler(1873, Routing = EventRouting.Explicit)]
 		IMAResult GetResolutionCount(
                  HostId hostId,                   // logon host id
 				 out uint ResolutionCount         // Result
@@ -669,7 +669,7 @@ namespace Obrotro.IMA.SubSystems
 		/// for the same logon host. If a decrement is missed, the count read by limit checks stays
 		/// too high.
 		/// </summary>
-		[EventHandler(1875, Routing = EventRouting.Targeted)]
+		[EventHandler(1875, Routing = EventRouting.Explicit)]
 		IMAResult IncrementResolutionCount(
                  HostId hostId                    // logon host id
 				 );
@@ -677,7 +677,7 @@ namespace Obrotro.IMA.SubSystems
 		/// <summary>
 		/// This is the counterpart of IncrementResolutionCount for the same logon host.
 		/// </summary>
-		[EventHandler(1877, Routing = EventRouting.Targeted)]
+		[EventHandler(1877, Routing = EventRouting.Explicit)]
 		IMAResult DecrementResolutionCount(
                  HostId hostId                    // logon host id
 				 );
@@ -687,7 +687,7 @@ namespace Obrotro.IMA.SubSystems
 		/// Ages the pending-logon entries kept for the logon host, which bears on the value
 		/// GetPendingLogonCount reports.
 		/// </summary>
-		[EventHandler(1879, Routing = EventRouting.Targeted)]
+		[EventHandler(1879, Routing = EventRouting.Explicit)]
 		IMAResult AgePendingLogonEntries(
                  HostId hostId                    // logon host id
 				 );
@@ -695,7 +695,7 @@ namespace Obrotro.IMA.SubSystems
 		/// <summary>
 		/// Reads the current pending-logon count for the logon host.
 		/// </summary>
-		[EventHandler(1881, Routing = EventRouting.Targeted)]
+		[EventHandler(1881, Routing = EventRouting.Explicit)]
 		IMAResult GetPendingLogonCount(
                  HostId hostId,                   // logon host id
 				 out uint PendingLogonCount       // Result
@@ -704,7 +704,7 @@ namespace Obrotro.IMA.SubSystems
 		/// <summary>
 		/// bPostNotification controls whether the decrement is also announced with a notification.
 		/// </summary>
-		[EventHandler(1915, Routing = EventRouting.Targeted)]
+		[EventHandler(1915, Routing = EventRouting.Explicit)]
 		IMAResult DecrementPendingLogonCount(
                  HostId hostId,                   // logon host id
 				 bool bPostNotification
@@ -715,7 +715,7 @@ namespace Obrotro.IMA.SubSystems
 		/// Clears both the resolution count and the pending-logon count for the logon host in one
 		/// call.
 		/// </summary>
-		[EventHandler(1893, Routing = EventRouting.Targeted)]
+		[EventHandler(1893, Routing = EventRouting.Explicit)]
 		IMAResult ResetResolutionAndPendingLogonCounts(
                  HostId hostId                    // logon host id
 				 );
@@ -723,7 +723,7 @@ namespace Obrotro.IMA.SubSystems
 		/// <summary>
 		/// Maps a SessionId to the access session GUID associated with it.
 		/// </summary>
-		[EventHandler(1883, Routing = EventRouting.Farm)]
+		[EventHandler(1883, Routing = EventRouting.Best)]
 		IMAResult GetAccessSessionGuidBySessionId(
 				 uint SessionId,
 				 out string AccessSessionGuid
@@ -733,7 +733,7 @@ namespace Obrotro.IMA.SubSystems
 		/// <summary>
 		/// Returns the server share value in ServerShares.
 		/// </summary>
-		[EventHandler(1885, Routing = EventRouting.Farm)]
+		[EventHandler(1885, Routing = EventRouting.Best)]
 		IMAResult GetServerShares(
 				 out uint ServerShares
 				 );
@@ -741,7 +741,7 @@ namespace Obrotro.IMA.SubSystems
 		/// <summary>
 		/// ProfileSize is returned as a ulong, so large profiles fit without overflow.
 		/// </summary>
-		[EventHandler(1925, Routing = EventRouting.Targeted)]
+		[EventHandler(1925, Routing = EventRouting.Explicit)]
 		IMAResult GetUserProfileInfo(
 				 HostId hostId,                   // [in] Target server
 				 string SessionGuid,              // [in] unique identifier for the user/session
@@ -752,14 +752,14 @@ namespace Obrotro.IMA.SubSystems
 		/// <summary>
 		/// Farm-routed, so the listed sessions may be on any server.
 		/// </summary>
-		[EventHandler(1926, Routing = EventRouting.Farm)]
+		[EventHandler(1926, Routing = EventRouting.Best)]
 		IMAResult GetSessionsPrinterInfo(
 				 string[] SessionGuids,           // Session guids
 				 out SessionPrinterInfo[] PrinterInfos
 				 );
 
 		// Method to retrieve the printer information for a session.
-		[EventHandler(1927, Routing = EventRouting.Targeted)]
+		[EventHandler(1927, Routing = EventRouting.Explicit)]
 		IMAResult GetSessionPrinterInfo( 
 				 HostId hostId,                    // Host id of the target server
 				 string SessionGuid,               // Session guid
@@ -769,7 +769,7 @@ namespace Obrotro.IMA.SubSystems
 		/// <summary>
 		/// Same lookup as GetSessionsPrinterInfo, but limited to one target server.
 		/// </summary>
-		[EventHandler(1928, Routing = EventRouting.Targeted)]
+		[EventHandler(1928, Routing = EventRouting.Explicit)]
 		IMAResult GetSessionsPrinterInfoOnServer(
 				 HostId hostId,                    // Host id of the target server
 				 string[] SessionGuids,            // Session guids
@@ -777,7 +777,7 @@ namespace Obrotro.IMA.SubSystems
 				 );
 
 		// Method to normalize the user name and domain usiing SMRT API
-		[EventHandler(1933, Routing = EventRouting.Farm)]
+		[EventHandler(1933, Routing = EventRouting.Best)]
 		IMAResult NormalizeUserCredentials(
 				 string UserName,                 // Username
 				 string Domain,                   // Domain to which the user name and domain belongs
