@@ -70,23 +70,23 @@ namespace Obrotro.CloudServices.SignalBus.Client
         #region Signalr protocol traces
 
         [Event(ActivityId, Level = EventLevel.Informational)]
-        public void Activity(string message, int connectionId)
+        public void Activity(string message, int operationId = 0)
         {
             if (IsEnabled(EventLevel.Informational, EventKeywords.None))
             {
                 // Null strings are replaced with empty ones before WriteEvent.
-                WriteEvent(ActivityId, message ?? string.Empty, connectionId);
+                WriteEvent(ActivityId, message ?? string.Empty, operationId);
             }
         }
 
         [Event(ErrorId, Level = EventLevel.Error)]
-        public void Error(string message, string transactionId, int connectionId)
+        public void Error(string message, string transactionId = null, int operationId = 0)
         {
             if (IsEnabled(EventLevel.Error, EventKeywords.None))
             {
                 // The connection id is written as a string here while the Event method takes an
                 // int, so the payload type differs from the declared parameter.
-                WriteEvent(ErrorId, message ?? string.Empty, transactionId ?? string.Empty, connectionId.ToString());
+                WriteEvent(ErrorId, message ?? string.Empty, transactionId ?? string.Empty, operationId.ToString());
             }
         }
 

@@ -1,5 +1,5 @@
 using System;
-using Obrotro.CloudServices.SignalBus.Client.Authentication;
+using Obrotro.CloudServices.SignalBus.Client.Auth;
 
 namespace Obrotro.CloudServices.SignalBus.Client
 {
@@ -10,6 +10,17 @@ namespace Obrotro.CloudServices.SignalBus.Client
     {
         private static readonly TimeSpan DefaultStreamTimeout = TimeSpan.FromMinutes(2);
         private static readonly TimeSpan DefaultReconnectExtraJitter = TimeSpan.FromSeconds(30);
+
+        public StreamingConnectionParameters(
+            Uri connectionUri,
+            IAuthentication authentication,
+            string connectionNamespace,
+            TimeSpan? sessionTimeout = null,
+            TimeSpan? reconnectExtraJitter = null)
+            : base(connectionUri, authentication, connectionNamespace, reconnectExtraJitter ?? DefaultReconnectExtraJitter)
+        {
+            SessionTimeout = sessionTimeout ?? DefaultStreamTimeout;
+        }
 
         public TimeSpan SessionTimeout { get; }
     }

@@ -162,7 +162,7 @@ namespace Obrotro.CloudServices.SignalBus.Galnozo
             // may have lost them.
             _connection.Reconnecting += async (_, reconnectEventArgs) =>
             {
-                if (reconnectEventArgs.Status == ReconnectEventArgs.ReconnectStatus.Success)
+                if (reconnectEventArgs.Status == ReconnectEventArgs.ReconnectStatus.Completed)
                 {
                     _logger.WriteInfo(Geo + " reconnection complete.");
                     // Uses the token given at start; once that is cancelled the resync stops too.

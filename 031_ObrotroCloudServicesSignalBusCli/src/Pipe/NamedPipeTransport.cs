@@ -67,7 +67,7 @@ namespace Obrotro.CloudServices.SignalBus.Client.Pipe
 
             lock (_stateLock)
             {
-                if (State != TransportState.Disconnected)
+                if (State != TransportState.Created)
                 {
                     throw new InvalidOperationException($"Connect has already been called on the transport.");
                 }

@@ -5,13 +5,12 @@ using System.Net.WebSockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Obrotro.CloudServices.Agent.Retry;
-using Obrotro.CloudServices.SignalBus.Client.Messages;
 using Obrotro.CloudServices.SignalBus.Client.Models;
 
 namespace Obrotro.CloudServices.SignalBus.Client.Transport
 {
     /// <summary>
-    /// Owns one ClientWebSocket at a time and replaces it on reconnect. State moves Disconnected,
+    /// Owns one ClientWebSocket at a time and replaces it on reconnect. State moves Created,
     /// Connecting, Connected, back to Connecting while reconnecting, then Closing and Closed. State
     /// and _socket change together under _stateLock. Once _disconnectCts is cancelled, this
     /// instance cannot connect again.
@@ -38,7 +37,7 @@ namespace Obrotro.CloudServices.SignalBus.Client.Transport
 
         private Func<IEnumerable<KeyValuePair<string, string>>> _headerProvider;
         private ClientWebSocket _socket;
-        private TransportState _internalState = TransportState.Disconnected;
+        private TransportState _internalState = TransportState.Created;
 
         public WebSocketTransport(Uri uri, TimeSpan keepAlive, TimeSpan reconnectExtraJitter, Func<WebSocketMessage, Task> onReceived, int connectionId)
         {
@@ -81,7 +80,7 @@ namespace Obrotro.CloudServices.SignalBus.Client.Transport
             lock (_stateLock)
             {
                 // Only the first connect comes through here; reconnects set the state themselves.
-                if (State != TransportState.Disconnected)
+                if (State != TransportState.Created)
                 {
                     throw new InvalidOperationException("Connect has already been called on the transport.");
                 }
