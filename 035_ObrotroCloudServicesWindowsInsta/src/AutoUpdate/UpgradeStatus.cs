@@ -21,5 +21,13 @@ namespace Obrotro.CloudServices.WindowsInstaller.AutoUpdate
         /// Implicitly 12, one past LhcMode.
         /// </summary>
         Unknown,                       /* Unknown status, the process throws exception */
+        AlreadyPresent,                /* The package is already installed */
+        CannotFindInstaller,           /* Failed, the installer file is missing */
+        InvalidPackage,                /* Failed, the package is not valid */
+        InvalidSignature,              /* Failed, the installer signature is not valid */
+        NotEnoughDiskSpace,            /* Failed, not enough disk space */
+        Timeout,                       /* Failed, the operation timed out */
+        BlockedForPolicyReasons,       /* Failed, blocked by policy */
+        AppLockerFeatureNotAvailable,  /* Failed, AppLocker is not available */
     }
 }

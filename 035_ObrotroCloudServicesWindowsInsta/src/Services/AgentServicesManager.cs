@@ -82,17 +82,17 @@ namespace Obrotro.CloudServices.WindowsInstaller.Services
                     _logger.Log.Information(string.Format("UpdateComponentsServicesStatus status = {0} service = {1}", serviceStatusType, service));
 
                     // WcfRetry retries with the configured count and base delay. Only the status
-                    // changes: startup type stays ServiceNoAction and the command gets a 60 second
+                    // changes: startup type stays None (no action) and the command gets a 60 second
                     // timeout.
                     var result = WcfRetry.Do(() => _privilegedInstallOperationsCmdClient.UpdateServiceCommand(
                             new ServiceModel()
                             {
                                 ServiceName = service,
                                 ServiceStatus = serviceStatusType,
-                                Startuptype = ServiceStartupType.ServiceNoAction
+                                Startuptype = ServiceStartupType.None
                             },
-                            ServiceStatusType.ServiceNoAction,
-                            ServiceStartupType.ServiceNoAction,
+                            ServiceStatusType.None,
+                            ServiceStartupType.None,
                             TimeSpan.FromSeconds(60)),
                         _settings.WcfRetries, _settings.WcfBaseDelaysInSecs);
 

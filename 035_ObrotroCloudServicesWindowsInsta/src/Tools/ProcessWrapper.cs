@@ -7,8 +7,8 @@ namespace Obrotro.CloudServices.WindowsInstaller.Tools
 	public static class VersionComparison
 	{
 		/// <summary>
-		/// Returns false when either string is null, empty or not parseable by Version.TryParse;
-		/// otherwise returns whatever the compare delegate decides.
+		/// Returns false when either string is null, empty or not parseable by Version.TryParse, or
+		/// when ExactBuildMatch finds different builds; otherwise returns whatever the compare delegate decides.
 		/// </summary>
 		public static bool Compare(string current, string expected, VersionComparisonMode mode, Func<Version, Version, bool> compare)
 		{
@@ -20,10 +20,15 @@ namespace Obrotro.CloudServices.WindowsInstaller.Tools
 
 			if (Version.TryParse(current, out var currentVersion) && Version.TryParse(expected, out var expectedVersion))
 			{
-				if (mode == VersionComparisonMode.MajorMinorBuild)
+				if (mode == VersionComparisonMode.MajorMinorBuild || mode == VersionComparisonMode.ExactBuildMatch)
 				{
 					currentVersion = new Version(currentVersion.Major, currentVersion.Minor, currentVersion.Build);
 					expectedVersion = new Version(expectedVersion.Major, expectedVersion.Minor, expectedVersion.Build);
+				}
+
+				if (mode == VersionComparisonMode.ExactBuildMatch && currentVersion != expectedVersion)
+				{
+					return false;
 				}
 
 				return compare(currentVersion, expectedVersion);

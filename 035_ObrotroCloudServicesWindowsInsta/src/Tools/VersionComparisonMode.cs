@@ -10,6 +10,11 @@ namespace Obrotro.CloudServices.WindowsInstaller.Tools
         /// <summary>
         /// Compare version but revision will be definitely considered 0s
         /// </summary>
-        MajorMinorBuild= 1
+        MajorMinorBuild= 1,
+
+        /// <summary>
+        /// Major, minor and build must be equal (revision considered 0s), whatever the compare allows
+        /// </summary>
+        ExactBuildMatch = 2
     }
 }
