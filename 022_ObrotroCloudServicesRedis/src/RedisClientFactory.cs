@@ -27,7 +27,7 @@ namespace Obrotro.CloudServices.Redis
         {
             // The second argument is passed as null, so the client gets no logger from this
             // factory.
-            return new RedisClient(configuration, null);
+            return new RedisClient(configuration, (IRedisConnectionManager)null);
         }
                  
         /// <summary>

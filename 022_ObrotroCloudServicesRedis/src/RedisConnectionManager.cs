@@ -222,8 +222,7 @@ namespace Obrotro.CloudServices.Redis
         /// </summary>
         public async Task<IConnectionMultiplexer> GetConnectionAsync(CancellationToken cancellationToken)
         {
-            var connection = await ConnectionContext.ConnectionTask
-                .WaitAsync(ConnectTimeout, cancellationToken)
+            var connection = await TaskExtensions.WaitAsync(ConnectionContext.ConnectionTask, ConnectTimeout, cancellationToken)
                 .ConfigureAwait(false);
             
             return connection;

@@ -181,7 +181,7 @@ namespace Obrotro.Common.Commands
         public Data.LogPropertyDetail[] Details { get; set; }
     }
 
-    internal class ConfigurationLogging
+    internal partial class ConfigurationLogging
     {
         #region constants
 

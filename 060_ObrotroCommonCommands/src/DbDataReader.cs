@@ -68,13 +68,13 @@ namespace Obrotro.Common.Commands
         }
 
         internal long GetChars(
-            int ordinal,
+            long ordinal,
             long dataIndex,
             char[] buffer,
             int bufferIndex,
             int length)
         {
-            return myReader.GetChars(ordinal, dataIndex, buffer, bufferIndex, length);
+            return myReader.GetChars((int)ordinal, dataIndex, buffer, bufferIndex, length);
         }
 
         /// <summary>

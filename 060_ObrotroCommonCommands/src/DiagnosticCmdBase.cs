@@ -87,7 +87,7 @@ namespace Obrotro.Common.Commands
                 FreeTraceSessions(sessions);
                 session.ServerName = serverName;
                 session.Handle = index.hCDFSession;
-                session.State = index.State;
+                session.State = (TraceSessionState)index.State;
                 session.LogFilePath = index.LogFilePath;
                 return session;
             }

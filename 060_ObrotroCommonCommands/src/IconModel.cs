@@ -5,7 +5,6 @@ using System.IO;
 using System.Diagnostics.CodeAnalysis;
 using System.Management.Automation;
 using Obrotro.Common.Commands.Data;
-using Obrotro.Diagnostics.PerformanceCounters;
 using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Reflection;

@@ -8,8 +8,9 @@ namespace Obrotro.Common.Commands
     using System.Security;
     using System.Text;
     using System.Collections.Generic;
+    using Obrotro.Common.Commands.Data;
 
-    [CmdletAttribute(VerbsData.New, "CtxInformationPackage",
+    [CmdletAttribute(VerbsCommon.New, "CtxInformationPackage",
         SupportsShouldProcess = true), XAOutputType(typeof(System.IO.FileInfo))]
     public class PackageInformation : DiagnosticCmdBase
     {

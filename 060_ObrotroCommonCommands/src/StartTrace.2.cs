@@ -5,7 +5,7 @@ namespace Obrotro.Common.Commands
     using CdfSvcLib;
     using Obrotro.Common.Commands.Data;
 
-    [CmdletAttribute(VerbsCommon.Start, "CtxTraceSession",
+    [CmdletAttribute(VerbsLifecycle.Start, "CtxTraceSession",
         SupportsShouldProcess = true), XAOutputType(typeof(Obrotro.Common.Commands.Data.CtxTraceSession))]
     public class StartTrace : DiagnosticCmdBase
     {

@@ -5,7 +5,7 @@ namespace Obrotro.Common.Commands
     using CdfSvcLib;
     using Obrotro.Common.Commands.Data;
 
-    [CmdletAttribute(VerbsCommon.Stop, "CtxTraceSession",
+    [CmdletAttribute(VerbsLifecycle.Stop, "CtxTraceSession",
         SupportsShouldProcess = true, DefaultParameterSetName = "ByServerName"),
     XAOutputType(typeof(Obrotro.Common.Commands.Data.CtxTraceSession))]
     public class StopTrace : DiagnosticCmdBase

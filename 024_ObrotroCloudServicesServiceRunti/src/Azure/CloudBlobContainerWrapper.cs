@@ -33,7 +33,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.Azure
         /// </summary>
         public bool CreateIfNotExists(BlobRequestOptions requestOptions = null, OperationContext operationContext = null)
         {
-            return _blobContainer.CreateIfNotExists(requestOptions, operationContext);
+            return _blobContainer.CreateIfNotExistsAsync(requestOptions, operationContext).GetAwaiter().GetResult();
         }
 
         public Task<bool> CreateIfNotExistsAsync(BlobRequestOptions requestOptions = null, OperationContext operationContext = null)
@@ -47,7 +47,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.Azure
         public void SetPermissions(BlobContainerPermissions permissions, AccessCondition accessCondition = null,
             BlobRequestOptions options = null, OperationContext operationContext = null)
         {
-            _blobContainer.SetPermissions(permissions, accessCondition, options, operationContext);
+            _blobContainer.SetPermissionsAsync(permissions, accessCondition, options, operationContext).GetAwaiter().GetResult();
         }
     }
 }

@@ -356,6 +356,24 @@ namespace Obrotro.CloudServices.ServiceRuntime.Configuration
         }
 
         /// <summary>
+        /// Returns the redis async operation timeout for the redis client
+        /// </summary>
+        /// <returns>null if not configured.</returns>
+        public static string GetRedisAsyncTimeout()
+        {
+            return Instance.GetSetting("Obrotro.WorkspaceServices.RedisClient.RedisAsyncTimeout");
+        }
+
+        /// <summary>
+        /// Returns the redis sync operation timeout for the redis client
+        /// </summary>
+        /// <returns>null if not configured.</returns>
+        public static string GetRedisSyncTimeout()
+        {
+            return Instance.GetSetting("Obrotro.WorkspaceServices.RedisClient.RedisSyncTimeout");
+        }
+
+        /// <summary>
         /// Return whether geo code should be applied.
         /// </summary>
         /// <returns>true or false.</returns>

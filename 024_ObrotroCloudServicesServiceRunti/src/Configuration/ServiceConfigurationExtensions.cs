@@ -441,7 +441,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.Configuration
                     // A unique marker is routed as if it were a service name, and the marker is
                     // then swapped back to "[ctxwsservice]" in the result. TickCount keeps it from
                     // colliding with text already in the template.
-                    var placeholder = string.Format("svc-placeholder{0}", Environment.TickCount);
+                    var placeholder = string.Format("svc-placeholder{0}", System.Environment.TickCount);
                     var serviceUri = routing.GetMultiGeoServiceUri(placeholder, null, null);
                     // A null routed URI yields null, which the filter at the end removes, so the
                     // list can be empty.

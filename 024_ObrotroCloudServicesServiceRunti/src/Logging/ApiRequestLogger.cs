@@ -21,7 +21,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.Logging
 
         public ApiRequestLoggerContext Context { get{return _context;} set {_context = value; } }
 
-        public void Write(string message, IDictionary<string, string> properties, LoggingLevel loggingLevel = LoggingLevel.Information, LoggingType loggingType = LoggingType.Information)
+        public void Write(string message, IDictionary<string, string> properties, LoggingLevel loggingLevel = LoggingLevel.Info, LoggingType loggingType = LoggingType.Diagnostic)
         {
             // A SourceCode entry the caller already supplied is kept; otherwise the calling method
             // is looked up from the stack trace.
@@ -32,7 +32,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.Logging
             _logger.Write(fullMessage, loggingLevel);
         }
 
-        public void Write(string message, LoggingLevel loggingLevel = LoggingLevel.Information, LoggingType loggingType = LoggingType.Information)
+        public void Write(string message, LoggingLevel loggingLevel = LoggingLevel.Info, LoggingType loggingType = LoggingType.Diagnostic)
         {
             var method = StackTraceHelper.GetMethodFrameFromCaller();
             var fullMessage = ComposeLogMessage(null,message, loggingType, method.ToPropertyBag("SourceCode"));
@@ -40,7 +40,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.Logging
             _logger.Write(fullMessage, loggingLevel);
         }
 
-        public void Write(string eventid, string message, LoggingLevel loggingLevel = LoggingLevel.Information, LoggingType loggingType = LoggingType.Information)
+        public void Write(string eventid, string message, LoggingLevel loggingLevel = LoggingLevel.Info, LoggingType loggingType = LoggingType.Diagnostic)
         {
             var method = StackTraceHelper.GetMethodFrameFromCaller();
             var fullMessage = ComposeLogMessage(eventid, message, loggingType, method.ToPropertyBag("SourceCode"));

@@ -17,7 +17,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.Logging
         /// </summary>
         /// <param name="message">log message</param>
         /// <param name="loggingLevel">log level</param>
-        void Write(string message, LoggingLevel loggingLevel = LoggingLevel.Informational);
+        void Write(string message, LoggingLevel loggingLevel = LoggingLevel.Info);
 
         /// <summary>
         /// Log erro, info, debug etc messages to log file.
@@ -43,22 +43,19 @@ namespace Obrotro.CloudServices.ServiceRuntime.Logging
         private static readonly ILog Log = LogManager.GetLogger(typeof(Log4NetLogger));
 
         /// <summary>
-        /// log4net has fewer levels, so Emergency, Alert and Critical all map to Fatal and Notice
-        /// maps to Info. A level missing from the map throws KeyNotFoundException.
+        /// Each level maps to the log4net level of the same name. A level missing from the map
+        /// (Off) throws KeyNotFoundException.
         /// </summary>
         private static readonly Dictionary<LoggingLevel, Action<string>> LogMap = new Dictionary<LoggingLevel, Action<string>>()
         {
-            { LoggingLevel.Emergency, Log.Fatal },
-            { LoggingLevel.Alert, Log.Fatal },
-            { LoggingLevel.Critical, Log.Fatal },
+            { LoggingLevel.Fatal, Log.Fatal },
             { LoggingLevel.Error, Log.Error },
-            { LoggingLevel.Warning, Log.Warn },
-            { LoggingLevel.Notice, Log.Info },
-            { LoggingLevel.Informational, Log.Info },
+            { LoggingLevel.Warn, Log.Warn },
+            { LoggingLevel.Info, Log.Info },
             { LoggingLevel.Debug, Log.Debug }
         };
 
-        public void Write(string message, LoggingLevel loggingLevel = LoggingLevel.Informational)
+        public void Write(string message, LoggingLevel loggingLevel = LoggingLevel.Info)
         {
             // Every path goes through here, so secrets are scrubbed after formatting, including
             // those that came from format arguments.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Web.Http;
+using Obrotro.CloudServices.ServiceRuntime.ApiClient;
 using Obrotro.CloudServices.Logging;
 using Obrotro.CloudServices.ServiceRuntime.Strings;
 
@@ -31,7 +31,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.Logging
             // caller location instead.
             logger.Write(trace,
                 new Dictionary<string, string> { { "EventId", "MethodTrace" }, { "SourceCode", string.Format("{0}.{1}@{2}", className, methodName, lineNumber) } },
-                LoggingLevel.Informational);
+                LoggingLevel.Info);
         }
 
         /// <summary>
@@ -81,7 +81,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.Logging
             var trace = $"{className}.{methodName}({arguments})";
             logger.Write(trace,
                 new Dictionary<string, string> { { "EventId", "MethodTrace" }, { "SourceCode", string.Format("{0}.{1}@{2}", className, methodName, lineNumber) } },
-                LoggingLevel.Informational);
+                LoggingLevel.Info);
         }
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.Logging
             // logs.
             logger.Write(message,
                 new Dictionary<string, string> { { "EventId", "InformationEx" }, { "SourceCode", $"{ToClassName(filePath)}.{methodName}@{lineNumber}" } },
-                LoggingLevel.Informational);
+                LoggingLevel.Info);
         }
 
         /// <summary>
@@ -113,7 +113,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.Logging
         {
             logger.Write(message,
                 new Dictionary<string, string> { { "EventId", "InformationEx" }, { "SourceCode", $"{ToClassName(filePath)}.{methodName}@{lineNumber}" } },
-                LoggingLevel.Informational);
+                LoggingLevel.Info);
         }
 
         /// <summary>
@@ -128,7 +128,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.Logging
         {
             logger.Write(message,
                 new Dictionary<string, string> { { "EventId", "TraceWarning" }, { "SourceCode", $"{ToClassName(filePath)}.{methodName}@{lineNumber}" } },
-                LoggingLevel.Warning);
+                LoggingLevel.Warn);
         }
 
         /// <summary>
@@ -152,8 +152,8 @@ namespace Obrotro.CloudServices.ServiceRuntime.Logging
         public static void Trace(
             this ILogger logger,
             string message,
-            LoggingLevel loggingLevel = LoggingLevel.Informational,
-            LoggingType type = LoggingType.System,
+            LoggingLevel loggingLevel = LoggingLevel.Info,
+            LoggingType type = LoggingType.Diagnostic,
             [CallerFilePath]string filePath = "",
             [CallerMemberName]string methodName = "",
             [CallerLineNumber]int lineNumber = 0)
@@ -171,8 +171,8 @@ namespace Obrotro.CloudServices.ServiceRuntime.Logging
             this ILogger logger,
             string eventId,
             string message,
-            LoggingLevel loggingLevel = LoggingLevel.Informational,
-            LoggingType type = LoggingType.System,
+            LoggingLevel loggingLevel = LoggingLevel.Info,
+            LoggingType type = LoggingType.Diagnostic,
             [CallerFilePath]string filePath = "",
             [CallerMemberName]string methodName = "",
             [CallerLineNumber]int lineNumber = 0)

@@ -22,7 +22,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.Logging
             _log4NetLogger = log4NetLogger;
         }
 
-        public void Write(string message, IDictionary<string, string> properties, LoggingLevel loggingLevel = LoggingLevel.Informational, LoggingType type = LoggingType.System)
+        public void Write(string message, IDictionary<string, string> properties, LoggingLevel loggingLevel = LoggingLevel.Info, LoggingType type = LoggingType.Diagnostic)
         {
             // A caller-supplied SourceCode wins; otherwise the stack frame is taken here so its
             // depth matches what StackTraceHelper expects.
@@ -37,14 +37,14 @@ namespace Obrotro.CloudServices.ServiceRuntime.Logging
             _log4NetLogger.Write(messageContent, loggingLevel);
         }
 
-        public void Write(string message, LoggingLevel loggingLevel = LoggingLevel.Informational, LoggingType type = LoggingType.System)
+        public void Write(string message, LoggingLevel loggingLevel = LoggingLevel.Info, LoggingType type = LoggingType.Diagnostic)
         {
             var method = StackTraceHelper.GetMethodFrameFromCaller();
             // The type argument is ignored by every overload of this logger.
             _log4NetLogger.Write($"SourceCode={method?.DeclaringType?.Name}.{method?.Name} {message}", loggingLevel);
         }
 
-        public void Write(string eventid, string message, LoggingLevel loggingLevel = LoggingLevel.Informational, LoggingType type = LoggingType.System)
+        public void Write(string eventid, string message, LoggingLevel loggingLevel = LoggingLevel.Info, LoggingType type = LoggingType.Diagnostic)
         {
             var method = StackTraceHelper.GetMethodFrameFromCaller();
             _log4NetLogger.Write($"SourceCode={method?.DeclaringType?.Name}.{method?.Name} EventId={eventid} {message}", loggingLevel);

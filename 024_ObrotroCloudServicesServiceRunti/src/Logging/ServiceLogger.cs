@@ -22,7 +22,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.Logging
             _context = context;
         }
 
-        public void Write(string message, IDictionary<string, string> properties, LoggingLevel loggingLevel = LoggingLevel.Informational, LoggingType loggingType = LoggingType.System)
+        public void Write(string message, IDictionary<string, string> properties, LoggingLevel loggingLevel = LoggingLevel.Info, LoggingType loggingType = LoggingType.Diagnostic)
         {
             var finalProperties = properties != null && properties.ContainsKey("SourceCode") ?
                                  properties :
@@ -34,7 +34,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.Logging
             _logger.Write(logMessage, loggingLevel);
         }
 
-        public void Write(string message, LoggingLevel loggingLevel = LoggingLevel.Informational, LoggingType loggingType = LoggingType.System)
+        public void Write(string message, LoggingLevel loggingLevel = LoggingLevel.Info, LoggingType loggingType = LoggingType.Diagnostic)
         {
             var method = StackTraceHelper.GetMethodFrameFromCaller();
 
@@ -44,7 +44,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.Logging
             _logger.Write(logMessage, loggingLevel);
         }
 
-        public void Write(string eventid, string message, LoggingLevel loggingLevel = LoggingLevel.Informational, LoggingType loggingType = LoggingType.System)
+        public void Write(string eventid, string message, LoggingLevel loggingLevel = LoggingLevel.Info, LoggingType loggingType = LoggingType.Diagnostic)
         {
             var method = StackTraceHelper.GetMethodFrameFromCaller();
 

@@ -5,11 +5,11 @@ using System.Net;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Web.Http;
 using Obrotro.CloudServices.ServiceRuntime.ApiClient;
 using Obrotro.CloudServices.ServiceRuntime.MultiRequest.ServiceClientFactory;
 using Obrotro.CloudServices.ServiceRuntime.ParallelExtensions;
 using Polly;
+using Polly.Retry;
 using Polly.Timeout;
 using Polly.Wrap;
 
@@ -207,10 +207,10 @@ namespace Obrotro.CloudServices.ServiceRuntime.MultiRequest
         {
             // The timeout wraps the retry, so options.Timeout limits one endpoint's total time
             // including every backoff wait, not each single try.
-            return TimeoutPolicy(options).WrapAsync(RetryPolicy(options)).ExecuteAsync(function, false);
+            return TimeoutPolicy(options).WrapAsync(RetryPolicy(options)).ExecuteAsync(_ => function(), CancellationToken.None, false);
         }
 
-        private static RetryPolicy<HttpResponseMessage> RetryPolicy(MultiRequestOptions options)
+        private static AsyncRetryPolicy<HttpResponseMessage> RetryPolicy(MultiRequestOptions options)
         {
             // Only 503 and transport errors are retried; any other status fails at once.
             return Policy.Handle<HttpRequestException>().Or<HttpResponseException>(exception => exception.Response.StatusCode == HttpStatusCode.ServiceUnavailable)
@@ -218,7 +218,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.MultiRequest
                     .WaitAndRetryAsync(options.MaxRetryCount, RetryDuration);
         }
 
-        private static TimeoutPolicy<HttpResponseMessage> TimeoutPolicy(MultiRequestOptions options)
+        private static AsyncTimeoutPolicy<HttpResponseMessage> TimeoutPolicy(MultiRequestOptions options)
         {
             // With the pessimistic strategy the caller is released when time runs out even if the
             // call ignores cancellation; the abandoned call keeps running in the background.

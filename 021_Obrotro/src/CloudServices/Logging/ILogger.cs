@@ -30,6 +30,7 @@ namespace Obrotro.CloudServices.Logging
     public enum LoggingType
     {
         Diagnostic, 
-        Performance
+        Performance,
+        SystemUsage
     }
 }
