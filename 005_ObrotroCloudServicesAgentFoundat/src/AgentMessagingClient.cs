@@ -60,7 +60,7 @@ namespace Obrotro.CloudServices.AgentFoundation.OnPremiseCommon
             {
                   // The same registration payload type is used for connect and heartbeat; only the
                   // message type differs.
-                  await InternalCall(() =>_messagingChannel.SendMessage(new AgentMessage { Type = AgentMessageType.Connect.ToString(),
+                  await InternalCall(() =>_messagingChannel.SendMessage(new AgentMessage { Type = AgentMessageType.Registration.ToString(),
                 Payload = JsonConvert.SerializeObject(new RegistrationMessage {ServiceName = _serviceName}) })).ConfigureAwait(false);
             }
             catch (Exception ex)
@@ -85,13 +85,13 @@ namespace Obrotro.CloudServices.AgentFoundation.OnPremiseCommon
 
                 await InternalCall(() => _messagingChannel.SendMessage(new AgentMessage
                  {
-                     Type = AgentMessageType.Disconnect.ToString(), 
+                     Type = AgentMessageType.Deregistration.ToString(), 
                      Payload = JsonConvert.SerializeObject(new DeregistrationMessage { ServiceName = _serviceName })
                  })).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
-                _logger?.Error($"Exception thrown during AgentMessagingClient Connect operation, {ex.GetBaseException()}");
+                _logger?.Error($"Exception thrown during AgentMessagingClient Disconnect operation, {ex.GetBaseException()}");
             }
         }
 

@@ -8,6 +8,7 @@ namespace Obrotro.CloudServices.AgentFoundation.OnPremiseCommon.Diagnostics
         CallsPerMinute5,
         CallsPerMinute60,
         AverageLatency5,
-        AverageLatency60
+        AverageLatency60,
+        MessageCount
     }
 }

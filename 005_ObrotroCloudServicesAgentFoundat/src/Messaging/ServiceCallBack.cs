@@ -42,13 +42,13 @@ namespace Obrotro.CloudServices.AgentFoundation.OnPremiseCommon.Messaging
                 case AgentMessageType.StopMaintenance:
                     StopMaintenanceResultModel stopResult = await _messageNotifier.StopMaintenanceNotification(_cancellation).ConfigureAwait(false);
                     return ConvertStopMaintenanceMessage(stopResult);
-                case AgentMessageType.ConnectivityCheck:
+                case AgentMessageType.CheckConnectivityTest:
                     var connectivityCheckResult = await _messageNotifier.CheckConnectivityTestNotification(_cancellation).ConfigureAwait(false);
                     return ConvertConnectivityTestsResult(connectivityCheckResult);
-                case AgentMessageType.GetHealthData:
+                case AgentMessageType.HealthData:
                     var healthDataResult = await _messageNotifier.GetHealthDataNotification(_cancellation).ConfigureAwait(false);
                     return ConvertHealthDataResult(healthDataResult);
-                // Unknown, empty or unparseable types map to NONE and yield a null reply instead
+                // Unknown, empty or unparseable types map to Unknown and yield a null reply instead
                 // of an exception.
                 default:
                     return null;
@@ -108,7 +108,7 @@ namespace Obrotro.CloudServices.AgentFoundation.OnPremiseCommon.Messaging
         {
             AgentMessage message = new AgentMessage
             {
-                Type = AgentMessageType.ConnectivityCheck.ToString()
+                Type = AgentMessageType.CheckConnectivityTest.ToString()
             };
             ConnectivityCheckResultMessage msg = new ConnectivityCheckResultMessage
             {
@@ -123,7 +123,7 @@ namespace Obrotro.CloudServices.AgentFoundation.OnPremiseCommon.Messaging
         {
             AgentMessage message = new AgentMessage
             {
-                Type = AgentMessageType.GetHealthData.ToString()
+                Type = AgentMessageType.HealthData.ToString()
             };
             var msg = new HealthDataResultMessage
             {
@@ -142,7 +142,7 @@ namespace Obrotro.CloudServices.AgentFoundation.OnPremiseCommon.Messaging
 
                     string.IsNullOrEmpty(type) || !Enum.TryParse(type, out AgentMessageType result)
 
-                        ? AgentMessageType.NONE
+                        ? AgentMessageType.Unknown
 
                         : result;
     }

@@ -69,8 +69,8 @@ namespace Obrotro.CloudServices.AgentFoundation.OnPremiseCommon.NetworkPerforman
 
             resp.Tls = resolution?.Tls;
             resp.HttpResponse = resolution?.HttpResponse;
-            // UNKNOWN is used when no resolution came back.
-            resp.ConnectionType = resolution?.ConnectionType ?? ConnectionType.UNKNOWN;
+            // Unknown is used when no resolution came back.
+            resp.ConnectionType = resolution?.ConnectionType ?? ConnectionType.Unknown;
 
             if (!string.IsNullOrEmpty(resolution?.Error))
             {

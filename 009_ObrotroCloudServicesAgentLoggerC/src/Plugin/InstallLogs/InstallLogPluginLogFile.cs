@@ -24,7 +24,7 @@ public sealed class FileNameInfoExtractor
     /// Groups are 1 path, 2 bundle, 3 a 14-digit timestamp, 4 an optional sequence between
     /// underscores, 5 the log name and 6 "rollback". The timeout bounds matching on long paths.
     /// </summary>
-    private readonly Regex _regex = new(@"(^.+)\\((?:GALNOZOConnector)|(?:GALNOZOConnectorComponents)|(?:GALNOZOConnectorPrerequisites)|(?:GALNOZOAutoUpdaterTask))_([0-9]+)(?:_([0-9]+)_)?(.*?)(?:_(rollback))?\.log$",
+    private readonly Regex _regex = new(@"(^.+)[\\/]((?:GALNOZOConnector)|(?:GALNOZOConnectorComponents)|(?:GALNOZOConnectorPrerequisites)|(?:GALNOZOAutoUpdaterTask))_([0-9]+)(?:_([0-9]+)_)?(.*?)(?:_(rollback))?\.log$",
                                         RegexOptions.Compiled, matchTimeout: TimeSpan.FromMilliseconds(2000));
 
     public FileNameInfoExtractor()
@@ -193,10 +193,12 @@ public class InstallLogPluginLogFile : PluginLogFile, IPluginLogFile
 
         if (_dateExtractor.Date > _settings.LastInstallLogUploadedTimeStamp)
         {
+            // A new timestamp starts its own sequence, so the stored sequence number moves with it.
             _settings.LastInstallLogUploadedTimeStamp = _dateExtractor.Date;
+            _settings.LastInstallLogUploadedConsecutive = _dateExtractor.Consecutive;
         }
-
-        if (_dateExtractor.Consecutive > _settings.LastInstallLogUploadedConsecutive || _dateExtractor.Consecutive == int.MinValue)
+        else if (_dateExtractor.Date == _settings.LastInstallLogUploadedTimeStamp
+                 && (_dateExtractor.Consecutive > _settings.LastInstallLogUploadedConsecutive || _dateExtractor.Consecutive == int.MinValue))
         {
             _settings.LastInstallLogUploadedConsecutive = _dateExtractor.Consecutive;
         }
