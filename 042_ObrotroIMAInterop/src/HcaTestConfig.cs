@@ -4,10 +4,11 @@ namespace Obrotro.IMA.Interop
 {
     /// <summary>
     /// A health check (HCA) test as the farm stores it. HostId 0 marks a farm-wide test; Action is
-    /// the recovery action, counted from 0.
+    /// the recovery action, counted from 0. HcaTestUid names the test when it is deleted.
     /// </summary>
     public class HcaTestConfig : ImaCustomData
     {
+        public UInt64 HcaTestUid { get; set; }
         public UInt32 HostId { get; set; }
         public String TestName { get; set; }
         public String Description { get; set; }

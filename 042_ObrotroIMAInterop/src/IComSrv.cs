@@ -56,7 +56,7 @@ namespace Obrotro.IMA.Interop
         IMAResult EnumAppSessionInfo2(UInt64 appUid, out ImaSession[] sessions);
 
         [EventHandler(ImaEvents.IMA_EVENT_ENUM_FOLDER)]
-        IMAResult EnumerateFolder(UInt64 folderUid, out ImaNode[] nodes);
+        IMAResult EnumerateFolder(UInt64 folderUid, bool subfoldersOnly, out ImaNode[] nodes);
 
         [EventHandler(ImaEvents.IMA_EVENT_GET_FOLDER_UID, Routing = EventRouting.Best)]
         IMAResult GetFolderId(string name, out UInt64 folderUid);
@@ -227,6 +227,13 @@ namespace Obrotro.IMA.Interop
         /// </summary>
         [EventHandler(ImaEvents.IMA_EVENT_GET_SERVER_DETAILS)]
         IMAResult GetServerDetails(UInt64[] commonUids, out ImaServerDetails[] servers);
+
+        /// <summary>
+        /// From 041's IComSrv, the call this copy lacked (ZoneModel checks a zone move with it); the
+        /// subfoldersOnly argument of EnumerateFolder comes from there too.
+        /// </summary>
+        [EventHandler(0x0109, Routing = EventRouting.Best)]
+        IMAResult CalculateChangeZoneWarnings(string zoneName, string[] hostNames, out string[] emptyZones, out string[] noControllerZones);
         #endregion
     }
 }

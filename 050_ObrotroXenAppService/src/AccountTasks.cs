@@ -4,6 +4,8 @@ using System.ServiceModel;
 
 namespace Obrotro.XenApp.Service
 {
+    // The older copies of these contracts: built from DataContracts.cs.
+#if OLDER_050_CONTRACTS
     #region Account Data Contracts
 
     /// <summary>
@@ -79,6 +81,7 @@ namespace Obrotro.XenApp.Service
         public XAMicrosoftFilter[] MicrosoftFilter;
     }
     #endregion
+#endif
 
     #region Account Tasks Contracts
 

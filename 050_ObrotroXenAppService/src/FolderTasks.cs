@@ -24,6 +24,25 @@ namespace Obrotro.XenApp.Service
     [DataContract]
     public class GetConfigurationLogParams : TaskParams
     {
+        // The filters of a configuration log report (052's ConfigurationLogModel reads them).
+
+        [DataMember]
+        public String ConnectionString { get; set; }
+
+        [DataMember]
+        public DateTime? TimePeriodFrom { get; set; }
+
+        [DataMember]
+        public DateTime? TimePeriodTo { get; set; }
+
+        [DataMember]
+        public LogItemType? ItemType { get; set; }
+
+        [DataMember]
+        public String ItemName { get; set; }
+
+        [DataMember]
+        public String AccountName { get; set; }
     }
 
     /// <summary>
@@ -60,6 +79,12 @@ namespace Obrotro.XenApp.Service
     {
         [DataMember]
         public XAConfigurationLog Setting { get; set; }
+
+        /// <summary>
+        /// The entries of a configuration log report.
+        /// </summary>
+        [DataMember]
+        public XAConfigurationLogEntry[] Entries { get; set; }
     }
 
     /// <summary>

@@ -140,6 +140,24 @@ namespace Obrotro.XenApp.Service
         /// <returns></returns>
         [OperationContract]
         TaskResults RemoveAppWorkerGroup(AppTaskParams input);
+
+        /// <summary>
+        /// Wrapper for Get-XAApplicationServerBinding; gets the per-server command lines of applications.
+        /// </summary>
+        [OperationContract]
+        GetAppServerBindingResults GetAppServerBinding(GetAppParams input);
+
+        /// <summary>
+        /// Wrapper for Set-XAApplicationServerBinding.
+        /// </summary>
+        [OperationContract]
+        TaskResults SetAppServerBinding(SetAppServerBindingParams input);
+
+        /// <summary>
+        /// Wrapper for Get-XAIconStream; reads icons from a file, content location, profile, type default or icon data.
+        /// </summary>
+        [OperationContract]
+        GetIconStreamResults GetIconStream(GetIconStreamParams input);
     }
     #endregion
 }

@@ -37,6 +37,108 @@ namespace Obrotro.XenApp.Service
         /// </summary>
         [OperationContract]
         TaskResults ReplicatePrinterDriver(ReplicatePrinterDriverParams input);
+
+        /// <summary>
+        /// Wrapper for Get-XAPrinter.
+        /// </summary>
+        [OperationContract]
+        GetPrinterResults GetPrinter(GetPrinterParams input);
+
+        /// <summary>
+        /// Wrapper for Update-XAPrinter; reads the printers of print servers again.
+        /// </summary>
+        [OperationContract]
+        TaskResults UpdatePrintServer(UpdatePrintServerParams input);
+
+        /// <summary>
+        /// Wrapper for Get-XAPrintServer.
+        /// </summary>
+        [OperationContract]
+        GetPrintServerResults GetPrintServer(GetPrintServerParams input);
+
+        /// <summary>
+        /// Wrapper for Import-XAPrintServer.
+        /// </summary>
+        [OperationContract]
+        TaskResults ImportPrintServer(ImportPrintServerParams input);
+
+        /// <summary>
+        /// Wrapper for Remove-XAPrintServer.
+        /// </summary>
+        [OperationContract]
+        TaskResults RemovePrintServer(ImportPrintServerParams input);
+
+        /// <summary>
+        /// Wrapper for Get-XAClientPrinter.
+        /// </summary>
+        [OperationContract]
+        GetClientPrinterResults GetClientPrinter(GetClientPrinterParams input);
+
+        /// <summary>
+        /// Wrapper for New-XAClientPrinter.
+        /// </summary>
+        [OperationContract]
+        TaskResults NewClientPrinter(NewClientPrinterParams input);
+
+        /// <summary>
+        /// Wrapper for Remove-XAClientPrinter.
+        /// </summary>
+        [OperationContract]
+        TaskResults RemoveClientPrinter(GetClientPrinterParams input);
+
+        /// <summary>
+        /// Wrapper for Reset-XAClientPrinter.
+        /// </summary>
+        [OperationContract]
+        TaskResults ResetClientPrinter(GetClientPrinterParams input);
+
+        /// <summary>
+        /// Wrapper for Get-XAPrinterDriverCompatibility.
+        /// </summary>
+        [OperationContract]
+        GetPrinterDriverCompatibilityResults GetPrinterDriverCompatibility(GetPrinterDriverCompatibilityParams input);
+
+        /// <summary>
+        /// Wrapper for New-XAPrinterDriverCompatibility.
+        /// </summary>
+        [OperationContract]
+        TaskResults NewPrinterDriverCompatibility(NewPrinterDriverCompatibilityParams input);
+
+        /// <summary>
+        /// Wrapper for Set-XAPrinterDriverCompatibility.
+        /// </summary>
+        [OperationContract]
+        TaskResults SetPrinterDriverCompatibility(SetPrinterDriverCompatibilityParams input);
+
+        /// <summary>
+        /// Wrapper for Remove-XAPrinterDriverCompatibility.
+        /// </summary>
+        [OperationContract]
+        TaskResults RemovePrinterDriverCompatibility(GetPrinterDriverCompatibilityParams input);
+
+        /// <summary>
+        /// Wrapper for Get-XAPrinterDriverMapping.
+        /// </summary>
+        [OperationContract]
+        GetPrinterDriverMappingResults GetPrinterDriverMapping(GetPrinterDriverMappingParams input);
+
+        /// <summary>
+        /// Wrapper for New-XAPrinterDriverMapping.
+        /// </summary>
+        [OperationContract]
+        TaskResults NewPrinterDriverMapping(NewPrinterDriverMappingParams input);
+
+        /// <summary>
+        /// Wrapper for Set-XAPrinterDriverMapping.
+        /// </summary>
+        [OperationContract]
+        TaskResults SetPrinterDriverMapping(SetPrinterDriverMappingParams input);
+
+        /// <summary>
+        /// Wrapper for Remove-XAPrinterDriverMapping.
+        /// </summary>
+        [OperationContract]
+        TaskResults RemovePrinterDriverMapping(GetPrinterDriverMappingParams input);
     }
 
     #endregion

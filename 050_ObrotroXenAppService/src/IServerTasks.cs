@@ -61,6 +61,24 @@ namespace Obrotro.XenApp.Service
         /// <returns></returns>
         [OperationContract]
         GetServerHotfixResults GetServerHotfix(ServerTaskParams input);
+
+        /// <summary>
+        /// Wrapper for Get-XAServerConfiguration.
+        /// </summary>
+        [OperationContract]
+        GetServerConfigurationResults GetServerConfiguration(ServerConfigurationTaskParams input);
+
+        /// <summary>
+        /// Wrapper for Set-XAServerConfiguration.
+        /// </summary>
+        [OperationContract]
+        TaskResults SetServerConfiguration(ServerConfigurationTaskParams input);
+
+        /// <summary>
+        /// Wrapper for Get-XAServerCounter.
+        /// </summary>
+        [OperationContract]
+        GetServerCounterResults GetServerCounter(ServerTaskParams input);
     }
     #endregion
 }

@@ -91,6 +91,18 @@ namespace Obrotro.XenApp.Service
         /// <returns></returns>
         [OperationContract]
         GetSessionPrinterResults GetSessionPrinter(GetSessionPrinterParams input);
+
+        /// <summary>
+        /// Wrapper for Get-XASessionCounter.
+        /// </summary>
+        [OperationContract]
+        GetSessionCounterResults GetSessionCounter(GetSessionCounterParams input);
+
+        /// <summary>
+        /// Wrapper for Set-XASessionCounter.
+        /// </summary>
+        [OperationContract]
+        TaskResults SetSessionCounter(SetSessionCounterParams input);
     }
     #endregion
 }

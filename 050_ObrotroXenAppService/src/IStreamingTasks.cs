@@ -18,6 +18,18 @@ namespace Obrotro.XenApp.Service
         /// <returns></returns>
         [OperationContract]
         GetStreamingSessionResults GetStreamingSession(GetStreamingSessionParams input);
+
+        /// <summary>
+        /// Wrapper for Get-XAOfflineLicense.
+        /// </summary>
+        [OperationContract]
+        GetOfflineLicenseResults GetOfflineLicense(GetOfflineLicenseParams input);
+
+        /// <summary>
+        /// Wrapper for Get-XAProfileApplication.
+        /// </summary>
+        [OperationContract]
+        GetProfileAppResults GetProfileApp(GetProfileAppParams input);
     }
     #endregion
 }

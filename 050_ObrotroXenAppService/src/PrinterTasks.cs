@@ -15,6 +15,11 @@ namespace Obrotro.XenApp.Service
         [DataMember]
         public string[] ServerName { get; set; }
 
+        /** ObrotroCredential: the account that reads the print servers (Update-XAPrinter's ByAccount set) */
+
+        [DataMember]
+        public ObrotroCredential Credential { get; set; }
+
     }
 
     /// <summary>

@@ -6,6 +6,8 @@ using Obrotro.XenApp.Commands;
 
 namespace Obrotro.XenApp.Service
 {
+    // The older copies of these contracts: built from the 050 per-topic files (AdministratorTasks.cs ... ServerTasks.cs).
+#if OLDER_050_CONTRACTS
     #region Administrator Data Contracts
 
     /// <summary>
@@ -641,8 +643,10 @@ namespace Obrotro.XenApp.Service
     }
     #endregion
 
+#endif
     #region Load Evaluator Data Contracts
 
+#if OLDER_050_CONTRACTS
     /// <summary>
     /// Get-XALoadEvaluator results.  
     /// </summary>
@@ -653,6 +657,7 @@ namespace Obrotro.XenApp.Service
         public XALoadEvaluatorView[] LoadEvaluators;
     }
 
+#endif
     /// <summary>
     /// This enumeration defines the types of load evaluation rules that may be
     /// added to a load evaluator. Each of these maps to a specific class implementing
@@ -683,6 +688,7 @@ namespace Obrotro.XenApp.Service
         LoadThrottling = 13,
     }
 
+#if OLDER_050_CONTRACTS
     /// <summary>
     /// GetLoadEvaluator input params.
     /// </summary>
@@ -899,8 +905,10 @@ namespace Obrotro.XenApp.Service
         [DataMember]
         public int IcaInterval;
     }
+#endif
     #endregion
 
+#if OLDER_050_CONTRACTS
     #region Policy Data Contracts
     /// <summary>
     /// GetPolicy results.
@@ -1240,6 +1248,7 @@ namespace Obrotro.XenApp.Service
 
     }
     #endregion
+#endif
 
     #region Session Data Contracts
 
@@ -1553,6 +1562,8 @@ namespace Obrotro.XenApp.Service
         public XASession[] InputObject { get; set; }
     }
 
+    // Built from 052's GetSessionPrinterTask.cs.
+#if OLDER_050_CONTRACTS
     /// <summary>
     /// GetSessionPrinter input params.
     /// </summary>
@@ -1578,6 +1589,7 @@ namespace Obrotro.XenApp.Service
         [DataMember]
         public XASessionPrinter[] Printers { get; set; }
     }
+#endif
 
     /// <summary>
     /// SessionProfile results.

@@ -18,12 +18,12 @@ namespace Obrotro.XenApp.Service
         public static AccountAuthorityType ToAccountAuthorityType(string aa)
         {
             if (aa == "NT")
-                return AccountAuthorityType.NT;
+                return AccountAuthorityType.NTDomain;
 
             if (aa == "NDS")
-                return AccountAuthorityType.NDS;
+                return AccountAuthorityType.Nds;
 
-            return AccountAuthorityType.NONE;
+            return AccountAuthorityType.Unknown;
         }
 
         /// <summary>
@@ -32,10 +32,10 @@ namespace Obrotro.XenApp.Service
         /// </summary>
         public static string ToImaAccountAuthorityType(AccountAuthorityType type)
         {
-            if (type == AccountAuthorityType.NT)
+            if (type == AccountAuthorityType.NTDomain)
                 return "NT";
 
-            if (type == AccountAuthorityType.NDS)
+            if (type == AccountAuthorityType.Nds)
                 return "NDS";
 
             return "";
@@ -54,7 +54,7 @@ namespace Obrotro.XenApp.Service
                 {
                     PrimaryName = dn,
                     AliasName = dn,
-                    AccountAuthorityType = AccountAuthorityType.NT
+                    AccountAuthorityType = AccountAuthorityType.NTDomain
                 };
             }
             string name = items[2];

@@ -68,7 +68,7 @@ namespace Obrotro.XenApp.Service
 
             if ((imaAccountTypes & 512u) != 0)
             {
-                accountTypes = AccountTypes.Domain;
+                accountTypes = AccountTypes.OrganizationalUnit;
             }
             else if ((imaAccountTypes & 1u) != 0)
             {
@@ -80,23 +80,23 @@ namespace Obrotro.XenApp.Service
             }
             else if ((imaAccountTypes & 4096u) != 0)
             {
-                accountTypes = AccountTypes.Computer;
+                accountTypes = AccountTypes.Country;
             }
             else if (imaAccountTypes == 64u)
             {
-                accountTypes = AccountTypes.DomainComputer;
+                accountTypes = AccountTypes.Organization;
             }
             else if (imaAccountTypes == 128u)
             {
-                accountTypes = AccountTypes.UserObject;
+                accountTypes = AccountTypes.Alias;
             }
             else if (imaAccountTypes == 1024u)
             {
-                accountTypes = AccountTypes.GroupObject;
+                accountTypes = AccountTypes.Locality;
             }
             else if (imaAccountTypes == 2048u)
             {
-                accountTypes = AccountTypes.OtherObject;
+                accountTypes = AccountTypes.Folder;
             }
 
             return accountTypes;
@@ -122,22 +122,22 @@ namespace Obrotro.XenApp.Service
                 case AccountTypes.Group:
                     imaAccountType = 30u;
                     break;
-                case AccountTypes.Domain:
+                case AccountTypes.OrganizationalUnit:
                     imaAccountType = 7104u;
                     break;
-                case AccountTypes.Computer:
+                case AccountTypes.Country:
                     imaAccountType = 4096u;
                     break;
-                case AccountTypes.DomainComputer:
+                case AccountTypes.Organization:
                     imaAccountType = 64u;
                     break;
-                case AccountTypes.UserObject:
+                case AccountTypes.Alias:
                     imaAccountType = 128u;
                     break;
-                case AccountTypes.GroupObject:
+                case AccountTypes.Locality:
                     imaAccountType = 1024u;
                     break;
-                case AccountTypes.OtherObject:
+                case AccountTypes.Folder:
                     imaAccountType = 2048u;
                     break;
                 default:
@@ -294,7 +294,7 @@ namespace Obrotro.XenApp.Service
                 {
                     PrimaryName = items[0],
                     AliasName = items[0],
-                    AccountAuthorityType = AccountAuthorityType.NT
+                    AccountAuthorityType = AccountAuthorityType.NTDomain
                 };
             }
             else
@@ -304,7 +304,7 @@ namespace Obrotro.XenApp.Service
                 {
                     PrimaryName = String.Empty,
                     AliasName = String.Empty,
-                    AccountAuthorityType = AccountAuthorityType.NT
+                    AccountAuthorityType = AccountAuthorityType.NTDomain
                 };
             }
 

@@ -57,7 +57,7 @@ namespace Obrotro.XenApp.Service
             if (!acctType.HasValue)
             {
                 // Defaulting here means the conversion below always gets a value.
-                acctType = AccountTypes.UserAccounts;
+                acctType = AccountTypes.User;
             }
 
             // Errors from the lookup are shared through this.Handler, so an authority that can't

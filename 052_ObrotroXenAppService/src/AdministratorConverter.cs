@@ -46,7 +46,7 @@ namespace Obrotro.XenApp.Service
             return new XAAdministrator
             {
                 AdministratorName = admin.User.FriendlyName,
-                AdministratorId = admin.Uid.ToUidString(),
+                AdministratorId = ImaUtil.ToUidString(admin.Uid),
                 AdministratorType = ToObrotroAdminType(admin.User.Info.UserType),
                 Enabled = Convert.ToBoolean(admin.User.Info.Enabled),
                 FarmPrivileges = GetFarmPrivileges(admin.User.Info),
@@ -60,7 +60,7 @@ namespace Obrotro.XenApp.Service
             return new XAAdministrator
             {
                 AdministratorName = name,
-                AdministratorId = uid.ToUidString(),
+                AdministratorId = ImaUtil.ToUidString(uid),
                 AdministratorType = ToObrotroAdminType(admin.Info.UserType),
                 Enabled = Convert.ToBoolean(admin.Info.Enabled),
                 FarmPrivileges = GetFarmPrivileges(admin.Info),
@@ -73,12 +73,12 @@ namespace Obrotro.XenApp.Service
             // If it's a custom admin, return the privilege flags
             if (admin.UserType == ImaAdminCustom)
             {
-                // Store codes with no enum mapping become FarmPrivilege.None and are dropped, so
+                // Store codes with no enum mapping become FarmPrivilege.Unknown and are dropped, so
                 // unknown codes never reach the caller.
                 var result = (from p in admin.Privileges
                               select new { priv = ToAdministratorFarmPrivilege(p) }
                               into a
-                              where a.priv != FarmPrivilege.None
+                              where a.priv != FarmPrivilege.Unknown
                               select a.priv).ToArray();
                 return result;
             }
@@ -91,7 +91,7 @@ namespace Obrotro.XenApp.Service
             if (adminType == ImaAdminCustom)
             {
                 // Unlike GetFarmPrivileges, unmapped codes are not filtered here and come back as
-                // FarmPrivilege.None entries.
+                // FarmPrivilege.Unknown entries.
                 var result = (from p in privs select ToAdministratorFarmPrivilege(p)).ToArray();
                 return result;
             }
@@ -118,7 +118,7 @@ namespace Obrotro.XenApp.Service
                     (from p in folder.TaskArray
                      select new { priv = ToAdministratorFolderPrivilege(p) }
                     into a
-                     where a.priv != FolderPrivilege.None
+                     where a.priv != FolderPrivilege.Unknown
                      select a.priv).ToArray();
                 return result;
             }
@@ -148,20 +148,20 @@ namespace Obrotro.XenApp.Service
 
             // Farm-wide privileges use these store codes. LogOnOffPriv also exists in the folder
             // table, but as a different enum type with code 71.
-            table.AddPriv(61, FarmPrivilege.LoadTestPriv);
-            table.AddPriv(63, FarmPrivilege.RunForElectionPriv);
-            table.AddPriv(64, FarmPrivilege.LogOffPriv);
-            table.AddPriv(65, FarmPrivilege.ResetSessionPriv);
-            table.AddPriv(21, FarmPrivilege.DisconnectPriv);
-            table.AddPriv(23, FarmPrivilege.LogOnOffPriv);
-            table.AddPriv(24, FarmPrivilege.ClientDevicePriv);
-            table.AddPriv(41, FarmPrivilege.LicPriv);
-            table.AddPriv(42, FarmPrivilege.LicAndLSPriv);
-            table.AddPriv(43, FarmPrivilege.LSPriv);
-            table.AddPriv(111, FarmPrivilege.PoliciesRSoPPriv);
-            table.AddPriv(112, FarmPrivilege.PoliciesWritePriv);
-            table.AddPriv(31, FarmPrivilege.PoliciesReadPriv);
-            table.AddPriv(32, FarmPrivilege.PoliciesAdminPriv);
+            table.AddPriv(61, FarmPrivilege.ViewFarm);
+            table.AddPriv(63, FarmPrivilege.EditZone);
+            table.AddPriv(64, FarmPrivilege.EditConfigurationLog);
+            table.AddPriv(65, FarmPrivilege.EditFarmOther);
+            table.AddPriv(21, FarmPrivilege.ViewAdmins);
+            table.AddPriv(23, FarmPrivilege.LogOnConsole);
+            table.AddPriv(24, FarmPrivilege.LogOnWIConsole);
+            table.AddPriv(41, FarmPrivilege.ViewLoadEvaluators);
+            table.AddPriv(42, FarmPrivilege.AssignLoadEvaluators);
+            table.AddPriv(43, FarmPrivilege.EditLoadEvaluators);
+            table.AddPriv(111, FarmPrivilege.ViewLoadBalancingPolicies);
+            table.AddPriv(112, FarmPrivilege.EditLoadBalancingPolicies);
+            table.AddPriv(31, FarmPrivilege.ViewPrinterDrivers);
+            table.AddPriv(32, FarmPrivilege.ReplicatePrinterDrivers);
 
             return table;
         }
@@ -172,22 +172,22 @@ namespace Obrotro.XenApp.Service
 
             // Folder task codes. A code may appear in both tables without clashing, since each
             // table is separate.
-            table.AddPriv(11, FolderPrivilege.CreateFolderPriv);
-            table.AddPriv(12, FolderPrivilege.DeleteFolderPriv);
-            table.AddPriv(89, FolderPrivilege.ViewFolderPriv);
-            table.AddPriv(14, FolderPrivilege.EditFolderPriv);
-            table.AddPriv(81, FolderPrivilege.CreateAppPriv);
-            table.AddPriv(83, FolderPrivilege.DeleteAppPriv);
-            table.AddPriv(84, FolderPrivilege.RemoteDesktopsPublishPriv);
-            table.AddPriv(86, FolderPrivilege.ViewPriv);
-            table.AddPriv(71, FolderPrivilege.LogOnOffPriv);
-            table.AddPriv(72, FolderPrivilege.DataCollectionPriv);
-            table.AddPriv(73, FolderPrivilege.ContributorPriv);
-            table.AddPriv(74, FolderPrivilege.TransCopyPriv);
-            table.AddPriv(75, FolderPrivilege.ReplicatePriv);
-            table.AddPriv(76, FolderPrivilege.TerminatePriv);
-            table.AddPriv(140, FolderPrivilege.StreamingViewPriv);
-            table.AddPriv(141, FolderPrivilege.StreamingEditPriv);
+            table.AddPriv(11, FolderPrivilege.ViewApplications);
+            table.AddPriv(12, FolderPrivilege.EditApplications);
+            table.AddPriv(89, FolderPrivilege.TerminateProcessApplication);
+            table.AddPriv(14, FolderPrivilege.AssignApplicationsToServers);
+            table.AddPriv(81, FolderPrivilege.ViewServers);
+            table.AddPriv(83, FolderPrivilege.EditOtherServerSettings);
+            table.AddPriv(84, FolderPrivilege.RemoveServer);
+            table.AddPriv(86, FolderPrivilege.TerminateProcess);
+            table.AddPriv(71, FolderPrivilege.ViewSessions);
+            table.AddPriv(72, FolderPrivilege.ConnectSessions);
+            table.AddPriv(73, FolderPrivilege.DisconnectSessions);
+            table.AddPriv(74, FolderPrivilege.LogOffSessions);
+            table.AddPriv(75, FolderPrivilege.ResetSessions);
+            table.AddPriv(76, FolderPrivilege.SendMessages);
+            table.AddPriv(140, FolderPrivilege.ViewWorkerGroups);
+            table.AddPriv(141, FolderPrivilege.AssignApplicationsToWorkerGroups);
 
             return table;
         }
@@ -196,13 +196,13 @@ namespace Obrotro.XenApp.Service
         {
             FarmPrivilege priv;
             // Unknown codes map to None rather than throwing.
-            return farmPrivTable.fromImaPriv.TryGetValue(p, out priv) ? priv : FarmPrivilege.None;
+            return farmPrivTable.fromImaPriv.TryGetValue(p, out priv) ? priv : FarmPrivilege.Unknown;
         }
 
         internal static FolderPrivilege ToAdministratorFolderPrivilege(uint p)
         {
             FolderPrivilege priv;
-            return folderPrivTable.fromImaPriv.TryGetValue(p, out priv) ? priv : FolderPrivilege.None;
+            return folderPrivTable.fromImaPriv.TryGetValue(p, out priv) ? priv : FolderPrivilege.Unknown;
         }
 
         internal static uint ToImaFarmPrivilege(FarmPrivilege p)
@@ -233,7 +233,7 @@ namespace Obrotro.XenApp.Service
                     return AdministratorType.Custom;
             }
             // Any store type other than full, view-only or custom is reported as ReadOnly.
-            return AdministratorType.ReadOnly;
+            return AdministratorType.Unknown;
         }
 
         internal static uint ToImaAdminType(AdministratorType? p, uint orig)
@@ -434,7 +434,7 @@ namespace Obrotro.XenApp.Service
             {
                 FolderUid = uid,
                 TaskArray = (from p in f.FolderPrivileges
-                             where p != FolderPrivilege.None
+                             where p != FolderPrivilege.Unknown
                              select new { priv = ToImaFolderPrivilege(p) }
                                into a
                                  where a.priv != 0
@@ -457,7 +457,7 @@ namespace Obrotro.XenApp.Service
                 // None and privileges without a store code are both removed, so the stored array
                 // holds only known non-zero codes.
                 return (from p in privs
-                        where p != FarmPrivilege.None
+                        where p != FarmPrivilege.Unknown
                         select new { priv = ToImaFarmPrivilege(p) }
                           into a
                             where a.priv != 0

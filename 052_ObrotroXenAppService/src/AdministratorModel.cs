@@ -446,7 +446,7 @@ namespace Obrotro.XenApp.Service
             }
 
             // Convert to prebitmask form
-            uint[] privs = farmPrivs.Where(p => p != FarmPrivilege.None).Select(p => new {p, priv = AdministratorConverter.ToImaFarmPrivilege(p)})
+            uint[] privs = farmPrivs.Where(p => p != FarmPrivilege.Unknown).Select(p => new {p, priv = AdministratorConverter.ToImaFarmPrivilege(p)})
                                                                         .Where(a => a.priv != 0)
                                                                         .Select(a => a.priv).ToArray();
 
@@ -550,27 +550,27 @@ namespace Obrotro.XenApp.Service
         {
             switch (priv)
             {
-                case FolderPrivilege.None:
+                case FolderPrivilege.Unknown:
                     return true;
-                case FolderPrivilege.ZoneFolder_AddZoneToFolder:
-                case FolderPrivilege.ZoneFolder_RemoveZoneFromFolder:
-                case FolderPrivilege.ZoneFolder_MoveZone:
+                case FolderPrivilege.ViewApplications:
+                case FolderPrivilege.EditApplications:
+                case FolderPrivilege.TerminateProcessApplication:
                     return folderType == "Applications";
-                case FolderPrivilege.Zone_Add:
-                case FolderPrivilege.Zone_Remove:
-                case FolderPrivilege.Zone_Rename:
-                case FolderPrivilege.Zones_DynamicStore_SetRemoteState:
-                case FolderPrivilege.Zone_Move:
+                case FolderPrivilege.AssignApplicationsToServers:
+                case FolderPrivilege.ViewServers:
+                case FolderPrivilege.EditOtherServerSettings:
+                case FolderPrivilege.RemoveServer:
+                case FolderPrivilege.TerminateProcess:
                     return folderType == "Servers";
-                case FolderPrivilege.WorkerGroupFolder_AddWorkerGroupToFolder:
-                case FolderPrivilege.WorkerGroupFolder_RemoveWorkerGroupFromFolder:
+                case FolderPrivilege.ViewWorkerGroups:
+                case FolderPrivilege.AssignApplicationsToWorkerGroups:
                     return folderType == "WorkerGroups";
-                case FolderPrivilege.Server_QueryInformation:
-                case FolderPrivilege.Server_EditPrincipal:
-                case FolderPrivilege.Server_ManageAffinity:
-                case FolderPrivilege.Server_ManageAllowLogon:
-                case FolderPrivilege.Server_ShadowProhibited:
-                case FolderPrivilege.Server_AssignToWorkerGroup:
+                case FolderPrivilege.ViewSessions:
+                case FolderPrivilege.ConnectSessions:
+                case FolderPrivilege.DisconnectSessions:
+                case FolderPrivilege.LogOffSessions:
+                case FolderPrivilege.ResetSessions:
+                case FolderPrivilege.SendMessages:
                     return folderType == "Servers" || folderType == "Applications";
                 // A new FolderPrivilege member must be added to a case above, or every request
                 // that uses it fails validation.
@@ -599,7 +599,7 @@ namespace Obrotro.XenApp.Service
             if (!this.ValidateFolders(folders, folderPrivs)) return;
 
             // Convert to prebitmask form
-            uint[] privs = folderPrivs.Where(p => p != FolderPrivilege.None).Select(p => new { p, priv = AdministratorConverter.ToImaFolderPrivilege(p) })
+            uint[] privs = folderPrivs.Where(p => p != FolderPrivilege.Unknown).Select(p => new { p, priv = AdministratorConverter.ToImaFolderPrivilege(p) })
                                                                             .Where(a => a.priv != 0)
                                                                             .Select(a => a.priv).ToArray();
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Obrotro.XenApp.Commands;
-using Obrotro.IMA.XenApp;
 using Obrotro.IMA;
 using Obrotro.IMA.Interop;
 

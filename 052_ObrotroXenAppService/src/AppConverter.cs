@@ -7,7 +7,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Collections.Generic;
 using System.Globalization;
-using Obrotro.Log;
 using Obrotro.XenApp.Service;
 
 namespace Obrotro.XenApp.Service
@@ -35,44 +34,44 @@ namespace Obrotro.XenApp.Service
 
                 switch (type)
                 {
-                    case ProtocolTypes.SERVER_WIN32_DESKTOP:
+                    case ProtocolTypes.AppTypeIMIca:
                         continue;
-                    case ProtocolTypes.SERVER_WIN32_SHADOW:
-                        result = ApplicationType.ServerContent;
+                    case ProtocolTypes.AppTypeContent:
+                        result = ApplicationType.Content;
                         break;
-                    case ProtocolTypes.SERVER_WIN32_DEFINED:
-                        result = ApplicationType.ServerOnlineDesktop;
+                    case ProtocolTypes.AppTypeDesktopIca:
+                        result = ApplicationType.ServerDesktop;
                         break;
-                    case ProtocolTypes.CLIENT_RADE_SERVER:
+                    case ProtocolTypes.AppTypeInstalledIca:
                         // The result depends on the order of the protocols. If the content-server
                         // protocol came first, this turns a streamed app into a streamed-to-server
                         // app. If nothing is set yet, the app is server-installed. Otherwise the
                         // current type is kept.
-                        if (result == ApplicationType.StreamedApplication)
+                        if (result == ApplicationType.StreamedToClient)
                         {
-                            result = ApplicationType.RadeStreamedServerApp;
+                            result = ApplicationType.StreamedToClientOrInstalled;
                             break;
                         }
                         else if (result == 0)
                         {
-                            result = ApplicationType.ServerInstalledApplication;
+                            result = ApplicationType.ServerInstalled;
                             break;
                         }
                         continue;
-                    case ProtocolTypes.CLIENT_CONTENT_SERVER:
-                        result = ApplicationType.StreamedApplication;
+                    case ProtocolTypes.AppTypeStreamedToDesktop:
+                        result = ApplicationType.StreamedToClient;
                         break;
-                    case ProtocolTypes.CLIENT_CONTENT_CLIENT:
+                    case ProtocolTypes.AppTypeStreamedIca:
                         // A client-content protocol after a content-server protocol yields
                         // streamed-with-file-type. On its own it yields local content. After any
                         // other type it leaves the result unchanged.
-                        if (result == ApplicationType.StreamedApplication)
+                        if (result == ApplicationType.StreamedToClient)
                         {
-                            result = ApplicationType.StreamedWithFileType;
+                            result = ApplicationType.StreamedToClientOrStreamedToServer;
                         }
                         else if (result == 0)
                         {
-                            result = ApplicationType.LocalContent;
+                            result = ApplicationType.StreamedToServer;
                         }
                         break;
                     default:
@@ -89,9 +88,9 @@ namespace Obrotro.XenApp.Service
         {
             switch (option)
             {
-            case StreamedAppCachingOption.CacheAllApps:
+            case StreamedAppCachingOption.PreLaunch:
                 return 1;
-            case StreamedAppCachingOption.CacheInstalledApps:
+            case StreamedAppCachingOption.AtLaunch:
                 return 2;
             default:
                 return 0;
@@ -102,8 +101,8 @@ namespace Obrotro.XenApp.Service
         {
             switch (imaOption)
             {
-            case 1: return StreamedAppCachingOption.CacheAllApps;
-            case 2: return StreamedAppCachingOption.CacheInstalledApps;
+            case 1: return StreamedAppCachingOption.PreLaunch;
+            case 2: return StreamedAppCachingOption.AtLaunch;
             default: return null;
             }
         }
@@ -119,7 +118,7 @@ namespace Obrotro.XenApp.Service
             // Bit 1 of the attributes marks the app as disabled, so a clear bit means enabled.
             // ToMFApp writes the inverse in the same way.
             app.Enabled = (commonApp.PNAttributes & 1u) == 0;
-            if (app.ApplicationType == ApplicationType.ServerContent)
+            if (app.ApplicationType == ApplicationType.Content)
             {
                 app.ContentAddress = commonApp.ContentPath;
             }
@@ -133,7 +132,7 @@ namespace Obrotro.XenApp.Service
             app.AccessSessionConditions = commonApp.AccessConditions;
             app.HideWhenDisabled = (commonApp.PublishingSettings & 8u) != 0;
             
-            if(app.ApplicationType == ApplicationType.ServerInstalledApplication)
+            if(app.ApplicationType == ApplicationType.ServerInstalled)
             {
                 // Pre-launch is only read for server-installed apps. For other types it stays
                 // unset.
@@ -227,7 +226,7 @@ namespace Obrotro.XenApp.Service
         // MFApps
         public static void SetMFApp(XAApplication app, MFAppDetailsV5 mfApp)
         {
-            if (app.ApplicationType == ApplicationType.ServerInstalledApplication || app.ApplicationType == ApplicationType.RadeStreamedServerApp)
+            if (app.ApplicationType == ApplicationType.ServerInstalled || app.ApplicationType == ApplicationType.StreamedToClientOrInstalled)
             {
                 app.CommandLineExecutable = mfApp.DefaultInitialProgram;
                 app.WorkingDirectory = mfApp.DefaultWorkDirectory;
@@ -257,9 +256,9 @@ namespace Obrotro.XenApp.Service
             app.ProfileProgramArguments = radeApp.CommandLineParameters;
             app.AlternateProfiles = radeApp.FileServerPreference.Select(prof => AppConverter.ToAlternateProfile(prof)).ToArray();
 
-            if (app.ApplicationType == ApplicationType.StreamedApplication ||
-                app.ApplicationType == ApplicationType.RadeStreamedServerApp ||
-                app.ApplicationType == ApplicationType.StreamedWithFileType)
+            if (app.ApplicationType == ApplicationType.StreamedToClient ||
+                app.ApplicationType == ApplicationType.StreamedToClientOrInstalled ||
+                app.ApplicationType == ApplicationType.StreamedToClientOrStreamedToServer)
             {
                 app.OfflineAccessAllowed = radeApp.Offline;
                 app.CachingOption = ToStreamedAppCachingOption(radeApp.CachingOption);
@@ -291,7 +290,7 @@ namespace Obrotro.XenApp.Service
                 // New apps default to 1024x768, true colour and normal CPU priority before the
                 // template is applied, so explicit template values win.
                 SetImaWindowType("1024x768", mfApp);
-                mfApp.App5.DefaultWindowColor = ToImaWindowColor(ColorDepth.TrueColor);
+                mfApp.App5.DefaultWindowColor = ToImaWindowColor(ColorDepth.Colors32Bit);
                 mfApp.App5.QosPriorityLevel = MiscConverter.ToImaQosPriorityLevel(CpuPriorityLevel.Normal);
             }
             else
@@ -376,7 +375,7 @@ namespace Obrotro.XenApp.Service
 
             if (app.ApplicationType != null)
             {
-                if (app.ApplicationType == ApplicationType.ServerOnlineDesktop)
+                if (app.ApplicationType == ApplicationType.ServerDesktop)
                 {
                     // Bit 16 marks a published desktop. It is only ever set here, never cleared,
                     // and SetIconStream reads it to choose the default icon.
@@ -633,7 +632,7 @@ namespace Obrotro.XenApp.Service
             byte[] stream = null;
             try
             {
-                stream = IconConverter.GetIconStreamByFileName(fileName, server).FirstOrDefault();
+                stream = IconConverter.GetIconStreamByFileName(fileName, server, new ErrorHandler()).FirstOrDefault();
             }
             catch{}
             return stream;
@@ -1036,25 +1035,25 @@ namespace Obrotro.XenApp.Service
         {
             switch (type)
             {
-                case ApplicationType.ServerInstalledApplication:
-                case ApplicationType.ServerOnlineDesktop:
-                case ApplicationType.ServerContent:
+                case ApplicationType.ServerInstalled:
+                case ApplicationType.ServerDesktop:
+                case ApplicationType.Content:
                     // Server-side types share protocol "1". Combined types join two codes with the
                     // first protocol delimiter.
                     return 1u.ToString(CultureInfo.InvariantCulture);
 
-                case ApplicationType.StreamedApplication:
+                case ApplicationType.StreamedToClient:
                     return 2u.ToString(CultureInfo.InvariantCulture);
 
-                case ApplicationType.RadeStreamedServerApp:
+                case ApplicationType.StreamedToClientOrInstalled:
                     return 2u.ToString(CultureInfo.InvariantCulture) +
                         ImaUtil.ProtocolDelimiters[0] + 1u.ToString(CultureInfo.InvariantCulture);
 
-                case ApplicationType.StreamedWithFileType:
+                case ApplicationType.StreamedToClientOrStreamedToServer:
                     return 2u.ToString(CultureInfo.InvariantCulture) +
                         ImaUtil.ProtocolDelimiters[0] + 4u.ToString(CultureInfo.InvariantCulture);
 
-                case ApplicationType.LocalContent:
+                case ApplicationType.StreamedToServer:
                     return 4u.ToString(CultureInfo.InvariantCulture);
 
                 default:
@@ -1314,9 +1313,9 @@ namespace Obrotro.XenApp.Service
         {
             switch (color)
             {
-            case ColorDepth.ColorDepth16Bit: return 4;
-            case ColorDepth.ColorDepth256Color: return 2;
-            case ColorDepth.TrueColor: return 8;
+            case ColorDepth.Colors16Bit: return 4;
+            case ColorDepth.Colors8Bit: return 2;
+            case ColorDepth.Colors32Bit: return 8;
             default:
                 // Unknown depths are stored as true colour. Reading back an unknown code gives the
                 // enum default instead.
@@ -1328,9 +1327,9 @@ namespace Obrotro.XenApp.Service
         {
             switch (imaColor)
             {
-            case 4: return ColorDepth.ColorDepth16Bit;
-            case 2: return ColorDepth.ColorDepth256Color;
-            case 8: return ColorDepth.TrueColor;
+            case 4: return ColorDepth.Colors16Bit;
+            case 2: return ColorDepth.Colors8Bit;
+            case 8: return ColorDepth.Colors32Bit;
             default: return default(ColorDepth);
             }
         }
@@ -1365,7 +1364,7 @@ namespace Obrotro.XenApp.Service
             // before this call for the right default.
             if (icon == null)
             {
-                ApplicationType type = (mfApp.App5.PNAttributes & 16u) != 0 ? ApplicationType.ServerOnlineDesktop : ApplicationType.ServerInstalledApplication;
+                ApplicationType type = (mfApp.App5.PNAttributes & 16u) != 0 ? ApplicationType.ServerDesktop : ApplicationType.ServerInstalled;
                 if ((mfApp.App5.PublishingSettings & 32u) != 0)
                 {
                     icon = IconConverter.GetPreLaunchIconStream();
@@ -1386,7 +1385,7 @@ namespace Obrotro.XenApp.Service
         {
             if (icon == null)
             {
-                icon = IconConverter.GetTypeDefaultIconStream(ApplicationType.StreamedApplication);
+                icon = IconConverter.GetTypeDefaultIconStream(ApplicationType.StreamedToClient);
             }
 
             comApp.App.PNIcon = ImaUtil.ToImaPNIconV1(ImaInterop.IconConverter.ToPNIconV1(icon));
@@ -1397,14 +1396,14 @@ namespace Obrotro.XenApp.Service
         {
             if (icon == null)
             {
-                icon = IconConverter.GetTypeDefaultIconStream(ApplicationType.ServerContent);
+                icon = IconConverter.GetTypeDefaultIconStream(ApplicationType.Content);
             }
 
             contentApp.Content3.PNIcon = ImaUtil.ToImaPNIconV1(ImaInterop.IconConverter.ToPNIconV1(icon));
             contentApp.IconFile = ImaInterop.IconConverter.RemoveUnsupportedFormats(icon);
         }
 
-        public static MFAppIcaFile ToMFAppIcaFile(GetIcaFileParams input)
+        public static MFAppIcaFile ToMFAppIcaFile(this GetIcaFileParams input)
         {
             MFAppIcaFile result = new MFAppIcaFile()
             {
@@ -1431,7 +1430,7 @@ namespace Obrotro.XenApp.Service
 
         private static string[] exeExtensions = new string[] { ".exe", ".com", ".bat", ".cmd" };
 
-        public static bool HasExeExtension(string fileName)
+        public static bool HasExeExtension(this string fileName)
         {
             foreach (string extension in exeExtensions)
             {

@@ -4,7 +4,6 @@ using System.Linq;
 using Obrotro.IMA;
 using Obrotro.IMA.Interop;
 using Obrotro.XenApp.Commands;
-using Obrotro.IMA.XenApp;
 
 namespace Obrotro.XenApp.Service
 {
@@ -169,14 +168,14 @@ namespace Obrotro.XenApp.Service
         {
             switch (appType)
             {
-                case ApplicationType.ServerApplication:
-                case ApplicationType.SessionApplication:
-                case ApplicationType.AnonymousSessionApplication:
-                case ApplicationType.ServerApplicationV2:
-                case ApplicationType.SessionApplicationV2:
+                case ApplicationType.ServerInstalled:
+                case ApplicationType.StreamedToServer:
+                case ApplicationType.StreamedToClient:
+                case ApplicationType.StreamedToClientOrInstalled:
+                case ApplicationType.StreamedToClientOrStreamedToServer:
                     return true;
-                case ApplicationType.ContentApplication:
-                case ApplicationType.ServerDesktopApplication:
+                case ApplicationType.Content:
+                case ApplicationType.ServerDesktop:
                 // Content, server desktop and any unlisted type all fall through to the same
                 // error.
                 default:

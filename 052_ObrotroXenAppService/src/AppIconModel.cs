@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Obrotro.IMA;
-using Obrotro.IMA.XenApp;
 using Obrotro.XenApp.Commands;
 
 namespace Obrotro.XenApp.Service

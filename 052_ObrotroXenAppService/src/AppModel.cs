@@ -627,14 +627,14 @@ namespace Obrotro.XenApp.Service
             switch (obrotroApp.ApplicationType ?? 0)
             {
                 case ApplicationType.ServerInstalled:
-                case ApplicationType.HostedOnDesktop:
+                case ApplicationType.ServerDesktop:
                     if (!ReadInstalledApp(obrotroApp, msg, handler))
                     {
                         return null;
                     }
                     break;
 
-                case ApplicationType.ServerStreamed:
+                case ApplicationType.StreamedToClient:
                     if (!ReadStreamedApp(obrotroApp, msg, handler))
                     {
                         return null;
@@ -643,9 +643,9 @@ namespace Obrotro.XenApp.Service
 
                 // These combined types hold both installed and streamed data; both reads must
                 // succeed or the whole app is dropped.
-                case ApplicationType.ServerInstalledOnDemand:
-                case ApplicationType.ServerInstalledPreLaunch:
-                case ApplicationType.HostedOnDesktopPreLaunch:
+                case ApplicationType.StreamedToClientOrInstalled:
+                case ApplicationType.StreamedToServer:
+                case ApplicationType.StreamedToClientOrStreamedToServer:
                     if (!ReadInstalledApp(obrotroApp, msg, handler))
                     {
                         return null;
@@ -715,12 +715,12 @@ namespace Obrotro.XenApp.Service
                         msg, "Content.DeleteApplication", name);
 
                 case ApplicationType.ServerInstalled:
-                case ApplicationType.HostedOnDesktop:
+                case ApplicationType.ServerDesktop:
                     return this.Handler.CheckImaError(
                         ImaInterop.MFApp.DeleteApplication(apId),
                         msg, "MFApp.DeleteApplication", name);
 
-                case ApplicationType.ServerStreamed:
+                case ApplicationType.StreamedToClient:
                     return this.Handler.CheckImaError(
                         ImaInterop.RadeApp.DeleteApplication(apId),
                         msg, "RadeApp.DeleteApplication", name);
@@ -728,9 +728,9 @@ namespace Obrotro.XenApp.Service
                 // Combined apps are removed in order: installed part, then lookup of the streamed
                 // UID by name, then the streamed part. A failure part-way stops the chain and can
                 // leave the streamed part behind.
-                case ApplicationType.ServerInstalledOnDemand:
-                case ApplicationType.ServerInstalledPreLaunch:
-                case ApplicationType.HostedOnDesktopPreLaunch:
+                case ApplicationType.StreamedToClientOrInstalled:
+                case ApplicationType.StreamedToServer:
+                case ApplicationType.StreamedToClientOrStreamedToServer:
                     ulong radeUid;
                     return
                         this.Handler.CheckImaError(
@@ -801,17 +801,17 @@ namespace Obrotro.XenApp.Service
                     break;
 
                 case ApplicationType.ServerInstalled:
-                case ApplicationType.HostedOnDesktop:
+                case ApplicationType.ServerDesktop:
                     theServerApp = WriteServerInstalledApp(input, appUid, name, appProtocol, isNewApp, input.Force, model);
                     break;
 
-                case ApplicationType.ServerStreamed:
+                case ApplicationType.StreamedToClient:
                     theServerApp = WriteRadeApp(input, appUid, name, appProtocol, isNewApp, input.Force, model);
                     break;
 
-                case ApplicationType.ServerInstalledOnDemand:
-                case ApplicationType.ServerInstalledPreLaunch:
-                case ApplicationType.HostedOnDesktopPreLaunch:
+                case ApplicationType.StreamedToClientOrInstalled:
+                case ApplicationType.StreamedToServer:
+                case ApplicationType.StreamedToClientOrStreamedToServer:
                     theServerApp = WriteRadeAndIcaApp(input, appUid, name, appProtocol, isNewApp, input.Force, model);
                     break;
 

@@ -92,7 +92,7 @@ namespace Obrotro.XenApp.Service
         {
             string name;
             if (!Handler.CheckImaError(ImaInterop.MFSrv.GetNameByUid(srv.ServerUid, out name),
-                LocalizedStrings.CannotFindServerUid(srv.ServerUid), "MFSrv.GetNameByUid", srv.ServerUid))
+                LocalizedStrings.CannotFindServerUid(ImaUtil.ToUidString(srv.ServerUid)), "MFSrv.GetNameByUid", srv.ServerUid))
             {
                 return null;
             }
@@ -188,9 +188,9 @@ namespace Obrotro.XenApp.Service
                 case ApplicationType.ServerDesktop:
                     return WriteServerInstalledApp(name, appId, protocol, serverTable.Servers, this);
 
-                case ApplicationType.ServerStreamed:
-                case ApplicationType.ServerStreamedToClientOrInstalled:
-                case ApplicationType.ServerStreamedToClientOrStreamedToClient:
+                case ApplicationType.StreamedToClient:
+                case ApplicationType.StreamedToClientOrInstalled:
+                case ApplicationType.StreamedToClientOrStreamedToServer:
                     return WriteStreamedApp(name, appId, protocol, serverTable.Servers, this);
 
                 default:
@@ -206,7 +206,7 @@ namespace Obrotro.XenApp.Service
 
             // Reads the current application details by uid, so only the server list is replaced
             // before writing.
-            if (!AppConverter.ToMFApp(null, uid, model, out appDetails))
+            if (!AppConverter.ToMFApp(null, uid, false, model, out appDetails))
             {
                 return false;
             }
@@ -228,7 +228,7 @@ namespace Obrotro.XenApp.Service
         {
             MFAppDetailsV6 appDetails;
 
-            if (!AppConverter.ToMFApp(null, uid, model, out appDetails))
+            if (!AppConverter.ToMFApp(null, uid, false, model, out appDetails))
             {
                 return false;
             }

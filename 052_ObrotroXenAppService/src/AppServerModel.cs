@@ -4,7 +4,6 @@ using System.Linq;
 using Obrotro.IMA;
 using Obrotro.IMA.Interop;
 using Obrotro.XenApp.Commands;
-using Obrotro.XenApp.Commands.Remoting;
 
 namespace Obrotro.XenApp.Service
 {
@@ -59,12 +58,12 @@ namespace Obrotro.XenApp.Service
             // they pass to WriteApplicationV7: true for installed types, false for streamed ones.
             switch (type)
             {
-                case ApplicationType.InstalledApp:
-                case ApplicationType.InstalledContent:
+                case ApplicationType.ServerInstalled:
+                case ApplicationType.ServerDesktop:
                     return WriteServerInstalledApp(name, uid, protocol, serverTable.Servers, this);
-                case ApplicationType.StreamingApp:
-                case ApplicationType.StreamingProfile:
-                case ApplicationType.ConfiguredStreamingApp:
+                case ApplicationType.StreamedToServer:
+                case ApplicationType.StreamedToClientOrInstalled:
+                case ApplicationType.StreamedToClientOrStreamedToServer:
                     return WriteStreamedApp(name, uid, protocol, serverTable.Servers, this);
                 default:
                     // Types outside the listed cases get an error and are left unchanged. The

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-
+using Obrotro.XenApp.Commands;
 
 
 using System.Management.Automation;
@@ -1018,9 +1018,6 @@ namespace Obrotro.XenApp.Service
                     case "ByName":
                         model.GetSessionPrintersByServer(input.ServerName, input.SessionId);
                         break;
-                    case "ByObject":
-                        model.GetSessionPrintersByObject(input.InputObject);
-                        break;
                 }
                 return model.GetSessionPrinterResults;
             }
@@ -1947,6 +1944,548 @@ namespace Obrotro.XenApp.Service
                 default:
                     UnexpectedParameterSet(input);
                     break;
+            }
+        }
+        #endregion
+
+        #region Operations of the newer cmdlets
+
+        /// <summary>
+        /// IFarmTasks' check, for in-process callers that hold the service through the interface.
+        /// </summary>
+        bool IFarmTasks.IsImaNetInitialized()
+        {
+            return IsImaNetInitialized();
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public GetAppServerBindingResults GetAppServerBinding(GetAppParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (AppServerBindingModel model = new AppServerBindingModel("GetAppServerBinding"))
+            {
+                model.GetAppServerBindings(input.Name);
+                return model.GetAppResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public TaskResults SetAppServerBinding(SetAppServerBindingParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (AppServerBindingModel model = new AppServerBindingModel("SetAppServerBinding"))
+            {
+                model.SetAppServerBindings(input.Bindings, input.CommandLineExecutable, input.WorkingDirectory);
+                return model.TaskResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public GetIconStreamResults GetIconStream(GetIconStreamParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (IconModel model = new IconModel("GetIconStream", input.Index))
+            {
+                switch (input.ParameterSetName)
+                {
+                    case "ByFileName":
+                        model.GetIconStreamByFileName(input.FileName, input.ServerName);
+                        break;
+                    case "ByContentLocation":
+                        model.GetIconStreamByContentLocation(input.ContentLocation, input.IgnoreFavIcon);
+                        break;
+                    case "ByProfileLocation":
+                        model.GetIconStreamByProfileLocation(input.ProfileLocation, input.ProfileProgramName, input.ProfileDefault);
+                        break;
+                    case "ByTypeDefault":
+                        model.GetIconStreamByTypeDefault(input.TypeDefault);
+                        break;
+                    case "ByName":
+                        model.GetIconStreamByObrotroProvided();
+                        break;
+                    case "ByObject":
+                        model.GetIconStreamByInputObject(input.IconData);
+                        break;
+                    case "ByInstance":
+                        model.GetIconStreamByInputObject(input.IconData);
+                        break;
+                }
+                return model.GetIconStreamResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public GetFarmConfigurationResults GetFarmConfiguration(FarmConfigurationTaskParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (FarmConfigurationModel model = new FarmConfigurationModel("GetFarmConfiguration"))
+            {
+                model.GetFarmConfiguration();
+                return model.GetFarmConfigurationResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public TaskResults SetFarmConfiguration(FarmConfigurationTaskParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (FarmConfigurationModel model = new FarmConfigurationModel("SetFarmConfiguration"))
+            {
+                model.SetFarmConfiguration(input.FarmTemplate, input.MemoryOptimizationCredential, input.ConfigLogUser, input.ConfigLogPassword, input.LoopbackServerNames);
+                return model.TaskResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public GetHmrTestResults GetHmrTest(GetHmrTestParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (HmrTestModel model = new HmrTestModel("GetHmrTest"))
+            {
+                switch (input.ParameterSetName)
+                {
+                    case "ByName":
+                        model.GetHmrTests(input.Name, input.ServerName);
+                        break;
+                    case "ByObject":
+                        model.GetHmrTestsByObject(input.InputTest, input.ServerName);
+                        break;
+                }
+                return model.GetHmrTestResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public TaskResults NewHmrTest(HmrTestTaskParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (HmrTestModel model = new HmrTestModel("NewHmrTest"))
+            {
+                model.NewHmrTest(input.Template);
+                return model.TaskResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public TaskResults SetHmrTest(HmrTestTaskParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (HmrTestModel model = new HmrTestModel("SetHmrTest"))
+            {
+                model.SetHmrTest(input.Names, input.Template);
+                return model.TaskResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public TaskResults RemoveHmrTest(HmrTestTaskParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (HmrTestModel model = new HmrTestModel("RemoveHmrTest"))
+            {
+                model.RemoveHmrTests(input.Names, input.ServerName);
+                return model.TaskResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public GetVirtualIPRangeResults GetVirtualIPRange(GetFarmParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (VirtualIPModel model = new VirtualIPModel("GetVirtualIPRange"))
+            {
+                model.GetVirtualIPRanges();
+                return model.GetVirtualIPRangeResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public TaskResults NewVirtualIPRange(VirtualIPRangeTaskParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (VirtualIPModel model = new VirtualIPModel("NewVirtualIPRange"))
+            {
+                model.AddVirtualIPRange(input.Template);
+                return model.TaskResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public TaskResults RemoveVirtualIPRange(VirtualIPRangeTaskParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (VirtualIPModel model = new VirtualIPModel("RemoveVirtualIPRange"))
+            {
+                model.RemoveVirtualIPRange(input.VirtualIPRanges);
+                return model.TaskResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public TaskResults TestLicenseServer(LicenseServerParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (FarmConfigurationModel model = new FarmConfigurationModel("TestLicenseServer"))
+            {
+                model.TestLicenseServer(input);
+                return model.TaskResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public GetServerConfigurationResults GetServerConfiguration(ServerConfigurationTaskParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (ServerConfigurationModel model = new ServerConfigurationModel("GetServerConfiguration", input.CommonDataOnly))
+            {
+                model.GetServerConfiguration(input.Servers);
+                return model.GetServerConfigurationResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public TaskResults SetServerConfiguration(ServerConfigurationTaskParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (ServerConfigurationModel model = new ServerConfigurationModel("SetServerConfiguration"))
+            {
+                model.SetServers(input.Servers, input.ServerTemplate);
+                return model.TaskResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public GetServerCounterResults GetServerCounter(ServerTaskParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (ServerCounterModel model = new ServerCounterModel("GetServerCounter"))
+            {
+                model.GetServerCounterByServer(input.Servers);
+                return model.GetServerCounterResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public GetSessionCounterResults GetSessionCounter(GetSessionCounterParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (SessionCounterModel model = new SessionCounterModel("GetSessionCounter"))
+            {
+                switch (input.ParameterSetName)
+                {
+                    case "ByName":
+                        model.GetSessionCounterByServer(input.ServerName, input.SessionId);
+                        break;
+                    case "ByObject":
+                        model.GetSessionCounterByObject(input.InputObject);
+                        break;
+                }
+                return model.GetSessionCounterResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public TaskResults SetSessionCounter(SetSessionCounterParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (SessionCounterModel model = new SessionCounterModel("SetSessionCounter"))
+            {
+                switch (input.ParameterSetName)
+                {
+                    case "ByName":
+                        model.SetSessionCounterByServer(input.ServerName, input.SessionId, input.BandwidthCap);
+                        break;
+                    case "ByObject":
+                        model.SetSessionCounterByObject(input.InputObject, input.BandwidthCap);
+                        break;
+                }
+                return model.TaskResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public GetOfflineLicenseResults GetOfflineLicense(GetOfflineLicenseParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (OfflineLicenseModel model = new OfflineLicenseModel("GetOfflineLicense"))
+            {
+                model.GetLicenses(input.UserName);
+                return model.GetOfflineLicenseResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public GetProfileAppResults GetProfileApp(GetProfileAppParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (ProfileModel model = new ProfileModel("GetProfileApp"))
+            {
+                model.GetProfile(input.ProfileLocation);
+                return model.GetProfileAppResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public GetPrinterResults GetPrinter(GetPrinterParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (PrinterModel model = new PrinterModel("GetPrinter"))
+            {
+                switch (input.ParameterSetName)
+                {
+                    case "ByName":
+                        model.GetPrintersByName(input.PrinterName);
+                        break;
+                    case "ByObject":
+                        model.GetPrintersByObject(input.InputObject);
+                        break;
+                }
+                return model.GetPrinterResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public TaskResults UpdatePrintServer(UpdatePrintServerParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (PrintServerModel model = new PrintServerModel("UpdatePrintServer"))
+            {
+                switch (input.ParameterSetName)
+                {
+                    case "ByName":
+                        model.UpdatePrinterInfo(input.ServerName);
+                        break;
+                    case "ByAccount":
+                        model.UpdatePrintServers(input.ServerName, input.Credential);
+                        break;
+                }
+                return model.TaskResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public GetPrintServerResults GetPrintServer(GetPrintServerParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (PrintServerModel model = new PrintServerModel("GetPrintServer"))
+            {
+                model.GetServersByName(input.ServerName);
+                return model.GetPrintServerResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public TaskResults ImportPrintServer(ImportPrintServerParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (PrintServerModel model = new PrintServerModel("ImportPrintServer"))
+            {
+                model.ImportPrintServers(input.ServerName, input.Credential);
+                return model.TaskResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public TaskResults RemovePrintServer(ImportPrintServerParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (PrintServerModel model = new PrintServerModel("RemovePrintServer"))
+            {
+                model.RemovePrintServers(input.ServerName);
+                return model.TaskResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public GetClientPrinterResults GetClientPrinter(GetClientPrinterParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (ClientPrinterModel model = new ClientPrinterModel("GetClientPrinter"))
+            {
+                switch (input.ParameterSetName)
+                {
+                    case "ByName":
+                        model.GetPrintersByName(input.ClientName);
+                        break;
+                    case "ByObject":
+                        model.GetPrintersByObject(input.InputObject);
+                        break;
+                }
+                return model.GetClientPrinterResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public TaskResults NewClientPrinter(NewClientPrinterParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (ClientPrinterModel model = new ClientPrinterModel("NewClientPrinter"))
+            {
+                model.CreateClientPrinter(input.Printer);
+                return model.TaskResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public TaskResults RemoveClientPrinter(GetClientPrinterParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (ClientPrinterModel model = new ClientPrinterModel("RemoveClientPrinter"))
+            {
+                model.RemoveClientPrinters(input.InputObject);
+                return model.TaskResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public TaskResults ResetClientPrinter(GetClientPrinterParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (ClientPrinterModel model = new ClientPrinterModel("ResetClientPrinter"))
+            {
+                model.ResetClientPrinters(input.InputObject);
+                return model.TaskResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public GetPrinterDriverCompatibilityResults GetPrinterDriverCompatibility(GetPrinterDriverCompatibilityParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (PrinterDriverCompatibilityModel model = new PrinterDriverCompatibilityModel("GetPrinterDriverCompatibility"))
+            {
+                switch (input.ParameterSetName)
+                {
+                    case "ByName":
+                        model.GetPrinterDriversByName(input.DriverName, input.OSVersion, input.Is64Bit);
+                        break;
+                    case "ByObject":
+                        model.GetPrinterDriversByObject(input.InputObject);
+                        break;
+                }
+                return model.GetPrinterDriverCompatibilityResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public TaskResults NewPrinterDriverCompatibility(NewPrinterDriverCompatibilityParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (PrinterDriverCompatibilityModel model = new PrinterDriverCompatibilityModel("NewPrinterDriverCompatibility"))
+            {
+                model.CreatePrinterDriverCompatibility(input.Driver);
+                return model.TaskResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public TaskResults SetPrinterDriverCompatibility(SetPrinterDriverCompatibilityParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (PrinterDriverCompatibilityModel model = new PrinterDriverCompatibilityModel("SetPrinterDriverCompatibility"))
+            {
+                model.SetPrinterDriverCompatibility(input.InputObject, input.TemplateObject);
+                return model.TaskResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public TaskResults RemovePrinterDriverCompatibility(GetPrinterDriverCompatibilityParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (PrinterDriverCompatibilityModel model = new PrinterDriverCompatibilityModel("RemovePrinterDriverCompatibility"))
+            {
+                model.RemovePrinterDriverCompatibility(input.InputObject);
+                return model.TaskResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public GetPrinterDriverMappingResults GetPrinterDriverMapping(GetPrinterDriverMappingParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (PrinterDriverMappingModel model = new PrinterDriverMappingModel("GetPrinterDriverMapping"))
+            {
+                switch (input.ParameterSetName)
+                {
+                    case "ByName":
+                        model.GetPrinterDriversByName(input.ClientDriverName);
+                        break;
+                    case "ByObject":
+                        model.GetPrinterDriversByObject(input.InputObject);
+                        break;
+                }
+                return model.GetPrinterDriverMappingResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public TaskResults NewPrinterDriverMapping(NewPrinterDriverMappingParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (PrinterDriverMappingModel model = new PrinterDriverMappingModel("NewPrinterDriverMapping"))
+            {
+                model.CreatePrinterDriverMapping(input.Driver);
+                return model.TaskResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public TaskResults SetPrinterDriverMapping(SetPrinterDriverMappingParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (PrinterDriverMappingModel model = new PrinterDriverMappingModel("SetPrinterDriverMapping"))
+            {
+                model.SetPrinterDriverMapping(input.InputObject, input.TemplateObject);
+                return model.TaskResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public TaskResults RemovePrinterDriverMapping(GetPrinterDriverMappingParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (PrinterDriverMappingModel model = new PrinterDriverMappingModel("RemovePrinterDriverMapping"))
+            {
+                model.RemovePrinterDriverMapping(input.InputObject);
+                return model.TaskResults;
             }
         }
         #endregion

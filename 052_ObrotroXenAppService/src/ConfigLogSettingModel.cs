@@ -4,6 +4,7 @@ using System.Linq;
 using System.Security;
 using Obrotro.Diagnostics;
 using Obrotro.IMA;
+using Interop = Obrotro.IMA.Interop;
 using Obrotro.XenApp.Commands;
 
 namespace Obrotro.XenApp.Service
@@ -98,7 +99,7 @@ namespace Obrotro.XenApp.Service
                         // These checks run on the merged result, so a change to one field is
                         // validated against the stored values of the others.
                         if (log.DatabaseType != (uint)DatabaseType.Oracle &&
-                            log.DatabaseType != (uint)DatabaseType.MSSQLServer)
+                            log.DatabaseType != (uint)DatabaseType.SqlServer)
                         {
                             Handler.AddError(LocalizedStrings.InvalidDatabaseType, "CheckConfigLogParameters", IMAResult.InvalidArgument, null);
                             return;
@@ -106,8 +107,8 @@ namespace Obrotro.XenApp.Service
 
                         // SQL Server authentication is accepted only when the database type is SQL
                         // Server.
-                        if (log.AuthenticationMode == (uint)AuthenticationMode.SQLServerAuthentication &&
-                            log.DatabaseType != (uint)DatabaseType.MSSQLServer)
+                        if (log.AuthenticationMode == (uint)AuthenticationMode.Native &&
+                            log.DatabaseType != (uint)DatabaseType.SqlServer)
                         {
                             Handler.AddError(LocalizedStrings.InvalidAuthenticationMode, "CheckConfigLogParameters", IMAResult.InvalidArgument, null);
                             return;

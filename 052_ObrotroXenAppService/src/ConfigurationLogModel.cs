@@ -92,18 +92,18 @@ namespace Obrotro.XenApp.Service
                 switch ((LogEventType)entry["logevent"])
                 {
                     case LogEventType.Created:
-                        result.TaskType = LogTaskType.Add;
+                        result.TaskType = LogTaskType.Created;
                         result.Description = LocalizedStrings.ConfigurationLogCreated;
                         break;
                     case LogEventType.Cleared:
-                        result.TaskType = LogTaskType.Clear;
+                        result.TaskType = LogTaskType.Cleared;
                         result.Description = LocalizedStrings.ConfigurationLogCleared;
                         break;
                     // Unrecognised log events still produce an entry, with an empty description
                     // and an Unknown task type.
                     default:
                         result.Description = "";
-                        result.TaskType = LogTaskType.Unknown;
+                        result.TaskType = LogTaskType.None;
                         break;
                 }
                 result.ItemType = (LogItemType)((int)entry["objecttype"]);
@@ -133,14 +133,14 @@ namespace Obrotro.XenApp.Service
                     {
                         switch(result.TaskType.Value)
                         {
-                            case LogTaskType.Modify:
+                            case LogTaskType.Modified:
                                 newValue = names.FirstOrDefault();
                                 oldValue = names.LastOrDefault();
                                 break;
-                            case LogTaskType.Add:
+                            case LogTaskType.Created:
                                 newValue = names.FirstOrDefault();
                                 break;
-                            case LogTaskType.Delete:
+                            case LogTaskType.Removed:
                                 oldValue = names.FirstOrDefault();
                                 break;
                         }

@@ -51,6 +51,14 @@ namespace Obrotro.XenApp.Service
         }
 
         /// <summary>
+        /// The same check for a call that acts on no single target.
+        /// </summary>
+        public bool CheckImaError(IMAResult ir, string message, string errorId)
+        {
+            return CheckImaError(ir, message, errorId, null);
+        }
+
+        /// <summary>
         /// AddError
         /// If you can't handle the error, but would like to show the error to the
         /// user, you should construct the error message (in order to localize it) and give it to

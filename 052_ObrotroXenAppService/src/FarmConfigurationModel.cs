@@ -185,7 +185,7 @@ namespace Obrotro.XenApp.Service
                 // There are two levels of result: the call's own return value, then outputResult
                 // and outputString filled by the log service. The second is checked only when the
                 // call itself succeeded.
-                if (Handler.CheckImaError(ImaInterop.ComSrv.ClearLog(config.DatabaseType, config.AuthenticationMode, config.User, config.Password, config.ConnectString, ref outputResult, ref outputString), LocalizedStrings.ErrorReadingFarmConfiguration, "ClearLog", null))
+                if (Handler.CheckImaError(ImaInterop.ComSrv.ClearLog(config.DatabaseType, config.AuthenticationMode, config.User, config.Password, config.ConnectString, out outputResult, out outputString), LocalizedStrings.ErrorReadingFarmConfiguration, "ClearLog", null))
                 {
                     Handler.CheckImaError(outputResult, outputString, "ClearLog", null);
                 }
@@ -214,7 +214,7 @@ namespace Obrotro.XenApp.Service
 
             // This uses the same two-level check as ClearConfigLog. Nothing is stored; only the
             // connection is tried.
-            IMAResult result = ImaInterop.ComSrv.TestConnection(databaseType, authenticationMode, user, password, connectionString, ref outputResult, ref outputString);
+            IMAResult result = ImaInterop.ComSrv.TestConnection(databaseType, authenticationMode, user, password, connectionString, out outputResult, out outputString);
             if (Handler.CheckImaError(result, LocalizedStrings.ErrorReadingFarmConfiguration, "TestConnection", null))
             {
                 Handler.CheckImaError(outputResult, outputString, "TestConnection", null);
@@ -693,7 +693,7 @@ namespace Obrotro.XenApp.Service
             if (farm.DisplayDegradationBias != null)
             {
                 // Only Color sets the IMA flag, and any other bias writes false.
-                maximumDegradationBias = farm.DisplayDegradationBias.Value == DegradationBias.Color;
+                maximumDegradationBias = farm.DisplayDegradationBias.Value == DegradationBias.ColorDepth;
             }
             if (farm.DisplayDiscardQueuedImages != null)
             {
@@ -888,7 +888,7 @@ namespace Obrotro.XenApp.Service
                 // These are initialised because they are passed by ref. If the read fails, nothing
                 // is written for the time-zone pair.
                 bool allow = false, clienttime = false;
-                if (Handler.CheckImaError(ImaInterop.Browser.GetPerUserTimeZoneSettings(ref allow, ref clienttime), LocalizedStrings.ErrorReadingFarmConfiguration, "GetPerUserTimeZoneSettings", null))
+                if (Handler.CheckImaError(ImaInterop.Browser.GetPerUserTimeZoneSettings(out allow, out clienttime), LocalizedStrings.ErrorReadingFarmConfiguration, "GetPerUserTimeZoneSettings", null))
                 {
                     if (farm.ClientLocalTimeEnabled != null)
                     {
@@ -945,7 +945,7 @@ namespace Obrotro.XenApp.Service
 
             // The legacy setting is on or off, and only Level3 turns it on, so Level1 and Level2
             // both write off. LoadCpuSettings maps on back to Level3 and off to Level1.
-            Handler.CheckImaError(ImaInterop.MFSrv.SetCpuMgmtFarmInfo(farm.CpuManagementLevel.Value == CpuManagementLevel.Level3), LocalizedStrings.ErrorWritingFarmConfiguration, "SetCpuMgmtFarmInfo", null);
+            Handler.CheckImaError(ImaInterop.MFSrv.SetCpuMgmtFarmInfo(farm.CpuManagementLevel.Value == CpuManagementLevel.ResourceBased), LocalizedStrings.ErrorWritingFarmConfiguration, "SetCpuMgmtFarmInfo", null);
         }
         #endregion
         #region SaveConfigLogSettings
@@ -1013,7 +1013,7 @@ namespace Obrotro.XenApp.Service
             IMAResult result;
             IMAResult outputResult = default(IMAResult);
             string resultString = null;
-            result = ImaInterop.ComSrv.StoreLoggingConfiguration(loggingConfiguration, ref outputResult, ref resultString);
+            result = ImaInterop.ComSrv.StoreLoggingConfiguration(loggingConfiguration, out outputResult, out resultString);
 
             Handler.CheckImaError(result, LocalizedStrings.ErrorWritingFarmConfiguration, "SetFarmMemoryOptSetting", null);
         }
@@ -1182,15 +1182,15 @@ namespace Obrotro.XenApp.Service
             // writing. A farm read back as None therefore cannot be saved with that value.
             switch (farm.ConnectionAccessControls.Value)
             {
-                case ConnectionAccessControls.Deny:
+                case ConnectionAccessControls.AllowAnyConnection:
                     requireTicket = false;
                     requireMalibu = false;
                     break;
-                case ConnectionAccessControls.Allow:
+                case ConnectionAccessControls.AllowOneTypeOnly:
                     requireTicket = true;
                     requireMalibu = false;
                     break;
-                case ConnectionAccessControls.Strong:
+                case ConnectionAccessControls.AllowMultipleTypes:
                     requireTicket = true;
                     requireMalibu = true;
                     break;
@@ -1400,7 +1400,7 @@ namespace Obrotro.XenApp.Service
                 farm.DisplayCacheImageForSmoothScrolling = cacheImageForSmoothScrolling;
                 // True reads as Color and false as Framerate, matching the Color test in
                 // SaveDisplay.
-                farm.DisplayDegradationBias = maximumDegradationBias ? DegradationBias.Color : DegradationBias.Framerate;
+                farm.DisplayDegradationBias = maximumDegradationBias ? DegradationBias.ColorDepth : DegradationBias.Resolution;
                 farm.DisplayDiscardQueuedImages = discardQueuedImages;
                 // Integer division truncates. A stored 32768 gives 32, but 33000 also gives 32, so
                 // reading and then saving this value unchanged writes back 32768, not 33000.
@@ -1451,7 +1451,7 @@ namespace Obrotro.XenApp.Service
 
             // enabled is passed by ref and still holds the value from GetLogRadeAppEvents on
             // entry. Only the value after the call is stored.
-            if (Handler.CheckImaError(ImaInterop.MFSrv.GetTrustRadeClient(false, ref enabled), LocalizedStrings.ErrorReadingFarmConfiguration, "GetTrustRadeClient", null))
+            if (Handler.CheckImaError(ImaInterop.MFSrv.GetTrustRadeClient(false, out enabled), LocalizedStrings.ErrorReadingFarmConfiguration, "GetTrustRadeClient", null))
             {
                 farm.StreamingTrustClient = enabled;
             }
@@ -1492,7 +1492,7 @@ namespace Obrotro.XenApp.Service
             }
 
             bool allow = false, clienttime = false;
-            if (Handler.CheckImaError(ImaInterop.Browser.GetPerUserTimeZoneSettings(ref allow, ref clienttime), LocalizedStrings.ErrorReadingFarmConfiguration, "GetPerUserTimeZoneSettings", null))
+            if (Handler.CheckImaError(ImaInterop.Browser.GetPerUserTimeZoneSettings(out allow, out clienttime), LocalizedStrings.ErrorReadingFarmConfiguration, "GetPerUserTimeZoneSettings", null))
             {
                 farm.ClientLocalTimeEnabled = allow;
                 // This is negated to match SaveGeneralSettings, which writes the inverse of
@@ -1501,7 +1501,7 @@ namespace Obrotro.XenApp.Service
             }
 
             bool dnsResolution = false;
-            if (Handler.CheckImaError(ImaInterop.MFSrv.GetDnsAddressResolutionMode2(false, ref dnsResolution), LocalizedStrings.ErrorReadingFarmConfiguration, "GetDNSAddressResolutionMode2", null))
+            if (Handler.CheckImaError(ImaInterop.MFSrv.GetDnsAddressResolutionMode2(false, out dnsResolution), LocalizedStrings.ErrorReadingFarmConfiguration, "GetDNSAddressResolutionMode2", null))
             {
                 farm.DnsAddressResolution = dnsResolution;
             }
@@ -1513,7 +1513,7 @@ namespace Obrotro.XenApp.Service
             }
 
             bool enhancedIcons = false;
-            if (Handler.CheckImaError(ImaInterop.ComSrv.GetExtendedIconSupport(true, ref enhancedIcons), LocalizedStrings.ErrorReadingFarmConfiguration, "GetExtendedIconSupport", null))
+            if (Handler.CheckImaError(ImaInterop.ComSrv.GetExtendedIconSupport(true, out enhancedIcons), LocalizedStrings.ErrorReadingFarmConfiguration, "GetExtendedIconSupport", null))
             {
                 farm.EnhancedIconEnabled = enhancedIcons;
             }
@@ -1544,7 +1544,7 @@ namespace Obrotro.XenApp.Service
                 {
                     // The legacy on/off value maps to Level3 or Level1, using the same Level3 test
                     // that SaveCpuSettingsLegacy applies.
-                    farm.CpuManagementLevel = enabled ? CpuManagementLevel.Level3 : CpuManagementLevel.Level1;
+                    farm.CpuManagementLevel = enabled ? CpuManagementLevel.ResourceBased : CpuManagementLevel.NoManagement;
                 }
             }
         }
@@ -1590,7 +1590,7 @@ namespace Obrotro.XenApp.Service
                 // invariant culture, so hour 7 and minute 5 give "07:05". That is the form
                 // SaveMemorySettings splits on ':'.
                 farm.MemoryOptimizationScheduleType = (OptimizationScheduleType)type;
-                if (farm.MemoryOptimizationScheduleType != OptimizationScheduleType.OnDemand)
+                if (farm.MemoryOptimizationScheduleType != OptimizationScheduleType.AtStartup)
                 {
                     farm.MemoryOptimizationScheduleTime = String.Format(CultureInfo.InvariantCulture, "{0:D2}:{1:D2}", hour, minute);
                 }
@@ -1608,7 +1608,7 @@ namespace Obrotro.XenApp.Service
                 }
             }
 
-            if (Handler.CheckImaError(ImaInterop.MFSrv.GetMemoryOptUserContext(false, ref localSystem, ref user), LocalizedStrings.ErrorReadingFarmConfiguration, "GetMemoryOptUserContext", null))
+            if (Handler.CheckImaError(ImaInterop.MFSrv.GetMemoryOptUserContext(false, out localSystem, out user), LocalizedStrings.ErrorReadingFarmConfiguration, "GetMemoryOptUserContext", null))
             {
                 farm.MemoryOptimizationLocalSystemAccountUsed = localSystem;
                 // Only the account name is reported; no password is read back for the memory
@@ -1672,18 +1672,18 @@ namespace Obrotro.XenApp.Service
         {
             if (!requireTicket && !requireMalibu)
             {
-                return ConnectionAccessControls.Deny;
+                return ConnectionAccessControls.AllowAnyConnection;
             }
             if (requireTicket)
             {
                 if (requireMalibu)
                 {
-                    return ConnectionAccessControls.Strong;
+                    return ConnectionAccessControls.AllowMultipleTypes;
                 }
             }
             if (requireTicket)
             {
-                return ConnectionAccessControls.Allow;
+                return ConnectionAccessControls.AllowOneTypeOnly;
             }
             return ConnectionAccessControls.None;
         }

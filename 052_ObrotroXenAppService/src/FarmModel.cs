@@ -3,7 +3,6 @@ using System.Linq;
 using Obrotro.XenApp.Commands;
 using Obrotro.IMA.Interop;
 using Obrotro.IMA;
-using Obrotro.IMA.XenApp;
 
 namespace Obrotro.XenApp.Service
 {

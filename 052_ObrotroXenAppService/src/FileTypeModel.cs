@@ -4,6 +4,7 @@ using System.Linq;
 using Obrotro.XenApp.Commands;
 using Obrotro.IMA;
 using Obrotro.IMA.Interop;
+using JetBrains.Annotations;
 
 namespace Obrotro.XenApp.Service
 {

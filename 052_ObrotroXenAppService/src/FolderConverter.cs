@@ -5,8 +5,6 @@ using Obrotro.XenApp.Commands;
 using Obrotro.IMA;
 using Obrotro.IMA.Interop;
 using Obrotro.IMA.SubSystems;
-using Obrotro.IMA.XenApp;
-using Obrotro.XenApp.Commands.Remoting.Data;
 using Obrotro.XenApp.Service;
 
 namespace Obrotro.XenApp.Service
@@ -144,9 +142,9 @@ namespace Obrotro.XenApp.Service
             // reporting an error.
             switch (ImaUtil.GetTypeFromUid(uid))
             {
-                case (int)LIMType.ServerFolder: return GetServerFolderPath(uid, handler);
-                case (int)LIMType.AppFolder: return GetAppFolderPath(uid, handler);
-                case (int)LIMType.WorkerGroupFolder: return GetWorkerGroupFolderPath(uid, handler);
+                case ImaUtil.ImaObjectCommonServerFolder: return GetServerFolderPath(uid, handler);
+                case ImaUtil.ImaObjectCommonAppFolder: return GetAppFolderPath(uid, handler);
+                case ImaUtil.ImaObjectWorkerGroupFolder: return GetWorkerGroupFolderPath(uid, handler);
                 default: return null;
             }
         }
@@ -194,7 +192,7 @@ namespace Obrotro.XenApp.Service
         internal static bool IsApplicationFolder(string path)
         {
             if (CommandsService.IsId(path))
-                return ImaUtil.GetTypeFromUid(ImaUtil.UidStringToUInt64(path)) == (int)LIMType.AppFolder;
+                return ImaUtil.GetTypeFromUid(ImaUtil.UidStringToUInt64(path)) == ImaUtil.ImaObjectCommonAppFolder;
 
             return IsObrotroFolder(path, RootAppFolderDN);
         }
@@ -202,7 +200,7 @@ namespace Obrotro.XenApp.Service
         internal static bool IsServerFolder(string path)
         {
             if (CommandsService.IsId(path))
-                return ImaUtil.GetTypeFromUid(ImaUtil.UidStringToUInt64(path)) == (int)LIMType.ServerFolder;
+                return ImaUtil.GetTypeFromUid(ImaUtil.UidStringToUInt64(path)) == ImaUtil.ImaObjectCommonServerFolder;
 
             return IsObrotroFolder(path, RootServerFolderDN);
         }
@@ -210,7 +208,7 @@ namespace Obrotro.XenApp.Service
         internal static bool IsWorkerGroupFolder(string path)
         {
             if (CommandsService.IsId(path))
-                return ImaUtil.GetTypeFromUid(ImaUtil.UidStringToUInt64(path)) == (int)LIMType.WorkerGroupFolder;
+                return ImaUtil.GetTypeFromUid(ImaUtil.UidStringToUInt64(path)) == ImaUtil.ImaObjectWorkerGroupFolder;
 
             return IsObrotroFolder(path, RootWorkerGroupFolderDN);
         }

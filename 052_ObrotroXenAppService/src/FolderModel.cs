@@ -223,7 +223,7 @@ namespace Obrotro.XenApp.Service
                 // Only servers whose uid and host id both resolve are sent to MoveFolderMembers.
                 // Skipped servers are never reported as moved.
                 if (!this.Handler.CheckImaError(
-                        ImaInterop.ComSrv.GetServerIdByHostId(ImaUtil.GetHostIdFromUid(serverUid), (UInt16)HostIdType.ImaHostIdSerialNumber, out hostId),
+                        ImaInterop.ComSrv.GetServerIdByHostId(ImaUtil.GetHostIdFromUid(serverUid), ImaUtil.ImaObjectCommonServer, out hostId),
                         LocalizedStrings.CannotFindServerUid(ImaUtil.ToUidString(serverUid)),
                         "GetHostIdFromUid",
                         server))
@@ -595,8 +595,8 @@ namespace Obrotro.XenApp.Service
                                 // Only server and application folder uids are kept from the
                                 // permission list, so worker group folders never appear for admin
                                 // type 16.
-                                if (ImaUtil.GetTypeFromUid(folder.FolderUid) == (UInt64)IMAType.IMATypeComSrvFolder ||
-                                    ImaUtil.GetTypeFromUid(folder.FolderUid) == (UInt64)IMAType.IMATypeComAppFolder)
+                                if (ImaUtil.GetTypeFromUid(folder.FolderUid) == ImaUtil.ImaObjectCommonServerFolder ||
+                                    ImaUtil.GetTypeFromUid(folder.FolderUid) == ImaUtil.ImaObjectCommonAppFolder)
                                 {
                                     folderList.Add(folder.FolderUid);
                                 }
@@ -678,7 +678,7 @@ namespace Obrotro.XenApp.Service
             foreach (ImaNode node in folderNodes)
             {
                 // Folders only
-                if (ImaUtil.GetTypeFromUid(node.Uid) == (UInt64)IMAType.IMATypeComSrvFolder)
+                if (ImaUtil.GetTypeFromUid(node.Uid) == ImaUtil.ImaObjectCommonServerFolder)
                 {
                     this.GetServerFolderUids(node.Uid, uidList);
                 }
@@ -719,7 +719,7 @@ namespace Obrotro.XenApp.Service
             foreach (UInt64 node in folderNodes)
             {
                 // Folders only
-                if (ImaUtil.GetTypeFromUid(node) == (UInt64)IMAType.IMATypeComAppFolder)
+                if (ImaUtil.GetTypeFromUid(node) == ImaUtil.ImaObjectCommonAppFolder)
                 {
                     this.GetAppFolderUids(node, uidList);
                 }

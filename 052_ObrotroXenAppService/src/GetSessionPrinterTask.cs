@@ -10,6 +10,10 @@ namespace Obrotro.XenApp.Service
         /// </summary>
         public string ServerName { get; set; }
         public XASessionPrinter[] InputObject { get; set; }
+        /// <summary>
+        /// From 050's copy: the session on ServerName whose printers are listed by name.
+        /// </summary>
+        public int SessionId { get; set; }
     }
 
     public class GetSessionPrinterResults : TaskResults

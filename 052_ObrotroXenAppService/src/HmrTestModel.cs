@@ -220,7 +220,7 @@ namespace Obrotro.XenApp.Service
 
                 if (String.IsNullOrEmpty(template.ServerName))
                 {
-                    IMAResult result = ImaInterop.ComSrv.SaveFarmHcaTests(new HcaTestConfig[] { oldTest }, ref resultCodes);
+                    IMAResult result = ImaInterop.ComSrv.SaveFarmHcaTests(new HcaTestConfig[] { oldTest }, out resultCodes);
                     if (!result.IsError)
                         result = new IMAResult(resultCodes[0]);
 
@@ -229,7 +229,7 @@ namespace Obrotro.XenApp.Service
                 }
                 else
                 {
-                    IMAResult result = ImaInterop.ComSrv.SaveHcaTests(new HcaTestConfig[] { oldTest }, ref resultCodes);
+                    IMAResult result = ImaInterop.ComSrv.SaveHcaTests(new HcaTestConfig[] { oldTest }, out resultCodes);
                     if (!result.IsError)
                         result = new IMAResult(resultCodes[0]);
 
@@ -391,10 +391,10 @@ namespace Obrotro.XenApp.Service
                     if (String.IsNullOrEmpty(serverName))
                     {
                         // no server name; handle as a farm config
-                        if (Handler.CheckImaError(ImaInterop.ComSrv.DeleteFarmHcaTests(TestUids, ref resultCodes), LocalizedStrings.ErrorRemovingHmrTest(test), "DeleteFarmHcaTests", test ))
+                        if (Handler.CheckImaError(ImaInterop.ComSrv.DeleteFarmHcaTests(TestUids, out resultCodes), LocalizedStrings.ErrorRemovingHmrTest(test), "DeleteFarmHcaTests", test ))
                             Handler.AddPassThruItem(test);
                     }
-                    else if (Handler.CheckImaError(ImaInterop.ComSrv.DeleteHcaTests(TestUids, hostId, ref resultCodes), LocalizedStrings.ErrorRemovingHmrTest(test), "DeleteHcaTests", test))
+                    else if (Handler.CheckImaError(ImaInterop.ComSrv.DeleteHcaTests(TestUids, hostId, out resultCodes), LocalizedStrings.ErrorRemovingHmrTest(test), "DeleteHcaTests", test))
                         Handler.AddPassThruItem(test);
                 }
 

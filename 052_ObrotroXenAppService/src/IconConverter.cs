@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Globalization;
 using System.Collections.Generic;
+using Obrotro.IMA;
 using Obrotro.IMA.Interop;
 using Obrotro.XenApp.Commands;
 

@@ -8,7 +8,6 @@ using System.Reflection;
 using Obrotro.IMA;
 using Obrotro.IMA.Interop;
 using Obrotro.XenApp.Commands;
-using Obrotro.XenApp.Commands.Data;
 
 namespace Obrotro.XenApp.Service
 {
@@ -364,19 +363,19 @@ namespace Obrotro.XenApp.Service
             string resourceNamePart;
             switch (appType)
             {
-                case ApplicationType.PublishedContent:
+                case ApplicationType.Content:
                     resourceNamePart = m_pubContentName;
                     break;
-                case ApplicationType.PublishedDesktop:
+                case ApplicationType.ServerDesktop:
                     resourceNamePart = m_pubDesktopName;
                     break;
                 case ApplicationType.ServerInstalled:
                     resourceNamePart = m_pubAppName;
                     break;
-                case ApplicationType.ServerStreamed:
-                case ApplicationType.StreamedVirtualApp:
-                case ApplicationType.StreamingToServer:
-                case ApplicationType.ClientApplication:
+                case ApplicationType.StreamedToClient:
+                case ApplicationType.StreamedToClientOrInstalled:
+                case ApplicationType.StreamedToServer:
+                case ApplicationType.StreamedToClientOrStreamedToServer:
                     resourceNamePart = m_pubStreamingName;
                     break;
                 // Any other type falls back to the published-application icon.

@@ -1790,6 +1790,181 @@ namespace Obrotro.XenApp.Service
             }
         }
 
+        public static string ConfigurationLog
+        {
+            get
+            {
+                return LocalizedStrings.Raw.ConfigurationLog;
+            }
+        }
+
+        public static string ConfigurationLogCleared
+        {
+            get
+            {
+                return LocalizedStrings.Raw.ConfigurationLogCleared;
+            }
+        }
+
+        public static string ConfigurationLogCreated
+        {
+            get
+            {
+                return LocalizedStrings.Raw.ConfigurationLogCreated;
+            }
+        }
+
+        public static string DriverDoesNotExist
+        {
+            get
+            {
+                return LocalizedStrings.Raw.DriverDoesNotExist;
+            }
+        }
+
+        public static string ErrorEnumeratingHmrTests
+        {
+            get
+            {
+                return LocalizedStrings.Raw.ErrorEnumeratingHmrTests;
+            }
+        }
+
+        public static string ErrorEnumeratingOfflineUsers
+        {
+            get
+            {
+                return LocalizedStrings.Raw.ErrorEnumeratingOfflineUsers;
+            }
+        }
+
+        public static string ErrorIncompatibleLicenseServer
+        {
+            get
+            {
+                return LocalizedStrings.Raw.ErrorIncompatibleLicenseServer;
+            }
+        }
+
+        public static string ErrorInvalidLicenseServer
+        {
+            get
+            {
+                return LocalizedStrings.Raw.ErrorInvalidLicenseServer;
+            }
+        }
+
+        public static string ErrorReachingLicenseServer
+        {
+            get
+            {
+                return LocalizedStrings.Raw.ErrorReachingLicenseServer;
+            }
+        }
+
+        public static string ErrorReadingFarmConfiguration
+        {
+            get
+            {
+                return LocalizedStrings.Raw.ErrorReadingFarmConfiguration;
+            }
+        }
+
+        public static string ErrorReadingServerConfiguration
+        {
+            get
+            {
+                return LocalizedStrings.Raw.ErrorReadingServerConfiguration;
+            }
+        }
+
+        public static string ErrorWritingFarmConfiguration
+        {
+            get
+            {
+                return LocalizedStrings.Raw.ErrorWritingFarmConfiguration;
+            }
+        }
+
+        public static string ErrorWritingServerConfiguration
+        {
+            get
+            {
+                return LocalizedStrings.Raw.ErrorWritingServerConfiguration;
+            }
+        }
+
+        public static string ErrorWritingVirtualIPRange
+        {
+            get
+            {
+                return LocalizedStrings.Raw.ErrorWritingVirtualIPRange;
+            }
+        }
+
+        ///<remarks>
+        /// Variable Replacement Guide
+        ///   0 - testName
+        ///</remarks>
+        public static string CannotFindHmrTest(string testName)
+        {
+			return Format(LocalizedStrings.Raw.CannotFindHmrTest, testName);
+        }
+
+        ///<remarks>
+        /// Variable Replacement Guide
+        ///   0 - serverName
+        ///</remarks>
+        public static string CannotFindServerBinding(string serverName)
+        {
+			return Format(LocalizedStrings.Raw.CannotFindServerBinding, serverName);
+        }
+
+        ///<remarks>
+        /// Variable Replacement Guide
+        ///   0 - fileName
+        ///</remarks>
+        public static string CouldNotAccessFile(string fileName)
+        {
+			return Format(LocalizedStrings.Raw.CouldNotAccessFile, fileName);
+        }
+
+        ///<remarks>
+        /// Variable Replacement Guide
+        ///   0 - driverName
+        ///</remarks>
+        public static string ErrorCreatingDriver(string driverName)
+        {
+			return Format(LocalizedStrings.Raw.ErrorCreatingDriver, driverName);
+        }
+
+        ///<remarks>
+        /// Variable Replacement Guide
+        ///   0 - testName
+        ///</remarks>
+        public static string ErrorCreatingHmrTest(string testName)
+        {
+			return Format(LocalizedStrings.Raw.ErrorCreatingHmrTest, testName);
+        }
+
+        ///<remarks>
+        /// Variable Replacement Guide
+        ///   0 - testName
+        ///</remarks>
+        public static string ErrorRemovingHmrTest(string testName)
+        {
+			return Format(LocalizedStrings.Raw.ErrorRemovingHmrTest, testName);
+        }
+
+        ///<remarks>
+        /// Variable Replacement Guide
+        ///   0 - range
+        ///</remarks>
+        public static string ErrorRemovingVirtualIPRange(string range)
+        {
+			return Format(LocalizedStrings.Raw.ErrorRemovingVirtualIPRange, range);
+        }
+
         [DebuggerNonUserCode, GeneratedCode("Obrotro.DevTools.ResXFileCodeGenerator.ResXFileCodeGeneratorEx", "1.0.3372.12367")]
         public class Raw
         {
@@ -3410,6 +3585,174 @@ namespace Obrotro.XenApp.Service
                 get
                 {
                     return LocalizedStrings.ResourceManager.GetString("CannotRemoveLastServer", LocalizedStrings.Culture);
+                }
+            }
+
+            public static string ConfigurationLog
+            {
+                get
+                {
+                    return LocalizedStrings.ResourceManager.GetString("ConfigurationLog", LocalizedStrings.Culture);
+                }
+            }
+
+            public static string ConfigurationLogCleared
+            {
+                get
+                {
+                    return LocalizedStrings.ResourceManager.GetString("ConfigurationLogCleared", LocalizedStrings.Culture);
+                }
+            }
+
+            public static string ConfigurationLogCreated
+            {
+                get
+                {
+                    return LocalizedStrings.ResourceManager.GetString("ConfigurationLogCreated", LocalizedStrings.Culture);
+                }
+            }
+
+            public static string DriverDoesNotExist
+            {
+                get
+                {
+                    return LocalizedStrings.ResourceManager.GetString("DriverDoesNotExist", LocalizedStrings.Culture);
+                }
+            }
+
+            public static string ErrorEnumeratingHmrTests
+            {
+                get
+                {
+                    return LocalizedStrings.ResourceManager.GetString("ErrorEnumeratingHmrTests", LocalizedStrings.Culture);
+                }
+            }
+
+            public static string ErrorEnumeratingOfflineUsers
+            {
+                get
+                {
+                    return LocalizedStrings.ResourceManager.GetString("ErrorEnumeratingOfflineUsers", LocalizedStrings.Culture);
+                }
+            }
+
+            public static string ErrorIncompatibleLicenseServer
+            {
+                get
+                {
+                    return LocalizedStrings.ResourceManager.GetString("ErrorIncompatibleLicenseServer", LocalizedStrings.Culture);
+                }
+            }
+
+            public static string ErrorInvalidLicenseServer
+            {
+                get
+                {
+                    return LocalizedStrings.ResourceManager.GetString("ErrorInvalidLicenseServer", LocalizedStrings.Culture);
+                }
+            }
+
+            public static string ErrorReachingLicenseServer
+            {
+                get
+                {
+                    return LocalizedStrings.ResourceManager.GetString("ErrorReachingLicenseServer", LocalizedStrings.Culture);
+                }
+            }
+
+            public static string ErrorReadingFarmConfiguration
+            {
+                get
+                {
+                    return LocalizedStrings.ResourceManager.GetString("ErrorReadingFarmConfiguration", LocalizedStrings.Culture);
+                }
+            }
+
+            public static string ErrorReadingServerConfiguration
+            {
+                get
+                {
+                    return LocalizedStrings.ResourceManager.GetString("ErrorReadingServerConfiguration", LocalizedStrings.Culture);
+                }
+            }
+
+            public static string ErrorWritingFarmConfiguration
+            {
+                get
+                {
+                    return LocalizedStrings.ResourceManager.GetString("ErrorWritingFarmConfiguration", LocalizedStrings.Culture);
+                }
+            }
+
+            public static string ErrorWritingServerConfiguration
+            {
+                get
+                {
+                    return LocalizedStrings.ResourceManager.GetString("ErrorWritingServerConfiguration", LocalizedStrings.Culture);
+                }
+            }
+
+            public static string ErrorWritingVirtualIPRange
+            {
+                get
+                {
+                    return LocalizedStrings.ResourceManager.GetString("ErrorWritingVirtualIPRange", LocalizedStrings.Culture);
+                }
+            }
+
+            public static string CannotFindHmrTest
+            {
+                get
+                {
+                    return LocalizedStrings.ResourceManager.GetString("CannotFindHmrTest", LocalizedStrings.Culture);
+                }
+            }
+
+            public static string CannotFindServerBinding
+            {
+                get
+                {
+                    return LocalizedStrings.ResourceManager.GetString("CannotFindServerBinding", LocalizedStrings.Culture);
+                }
+            }
+
+            public static string CouldNotAccessFile
+            {
+                get
+                {
+                    return LocalizedStrings.ResourceManager.GetString("CouldNotAccessFile", LocalizedStrings.Culture);
+                }
+            }
+
+            public static string ErrorCreatingDriver
+            {
+                get
+                {
+                    return LocalizedStrings.ResourceManager.GetString("ErrorCreatingDriver", LocalizedStrings.Culture);
+                }
+            }
+
+            public static string ErrorCreatingHmrTest
+            {
+                get
+                {
+                    return LocalizedStrings.ResourceManager.GetString("ErrorCreatingHmrTest", LocalizedStrings.Culture);
+                }
+            }
+
+            public static string ErrorRemovingHmrTest
+            {
+                get
+                {
+                    return LocalizedStrings.ResourceManager.GetString("ErrorRemovingHmrTest", LocalizedStrings.Culture);
+                }
+            }
+
+            public static string ErrorRemovingVirtualIPRange
+            {
+                get
+                {
+                    return LocalizedStrings.ResourceManager.GetString("ErrorRemovingVirtualIPRange", LocalizedStrings.Culture);
                 }
             }
         }

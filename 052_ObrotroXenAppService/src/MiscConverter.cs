@@ -33,12 +33,12 @@ namespace Obrotro.XenApp.Service
             // through ToSoundType.
             switch (soundType)
             {
-                case AudioType.High:
-                    return (byte)ImaAudioType.AUDIO_HIGH;
-                case AudioType.Medium:
-                    return (byte)ImaAudioType.AUDIO_MED;
+                case AudioType.Basic:
+                    return (byte)ImaUtil.PNDataSoundTypeBasic;
+                case AudioType.None:
+                    return (byte)ImaUtil.PNDataSoundTypeNone;
                 default:
-                    return (byte)ImaAudioType.AUDIO_HIGH;
+                    return (byte)ImaUtil.PNDataSoundTypeBasic;
             }
         }
 
@@ -52,12 +52,12 @@ namespace Obrotro.XenApp.Service
             // Any byte other than high or medium reads back as Low.
             switch (imaSoundType)
             {
-                case (byte)ImaAudioType.AUDIO_HIGH:
-                    return AudioType.High;
-                case (byte)ImaAudioType.AUDIO_MED:
-                    return AudioType.Medium;
+                case (byte)ImaUtil.PNDataSoundTypeBasic:
+                    return AudioType.Basic;
+                case (byte)ImaUtil.PNDataSoundTypeNone:
+                    return AudioType.None;
                 default:
-                    return AudioType.Low;
+                    return AudioType.Unknown;
             }
         }
 
@@ -74,23 +74,23 @@ namespace Obrotro.XenApp.Service
             switch (level)
             {
                 case CpuPriorityLevel.Low:
-                    return (byte)ImaQosPriorityType.COM_QOS_TYPE_VERYLOW;
+                    return ImaUtil.QosPriorityLevelLow;
                 case CpuPriorityLevel.BelowNormal:
-                    return (byte)ImaQosPriorityType.COM_QOS_TYPE_LOW;
+                    return ImaUtil.QosPriorityLevelBelowNormal;
                 case CpuPriorityLevel.Normal:
-                    return (byte)ImaQosPriorityType.COM_QOS_TYPE_MEDIUM;
+                    return ImaUtil.QosPriorityLevelNormal;
+                case CpuPriorityLevel.AboveNormal:
+                    return ImaUtil.QosPriorityLevelAboveNormal;
                 case CpuPriorityLevel.High:
-                    return (byte)ImaQosPriorityType.COM_QOS_TYPE_HIGH;
-                case CpuPriorityLevel.Critical:
-                    return (byte)ImaQosPriorityType.COM_QOS_TYPE_VERYHIGH;
-                case CpuPriorityLevel.None:
+                    return ImaUtil.QosPriorityLevelHigh;
+                case CpuPriorityLevel.Unknown:
 
                     // Always treat none as not set.
-                    return (byte)ImaQosPriorityType.COM_QOS_TYPE_NONE;
+                    return (byte)0;
             }
 
             // Reached only for values outside the enum, which are also treated as not set.
-            return (byte)ImaQosPriorityType.COM_QOS_TYPE_NONE;
+            return (byte)0;
         }
 
         /// <summary>
@@ -103,22 +103,22 @@ namespace Obrotro.XenApp.Service
         {
             switch (imaLevel)
             {
-                case (byte)ImaQosPriorityType.COM_QOS_TYPE_VERYLOW:
+                case ImaUtil.QosPriorityLevelLow:
                     return CpuPriorityLevel.Low;
-                case (byte)ImaQosPriorityType.COM_QOS_TYPE_LOW:
+                case ImaUtil.QosPriorityLevelBelowNormal:
                     return CpuPriorityLevel.BelowNormal;
-                case (byte)ImaQosPriorityType.COM_QOS_TYPE_MEDIUM:
+                case ImaUtil.QosPriorityLevelNormal:
                     return CpuPriorityLevel.Normal;
-                case (byte)ImaQosPriorityType.COM_QOS_TYPE_HIGH:
+                case ImaUtil.QosPriorityLevelAboveNormal:
+                    return CpuPriorityLevel.AboveNormal;
+                case ImaUtil.QosPriorityLevelHigh:
                     return CpuPriorityLevel.High;
-                case (byte)ImaQosPriorityType.COM_QOS_TYPE_VERYHIGH:
-                    return CpuPriorityLevel.Critical;
-                case (byte)ImaQosPriorityType.COM_QOS_TYPE_NONE:
-                    return CpuPriorityLevel.None;
+                case (byte)0:
+                    return CpuPriorityLevel.Unknown;
             }
 
             // Unknown IMA bytes read back as None rather than throwing.
-            return CpuPriorityLevel.None;
+            return CpuPriorityLevel.Unknown;
         }
 
         /// <summary>
@@ -133,17 +133,17 @@ namespace Obrotro.XenApp.Service
             switch (level)
             {
                 case EncryptionLevel.Basic:
-                    return (byte)ImaCfgEncryptionType.COM_CFG_ENCRYPTIONTYPE_BASIC;
+                    return (byte)PNDataEncryptionLevel.Basic;
                 case EncryptionLevel.LogOn:
-                    return (byte)ImaCfgEncryptionType.COM_CFG_ENCRYPTIONTYPE_LOGIN;
-                case EncryptionLevel.RC5Bit40:
-                    return (byte)ImaCfgEncryptionType.COM_CFG_ENCRYPTIONTYPE_RC5_0_COMPATIBLE;
-                case EncryptionLevel.RC5Bit56:
-                    return (byte)ImaCfgEncryptionType.COM_CFG_ENCRYPTIONTYPE_RC5_56_COMPATIBLE;
-                case EncryptionLevel.RC5Bit128:
-                    return (byte)ImaCfgEncryptionType.COM_CFG_ENCRYPTIONTYPE_RC5_128_LOGIN_COMPATIBLE;
+                    return (byte)PNDataEncryptionLevel.RC5_Login;
+                case EncryptionLevel.Bits40:
+                    return (byte)PNDataEncryptionLevel.RC5_40;
+                case EncryptionLevel.Bits56:
+                    return (byte)PNDataEncryptionLevel.RC5_56;
+                case EncryptionLevel.Bits128:
+                    return (byte)PNDataEncryptionLevel.RC5_128;
                 default:
-                    return (byte)ImaCfgEncryptionType.COM_CFG_ENCRYPTIONTYPE_NONE;
+                    return (byte)0;
             }
         }
 
@@ -158,18 +158,18 @@ namespace Obrotro.XenApp.Service
             // Unknown IMA bytes read back as None.
             switch (imaLevel)
             {
-                case (byte)ImaCfgEncryptionType.COM_CFG_ENCRYPTIONTYPE_BASIC:
+                case (byte)PNDataEncryptionLevel.Basic:
                     return EncryptionLevel.Basic;
-                case (byte)ImaCfgEncryptionType.COM_CFG_ENCRYPTIONTYPE_LOGIN:
+                case (byte)PNDataEncryptionLevel.RC5_Login:
                     return EncryptionLevel.LogOn;
-                case (byte)ImaCfgEncryptionType.COM_CFG_ENCRYPTIONTYPE_RC5_0_COMPATIBLE:
-                    return EncryptionLevel.RC5Bit40;
-                case (byte)ImaCfgEncryptionType.COM_CFG_ENCRYPTIONTYPE_RC5_56_COMPATIBLE:
-                    return EncryptionLevel.RC5Bit56;
-                case (byte)ImaCfgEncryptionType.COM_CFG_ENCRYPTIONTYPE_RC5_128_LOGIN_COMPATIBLE:
-                    return EncryptionLevel.RC5Bit128;
+                case (byte)PNDataEncryptionLevel.RC5_40:
+                    return EncryptionLevel.Bits40;
+                case (byte)PNDataEncryptionLevel.RC5_56:
+                    return EncryptionLevel.Bits56;
+                case (byte)PNDataEncryptionLevel.RC5_128:
+                    return EncryptionLevel.Bits128;
                 default:
-                    return EncryptionLevel.None;
+                    return EncryptionLevel.Unknown;
             }
         }
 
@@ -262,14 +262,14 @@ namespace Obrotro.XenApp.Service
             // 100 is matched as a literal for MostPreferred; unlisted bytes read as NotPreferred.
             switch (p)
             {
-                case (byte)ImaHostRanking.MRSTATE_NEVER:
-                    return ZoneElectionPreference.Never;
-                case (byte)ImaHostRanking.MRSTATE_PREFERRED:
+                case (byte)MasterRanking.Master:
+                    return ZoneElectionPreference.MostPreferred;
+                case (byte)MasterRanking.Backup:
                     return ZoneElectionPreference.Preferred;
-                case (byte)ImaHostRanking.MRSTATE_DISREGARD:
-                    return ZoneElectionPreference.Disregard;
-                case (byte)ImaHostRanking.MRSTATE_FILTER:
-                    return ZoneElectionPreference.Filter;
+                case (byte)MasterRanking.Member:
+                    return ZoneElectionPreference.DefaultPreference;
+                case (byte)MasterRanking.DoNotBecomeMaster:
+                    return ZoneElectionPreference.NotPreferred;
                 case 100:
                     return ZoneElectionPreference.MostPreferred;
                 default:
@@ -284,20 +284,20 @@ namespace Obrotro.XenApp.Service
         /// <returns>IMA value to return.</returns>
         public static byte ToByte(ZoneElectionPreference p)
         {
-            // MostPreferred and NotPreferred both fall to MRSTATE_NEUTRAL, so neither survives a
-            // round trip through ToZoneElectionPreference.
+            // Unknown and WorkerMode fall to the member ranking, so neither survives a round trip
+            // through ToZoneElectionPreference.
             switch (p)
             {
-                case ZoneElectionPreference.Never:
-                    return (byte)ImaHostRanking.MRSTATE_NEVER;
+                case ZoneElectionPreference.MostPreferred:
+                    return (byte)MasterRanking.Master;
                 case ZoneElectionPreference.Preferred:
-                    return (byte)ImaHostRanking.MRSTATE_PREFERRED;
-                case ZoneElectionPreference.Disregard:
-                    return (byte)ImaHostRanking.MRSTATE_DISREGARD;
-                case ZoneElectionPreference.Filter:
-                    return (byte)ImaHostRanking.MRSTATE_FILTER;
+                    return (byte)MasterRanking.Backup;
+                case ZoneElectionPreference.DefaultPreference:
+                    return (byte)MasterRanking.Member;
+                case ZoneElectionPreference.NotPreferred:
+                    return (byte)MasterRanking.DoNotBecomeMaster;
                 default:
-                    return (byte)ImaHostRanking.MRSTATE_NEUTRAL;
+                    return (byte)MasterRanking.Member;
             }
         }
 
@@ -573,7 +573,7 @@ namespace Obrotro.XenApp.Service
                 case "PLT":
                     return ProductEdition.Platinum;
             }
-            return ProductEdition.Unknown;
+            return ProductEdition.Other;
         }
 
         /// <summary>
@@ -666,15 +666,15 @@ namespace Obrotro.XenApp.Service
             switch (mode)
             {
                 case 0:
-                    return LogOnMode.RoundRobin;
+                    return LogOnMode.AllowLogOns;
                 case 1:
-                    return LogOnMode.LeastInitiations;
+                    return LogOnMode.ProhibitNewLogOnsUntilRestart;
                 case 2:
-                    return LogOnMode.ZoneLeastInitiations;
+                    return LogOnMode.ProhibitNewLogOns;
                 case 3:
-                    return LogOnMode.Restricted;
+                    return LogOnMode.ProhibitLogOns;
                 default:
-                    return LogOnMode.Prohibited;
+                    return LogOnMode.Unknown;
             }
         }
 
@@ -683,18 +683,18 @@ namespace Obrotro.XenApp.Service
         /// </summary>
         /// <param name="mode">XenAppPowerShell value to convert from.</param>
         /// <returns>IMA value to return.</returns>
-        internal static byte ToLogOnControl(LogOnMode mode)
+        internal static byte ToLogOnControl(this LogOnMode mode)
         {
             // Prohibited has no IMA code here and is written as 0, which is RoundRobin.
             switch (mode)
             {
-                case LogOnMode.RoundRobin:
+                case LogOnMode.AllowLogOns:
                     return 0;
-                case LogOnMode.LeastInitiations:
+                case LogOnMode.ProhibitNewLogOnsUntilRestart:
                     return 1;
-                case LogOnMode.ZoneLeastInitiations:
+                case LogOnMode.ProhibitNewLogOns:
                     return 2;
-                case LogOnMode.Restricted:
+                case LogOnMode.ProhibitLogOns:
                     return 3;
                 default:
                     return 0;
@@ -711,14 +711,127 @@ namespace Obrotro.XenApp.Service
             switch (mode)
             {
                 case 0:
-                    return PcmMode.Disabled;
+                    return PcmMode.Normal;
                 case 1:
-                    return PcmMode.Enabled;
+                    return PcmMode.DrainUntilRestart;
                 case 2:
-                    return PcmMode.Automatic;
+                    return PcmMode.Drain;
                 default:
                     return PcmMode.Unknown;
             }
+        }
+
+        /// <summary>
+        /// Reads a secure string into a plain string, for the IMA calls that take the password as
+        /// text. A null secure string gives null.
+        /// </summary>
+        /// <param name="str">Secure string to read.</param>
+        /// <returns>The plain text.</returns>
+        internal static string ToString(SecureString str)
+        {
+            if (str == null)
+            {
+                return null;
+            }
+            IntPtr ptr = Marshal.SecureStringToGlobalAllocUnicode(str);
+            try
+            {
+                return Marshal.PtrToStringUni(ptr, str.Length);
+            }
+            finally
+            {
+                Marshal.ZeroFreeGlobalAllocUnicode(ptr);
+            }
+        }
+
+        /// <summary>
+        /// Splits an IMA printer driver platform byte into the OS version and the bitness. An
+        /// unknown platform gives a null version.
+        /// </summary>
+        /// <param name="platform">IMA platform value.</param>
+        /// <param name="osVersion">Windows version of the platform.</param>
+        /// <param name="is64Bit">Whether the platform is 64-bit.</param>
+        internal static void ToOSVersion(this byte platform, out Version osVersion, out bool is64Bit)
+        {
+            is64Bit = platform == ImaUtil.DriverOSWin2K3X64 || platform == ImaUtil.DriverOSWin2K8X64;
+            switch (platform)
+            {
+                case ImaUtil.DriverOSTse40:
+                    osVersion = new Version(4, 0);
+                    break;
+                case ImaUtil.DriverOSWin2K:
+                    osVersion = new Version(5, 0);
+                    break;
+                case ImaUtil.DriverOSWin2K3:
+                case ImaUtil.DriverOSWin2K3X64:
+                    osVersion = new Version(5, 2);
+                    break;
+                case ImaUtil.DriverOSWin2K8:
+                case ImaUtil.DriverOSWin2K8X64:
+                    osVersion = new Version(6, 0);
+                    break;
+                default:
+                    osVersion = null;
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Packs an OS version and bitness into the IMA printer driver platform byte; the inverse
+        /// of the split above. A version with no platform gives 0.
+        /// </summary>
+        /// <param name="osVersion">Windows version (major and minor are compared).</param>
+        /// <param name="is64Bit">Whether the platform is 64-bit.</param>
+        /// <returns>IMA platform value.</returns>
+        internal static byte ToOSVersion(this Version osVersion, bool is64Bit)
+        {
+            if (osVersion == null)
+            {
+                return 0;
+            }
+            switch (osVersion.Major * 10 + osVersion.Minor)
+            {
+                case 40:
+                    return is64Bit ? (byte)0 : ImaUtil.DriverOSTse40;
+                case 50:
+                    return is64Bit ? (byte)0 : ImaUtil.DriverOSWin2K;
+                case 52:
+                    return is64Bit ? ImaUtil.DriverOSWin2K3X64 : ImaUtil.DriverOSWin2K3;
+                case 60:
+                    return is64Bit ? ImaUtil.DriverOSWin2K8X64 : ImaUtil.DriverOSWin2K8;
+                default:
+                    return 0;
+            }
+        }
+
+        /// <summary>
+        /// Converts icon data into an <see cref="XAIcon"/> object with the formats it holds.
+        /// </summary>
+        /// <param name="ico">Icon data.</param>
+        /// <returns>An XAIcon object.</returns>
+        public static XAIcon ToXAIcon(this byte[] ico)
+        {
+            return new XAIcon
+            {
+                IconData = ico,
+                IconFormats = ImaInterop.IconConverter.GetFormats(ico).ToArray()
+            };
+        }
+
+        /// <summary>
+        /// Converts an application of a streaming profile into an XAProfileApplication object.
+        /// </summary>
+        /// <param name="app">Profile application to convert.</param>
+        /// <returns>A corresponding XAProfileApplication.</returns>
+        public static XAProfileApplication ToXAProfileApplication(RadeProfileApp app)
+        {
+            return new XAProfileApplication
+            {
+                ProgramName = app.Name,
+                DefaultIcon = app.DefaultIcon == null ? null : app.DefaultIcon.ToXAIcon(),
+                Icons = app.Icons.Select(icon => icon.ToXAIcon()).ToArray(),
+                FileTypes = app.FileTypeAssociations.Select(ft => ToXAFileType(ft)).ToArray()
+            };
         }
     }
 }

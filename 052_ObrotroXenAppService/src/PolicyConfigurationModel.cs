@@ -4,6 +4,7 @@ using System.Linq;
 
 using Obrotro.Diagnostics;
 using Obrotro.IMA;
+using Interop = Obrotro.IMA.Interop;
 using Obrotro.XenApp.Commands;
 
 namespace Obrotro.XenApp.Service

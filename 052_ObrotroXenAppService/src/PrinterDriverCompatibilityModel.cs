@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Obrotro.IMA;
 using Obrotro.IMA.Interop;
 using Obrotro.XenApp.Commands;
 
@@ -41,7 +42,7 @@ namespace Obrotro.XenApp.Service
         {
             // Only literal names produce not-found errors. A wildcard filter that matches nothing
             // quietly yields no items.
-            if (driverName.IsWildcard())
+            if (CommandsService.IsWildcard(driverName))
             {
                 AddRange(GetAllPrinterDrivers(driverName, ver, is64Bit));
             }
@@ -76,7 +77,7 @@ namespace Obrotro.XenApp.Service
                 
                 // A null version accepts every OS version. Otherwise the platform's decoded
                 // version must equal it exactly.
-                if (!driverName.FilterStrings(new string[] { driver.DriverName }) || (ver != null && osver != ver))
+                if (!CommandsService.FilterStrings(driverName, new string[] { driver.DriverName }) || (ver != null && osver != ver))
                 {
                     continue;
                 }
@@ -104,7 +105,7 @@ namespace Obrotro.XenApp.Service
                 // the same version and bitness filters.
                 if (!compatibility.Where(d => d.DriverName.Equals(driver, StringComparison.OrdinalIgnoreCase) && (ver == null || d.OSVersion == ver) && ((is64Bit == null) || (d.Is64Bit == is64Bit))).Any())
                 {
-                    Errors.Add(new SdkError(new XAPrinterDriverCompatibility { DriverName = driver }, LocalizedStrings.DriverDoesNotExist, SdkErrorType.PrinterDriverCompatibilityNotFound));
+                    Handler.AddError(LocalizedStrings.DriverDoesNotExist, "PrinterDriverCompatibilityNotFound", ImaUtil.ImaResultEntryNotFound, new XAPrinterDriverCompatibility { DriverName = driver });
                 }
             }
 

@@ -1,4 +1,3 @@
-using Obrotro.XenApp.Commands.Remoting;
 using System;
 
 namespace Obrotro.XenApp.Service

@@ -394,7 +394,7 @@ namespace Obrotro.XenApp.Service
                 // results is passed by ref to the write call, so it is cleared of the per-server
                 // codes left by the read.
                 results = null;
-                Handler.CheckImaError(ImaInterop.ComSrv.SetServerRebootSettings(servers, settings, ref results),
+                Handler.CheckImaError(ImaInterop.ComSrv.SetServerRebootSettings(servers, settings, out results),
                     LocalizedStrings.ErrorWritingServerConfiguration, "SetServerRebootSettings", uids);
             }
         }
@@ -430,7 +430,7 @@ namespace Obrotro.XenApp.Service
                 }
 
                 results = null;
-                Handler.CheckImaError(ImaInterop.ComSrv.SetServerHcaSettings(hostIds, useFarmSettings, useHcaNotUseHdx, ref results),
+                Handler.CheckImaError(ImaInterop.ComSrv.SetServerHcaSettings(hostIds, useFarmSettings, useHcaNotUseHdx, out results),
                     LocalizedStrings.ErrorWritingServerConfiguration, "SetServerHcaSettings", uids);
             }
         }
@@ -539,7 +539,7 @@ namespace Obrotro.XenApp.Service
             if (val != null)
             {
                 // High maps to 1, and every other bias maps to 0.
-                changeList.Add(new XElement(prop, (val.Value == DegradationBias.High)?1:0));
+                changeList.Add(new XElement(prop, (val.Value == DegradationBias.ColorDepth)?1:0));
             }
         }
 

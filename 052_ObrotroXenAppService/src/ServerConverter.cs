@@ -68,7 +68,7 @@ namespace Obrotro.XenApp.Service
         /// <param name="imaServer">The server data to convert.</param>
         /// <param name="handler">The handler to send error or warning messages to.</param>
         /// <returns>A complete XAServer object.</returns>
-        public static XAServer ToXAServer(CpsServerData2 imaServer, ErrorHandler handler)
+        public static XAServer ToXAServer(this CpsServerData2 imaServer, ErrorHandler handler)
         {
             if (imaServer == null)
             {
@@ -284,13 +284,156 @@ namespace Obrotro.XenApp.Service
             {
                 // Names that fail to resolve are reported and skipped, so the result may be
                 // shorter than the input.
-                if (handler.CheckImaError(ImaInterop.ComSrv.GetServerUid(name, (ushort)TableID.CPS_TI_IHOST, out uid), LocalizedStrings.CannotFindServerName(name), "GetServerUid", name))
+                if (handler.CheckImaError(ImaInterop.ComSrv.GetServerUid(name, ImaUtil.ImaObjectMFServer, out uid), LocalizedStrings.CannotFindServerName(name), "GetServerUid", name))
                 {
                     uids.Add(uid);
                 }
             }
 
             return uids.ToArray();
+        }
+
+        /// <summary>
+        /// Converts a CPS server data record into the server's configuration. The fields are read
+        /// back the way ServerConfigurationModel writes them: the compression level and the Flash
+        /// option one higher than stored, the graphics memory in kilobytes.
+        /// </summary>
+        /// <param name="data">The server data to convert.</param>
+        /// <returns>The configuration, without the browser, printer, HMR, restart and extended settings.</returns>
+        internal static XAServerConfiguration ToXAServerConfiguration(CpsServerData2 data)
+        {
+            XAServerConfiguration config = new XAServerConfiguration();
+            config.ServerName = data.ServerName;
+            config.AcrUseFarmSettings = data.UseFarmAcrSetting;
+            config.AcrEnabled = data.EnableAcr;
+            config.AcrLogReconnections = data.LogAcrAttempts;
+            config.DisplayUseFarmSettings = data.UseFarmIcaDisplaySettings;
+            config.DisplayDiscardQueuedImages = data.NoRedundantGraphics;
+            config.DisplayCacheImageForSmoothScrolling = data.AlternateCachingMethod;
+            config.DisplayMaximumGraphicsMemory = (int)(data.IcaVideoBufferSize / 1024);
+            config.DisplayDegradationBias = data.DegradationBias ? DegradationBias.ColorDepth : DegradationBias.Resolution;
+            config.DisplayNotifyUser = data.NotifyDegradation;
+            config.KeepAliveUseFarmSettings = data.UseFarmIcaKeepAliveSetting;
+            config.KeepAliveEnabled = data.EnableIcaKeepAlive;
+            config.KeepAliveTimeout = (int)data.IcaKeepAliveTimeout;
+            config.LicenseServerUseFarmSettings = data.UseFarmLicenseServerSetting;
+            config.LicenseServerName = data.LicenseServerName;
+            config.LicenseServerPortNumber = (int)data.LicenseServerPort;
+            config.CpuUseFarmSettings = data.UseFarmCpuManagementSetting;
+            config.MemoryUseFarmSettings = data.UseFarmMemOptSetting;
+            config.MemoryOptimizationEnabled = data.EnableMemOpt;
+            config.ContentRedirectionUseFarmSettings = data.UseFarmContentRedirectionSetting;
+            config.ContentRedirectionEnabled = data.EnableContentRedirection;
+            config.RemoteConsoleUseFarmSettings = data.UseFarmRemoteConsoleConnectionsSetting;
+            config.RemoteConsoleEnabled = data.EnableRemoteConsoleConnections;
+            config.SnmpUseFarmSettings = data.UseFarmSnmpSetting;
+            config.SnmpLogOnEnabled = data.EnableSnmpLogOnTrap;
+            config.SnmpLogOffEnabled = data.EnableSnmpLogOffTrap;
+            config.SnmpDisconnectEnabled = data.EnableSnmpDiscTrap;
+            config.SnmpLimitEnabled = data.EnableSnmpThresholdReachedTrap;
+            config.SnmpLimitPerServer = (int)data.SnmpSessionThreshold;
+            config.BrowserAccelerationUseFarmSettings = data.UseFarmSsbaSetting;
+            config.BrowserAccelerationEnabled = data.EnableBrowserAcceleration;
+            config.BrowserAccelerationCompressionEnabled = data.BACompressJpeg;
+            config.BrowserAccelerationCompressionLevel = (CompressionLevel)(data.BACompressionLevel + 1);
+            config.BrowserAccelerationVariableImageCompression = data.BAAdaptiveCompression;
+            config.FlashAccelerationUseFarmSettings = data.UseFarmSsfaSetting;
+            config.FlashAccelerationEnabled = data.EnableFlashAcceleration;
+            config.FlashAccelerationOption = (FlashAccelerationOption)(data.FAOptimizationLevel + 1);
+            config.MultimediaAccelerationUseFarmSettings = data.UseFarmSsmaSetting;
+            config.MultimediaAccelerationEnabled = data.EnableMultimediaAcceleration;
+            config.MultimediaAccelerationDefaultBuffer = data.MAUseDefaultBufferSize;
+            config.MultimediaAccelerationCustomBuffer = (int)data.MABufferSize;
+            config.XmlServiceTrustRequests = data.TrustXmlRequests;
+            config.CpuManagementLevel = (CpuManagementLevel)data.CpuManagementLevel;
+            return config;
+        }
+
+        /// <summary>
+        /// Converts a legacy CPS server data record into the server's configuration. The legacy
+        /// record has the CPU management switch instead of the level, and the virtual IP settings.
+        /// </summary>
+        /// <param name="data">The server data to convert.</param>
+        /// <returns>The configuration, without the browser, printer, HMR and extended settings.</returns>
+        internal static XAServerConfiguration ToXAServerConfiguration(CpsServerData data)
+        {
+            XAServerConfiguration config = new XAServerConfiguration();
+            config.ServerName = data.ServerName;
+            config.AcrUseFarmSettings = data.UseFarmAcrSetting;
+            config.AcrEnabled = data.EnableAcr;
+            config.AcrLogReconnections = data.LogAcrAttempts;
+            config.DisplayUseFarmSettings = data.UseFarmIcaDisplaySettings;
+            config.DisplayDiscardQueuedImages = data.NoRedundantGraphics;
+            config.DisplayCacheImageForSmoothScrolling = data.AlternateCachingMethod;
+            config.DisplayMaximumGraphicsMemory = (int)(data.IcaVideoBufferSize / 1024);
+            config.DisplayDegradationBias = data.DegradationBias ? DegradationBias.ColorDepth : DegradationBias.Resolution;
+            config.DisplayNotifyUser = data.NotifyDegradation;
+            config.KeepAliveUseFarmSettings = data.UseFarmIcaKeepAliveSetting;
+            config.KeepAliveEnabled = data.EnableIcaKeepAlive;
+            config.KeepAliveTimeout = (int)data.IcaKeepAliveTimeout;
+            config.LicenseServerUseFarmSettings = data.UseFarmLicenseServerSetting;
+            config.LicenseServerName = data.LicenseServerName;
+            config.LicenseServerPortNumber = (int)data.LicenseServerPort;
+            config.CpuUseFarmSettings = data.UseFarmCpuManagementSetting;
+            config.MemoryUseFarmSettings = data.UseFarmMemOptSetting;
+            config.MemoryOptimizationEnabled = data.EnableMemOpt;
+            config.ContentRedirectionUseFarmSettings = data.UseFarmContentRedirectionSetting;
+            config.ContentRedirectionEnabled = data.EnableContentRedirection;
+            config.RemoteConsoleUseFarmSettings = data.UseFarmRemoteConsoleConnectionsSetting;
+            config.RemoteConsoleEnabled = data.EnableRemoteConsoleConnections;
+            config.SnmpUseFarmSettings = data.UseFarmSnmpSetting;
+            config.SnmpLogOnEnabled = data.EnableSnmpLogOnTrap;
+            config.SnmpLogOffEnabled = data.EnableSnmpLogOffTrap;
+            config.SnmpDisconnectEnabled = data.EnableSnmpDiscTrap;
+            config.SnmpLimitEnabled = data.EnableSnmpThresholdReachedTrap;
+            config.SnmpLimitPerServer = (int)data.SnmpSessionThreshold;
+            config.BrowserAccelerationUseFarmSettings = data.UseFarmSsbaSetting;
+            config.BrowserAccelerationEnabled = data.EnableBrowserAcceleration;
+            config.BrowserAccelerationCompressionEnabled = data.BACompressJpeg;
+            config.BrowserAccelerationCompressionLevel = (CompressionLevel)(data.BACompressionLevel + 1);
+            config.BrowserAccelerationVariableImageCompression = data.BAAdaptiveCompression;
+            config.FlashAccelerationUseFarmSettings = data.UseFarmSsfaSetting;
+            config.FlashAccelerationEnabled = data.EnableFlashAcceleration;
+            config.FlashAccelerationOption = (FlashAccelerationOption)(data.FAOptimizationLevel + 1);
+            config.MultimediaAccelerationUseFarmSettings = data.UseFarmSsmaSetting;
+            config.MultimediaAccelerationEnabled = data.EnableMultimediaAcceleration;
+            config.MultimediaAccelerationDefaultBuffer = data.MAUseDefaultBufferSize;
+            config.MultimediaAccelerationCustomBuffer = (int)data.MABufferSize;
+            config.XmlServiceTrustRequests = data.TrustXmlRequests;
+            config.CpuManagementLevel = data.EnableCpuManagement ? CpuManagementLevel.ResourceBased : CpuManagementLevel.NoManagement;
+            config.VirtualIPEnabled = data.EnableVip;
+            config.VirtualIPLoopbackEnabled = data.EnableVipLoopback;
+            config.VirtualIPLoggingEnabled = data.EnableVipLogging;
+            config.VirtualIPUseFarmLoggingSettings = data.InheritVipLogging;
+            return config;
+        }
+
+        /// <summary>
+        /// Adds the printing bandwidth of a server to its configuration.
+        /// </summary>
+        internal static void FillServerConfiguration(XAServerConfiguration config, ImaNetworkDcpsPrint data)
+        {
+            config.PrinterBandwidth = (int)data.Bandwidth;
+        }
+
+        /// <summary>
+        /// Adds the browser settings of a server to its configuration; the UDP listener is on when
+        /// TCP is not disabled, the inverse of what SetBrowser stores.
+        /// </summary>
+        internal static void FillServerConfiguration(XAServerConfiguration config, DcpsBrowserSrvData data)
+        {
+            config.BrowserUdpListener = !data.DisableTcp;
+            config.BrowserRespondToClientBroadcasts = data.RespondToBroadcasts;
+        }
+
+        /// <summary>
+        /// Adds the extended settings of a server to its configuration.
+        /// </summary>
+        internal static void FillServerConfiguration(XAServerConfiguration config, CpsServerDataExt data)
+        {
+            config.ShadowLoggingEnabled = data.EnableShadowLogging;
+            config.XmlServicePortNumber = data.XmlPortNumber;
+            config.SnmpEnabled = data.EnableSnmpAgent;
         }
     }
 }

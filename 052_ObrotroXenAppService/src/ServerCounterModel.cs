@@ -41,7 +41,7 @@ namespace Obrotro.XenApp.Service
                 // The response is created first because the call takes it by ref.
                 SmcServerCountersResponse res = new SmcServerCountersResponse();
                 if (!Handler.CheckImaError(
-                    ImaInterop.MFSrv.GetSmcServerCounters(new HostId(hostId), req, ref res),
+                    ImaInterop.MFSrv.GetSmcServerCounters(new HostId(hostId), req, out res),
                     LocalizedStrings.ErrorReadingCountersForServer(server), 
                     "GetSmcServerCounters", server))
                 {

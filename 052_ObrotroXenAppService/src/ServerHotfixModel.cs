@@ -2,6 +2,7 @@ using System;
 
 using Obrotro.Diagnostics;
 using Obrotro.IMA;
+using Interop = Obrotro.IMA.Interop;
 using Obrotro.XenApp.Commands;
 
 namespace Obrotro.XenApp.Service

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Obrotro.IMA;
 using Obrotro.XenApp.Commands;
-using Obrotro.XenApp.Commands.Remoting.Data;
-using Obrotro.IMA.XenApp;
 using System.Xml.Linq;
 using Obrotro.IMA.Interop;
 
@@ -525,7 +523,7 @@ namespace Obrotro.XenApp.Service
                 for (int i = 0; i < data.Length; i++)
                 {
                     CpsServerData2 server = data[i];
-                    success = new IMAResult(server.Result);
+                    success = new IMAResult((int)server.Result);
                     bool process = false;
                     if (isId)
                     {
@@ -632,7 +630,7 @@ namespace Obrotro.XenApp.Service
             for (int i = 0; i < data.Length; i++)
             {
                 CpsServerData2 server = data[i];
-                sucess = new IMAResult(server.Result);
+                sucess = new IMAResult((int)server.Result);
                 // uid[i] is used for messages, assuming the result array lines up with the
                 // requested UIDs.
                 if (Handler.CheckImaError(sucess, LocalizedStrings.CannotFindServerUid(ImaUtil.ToUidString(uid[i])), "", uid[i]))
@@ -687,7 +685,7 @@ namespace Obrotro.XenApp.Service
                 for (int i = 0; i < data.Length; i++)
                 {
                     CpsServerDataExt server = data[i];
-                    success = new IMAResult(server.Result);
+                    success = new IMAResult((int)server.Result);
                     this.Handler.CheckImaError(success,
                         LocalizedStrings.CannotFindServerName(names[i]), "LoadExtData", names[i]);
                     

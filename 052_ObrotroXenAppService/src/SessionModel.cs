@@ -10,7 +10,6 @@ using System.Linq;
 using System.Management.Automation;
 using Obrotro.IMA;
 using Obrotro.IMA.Interop;
-using Obrotro.IMA.XenApp;
 using Obrotro.XenApp.Commands;
 
 #endregion
@@ -257,7 +256,7 @@ namespace Obrotro.XenApp.Service
             string xmlStr = GetSessionXmlByInputObject(sessions);
             UInt32[] pResults;
             IMAResult result = ImaInterop.Sessions.BatchSessionsOperation(
-                (uint)SessionOperations.Message, xmlStr, title, body, messageType, timeout, out pResults);
+                (uint)SessionOperations.SendMessage, xmlStr, title, body, messageType, timeout, out pResults);
             ProcessBatchResults(sessions, xmlStr, result, pResults);
         }
 

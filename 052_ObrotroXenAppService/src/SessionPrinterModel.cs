@@ -1,5 +1,6 @@
 using Obrotro.Diagnostics;
 using Obrotro.IMA;
+using Interop = Obrotro.IMA.Interop;
 using Obrotro.XenApp.Commands;
 
 namespace Obrotro.XenApp.Service
@@ -39,7 +40,7 @@ namespace Obrotro.XenApp.Service
                 // appear in ErrorItems.
                 int id = -1;
                 if (!s.SessionId.HasValue)
-                    Obrotro.Diagnostics.LocalTrace.TraceError("Failed to parse session Id");
+                    LocalTrace.TraceError("Failed to parse session Id");
                 else
                 {
                     id = s.SessionId ?? -1;

@@ -1,7 +1,6 @@
 using Obrotro.IMA;
 using Obrotro.IMA.Interop;
 using Obrotro.IMA.SubSystems;
-using Obrotro.IMA.XenApp;
 using Obrotro.XenApp.Commands;
 using System;
 using System.Linq;
@@ -266,35 +265,35 @@ namespace Obrotro.XenApp.Service
                 case "terminate":
                     return ProcessState.Terminated;
                 case "transit":
-                    return ProcessState.Transition;
+                    return ProcessState.InTransit;
                 case "exec":
                     return ProcessState.Executive;
                 case "freepage":
-                    return ProcessState.FreePage;
+                    return ProcessState.WaitingFreePage;
                 case "pagein":
-                    return ProcessState.PageIn;
+                    return ProcessState.WaitingPagedIn;
                 case "poolalloc":
-                    return ProcessState.PoolAllocation;
+                    return ProcessState.WaitingPoolAlloc;
                 case "delayexec":
-                    return ProcessState.DelayExecution;
+                    return ProcessState.Delayed;
                 case "sspd":
                     return ProcessState.Suspended;
                 case "userreq":
-                    return ProcessState.UserRequest;
+                    return ProcessState.WaitingUserRequest;
                 case "eventprhi":
-                    return ProcessState.EventPairHigh;
+                    return ProcessState.EventHigh;
                 case "eventprlw":
-                    return ProcessState.EventPairLow;
+                    return ProcessState.EventLow;
                 case "lpcrecv":
                     return ProcessState.LpcReceive;
                 case "lpcreply":
                     return ProcessState.LpcReply;
                 case "virtmem":
-                    return ProcessState.VirtualMemory;
+                    return ProcessState.WaitingMemory;
                 case "pageout":
                     return ProcessState.PageOut;
                 case "wait":
-                    return ProcessState.Waiting;
+                    return ProcessState.WaitOther;
                 default:
                     return ProcessState.Unknown;
             }

@@ -1,5 +1,6 @@
 using Obrotro.Diagnostics;
 using Obrotro.IMA;
+using Interop = Obrotro.IMA.Interop;
 
 using Obrotro.XenApp.Commands;
 

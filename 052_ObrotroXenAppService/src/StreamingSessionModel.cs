@@ -57,11 +57,11 @@ namespace Obrotro.XenApp.Service
                 case 0:
                     return SessionConnectionState.Unknown;
                 case 1: 
-                    return SessionConnectionState.Pending;
+                    return SessionConnectionState.Connecting;
                 case 2: 
-                    return SessionConnectionState.InProgress;
+                    return SessionConnectionState.Active;
                 case 3: 
-                    return SessionConnectionState.Succeeded;
+                    return SessionConnectionState.Connected;
                 default:
                     return SessionConnectionState.Unknown;
             }

@@ -7,7 +7,7 @@ using System.Linq;
 using Obrotro.IMA;
 using Obrotro.IMA.SubSystems;
 using Obrotro.IMA.Interop;
-using IMARpcException = Obrotro.IMA.Interop.IMARpcException;
+using IMARpcException = Obrotro.IMA.IMAException;
 using Obrotro.XenApp.Commands;
 
 namespace Obrotro.XenApp.Service
@@ -332,12 +332,12 @@ namespace Obrotro.XenApp.Service
         {
             switch (type)
             {
-                case WorkerGroupType.Server:
-                    return        WorkerGroupServerType.Server;
-                case WorkerGroupType.OrganizationalUnit:
-                    return        WorkerGroupServerType.OrganizationalUnit;
+                case WorkerGroupType.IndividualServer:
+                    return        WorkerGroupServerType.ByFarmServer;
+                case WorkerGroupType.OU:
+                    return        WorkerGroupServerType.ByOU;
                 case WorkerGroupType.ServerGroup:
-                    return        WorkerGroupServerType.ServerGroup;
+                    return        WorkerGroupServerType.ByServerGroup;
                 default:        return        WorkerGroupServerType.Unknown;
             }
         }

@@ -1,3 +1,4 @@
+using Obrotro.IMA;
 using Obrotro.IMA.Interop;
 using Obrotro.IMA.SubSystems;
 using Obrotro.XenApp.Commands;

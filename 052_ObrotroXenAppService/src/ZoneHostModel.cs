@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Obrotro.IMA;
+using Obrotro.IMA.Interop;
 using Obrotro.XenApp.Commands;
 
 namespace Obrotro.XenApp.Service

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Obrotro.IMA;
 using Obrotro.IMA.Interop;
-using Obrotro.IMA.XenApp;
 using Obrotro.XenApp.Commands;
 
 namespace Obrotro.XenApp.Service

@@ -65,6 +65,15 @@ namespace Obrotro.IMA.Framework
                 if (reply == null)
                     throw new IMAException(IMAResult.Failure, "No reply to " + targetMethod.Name);
                 object result = marshaller.UnMarshalResponse(args, firstArg, reply);
+                // An error reply fills no outputs: a value-type output left null goes back as its
+                // default, since the proxy cannot hand null to it.
+                ParameterInfo[] parameters = targetMethod.GetParameters();
+                for (int i = 0; i < parameters.Length; i++)
+                {
+                    Type type = parameters[i].ParameterType;
+                    if (args[i] == null && type.IsByRef && type.GetElementType().IsValueType)
+                        args[i] = Activator.CreateInstance(type.GetElementType());
+                }
                 // A caller-marshalled method gets the reply itself and owns it from here.
                 if (!ReferenceEquals(result, reply))
                     reply.Dispose();

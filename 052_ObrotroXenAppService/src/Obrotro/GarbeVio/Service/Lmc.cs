@@ -1,11 +1,11 @@
 using System;
 using System.Linq;
 using System.Globalization;
-using Obrotro.GarbeVio.Commands;
+using Obrotro.XenApp.Commands;
 using Obrotro.IMA.Interop;
-using Obrotro.Diagnostics.Logging;
+using Obrotro.IMA;
 
-namespace Obrotro.GarbeVio.Service
+namespace Obrotro.XenApp.Service
 {
     #region LicenseModelEx
     internal class OfflineLicenseModel : TraceModel<XAOfflineLicense>
@@ -73,19 +73,19 @@ namespace Obrotro.GarbeVio.Service
             {
                 case 0:
                     {
-                        return LicenseModels.User;
+                        return LicenseModels.Nameduser;
                     }
                 case 1:
                     {
-                        return LicenseModels.Concurrent;
+                        return LicenseModels.Concurrentuser;
                     }
                 case 2:
                     {
-                        return LicenseModels.Device;
+                        return LicenseModels.Both;
                     }
                 default:
                     {
-                        return LicenseModels.RteNotSet;
+                        return LicenseModels.None;
                     }
             }
         }
@@ -248,7 +248,7 @@ namespace Obrotro.GarbeVio.Service
         private string GetServerName(ulong uid)
         {
             string serverName;
-            if (Handler.CheckImaError(ImaInterop.MFSrv.GetNameByUid(uid, out serverName), LocalizedStrings.CannotFindServerUid(uid), "GetNameByUid", uid))
+            if (Handler.CheckImaError(ImaInterop.MFSrv.GetNameByUid(uid, out serverName), LocalizedStrings.CannotFindServerUid(ImaUtil.ToUidString(uid)), "GetNameByUid", uid))
             {
                 return serverName;
             }

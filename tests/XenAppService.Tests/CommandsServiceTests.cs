@@ -1,0 +1,123 @@
+using System;
+using System.IO;
+using System.Linq;
+using Obrotro.XenApp.Commands;
+using Obrotro.XenApp.Service;
+using Xunit;
+
+namespace XenAppService.Tests
+{
+    /// <summary>
+    /// The service jobs that the farm stand-in answers, run through CommandsService as the cmdlets
+    /// call it in process. The farm is one per process, so these run one after another.
+    /// </summary>
+    [Collection("Farm")]
+    public class CommandsServiceTests
+    {
+        private readonly CommandsService service = new CommandsService();
+
+        [Fact]
+        public void ImaIsReportedInitializedThroughTheFarmContract()
+        {
+            Assert.True(((IFarmTasks)this.service).IsImaNetInitialized());
+        }
+
+        [Fact]
+        public void ZonesOfTheFarmAreListed()
+        {
+            GetZoneResults zones = this.service.GetZone(new GetZoneParams());
+
+            Assert.Empty(zones.ErrorItems);
+            Assert.Equal(new[] { "Zone-A", "Zone-B" }, zones.Zones.Select(z => z.ZoneName).OrderBy(n => n));
+        }
+
+        [Fact]
+        public void HostsOfAZoneAreListed()
+        {
+            GetZoneHostResults hosts = this.service.GetZoneHosts(new GetZoneParams { ZoneName = "Zone-A" });
+
+            Assert.Equal(new[] { "XA-SRV01", "XA-SRV02" }, hosts.Hosts.OrderBy(h => h));
+        }
+
+        [Fact]
+        public void AdministratorsOfTheFarmAreListed()
+        {
+            GetAdministratorResults admins = this.service.GetAdministrator(new GetAdministratorParams { ParameterSetName = "ByName" });
+
+            Assert.Contains(admins.Administrators, a => a.AdministratorName == "FarmAdmin");
+        }
+
+        [Fact]
+        public void NewWorkerGroupIsListedUntilRemoved()
+        {
+            TaskResults created = this.service.NewWorkerGroup(new WorkerGroupTaskParams { Names = new[] { "Sales" }, Template = new XAWorkerGroup("Sales") });
+            Assert.Equal(new[] { "Sales" }, created.PassthruItems);
+
+            GetWorkerGroupResults found = this.service.GetWorkerGroup(new GetWorkerGroupParams { ParameterSetName = "ByName", Name = new[] { "sales" } });
+            Assert.Equal("Sales", Assert.Single(found.WorkerGroups).WorkerGroupName);
+
+            TaskResults removed = this.service.RemoveWorkerGroup(new WorkerGroupTaskParams { ParameterSetName = "ByName", Names = new[] { "Sales" } });
+            Assert.Empty(removed.ErrorItems);
+            Assert.DoesNotContain(this.service.GetWorkerGroup(new GetWorkerGroupParams { ParameterSetName = "ByName" }).WorkerGroups,
+                wg => wg.WorkerGroupName == "Sales");
+        }
+
+        [Fact]
+        public void IconDataComesBackWithItsFormats()
+        {
+            GetIconStreamResults icons = this.service.GetIconStream(new GetIconStreamParams { ParameterSetName = "ByObject", IconData = Icon16x16() });
+
+            XAIcon icon = Assert.Single(icons.Icons);
+            Assert.NotEmpty(icon.IconFormats);
+        }
+
+        [Fact]
+        public void WorkerGroupNameThatMatchesNothingIsANotFoundError()
+        {
+            GetWorkerGroupResults found = this.service.GetWorkerGroup(new GetWorkerGroupParams { ParameterSetName = "ByName", Name = new[] { "NoSuchGroup" } });
+
+            Assert.Empty(found.WorkerGroups);
+            ErrorItem error = Assert.Single(found.ErrorItems);
+            Assert.Equal("NoSuchGroup", error.Target);
+            Assert.Equal(13, error.ErrorCategory); // ObjectNotFound
+        }
+
+        [Fact]
+        public void SecondWorkerGroupWithTheSameNameIsRefused()
+        {
+            WorkerGroupTaskParams input = new WorkerGroupTaskParams { Names = new[] { "Twice" }, Template = new XAWorkerGroup("Twice") };
+            this.service.NewWorkerGroup(input);
+
+            TaskResults again = this.service.NewWorkerGroup(input);
+
+            Assert.Empty(again.PassthruItems);
+            Assert.Equal("Twice", Assert.Single(again.ErrorItems).Target);
+            this.service.RemoveWorkerGroup(new WorkerGroupTaskParams { ParameterSetName = "ByName", Names = new[] { "Twice" } });
+        }
+
+        [Fact]
+        public void HostsOfAnUnknownZoneAreAnError()
+        {
+            GetZoneHostResults hosts = this.service.GetZoneHosts(new GetZoneParams { ZoneName = "Zone-X" });
+
+            Assert.Equal("Zone-X", Assert.Single(hosts.ErrorItems).Target);
+        }
+
+        /// <summary>A one-image icon file: 16x16, 32 bits per pixel, with its AND mask.</summary>
+        private static byte[] Icon16x16()
+        {
+            MemoryStream stream = new MemoryStream();
+            BinaryWriter w = new BinaryWriter(stream);
+            int imageSize = 40 + 16 * 16 * 4 + 16 * 4;
+            w.Write((short)0); w.Write((short)1); w.Write((short)1);
+            w.Write((byte)16); w.Write((byte)16); w.Write((byte)0); w.Write((byte)0);
+            w.Write((short)1); w.Write((short)32); w.Write(imageSize); w.Write(6 + 16);
+            w.Write(40); w.Write(16); w.Write(32); w.Write((short)1); w.Write((short)32);
+            w.Write(0); w.Write(16 * 16 * 4); w.Write(0); w.Write(0); w.Write(0); w.Write(0);
+            for (int i = 0; i < 16 * 16; i++)
+                w.Write(unchecked((int)0xFF2060A0));
+            w.Write(new byte[16 * 4]);
+            return stream.ToArray();
+        }
+    }
+}
