@@ -9,7 +9,6 @@ using Obrotro.CloudServices.MessageBroker.Interfaces;
 using Obrotro.CloudServices.MessageBroker.Logging;
 using Obrotro.CloudServices.MessageBroker.NamedPipe;
 using Obrotro.CloudServices.MessageBroker.Services;
-using Obrotro.CloudServices.MessageBroker.Services.StatusProvider;
 using Obrotro.CloudServices.MessageBroker.SignalBus;
 using Obrotro.CloudServices.SignalBus.Client;
 using ConfigurationManager = Obrotro.CloudServices.MessageBroker.Services.ConfigurationManager;

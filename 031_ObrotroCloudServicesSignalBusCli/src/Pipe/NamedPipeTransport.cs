@@ -152,7 +152,7 @@ namespace Obrotro.CloudServices.SignalBus.Client.Pipe
 
                             await pipe.ConnectAsync(timeoutAndCancelToken.Token).ConfigureAwait(false);
 
-                            pipe.ReadMode = PipeTransmissionMode.Message;
+                            pipe.ReadMode = PipeStreamExtensions.TransmissionMode;
 
                             ClientEventSource.Log.Activity($"Connected to {NamedPipeNames.MessageBrokerPipeName} for: {_topic}.", _connectionId);
 
@@ -172,7 +172,7 @@ namespace Obrotro.CloudServices.SignalBus.Client.Pipe
 
                             await ((NamedPipeServerStream)tempStream).WaitForConnectionAsync(timeoutAndCancelToken.Token).ConfigureAwait(false);
 
-                            tempStream.ReadMode = PipeTransmissionMode.Message;
+                            tempStream.ReadMode = PipeStreamExtensions.TransmissionMode;
 
                             stream = tempStream;
 

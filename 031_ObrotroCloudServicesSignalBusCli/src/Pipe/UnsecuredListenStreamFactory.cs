@@ -12,7 +12,7 @@ namespace Obrotro.CloudServices.SignalBus.Client.Pipe
             return new NamedPipeServerStream(pipeName, 
                 PipeDirection.InOut, 
                 1, 
-                PipeTransmissionMode.Message,
+                PipeStreamExtensions.TransmissionMode,
                 PipeOptions.Asynchronous);
         }
     }

@@ -2,6 +2,7 @@ using Obrotro.CloudServices.AgentFoundation.Common.Logging;
 using Obrotro.CloudServices.AgentFoundation.Common.Registry;
 using Serilog;
 using Serilog.Events;
+using ILogger = Obrotro.CloudServices.AgentFoundation.Common.Logging.ILogger;
 
 namespace Obrotro.CloudServices.MessageBroker.Logging
 {

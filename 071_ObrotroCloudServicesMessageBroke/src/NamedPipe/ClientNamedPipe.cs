@@ -34,7 +34,7 @@ namespace Obrotro.CloudServices.MessageBroker.NamedPipe
             await _clientPipe.ConnectAsync(cancellationToken);
             // Message read mode can only be set after the connection exists, so it is set here and
             // not in the constructor; reads then return whole messages as the server wrote them.
-            _clientPipe.ReadMode = PipeTransmissionMode.Message;
+            _clientPipe.ReadMode = PipeStreamExtensions.TransmissionMode;
         }
 
         public bool IsConnected => _clientPipe.IsConnected;

@@ -19,7 +19,10 @@ namespace Obrotro.CloudServices.MessageBroker.NamedPipe
             // One instance per pipe name, message transmission so each write arrives as one read,
             // asynchronous so WaitForConnectionAsync and the reads honour cancellation; 64 KB in
             // and out buffers.
-            _serverPipe = new NamedPipeServerStream(
+            // Without a PipeSecurity (off Windows, where pipes carry no ACL) the pipe is made without one.
+            _serverPipe = pipeSecurity == null
+                ? new NamedPipeServerStream(pipeName, PipeDirection.InOut, 1, PipeStreamExtensions.TransmissionMode, PipeOptions.Asynchronous, 65536, 65536)
+                : NamedPipeServerStreamAcl.Create(
                 pipeName,
                 PipeDirection.InOut,
                 1,

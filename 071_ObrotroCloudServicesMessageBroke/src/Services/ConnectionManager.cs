@@ -288,6 +288,12 @@ namespace Obrotro.CloudServices.MessageBroker.Services
         // Allow local authenticated users and disallow remote network access
         private static PipeSecurity CreatePipeSecurity()
         {
+            // Pipe ACLs exist on Windows only; elsewhere the pipe is a Unix domain socket, which no remote host reaches.
+            if (!OperatingSystem.IsWindows())
+            {
+                return null;
+            }
+
             // Each configured SID gets read/write. The explicit deny for the NETWORK SID overrides
             // those allows, so even a listed account is refused when connecting remotely. An
             // invalid SID string throws, and the accept loop logs it as a failed request.
@@ -321,14 +327,17 @@ namespace Obrotro.CloudServices.MessageBroker.Services
         /// </summary>
         internal async Task ConnectToCloudAsync(string topic, CancellationToken cancellationToken)
         {
+            // A lock is released only once it was taken; a wait ended by cancellation took none.
+            var topicLocked = false;
             try
             {
                 await _topicLocks.GetTopicSemaphore(topic).WaitAsync(cancellationToken).ConfigureAwait(false); // Parallel, allow other topics to connect and wait 
+                topicLocked = true;
+                // Also keeps namespace changes from running while StopAsync is stopping the
+                // kernel.
+                await _semaphoreCloudConnection.WaitAsync(cancellationToken).ConfigureAwait(false); // Sequential, avoid concurrent connections race
                 try
                 {
-                    // Also keeps namespace changes from running while StopAsync is stopping the
-                    // kernel.
-                    await _semaphoreCloudConnection.WaitAsync(cancellationToken).ConfigureAwait(false); // Sequential, avoid concurrent connections race
                     _logContext.Log.Information($"[Cloud connection] adding Topic={topic}");
                     await _signalBusHostKernel.AddNamespace(topic, cancellationToken).ConfigureAwait(false);
                     _logContext.Log.Information($"[Cloud connection] added Topic={topic}");
@@ -349,7 +358,10 @@ namespace Obrotro.CloudServices.MessageBroker.Services
             }
             finally
             {
-                _topicLocks.GetTopicSemaphore(topic).Release();
+                if (topicLocked)
+                {
+                    _topicLocks.GetTopicSemaphore(topic).Release();
+                }
             }
         }
 
@@ -359,13 +371,14 @@ namespace Obrotro.CloudServices.MessageBroker.Services
         /// </summary>
         internal async Task RemoveCloudConnection(string topic, CancellationToken cancellationToken)
         {
+            var topicLocked = false;
             try
             {
                 await _topicLocks.GetTopicSemaphore(topic).WaitAsync(cancellationToken).ConfigureAwait(false); // Parallel, allow other topics to connect and wait 
-                    
+                topicLocked = true;
+                await _semaphoreCloudConnection.WaitAsync(cancellationToken).ConfigureAwait(false); // Sequential, avoid concurrent connections race
                 try
                 {
-                    await _semaphoreCloudConnection.WaitAsync(cancellationToken).ConfigureAwait(false); // Sequential, avoid concurrent connections race
                     _logContext.Log.Information($"[Cloud connection] removing Topic={topic}");
                     await _signalBusHostKernel.RemoveNamespace(topic, cancellationToken).ConfigureAwait(false);
                     _logContext.Log.Information($"[Cloud connection] removed Topic={topic}");
@@ -386,7 +399,10 @@ namespace Obrotro.CloudServices.MessageBroker.Services
             }
             finally
             {
-                _topicLocks.GetTopicSemaphore(topic).Release();
+                if (topicLocked)
+                {
+                    _topicLocks.GetTopicSemaphore(topic).Release();
+                }
             }
         }
 

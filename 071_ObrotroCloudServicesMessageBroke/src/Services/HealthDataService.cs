@@ -35,7 +35,7 @@ public class HealthDataService : IHealthDataService, IDisposable
         _configurationManager = configurationManager ?? throw new ArgumentNullException(nameof(configurationManager));
 
         // Add custom counter
-        Counter<int> counter = new Counter<int>(CounterType.Total.ToString(), samples => samples.Sum());
+        Counter<int> counter = new Counter<int>(CounterType.MessageCount.ToString(), samples => samples.Sum());
         // Registered on the process-wide PerformanceContext every time this service is
         // constructed; it reports the sum of its samples.
         PerformanceContext.Instance.AddCounter(counter);

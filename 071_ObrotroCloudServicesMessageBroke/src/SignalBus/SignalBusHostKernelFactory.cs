@@ -6,6 +6,7 @@ using Obrotro.CloudServices.MessageBroker.Interfaces;
 using Obrotro.CloudServices.SignalBus.Galnozo;
 using Obrotro.CloudServices.SignalBus.Galnozo.Auth;
 using Obrotro.CloudServices.SignalBus.Galnozo.Logging;
+using IConnectionAddressProvider = Obrotro.CloudServices.MessageBroker.Interfaces.IConnectionAddressProvider;
 
 namespace Obrotro.CloudServices.MessageBroker.SignalBus
 {

@@ -63,11 +63,10 @@ namespace Obrotro.CloudServices.MessageBroker.SignalBus
         {
             try
             {
-                // TrimStart removes any leading characters from the set, not the literal prefix,
-                // so it can also strip leading letters of the topic itself that appear in that
-                // set.
-                var topic = _isStreaming
-                    ? request.Namespace?.TrimStart("stream:".ToCharArray())
+                // A streaming connection receives the namespace as "stream:" and the topic; only
+                // that literal prefix is removed.
+                var topic = _isStreaming && request.Namespace != null && request.Namespace.StartsWith("stream:", StringComparison.Ordinal)
+                    ? request.Namespace.Substring("stream:".Length)
                     : request.Namespace;
 
                 // Messages with no usable topic, including a null namespace, are logged and
@@ -78,7 +77,7 @@ namespace Obrotro.CloudServices.MessageBroker.SignalBus
                     return;
                 }
 
-                PerformanceContext.Instance.AddSample(CounterType.MessageRequestReceived.ToString(), 1);
+                PerformanceContext.Instance.AddSample(CounterType.MessageCount.ToString(), 1);
                 // Only a cached connection that is currently connected is used; a disconnected
                 // entry falls through to the not-found path.
                 if (_clientConnectionCache.TryGet(topic, out var clientConnection))
