@@ -34,5 +34,10 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Models
         /// Represents the enum for when the service starts with kernel loader.
         /// </summary>
         System,
+
+        /// <summary>
+        /// Represents the enum for when the service starts automatically, shortly after the other automatic services.
+        /// </summary>
+        AutomaticDelayedStart,
     }
 }

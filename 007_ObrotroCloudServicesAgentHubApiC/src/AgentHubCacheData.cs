@@ -14,7 +14,8 @@ namespace Obrotro.CloudServices.AgentHub.ApiClient
         Outdated = 1,
         Hotfix = 2,
         Normal = 3,
-        NotInstalled = 4
+        NotInstalled = 4,
+        Unsupported = 5
     }
 
     [Serializable]
@@ -53,7 +54,13 @@ namespace Obrotro.CloudServices.AgentHub.ApiClient
         RebootScheduled,
         InProgress,
         InLhcMode,
-        InvalidState
+        InvalidState,
+        CannotFindInstaller,
+        InvalidPackage,
+        InvalidSignature,
+        NotEnoughDiskSpace,
+        Timeout,
+        BlockedForPolicyReasons
     }
 
     [Serializable]

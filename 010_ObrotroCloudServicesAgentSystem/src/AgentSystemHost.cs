@@ -164,8 +164,8 @@ namespace Obrotro.CloudServices.AgentSystem
                 // explicitly true.
                 if (_settings.DisableHealthDataCollectionCheck != true)
                 {
-                    var performanceCounterHelpers = PerformanceCounterDefinitions.GetDefaultPerformanceCounters(_settings, logger: _logger)
-                        .Select(p => new PerformanceCounterHelper(p, _logger, openReadOnlyKeys: null)).ToList();
+                    var performanceCounterHelpers = PerformanceCounterDefinitions.GetDefaultPerformanceCounters(_settings, logContext: _logger)
+                        .Select(p => new PerformanceCounterHelper(p, _logger, dataCollectorSet: null)).ToList();
 
                     foreach (var helper in performanceCounterHelpers)
                     {

@@ -56,14 +56,14 @@ namespace Obrotro.CloudServices.AutoUpdater.Logger
                 var loggerSettings = new AutoUpdaterLoggerSettings(registrySettings, GetFqdn(), GetIp(), serviceId, serviceInstanceId);
                 var loggingManager = new AutoUpdaterLoggerLoggingManager(_logger);
                 var cancellation = new System.Threading.CancellationToken();
-                var mode = IsAgentLoggerRunning() ? AutoUpdaterLoggerMode.EventViewerOnly : AutoUpdaterLoggerMode.UploadToCloud;
+                var mode = IsAgentLoggerRunning() ? AutoUpdaterLoggerMode.Copy : AutoUpdaterLoggerMode.Upload;
 
                 _logger.Log.Information($"Starting execution, mode={mode}.");
 
                 var autoUpdaterEventLogPath = GetAutoUpdaterEventLogs(registrySettings);
                 // Install logs are only gathered for cloud upload; in EventViewerOnly mode this
                 // stays null, and the check below treats null the same as an empty list.
-                var installLogPaths = mode == AutoUpdaterLoggerMode.UploadToCloud ? GetInstallLogs(registrySettings, loggingManager) : null;
+                var installLogPaths = mode == AutoUpdaterLoggerMode.Upload ? GetInstallLogs(registrySettings, loggingManager) : null;
 
                 // Returning 10 rather than 0 tells the caller that nothing was done, which is
                 // different from a successful upload.
@@ -75,15 +75,15 @@ namespace Obrotro.CloudServices.AutoUpdater.Logger
 
                 switch (mode)
                 {
-                    case AutoUpdaterLoggerMode.UploadToCloud:
+                    case AutoUpdaterLoggerMode.Upload:
                         var logManager = new AutoUpdaterCloudLogManager(loggerSettings, _logger, registrySettings);
                         // The event log file is processed before the install logs, but a failure
                         // here does not stop the install log upload; both results are combined
                         // into the exit code.
                         var uploadEventLogsSuccess = await ProcessEventViewerLogs(autoUpdaterEventLogPath, mode, logManager, registrySettings, loggingManager, cancellation).ConfigureAwait(false);
-                        var installLogUploadSuccess = await UploadInstallLogs(logManager, registrySettings, installLogPaths, AutoUpdaterLoggerLogType.InstallLog, cancellation).ConfigureAwait(false);
+                        var installLogUploadSuccess = await UploadInstallLogs(logManager, registrySettings, installLogPaths, AutoUpdaterLoggerLogType.Installation, cancellation).ConfigureAwait(false);
                         return uploadEventLogsSuccess && installLogUploadSuccess ? 0 : -1;
-                    case AutoUpdaterLoggerMode.EventViewerOnly:
+                    case AutoUpdaterLoggerMode.Copy:
                         // Try to copy the log files to the local plugin folder
                         var copyLogsSuccess = await ProcessEventViewerLogs(autoUpdaterEventLogPath, mode, null, registrySettings, loggingManager, cancellation).ConfigureAwait(false);
                         return copyLogsSuccess ? 0 : -1;
@@ -210,10 +210,10 @@ namespace Obrotro.CloudServices.AutoUpdater.Logger
             bool result = false;
             switch (mode)
             {
-                case AutoUpdaterLoggerMode.UploadToCloud:
-                    result = await logManager.UploadAsync(path, AutoUpdaterLoggerLogType.EventViewer, cancellationToken).ConfigureAwait(false);
+                case AutoUpdaterLoggerMode.Upload:
+                    result = await logManager.UploadAsync(path, AutoUpdaterLoggerLogType.AutoUpdater, cancellationToken).ConfigureAwait(false);
                     break;
-                case AutoUpdaterLoggerMode.EventViewerOnly:
+                case AutoUpdaterLoggerMode.Copy:
                     result = loggingManager.CopyEventViewerLogsToPluginFolder(path);
                     break;
                 default:

@@ -7,7 +7,7 @@ namespace Obrotro.CloudServices.SetupTools.CustomActions
   using Obrotro.CloudServices.ServiceRuntime.ApiClient;
   using Obrotro.CloudServices.SetupTools.CustomActions.Interfaces;
   using Obrotro.CloudServices.SetupTools.CustomActions.Utilities;
-  using static Obrotro.CloudServices.SetupTools.Common.SharedPropertyExtensions;
+  using static Obrotro.CloudServices.SetupTools.SharedPropertyExtensions;
 
     /// <summary>
     ///   Base class for actions.

@@ -396,7 +396,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup
                               "DownloadUrl"
                 };
 
-            return GetArgumentsFromRegistry(RegistryLocation.CurrentUser, demoArguments);
+            return GetArgumentsFromRegistry(RegistryLocation.Demo, demoArguments);
         }
         
         private IDictionary<string, string> GetArgumentsFromRegistry()
@@ -417,7 +417,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup
                 "Environment",
             };
 
-            return GetArgumentsFromRegistry(RegistryLocation.LocalMachine, registryArguments);
+            return GetArgumentsFromRegistry(RegistryLocation.AgentFoundation, registryArguments);
         }
         /// <summary>
         /// An Environment already in the registry wins; otherwise it is inferred from the global
@@ -554,11 +554,11 @@ namespace Obrotro.CloudServices.SetupTools.Setup
         }
 
         /// <summary>
-        /// The mere existence of the current-user key switches the installer into demo mode.
+        /// The mere existence of the demo key switches the installer into demo mode.
         /// </summary>
         private static bool DemoMode()
         {
-            using(var key = SystemRegistry.OpenRegistryKey(RegistryLocation.CurrentUser))
+            using(var key = SystemRegistry.OpenRegistryKey(RegistryLocation.Demo))
             {
                 return key != null;
             }

@@ -6,8 +6,8 @@ using System.Security.Cryptography.X509Certificates;
 using System.Security.Principal;
 using System.Windows.Threading;
 
-using Obrotro.CloudServices.SetupTools.Setup.Core;
 using Obrotro.CloudServices.SetupTools.Setup.Properties;
+using Resources = Obrotro.CloudServices.SetupTools.Setup.Properties.Resources;
 using Obrotro.CloudServices.SetupTools.UI;
 using Obrotro.CloudServices.SetupTools.Setup.UI.Pages;
 using Obrotro.CloudServices.SetupTools.Setup.UI.Pages.AuthenticationPage;
@@ -32,7 +32,6 @@ namespace Obrotro.CloudServices.SetupTools.Setup
 {
     using AgentFoundation = Obrotro.CloudServices.AgentFoundation.Common;
     using System.Windows.Input;
-    using Obrotro.CloudServices.SetupTools.Shared.Core;
 
     public sealed class MainViewModel : WindowViewModel
     {
@@ -182,7 +181,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup
                     //Install pages
                     new AuthenticationPageViewModel(SharedData),
                     new ErrorPageViewModel(SharedData),
-                    new CustomerPageViewModel(SharedData),
+                    new UI.NewUI.CustomerSelectPage.CustomerSelectPageViewModel(SharedData),
                     new EulaPageViewModel(SharedData),
                     new EulaRetryPageViewModel(SharedData),
                     new ProgressPageViewModel(SharedData),

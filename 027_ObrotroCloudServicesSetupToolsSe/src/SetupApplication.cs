@@ -32,6 +32,8 @@ using Obrotro.CloudServices.AgentHub.Api;
 using Obrotro.Presentation;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using Obrotro.CloudServices.SetupTools.Setup.Temp;
+using ProxyModel = Obrotro.CloudServices.AgentFoundation.Common.Models.ProxyModel;
+using VersionState = Obrotro.CloudServices.AgentHub.ApiClient.VersionState;
 
 namespace Obrotro.CloudServices.SetupTools.Setup
 {
@@ -505,7 +507,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup
       SynchronizationContext.SetSynchronizationContext(new DispatcherSynchronizationContext(Dispatcher.CurrentDispatcher));
       application.Resources.MergedDictionaries.Add(new AppThemeResourceDictionary());
 
-      this.InstallationManager = new InstallationManager(this);
+      this.InstallationManager = new InstallationManager(new InstallationManagerSetup { Bootstrapper = this });
 
       LogFilesManager logFilesManager = new LogFilesManager(this);
 
@@ -717,7 +719,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup
       if (!EdgeServiceCommandLineInstance.NewUpgrade)
       {
         // Perform registry check.
-        IOperationResult<string> operationResult = RegistryHelper.GetValue(Microsoft.Win32.RegistryHive.LocalMachine, @"SOFTWARE\Obrotro\PoshSdk", "Version");
+        RegistryResult operationResult = RegistryHelper.GetValue(Microsoft.Win32.RegistryHive.LocalMachine, @"SOFTWARE\Obrotro\PoshSdk", "Version");
         if (operationResult.OperationResult == RegistryOperationResult.Success)
         {
           string error = Properties.Resources.RemotePoshSdkInstalled;
@@ -881,7 +883,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup
     /// <param name="properties">Shared properties</param>
     private static async Task<IEnumerable<LocationData>> GetResourceLocationsAsync(string serviceAddressFormat, string clientId, string clientSecret, string customerName, IDictionary<string, string> properties, HttpMessageHandler handler = null)
     {
-      using (TrustClient trustClient = new TrustClient(GenerateServiceUri(serviceAddressFormat, "trust", customerName, properties), handler))
+      using (TrustClient trustClient = new TrustClient(new Uri(GenerateServiceUri(serviceAddressFormat, "trust", customerName, properties)), new RequestSettings(), handler))
       {
         string token = (await trustClient.ExchangeSecret(clientId, clientSecret).ConfigureAwait(false))?.Token;
         string registryUri = GenerateServiceUri(serviceAddressFormat, "registry", customerName, properties);
@@ -890,7 +892,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup
           BearerToken = token
         };
 
-        using (RegistryLocationsClient registryLocationClient = new RegistryLocationsClient(registryUri, requestSettings, handler))
+        using (RegistryLocationsClient registryLocationClient = new RegistryLocationsClient(new Uri(registryUri), requestSettings, handler))
         {
           // If the registry returns null, this yields null and the FirstOrDefault call above
           // throws, which ends in the generic catch, logged but not blocking.
@@ -963,7 +965,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup
       {
         try
         {
-          var connectorInstallationState = await agentHubClient.GetConnectorInstallationVersionStateAsync(currentVersion).ConfigureAwait(false);
+          var connectorInstallationState = await agentHubClient.GetConnectorInstallationVersionStateAsync(currentVersion, CancellationToken.None).ConfigureAwait(false);
           // Only the Unsupported state is rejected; any other state string, including an unknown
           // one, counts as supported.
           return connectorInstallationState.VersionState != VersionState.Unsupported.ToString();

@@ -1,9 +1,9 @@
-namespace Obrotro.CloudServices.SetupTools.Setup
+namespace Obrotro.CloudServices.SetupTools
 {
     /// <summary>
     /// Represents default values for the standard CWS command line parameters.
     /// </summary>
-    public static class CwsDefaults
+    public static partial class CwsDefaults
     {
         public const string CwsServiceUri = "https://service.workspaces-api.example/";
         public const string CasRedirectUri = "https://secure.workspaces-api.example/";

@@ -48,6 +48,16 @@ namespace Obrotro.CloudServices.SetupTools.Setup.UI
         public InstallerMode InstallerMode { get; set; }
 
         /// <summary>
+        /// Whether the machine is already registered as a connector.
+        /// </summary>
+        public bool IsRegistered { get; set; }
+
+        /// <summary>
+        /// The processors, memory and disk space found on the machine.
+        /// </summary>
+        public MachineResources DetectedMachineResources { get; set; }
+
+        /// <summary>
         /// Choices gathered during configuration. The Selected values are expected to match an
         /// entry in the discovered lists.
         /// </summary>

@@ -1,4 +1,5 @@
 using System;
+using Obrotro.CloudServices.SetupTools.Common;
 
 namespace Obrotro.CloudServices.SetupTools
 {

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Threading.Tasks.Dataflow;
+using Obrotro.CloudServices.SetupTools.Common;
 
 namespace Obrotro.CloudServices.SetupTools
 {

@@ -29,5 +29,23 @@ namespace Obrotro.CloudServices.SetupTools
                 throw new Exception($"Property '{key}' was not found. A prerequisite custom action did not set it or the setup host exited prematurely.");
             }
         }
+
+        /// <summary>
+        /// Gets the setup or configuration property with the given key, as <see cref="GetSharedProperty(IDictionary{string, string}, string)"/> does.
+        /// </summary>
+        public static TValue GetSharedProperty<TKey, TValue>(this IDictionary<TKey, TValue> source, TKey key)
+        {
+            if (key == null)
+            {
+                throw new ArgumentNullException(nameof(key));
+            }
+
+            if (!source.TryGetValue(key, out TValue value))
+            {
+                throw new Exception($"Property '{key}' was not found. A prerequisite custom action did not set it or the setup host exited prematurely.");
+            }
+
+            return value;
+        }
     }
 }

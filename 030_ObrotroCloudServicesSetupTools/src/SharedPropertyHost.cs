@@ -24,7 +24,10 @@ namespace Obrotro.CloudServices.SetupTools
             _mutex = new Mutex(false, SharedPropertyDefaults.MutexId(applicationId), out bool _);
             // CreateNew throws IOException if a mapping with this name exists, so only one host
             // per application id can run. Capacity is 65536 bytes.
-            _file = MemoryMappedFile.CreateNew(SharedPropertyDefaults.FileName(applicationId), 65536L);
+            // Named maps exist only on Windows; elsewhere the map is a file of that name in the temp folder, deleted on dispose.
+            _file = OperatingSystem.IsWindows()
+                ? MemoryMappedFile.CreateNew(SharedPropertyDefaults.FileName(applicationId), 65536L)
+                : MemoryMappedFile.CreateFromFile(new System.IO.FileStream(System.IO.Path.Combine(System.IO.Path.GetTempPath(), SharedPropertyDefaults.FileName(applicationId)), System.IO.FileMode.CreateNew, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite, 4096, System.IO.FileOptions.DeleteOnClose), null, 65536L, MemoryMappedFileAccess.ReadWrite, System.IO.HandleInheritability.None, false);
         }
 
         /// <summary>

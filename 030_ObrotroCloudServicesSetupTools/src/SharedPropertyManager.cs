@@ -11,7 +11,7 @@ namespace Obrotro.CloudServices.SetupTools
     /// <summary>
     /// Manages setup or configuration properties shared between a process and an associated setup or configuration host.
     /// </summary>
-    public class SharedPropertyManager
+    public class SharedPropertyManager : ISharedPropertyManager
     {
         /// <summary>
         /// Both the mutex and the mapped file must already be created by the host; this class only
@@ -71,7 +71,9 @@ namespace Obrotro.CloudServices.SetupTools
                     {
                         // Disposing the view does not dispose the MemoryMappedFile returned by
                         // OpenExisting.
-                        using (MemoryMappedViewStream mappedStream = MemoryMappedFile.OpenExisting(_fileName).CreateViewStream())
+                        // Off Windows the host's map is a file of that name in the temp folder (see SharedPropertyHost).
+                        using (MemoryMappedViewStream mappedStream = (OperatingSystem.IsWindows() ? MemoryMappedFile.OpenExisting(_fileName)
+                            : MemoryMappedFile.CreateFromFile(new FileStream(Path.Combine(Path.GetTempPath(), _fileName), FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite), null, 0, MemoryMappedFileAccess.ReadWrite, HandleInheritability.None, false)).CreateViewStream())
                         {
                             action.Invoke(mappedStream);
                         }

@@ -29,7 +29,7 @@ namespace Obrotro.CloudServices.SetupTools
 
                 // Manual reset, initially not signaled. createdNew is false when another instance
                 // already created the event.
-                EventWaitHandle = new EventWaitHandle(false, EventResetMode.ManualReset, str, out bool createdNew, security);
+                EventWaitHandle = EventWaitHandleAcl.Create(false, EventResetMode.ManualReset, str, out bool createdNew, security);
                 // The handle stays open until Dispose. While any instance holds it, later
                 // instances see false here.
                 IsFirstInstance = createdNew;

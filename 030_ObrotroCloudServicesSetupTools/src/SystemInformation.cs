@@ -347,6 +347,35 @@ namespace Obrotro.CloudServices.SetupTools
             }
         }
 
+        /// <summary>
+        /// Waits for a debugger to attach when the "&lt;appName&gt;.DebugRemote" flag is set.
+        /// </summary>
+        public static void DebugRemote(string appName)
+        {
+            WaitForDebugger(appName + ".DebugRemote");
+        }
+
+        /// <summary>
+        /// Waits for a debugger to attach when the "&lt;appName&gt;.DebugRemoteQuiet" flag is set, for quiet runs.
+        /// </summary>
+        public static void DebugRemoteQuiet(string appName)
+        {
+            WaitForDebugger(appName + ".DebugRemoteQuiet");
+        }
+
+        private static void WaitForDebugger(string flagName)
+        {
+            if (!GetDebugFlag(flagName))
+            {
+                return;
+            }
+
+            while (!System.Diagnostics.Debugger.IsAttached)
+            {
+                System.Threading.Thread.Sleep(500);
+            }
+        }
+
 
 
         public static bool GetDebugFlag(string valueName)

@@ -97,6 +97,32 @@ namespace Obrotro.CloudServices.SetupTools
         }
 
         /// <summary>
+        /// Returns the connector's EdgeServerId from the AgentFoundation key, or a new identifier when none is stored yet.
+        /// </summary>
+        public static string GetOrCreateEdgeServerId()
+        {
+            var edgeServerId = GetAgentFoundationValue("EdgeServerId");
+
+            return string.IsNullOrEmpty(edgeServerId) ? System.Guid.NewGuid().ToString() : edgeServerId;
+        }
+
+        /// <summary>
+        /// Returns the ServiceAddressFormat stored in the AgentFoundation key, or an empty string.
+        /// </summary>
+        public static string GetServiceAddressFormat()
+        {
+            return GetAgentFoundationValue("ServiceAddressFormat") ?? string.Empty;
+        }
+
+        private static string GetAgentFoundationValue(string valueName)
+        {
+            using (var key = OpenRegistryKey(RegistryLocation.AgentFoundation))
+            {
+                return key?.GetValue(valueName) as string;
+            }
+        }
+
+        /// <summary>
         /// Opens a registry key in the specified hive and view.
         /// </summary>
         /// <param name="hive">Registry hive to scope the key name.</param>

@@ -10,6 +10,12 @@ namespace Obrotro.IMA
     /// </summary>
     public class ImaCustomData : ICustomMarshalledType
     {
+        /// <summary>
+        /// Set while a subsystem served in this process (SubSystem.HandleMessage) reads a request
+        /// or writes its reply: the serving side reads what clients write and writes what they read.
+        /// </summary>
+        [ThreadStatic]
+        internal static bool Serving;
 
         public virtual void PostUnmarshalStep()
         {
@@ -33,7 +39,7 @@ namespace Obrotro.IMA
             {
                 // Properties marked ReadOnly are received but never sent, so the outgoing layout
                 // can be shorter than the incoming one.
-                if (Attribute.GetCustomAttribute(p, typeof(ReadOnlyAttribute)) == null)
+                if (Attribute.GetCustomAttribute(p, Serving ? typeof(WriteOnlyAttribute) : typeof(ReadOnlyAttribute)) == null)
                 {
                     value = p.GetValue(this, null);
                     writer.Write(p.PropertyType, value);
@@ -51,7 +57,7 @@ namespace Obrotro.IMA
             {
                 // Properties marked WriteOnly are sent but never read back, so a reply carries no
                 // slot for them.
-                if (Attribute.GetCustomAttribute(p, typeof(WriteOnlyAttribute)) == null)
+                if (Attribute.GetCustomAttribute(p, Serving ? typeof(ReadOnlyAttribute) : typeof(WriteOnlyAttribute)) == null)
                 {
                     value = reader.Read(p.PropertyType);
                     p.SetValue(this, value, null);

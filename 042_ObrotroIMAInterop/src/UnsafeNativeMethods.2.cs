@@ -19,6 +19,7 @@ namespace Obrotro.IMA.Interop
         internal static extern int IMA_IsUserObrotroAdmin_V2(out uint userType, uint arraySize, out uint privilegeCount, IntPtr privileges);
     }
 
+#if !IMA_CLIENT_STAND_IN
     internal static class UnsafeNativeMethods64
     {
         /// <summary>
@@ -27,5 +28,6 @@ namespace Obrotro.IMA.Interop
         [DllImport("ImaRaClient64", CharSet = CharSet.Unicode)]
         internal static extern int IMA_IsUserObrotroAdmin_V2(out uint userType, uint arraySize, out uint privilegeCount, IntPtr privileges);
     }
+#endif
 
 }

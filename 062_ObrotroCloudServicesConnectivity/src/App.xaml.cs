@@ -1,3 +1,4 @@
+using Obrotro.CloudServices.SetupTools;
 using Obrotro.CloudServices.SetupTools.Common;
 using Obrotro.CloudServices.SetupTools.Setup.UI;
 using Obrotro.CloudServices.SetupTools.Setup.UI.MessageBox;
@@ -8,12 +9,14 @@ using System.Windows;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Resources = Obrotro.CloudServices.ConnectivityCheck.Shared.UI.Resources;
-using Registry = Obrotro.CloudServices.AgentFoundation.Common.Registry;
 using IO = System.IO;
 using ConnectivityCheckSharedData = Obrotro.CloudServices.ConnectivityCheck.Shared.UI.ConnectivityCheckSharedData;
 
 namespace Obrotro.CloudServices.ConnectivityCheck.UI
 {
+    // Inside the namespace, so that it is found before the Obrotro.CloudServices.Registry namespace.
+    using Registry = Obrotro.CloudServices.AgentFoundation.Common.Registry;
+
     public partial class App : Application
     {
         private static IDialogHost DialogHost { get; } = new DialogHost();
@@ -36,6 +39,8 @@ namespace Obrotro.CloudServices.ConnectivityCheck.UI
                 AsService = !asService,
                 DialogHost = DialogHost,
                 Logger = new FileBasedLog(logPath),
+                GalnozoServiceUrlFormat = new Registry.Settings().ServiceAddressFormat,
+                DownloadUrl = new Registry.Settings().DownloadUrl,
             };
 
             
@@ -65,7 +70,7 @@ namespace Obrotro.CloudServices.ConnectivityCheck.UI
                 Caption = Obrotro.CloudServices.ConnectivityCheck.Shared.UI.Resources.ErrorDialog_Caption,
                 Text = string.Format(Obrotro.CloudServices.ConnectivityCheck.Shared.UI.Resources.ErrorDialog_Text, ex.Message),
                 Icon = MessageDialogIcon.Error,
-                Buttons = MessageDialogButton.OK,
+                Buttons = MessageDialogButton.Ok,
             };
 
             DialogHost.ShowDialog(dialogModel);

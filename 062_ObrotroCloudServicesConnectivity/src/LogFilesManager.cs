@@ -5,7 +5,6 @@ using System.Linq;
 using System.Security.AccessControl;
 using System.Security.Principal;
 using Registry = Obrotro.CloudServices.AgentFoundation.Common.Registry;
-using Obrotro.CloudServices.ConnectivityCheck.Core;
 
 namespace Obrotro.CloudServices.ConnectivityCheck.UI
 {

@@ -5,5 +5,9 @@ namespace Obrotro.CloudServices.ConnectivityCheck.Shared.UI
     /// </summary>
     public partial class CoffeeScreenView 
     {
+        public CoffeeScreenView()
+        {
+            InitializeComponent();
+        }
     }
 }

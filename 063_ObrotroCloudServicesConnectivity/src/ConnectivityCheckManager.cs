@@ -5,7 +5,6 @@ using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using Obrotro.CloudServices.ConnectivityCheck.Checks;
-using Obrotro.CloudServices.ConnectivityCheck.Core;
 using Obrotro.CloudServices.ConnectivityCheck.Shared.UI.Pages;
 using Obrotro.CloudServices.SetupTools;
 
@@ -31,6 +30,12 @@ namespace Obrotro.CloudServices.ConnectivityCheck.Shared.UI
         private bool AdvancedConnectivityCheck { get; set; }
 
         private bool ADMisconfigCheck { get; set; }
+
+        public ConnectivityCheckManager(ConnectivityCheckSharedData sharedData)
+        {
+            _sharedData = sharedData;
+            _packetCapture = new PacketCapture(message => sharedData.Logger.Debug(message));
+        }
 
         /// <summary>
         /// Runs only the initial service pings and the blob storage check. Advanced checks are
@@ -187,8 +192,8 @@ namespace Obrotro.CloudServices.ConnectivityCheck.Shared.UI
         {
             var connectivityCheckItems = new List<Task<ConnectivityCheckResult>>
                 {
-                    CheckConnectivity.ForWorkspacesApi(new Uri(GenerateServiceApiUri(_sharedData.GalnozoServiceUrlFormat,"agenthub", "root/ping")), Core.Label.ConvertServiceFormatUri(_sharedData.GalnozoServiceUrlFormat)).ExecuteAsync(CancellationToken.None),
-                    CheckConnectivity.ForWorkspacesApi(new Uri(GenerateServiceApiUri(_sharedData.GalnozoServiceUrlFormat, "trust", "root/ping")), Core.Label.ConvertServiceFormatUri(_sharedData.GalnozoServiceUrlFormat)).ExecuteAsync(CancellationToken.None),
+                    CheckConnectivity.ForWorkspacesApi(new Uri(GenerateServiceApiUri(_sharedData.GalnozoServiceUrlFormat,"agenthub", "root/ping")), Label.ConvertServiceFormatUri(_sharedData.GalnozoServiceUrlFormat)).ExecuteAsync(CancellationToken.None),
+                    CheckConnectivity.ForWorkspacesApi(new Uri(GenerateServiceApiUri(_sharedData.GalnozoServiceUrlFormat, "trust", "root/ping")), Label.ConvertServiceFormatUri(_sharedData.GalnozoServiceUrlFormat)).ExecuteAsync(CancellationToken.None),
                     CheckConnectivity.ForBlobStorage(new Uri(_sharedData.DownloadUrl)).ExecuteAsync(CancellationToken.None)
                 };
             foreach (var checkItem in connectivityCheckItems)
@@ -221,7 +226,7 @@ namespace Obrotro.CloudServices.ConnectivityCheck.Shared.UI
 
             foreach (var certificateToCheck in certificatesToCheck)
             {
-                var cert = CheckConnectivity.ForCertificates(certificateToCheck.Item1, certificateToCheck.Item2).ExecuteAsync(CancellationToken.None);
+                var cert = new ConnectivityService().ForCertificates(certificateToCheck.Item1, certificateToCheck.Item2).ExecuteAsync(CancellationToken.None);
                 connectivityCheckItems.Add(cert);
                 if (eventAction != null)
                 {
@@ -280,7 +285,7 @@ namespace Obrotro.CloudServices.ConnectivityCheck.Shared.UI
             {
                 return connectivityCheckItems;
             }
-            var adDomainMisconfigCheck = new ActiveDirectoryConfigCheck().ExecuteAsync(CancellationToken.None);
+            var adDomainMisconfigCheck = new ActiveDirectoryConfigCheck(null, null, null).ExecuteAsync(CancellationToken.None);
             connectivityCheckItems.Add(adDomainMisconfigCheck);
             if (eventAction != null)
             {

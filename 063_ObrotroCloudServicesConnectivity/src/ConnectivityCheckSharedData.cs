@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Obrotro.CloudServices.SetupTools.UI;
+using Obrotro.CloudServices.AgentFoundation.Common.Registry;
 
 namespace Obrotro.CloudServices.ConnectivityCheck.Shared.UI
 {
@@ -31,6 +32,11 @@ namespace Obrotro.CloudServices.ConnectivityCheck.Shared.UI
         public SetupTools.SharedConnectivityData SharedConnectivityData { get; set; }= new SetupTools.SharedConnectivityData();
         public string CheckFailedErrorMessage { get; set; }
         public string DownloadUrl { get; set; }
+        /// <summary>
+        /// Address of the JSON allow list whose "Connector Common" host names the full check tries; read from the Helper
+        /// settings section unless the host sets it.
+        /// </summary>
+        public string FqdnAllowlist { get; set; } = RegistryHelper.GetSetting<string>(SettingSection.Helper, "FqdnAllowlist", null);
         public string GalnozoServiceUrlFormat { get; set; }
         public ILogger Logger { get; set; }
     }

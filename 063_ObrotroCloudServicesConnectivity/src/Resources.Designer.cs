@@ -57,6 +57,42 @@ namespace Obrotro.CloudServices.ConnectivityCheck.Shared.UI {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Active Directory.
+        /// </summary>
+        public static string Connectivity_group_active_directory {
+            get {
+                return ResourceManager.GetString("Connectivity_group_active_directory", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Root certificates.
+        /// </summary>
+        public static string Connectivity_group_certificates {
+            get {
+                return ResourceManager.GetString("Connectivity_group_certificates", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Allow-listed addresses.
+        /// </summary>
+        public static string Connectivity_group_fqdn {
+            get {
+                return ResourceManager.GetString("Connectivity_group_fqdn", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Cloud services.
+        /// </summary>
+        public static string Connectivity_group_initial {
+            get {
+                return ResourceManager.GetString("Connectivity_group_initial", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Copied!.
         /// </summary>
         public static string Copied {

@@ -305,7 +305,7 @@ namespace Obrotro.CloudServices.Security.CCAuth
             // Accepts 1 to 300 seconds inclusive. 30 gives 00:00:30, while 0 or 301 throws
             // InvalidArgument.
             if (value < 1 || value > MaxTimeoutSeconds)
-                throw new CCAuthException($"Invalid value provided for option {option}.", CCAuthErrorCode.InvalidArgument);
+                throw new CCAuthException($"Invalid value provided for option {option}.", CCAuthErrorCode.InvalidArgument, null);
 
             return TimeSpan.FromSeconds(value);
         }

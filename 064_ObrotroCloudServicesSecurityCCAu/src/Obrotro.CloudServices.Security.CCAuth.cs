@@ -28,12 +28,10 @@ namespace Obrotro.CloudServices.Security.CCAuth
         /// <returns>The value for the Authorization header.</returns>
         public static string CreateAuthorizationHeader(this CCAuthHandle handle, string bearerToken, string serviceKey)
         {
-            // The handle instance is never read. It exists only so the static helper can be
-            // reached through an instance, and two handles give the same header for the same
-            // inputs. This overload takes no quoting flag, so the static method alone decides
-            // whether the value is quoted. Use the overload with the quoted parameter when a proxy
-            // needs a particular form.
-            return CCAuthHandle.CreateAuthorizationHeader(bearerToken, serviceKey);
+            // Two handles give the same header for the same inputs. This overload takes no quoting
+            // flag, so the handle's method alone decides whether the value is quoted. Use the
+            // overload with the quoted parameter when a proxy needs a particular form.
+            return handle.CreateAuthorizationHeader(bearerToken, serviceKey);
         }
 
         /// <summary>
@@ -54,7 +52,7 @@ namespace Obrotro.CloudServices.Security.CCAuth
             // The quoted flag is passed through unchanged, so whether the header is quoted depends
             // only on the caller's choice and not on the handle. A receiver parsing the header
             // must accept the form chosen here.
-            return CCAuthHandle.CreateAuthorizationHeader(bearerToken, serviceKey, quoted);
+            return handle.CreateAuthorizationHeader(bearerToken, serviceKey, quoted);
         }
 
         /// <summary>
@@ -66,10 +64,10 @@ namespace Obrotro.CloudServices.Security.CCAuth
         /// <param name="serviceKey">Out parameter for the signing key parsed from the Authorization header value.</param>
         public static void ParseAuthorizationHeader(this CCAuthHandle handle, string header, out string bearerToken, out string serviceKey)
         {
-            // Both out values are assigned only by the static parser. This wrapper adds no
-            // validation, so empty or malformed headers are handled exactly as the static method
+            // Both out values are assigned only by the handle's parser. This wrapper adds no
+            // validation, so empty or malformed headers are handled exactly as the handle's method
             // handles them, including any exception it throws.
-            CCAuthHandle.ParseAuthorizationHeader(header, out bearerToken, out serviceKey);
+            handle.ParseAuthorizationHeader(header, out bearerToken, out serviceKey);
         }
 
         /// <summary>
@@ -81,8 +79,8 @@ namespace Obrotro.CloudServices.Security.CCAuth
         public static ServiceKey DecodeServiceKey(this CCAuthHandle handle, string serviceKey)
         {
             // The string is forwarded as given, so null, empty or badly encoded keys behave
-            // exactly as they do in the static decoder.
-            return CCAuthHandle.DecodeServiceKey(serviceKey);
+            // exactly as they do in the handle's decoder.
+            return handle.DecodeServiceKey(serviceKey);
         }
 
         /// <summary>
@@ -96,11 +94,11 @@ namespace Obrotro.CloudServices.Security.CCAuth
         /// <returns>An <see cref="AccessPolicy"/> describing the access policy that should govern calls to the service.</returns>
         public static AccessPolicy GetRequiredPolicy(this CCAuthHandle handle, AccessPolicy template, string customerId, string serviceProfile)
         {
-            // The third argument of the static method is always passed as null here, because this
+            // The third argument of the handle's method is always passed as null here, because this
             // overload takes only the template, customer ID and service profile. Callers that need
-            // to supply that argument must call CCAuthHandle.GetRequiredPolicy directly. The
-            // handle is not consulted, so the result depends only on the arguments given here.
-            return CCAuthHandle.GetRequiredPolicy(template, customerId,null, serviceProfile);
+            // to supply that argument must call CCAuthHandle.GetRequiredPolicy directly. The result
+            // depends only on the arguments given here.
+            return handle.GetRequiredPolicy(template, customerId,null, serviceProfile);
         }
 
     }

@@ -29,13 +29,15 @@ namespace Obrotro.Stubs.CloudServices
     /// </list>
     /// Computed only where the caller needs an answer that nobody stores: "ping" answers true, the
     /// Trust token exchanges ("tokens", "tokens/clients", "tokens/dsauth", "tokens/refresh") issue a
-    /// new token, and a Trust key registration (POST "publicKeys") joins the service's key lists.
-    /// Failures carry {"error","detail"}.
+    /// new token, a Trust key registration (POST "publicKeys") joins the service's key lists, and an
+    /// AgentHub message poll (POST "edgeservers/messages") records the status the connector reports
+    /// and answers its next message. Failures carry {"error","detail"}.
     /// </summary>
     public static class CloudServicesStandIn
     {
         private static readonly Regex TokenRoute = new Regex(@"(^|/)tokens(/clients|/dsauth|/refresh)?$", RegexOptions.IgnoreCase);
         private static readonly Regex KeyRegistrationRoute = new Regex(@"(^|/)publicKeys$", RegexOptions.IgnoreCase);
+        private static readonly Regex MessagePollRoute = new Regex(@"(^|/)edgeservers/messages$", RegexOptions.IgnoreCase);
 
         public static WebApplication Build(string[] args, RouteStore store = null)
         {
@@ -129,6 +131,13 @@ namespace Obrotro.Stubs.CloudServices
                     return;
                 }
 
+                if (MessagePollRoute.IsMatch(route) && IsJson(body) && JsonNode.Parse(body) is JsonObject poll
+                    && !string.IsNullOrEmpty(Property(poll, "edgeServerId")))
+                {
+                    await Answer(context, StatusCodes.Status200OK, NextMessage(store, route, poll));
+                    return;
+                }
+
                 JsonNode node;
                 try
                 {
@@ -217,6 +226,32 @@ namespace Obrotro.Stubs.CloudServices
                     keys["items"] = items;
                     store.Put(list, keys.ToJsonString());
                 }
+            }
+        }
+
+        /// <summary>
+        /// An AgentHub message poll. The connector's messages are the documents under
+        /// "edgeservers/{edgeServerId}/messages" (each with its "messageId", "type" and "information"); a
+        /// poll that reports on one ("messageId" and "status") is stored as that message's "report", and a
+        /// report with a final status (0 failed, 1 succeeded) takes the message out of the queue. The
+        /// answer is the first message still queued, or an empty reply.
+        /// </summary>
+        private static string NextMessage(RouteStore store, string route, JsonObject poll)
+        {
+            var queue = route.Substring(0, route.Length - "messages".Length) + Property(poll, "edgeServerId") + "/messages";
+            lock (store)
+            {
+                var messages = store.Children(queue).Select(m => JsonNode.Parse(m) as JsonObject).Where(m => m != null).ToList();
+                var reported = Property(poll, "messageId");
+                var reportedMessage = messages.FirstOrDefault(m => !string.IsNullOrEmpty(reported) && string.Equals(Property(m, "messageId"), reported, StringComparison.OrdinalIgnoreCase));
+                if (reportedMessage != null)
+                {
+                    store.Put($"{queue}/{Property(reportedMessage, "id")}/report", poll.ToJsonString());
+                }
+
+                var next = messages.FirstOrDefault(m => !(store.TryGet($"{queue}/{Property(m, "id")}/report", out var report)
+                                                          && JsonNode.Parse(report) is JsonObject r && (Property(r, "status") == "0" || Property(r, "status") == "1")));
+                return next?.ToJsonString() ?? "{}";
             }
         }
 

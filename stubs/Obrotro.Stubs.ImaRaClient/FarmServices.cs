@@ -75,13 +75,25 @@ namespace Obrotro.Stubs.ImaRaClient
             }, new ImaFolderTask[0]);
         }
 
+        /// <summary>
+        /// The administrator record of the user this process runs as, or null when that user is
+        /// no farm administrator.
+        /// </summary>
+        internal ImaAdminEnumInfo CurrentAdmin()
+        {
+            lock (this.admins)
+            {
+                return this.admins.Values.FirstOrDefault(a =>
+                    String.Equals(a.User.FriendlyName, Environment.UserName, StringComparison.OrdinalIgnoreCase)
+                    || String.Equals(a.User.UserDN, Environment.UserName, StringComparison.OrdinalIgnoreCase));
+            }
+        }
+
         public IMAResult GetPermissionsForCurrentUser(out ImaFolderTask[] folders)
         {
             lock (this.admins)
             {
-                ImaAdminEnumInfo admin = this.admins.Values.FirstOrDefault(a =>
-                    String.Equals(a.User.FriendlyName, Environment.UserName, StringComparison.OrdinalIgnoreCase)
-                    || String.Equals(a.User.UserDN, Environment.UserName, StringComparison.OrdinalIgnoreCase));
+                ImaAdminEnumInfo admin = CurrentAdmin();
                 folders = admin == null ? new ImaFolderTask[0] : (admin.Folders ?? new ImaFolderTask[0]);
                 return admin == null ? IMAResult.AccessDenied : IMAResult.Success;
             }
@@ -193,9 +205,8 @@ namespace Obrotro.Stubs.ImaRaClient
 
     internal sealed class WorkerGroupService : SubSystem, IWorkerGroup
     {
-        private const ushort WorkerGroupTypeId = 848;
-        private const ushort FolderTypeId = 849;
-        private const ushort ServerTypeId = (ushort)SubSystemId.MFServer;
+        private const ushort WorkerGroupTypeId = ImaUtil.ImaObjectWorkerGroup;
+        private const ushort FolderTypeId = ImaUtil.ImaObjectWorkerGroupFolder;
         private const string RootFolderName = "WorkerGroups";
 
         private readonly ImaFarm farm;
@@ -209,12 +220,6 @@ namespace Obrotro.Stubs.ImaRaClient
         {
             this.farm = farm;
             this.rootId = NewFolder(0, RootFolderName).UID;
-        }
-
-        /// <summary>The UID the farm gives a server: its host id, the server type and the host id.</summary>
-        internal static ulong ServerUid(uint hostId)
-        {
-            return new UID((ushort)hostId, ServerTypeId, hostId).Value;
         }
 
         public IMAResult ForceSync()
@@ -323,7 +328,7 @@ namespace Obrotro.Stubs.ImaRaClient
                 List<WorkerGroupServer> servers = new List<WorkerGroupServer>();
                 foreach (ulong serverUid in existing.Data.ServerUIDs ?? new ulong[0])
                 {
-                    FarmHost host = this.farm.Hosts.FirstOrDefault(h => ServerUid(h.Id) == serverUid);
+                    FarmHost host = this.farm.Hosts.FirstOrDefault(h => h.Uid == serverUid);
                     servers.Add(new WorkerGroupServer { Name = host != null ? host.Name : new UID(serverUid).ToString(), Location = String.Empty, Type = WorkerGroupType.IndividualServer });
                 }
                 foreach (string sid in existing.Data.ServerGroups ?? new string[0])

@@ -1,6 +1,7 @@
 // Stand-in for the XenApp farm that the native IMA remote access client reaches: one in-process
-// farm (zones, servers, a zone master per zone, the subsystems in FarmServices.cs, the dynamic
-// store tables in FarmTables.cs, generic event queues and the message ports a hub registers).
+// farm (zones, servers, a zone master per zone, the subsystems in FarmServices.cs,
+// FarmApplications.cs, FarmServers.cs and FarmSessions.cs, the dynamic store tables in
+// FarmTables.cs, generic event queues and the message ports a hub registers).
 // Its entry points are the ones UnsafeNativeMethods64 forwards; results are IMA result codes.
 using System;
 using System.Collections.Concurrent;
@@ -36,9 +37,14 @@ namespace Obrotro.Stubs.ImaRaClient
         private int nextQueue = 0;
         private FarmHost connected;
 
+        /// <summary>The server whose subsystem is serving a request on this thread.</summary>
+        [ThreadStatic]
+        private static FarmHost servingHost;
+
         private ImaFarm()
         {
             FarmName = "ObrotroFarm";
+            ProductVersion = "6.5";
             AddHost(1, "XA-SRV01", "Zone-A", 1);
             AddHost(2, "XA-SRV02", "Zone-A", 3);
             AddHost(3, "XA-SRV03", "Zone-B", 1);
@@ -51,6 +57,12 @@ namespace Obrotro.Stubs.ImaRaClient
             AddService(new RuntimeService(this));
             AddService(new AdminToolService(this));
             AddService(new WorkerGroupService(this));
+            FarmApplications applications = new FarmApplications(this);
+            AddService(new CommonApplicationService(applications));
+            AddService(new InstalledApplicationService(applications));
+            AddService(new ServerService(this));
+            AddService(new CommonServerService(this));
+            AddService(new SessionService(this));
             // The farm name goes out as a count and UTF-16 units with no terminator.
             this.rawHandlers[new MessageCode(SubSystemId.Runtime, 200)] = (reader, writer) =>
             {
@@ -68,6 +80,18 @@ namespace Obrotro.Stubs.ImaRaClient
         }
 
         public string FarmName { get; set; }
+
+        /// <summary>The product version every server of the farm runs.</summary>
+        public string ProductVersion { get; set; }
+
+        /// <summary>
+        /// The server a request was sent to, while its subsystem serves it (requests routed
+        /// explicitly carry no host of their own).
+        /// </summary>
+        internal static FarmHost ServingHost
+        {
+            get { return servingHost; }
+        }
 
         internal FarmTables Tables { get; private set; }
 
@@ -100,7 +124,8 @@ namespace Obrotro.Stubs.ImaRaClient
 
         private void AddHost(uint id, string name, string zone, byte ranking)
         {
-            this.hosts.Add(new FarmHost { Id = id, Name = name, Zone = zone, Port = 2512, AdminPort = 2513, Ranking = ranking, Version = 1, Online = true });
+            this.hosts.Add(new FarmHost { Id = id, Name = name, Zone = zone, Port = 2512, AdminPort = 2513, Ranking = ranking, Version = 1, Online = true,
+                Address = "192.0.2." + (10 + id), DnsDomain = "obrotro.test", InstallDate = new DateTime(2026, 1, 5, 9, 0, 0, DateTimeKind.Utc).AddDays(id) });
         }
 
         private void AddService(SubSystem service)
@@ -272,7 +297,7 @@ namespace Obrotro.Stubs.ImaRaClient
             MessageCode replyCode;
             ushort replyVersion;
             byte[] reply;
-            int result = Deliver(request.Code, request.Version, request.SourcePort, payload, destPort, out replyCode, out replyVersion, out reply);
+            int result = Deliver(request.Code, request.Version, request.SourcePort, payload, target, destPort, out replyCode, out replyVersion, out reply);
             if (result < 0 || !wantReply)
                 return result;
             IntPtr data;
@@ -283,7 +308,7 @@ namespace Obrotro.Stubs.ImaRaClient
             return IMAResult.Success.Value;
         }
 
-        private int Deliver(MessageCode code, ushort version, ushort sourcePort, byte[] payload, ushort destPort,
+        private int Deliver(MessageCode code, ushort version, ushort sourcePort, byte[] payload, FarmHost target, ushort destPort,
             out MessageCode replyCode, out ushort replyVersion, out byte[] reply)
         {
             replyCode = code.AsReply();
@@ -306,6 +331,8 @@ namespace Obrotro.Stubs.ImaRaClient
             SubSystem service;
             if (!this.services.TryGetValue((SubSystemId)destPort, out service))
                 return IMAResult.DestinationUnreachable.Value;
+            FarmHost outerHost = servingHost;
+            servingHost = target;
             try
             {
                 Message answer = service.HandleMessage(new Message(new BufferedMessageImpl(code, version, payload), destPort));
@@ -325,6 +352,10 @@ namespace Obrotro.Stubs.ImaRaClient
                 IMAResult error = imaError != null ? imaError.Result : IMAResult.Failure;
                 new MessageWriter(output).Write(error);
                 reply = output.ToArray();
+            }
+            finally
+            {
+                servingHost = outerHost;
             }
             return IMAResult.Success.Value;
         }
@@ -548,6 +579,29 @@ namespace Obrotro.Stubs.ImaRaClient
             }
         }
 
+        /// <summary>
+        /// The administrator type and farm privileges of the calling user, the privileges written
+        /// to a caller-owned buffer of arraySize entries. A user who is no administrator has no
+        /// entry.
+        /// </summary>
+        internal int IsUserAdmin(out uint userType, uint arraySize, out uint privilegeCount, IntPtr privileges)
+        {
+            userType = privilegeCount = 0;
+            if (this.connected == null)
+                return IMAResult.DestinationUnreachable.Value;
+            ImaAdminEnumInfo admin = ((AdminToolService)this.services[SubSystemId.AdminTool]).CurrentAdmin();
+            if (admin == null)
+                return IMAResult.EntryNotFound.Value;
+            uint[] granted = admin.User.Info.Privileges ?? new uint[0];
+            if (granted.Length > arraySize)
+                return IMAResult.InvalidArgument.Value;
+            for (int i = 0; i < granted.Length; i++)
+                Marshal.WriteInt32(privileges, i * 4, unchecked((int)granted[i]));
+            userType = admin.User.Info.UserType;
+            privilegeCount = (uint)granted.Length;
+            return IMAResult.Success.Value;
+        }
+
         internal int GetFarmName(StringBuilder farmName)
         {
             if (this.connected == null)
@@ -656,6 +710,15 @@ namespace Obrotro.Stubs.ImaRaClient
         public byte Ranking;
         public byte Version;
         public bool Online;
+        public string Address;
+        public string DnsDomain;
+        public DateTime InstallDate;
+
+        /// <summary>The server's UID: its host id, the server object type and the host id.</summary>
+        public ulong Uid
+        {
+            get { return new UID((ushort)Id, ImaUtil.ImaObjectMFServer, Id).Value; }
+        }
     }
 
     internal sealed class FarmMessage

@@ -22,6 +22,11 @@ namespace System.Web
             _httpCode = httpCode;
         }
 
+        /// <summary>An exception with the HTTP status code 500 (internal server error).</summary>
+        public HttpException(string message) : this(500, message)
+        {
+        }
+
         public int GetHttpCode() => _httpCode;
     }
 }

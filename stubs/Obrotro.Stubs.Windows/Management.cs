@@ -19,7 +19,7 @@ namespace System.Management
         public string QueryString { get; set; }
     }
 
-    public class ManagementBaseObject : IDisposable
+    public partial class ManagementBaseObject : IDisposable
     {
         private readonly IDictionary<string, object> _properties;
 
@@ -39,6 +39,7 @@ namespace System.Management
 
                 return value;
             }
+            set => _properties[propertyName] = value;
         }
 
         public void Dispose()
@@ -46,7 +47,7 @@ namespace System.Management
         }
     }
 
-    public class ManagementObject : ManagementBaseObject
+    public partial class ManagementObject : ManagementBaseObject
     {
         internal ManagementObject(IDictionary<string, object> properties) : base(properties)
         {

@@ -31,7 +31,7 @@ namespace Microsoft.Deployment.WindowsInstaller.Linq.Entities
 
 namespace Microsoft.Deployment.WindowsInstaller.Linq
 {
-    public class QDatabase : IDisposable
+    public partial class QDatabase : IDisposable
     {
         private readonly List<Property_> _properties;
 
@@ -58,6 +58,8 @@ namespace Microsoft.Deployment.WindowsInstaller.Linq
                         .Select(p => new Property_ { Property = p.Name, Value = p.Value.ValueKind == JsonValueKind.String ? p.Value.GetString() : p.Value.GetRawText() })
                         .ToList();
                 }
+
+                ReadTables(document.RootElement);
             }
         }
 

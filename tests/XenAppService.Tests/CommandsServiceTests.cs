@@ -103,6 +103,74 @@ namespace XenAppService.Tests
             Assert.Equal("Zone-X", Assert.Single(hosts.ErrorItems).Target);
         }
 
+        [Fact]
+        public void FarmIsReadWithItsVersionAndSessionCount()
+        {
+            GetFarmResults farm = this.service.GetFarm(new GetFarmParams());
+
+            Assert.Empty(farm.ErrorItems);
+            Assert.Equal("ObrotroFarm", farm.Farm.FarmName);
+            Assert.NotNull(farm.Farm.ServerVersion);
+            Assert.Equal(3, farm.Farm.SessionCount);
+        }
+
+        [Fact]
+        public void NewApplicationIsListedUntilRemoved()
+        {
+            XAApplication template = new XAApplication("Notepad");
+            Set(template, "ApplicationType", ApplicationType.ServerInstalled);
+            Set(template, "DisplayName", "Notepad");
+            Set(template, "CommandLineExecutable", @"C:\Windows\notepad.exe");
+            TaskResults created = this.service.NewApp(new AppTaskParams { Apps = new[] { "Notepad" }, AppTemplate = template, ServerNames = new[] { "XA-SRV01" } });
+            Assert.Empty(created.ErrorItems);
+            Assert.Single(created.PassthruItems);
+
+            GetAppResults found = this.service.GetApp(new GetAppParams { ParameterSetName = "ByName", Name = new[] { "Notepad" } });
+            Assert.Empty(found.ErrorItems);
+            XAApplication app = Assert.Single(found.Apps);
+            Assert.Equal(ApplicationType.ServerInstalled, app.ApplicationType);
+            Assert.Equal(@"C:\Windows\notepad.exe", app.CommandLineExecutable);
+
+            TaskResults removed = this.service.RemoveApp(new AppTaskParams { Apps = new[] { "Notepad" } });
+            Assert.Empty(removed.ErrorItems);
+            Assert.Empty(this.service.GetApp(new GetAppParams { ParameterSetName = "ByName" }).Apps.Where(a => a != null && a.BrowserName == "Notepad"));
+        }
+
+        [Fact]
+        public void RemovingAnUnknownApplicationIsAnError()
+        {
+            TaskResults removed = this.service.RemoveApp(new AppTaskParams { Apps = new[] { "NoSuchApp" } });
+
+            Assert.Empty(removed.PassthruItems);
+            Assert.Equal("NoSuchApp", Assert.Single(removed.ErrorItems).Target);
+        }
+
+        [Fact]
+        public void ServersOfTheFarmAreListed()
+        {
+            GetServerResults servers = this.service.GetServer(new GetServerParams { ParameterSetName = "ByName" });
+
+            Assert.Empty(servers.ErrorItems);
+            Assert.Equal(new[] { "XA-SRV01", "XA-SRV02", "XA-SRV03" }, servers.Servers.Select(s => s.ServerName).OrderBy(n => n));
+            Assert.Equal("Zone-B", servers.Servers.Single(s => s.ServerName == "XA-SRV03").ZoneName);
+        }
+
+        [Fact]
+        public void SessionsOfAServerAreListed()
+        {
+            GetSessionResults sessions = this.service.GetSession(new GetSessionParams { ParameterSetName = "ByServerName", ServerName = "XA-SRV01" });
+
+            Assert.Empty(sessions.ErrorItems);
+            Assert.Equal(new[] { @"OBROTRO\alice", @"OBROTRO\bob" }, sessions.Sessions.Select(s => s.AccountName).OrderBy(n => n));
+            Assert.All(sessions.Sessions, s => Assert.Equal("XA-SRV01", s.ServerName));
+        }
+
+        /// <summary>Sets a data member as the contract's deserializer does (its setters are internal).</summary>
+        private static void Set(object target, string property, object value)
+        {
+            target.GetType().GetProperty(property).SetValue(target, value);
+        }
+
         /// <summary>A one-image icon file: 16x16, 32 bits per pixel, with its AND mask.</summary>
         private static byte[] Icon16x16()
         {

@@ -50,8 +50,9 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Registry
                 if (subKey == null)
                 {
                     // A missing key is created with the restricted ACL from
-                    // RegistryHelper.GetRegistrySecurity; existing keys keep their current ACL.
-                    using var newSubKey = registryKey.CreateSubKey(keyName, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryHelper.GetRegistrySecurity());
+                    // RegistryHelper.GetRegistrySecurity; existing keys keep their current ACL. Off Windows
+                    // there are no Windows accounts to name in an ACL, so the key is created without one.
+                    using var newSubKey = registryKey.CreateSubKey(keyName, RegistryKeyPermissionCheck.ReadWriteSubTree, OperatingSystem.IsWindows() ? RegistryHelper.GetRegistrySecurity() : null);
                     newSubKey?.SetValue(propertyName, propertyValue!);
                 }
                 else

@@ -14,7 +14,8 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Registry
         AgentDiscovery,
         AgentLogger,
         AgentWatchDog,
-        WebRelayAgent
+        WebRelayAgent,
+        Helper
     }
 
     /// <summary>

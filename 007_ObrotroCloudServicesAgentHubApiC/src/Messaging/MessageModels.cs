@@ -56,6 +56,10 @@ namespace Obrotro.CloudServices.AgentHub.ApiClient.Messaging
         Bootstrapper,
         Components,
         Provider,
+        FullPackage,
+        DeltaPackage,
+        RecoveryDpv,
+        RecoveryLpv,
         Undefined = int.MaxValue
     }
 }

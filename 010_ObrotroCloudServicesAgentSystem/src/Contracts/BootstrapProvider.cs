@@ -4,7 +4,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Obrotro.CloudServices.AgentFoundation.Common.Contracts;
 using Obrotro.CloudServices.AgentFoundation.Common.Logging;
-using Obrotro.CloudServices.AgentFoundation.Common.Logging.Operations;
 using Obrotro.CloudServices.AgentFoundation.Common.Registry;
 
 namespace Obrotro.CloudServices.AgentSystem.Contracts

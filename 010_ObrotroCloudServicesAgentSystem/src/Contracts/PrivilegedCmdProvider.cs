@@ -447,7 +447,7 @@ namespace Obrotro.CloudServices.AgentSystem.Contracts
                     }
                     finally
                     {
-                        if (update != null)
+                        if (update != null && Marshal.IsComObject(update))
                         {
                             Marshal.ReleaseComObject(update);
                         }
@@ -460,15 +460,15 @@ namespace Obrotro.CloudServices.AgentSystem.Contracts
             }
             finally
             {
-                if (searchResult != null)
+                if (searchResult != null && Marshal.IsComObject(searchResult))
                 {
                     Marshal.ReleaseComObject(searchResult);
                 }
-                if (updateSearcher != null)
+                if (updateSearcher != null && Marshal.IsComObject(updateSearcher))
                 {
                     Marshal.ReleaseComObject(updateSearcher);
                 }
-                if (updateSession != null)
+                if (updateSession != null && Marshal.IsComObject(updateSession))
                 {
                     Marshal.ReleaseComObject(updateSession);
                 }
@@ -509,15 +509,15 @@ namespace Obrotro.CloudServices.AgentSystem.Contracts
                             Description = history.Description,
                             SupportUrl = history.SupportUrl,
                             Categories = string.Join(", ", (history as WUApiLib.IUpdateHistoryEntry2)?.Categories.Cast<WUApiLib.ICategory>().Select(c => c.Name) ?? Enumerable.Empty<string>()),
-                            Operation = history.Operation,
-                            Status = history.ResultCode,
+                            Operation = (UpdateOperation)history.Operation,
+                            Status = (OperationResultCode)history.ResultCode,
                             Date = history.Date
                         });
 
                     }
                     finally
                     {
-                        if (history != null)
+                        if (history != null && Marshal.IsComObject(history))
                         {
                             Marshal.ReleaseComObject(history);
                         }
@@ -530,15 +530,15 @@ namespace Obrotro.CloudServices.AgentSystem.Contracts
             }
             finally
             {
-                if (updateHistory != null)
+                if (updateHistory != null && Marshal.IsComObject(updateHistory))
                 {
                     Marshal.ReleaseComObject(updateHistory);
                 }
-                if (updateSearcher != null)
+                if (updateSearcher != null && Marshal.IsComObject(updateSearcher))
                 {
                     Marshal.ReleaseComObject(updateSearcher);
                 }
-                if (updateSession != null)
+                if (updateSession != null && Marshal.IsComObject(updateSession))
                 {
                     Marshal.ReleaseComObject(updateSession);
                 }
@@ -554,22 +554,22 @@ namespace Obrotro.CloudServices.AgentSystem.Contracts
                 {
                     if (trustedInstallerService.Status == ServiceControllerStatus.Running && !trustedInstallerService.CanStop)
                     {
-                        return InstallingSomethingResult.WindowsUpdatesInProgressOrPending;
+                        return InstallingSomethingResult.WindowsUpdates;
                     }
                 }
                 using (var trustedInstallerService = new ServiceController("msiserver"))
                 {
                     if (trustedInstallerService.Status == ServiceControllerStatus.Running && !trustedInstallerService.CanStop)
                     {
-                        return InstallingSomethingResult.InstallingSoftware;
+                        return InstallingSomethingResult.WindowsInstaller;
                     }
                 }
-                return InstallingSomethingResult.NothingIsInstalling;
+                return InstallingSomethingResult.None;
             }
             catch (Exception ex)
             {
                 _logContext.Log.Error("PrivilegedCmdProvider.IsWindowsUpdateRunningOrInstallingSomething failed: " + ex.Message);
-                return InstallingSomethingResult.Undetected;
+                return InstallingSomethingResult.Error;
             }
         }
 
@@ -594,7 +594,7 @@ namespace Obrotro.CloudServices.AgentSystem.Contracts
             }
             finally
             {
-                if (systemInformation != null)
+                if (systemInformation != null && Marshal.IsComObject(systemInformation))
                 {
                     Marshal.ReleaseComObject(systemInformation);
                 }
@@ -611,7 +611,7 @@ namespace Obrotro.CloudServices.AgentSystem.Contracts
                 {
                     if (serviceModel.Startuptype == ServiceStartupType.AutomaticDelayedStart)
                     {
-                        var changeStatusResult = ChangeServiceStatus(service, service.ServiceName,ServiceStatusType.Stop, timeout);
+                        var changeStatusResult = ChangeServiceStatus(service, service.ServiceName,ServiceStatusType.Stopped, timeout);
                         var changeStartupResult = ChangeServiceStartupType(service, ServiceStartupType.AutomaticDelayedStart);
 
                         _logContext.Log.Information(changeStartupResult
@@ -651,21 +651,21 @@ namespace Obrotro.CloudServices.AgentSystem.Contracts
                     return true;
                 }
 
-                if (serviceStatus == ServiceStatusType.Stop)
+                if (serviceStatus == ServiceStatusType.Stopped)
                 {
                     _logContext.Log.Information($"Stopping service {serviceName}");
                     service.Stop();
                     service.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
                     _logContext.Log.Information("Stopping service complete");
                 }
-                else if (serviceStatus == ServiceStatusType.Start)
+                else if (serviceStatus == ServiceStatusType.Running)
                 {
                     _logContext.Log.Information($"Starting service {serviceName}");
                     service.Start();
                     service.WaitForStatus(ServiceControllerStatus.Running, timeout);
                     _logContext.Log.Information("Starting service complete");
                 }
-                else if(serviceStatus == ServiceStatusType.Restart)
+                else if(serviceStatus == ServiceStatusType.Restarting)
                 {
                     if (service.Status == ServiceControllerStatus.Stopped)
                     {
@@ -850,12 +850,12 @@ namespace Obrotro.CloudServices.AgentSystem.Contracts
         {
             EventViewerResult result = null;
 
-            if (command.Operation == EventViewerOperation.Get)
+            if (command.Operation == EventViewerOperation.GetValue)
             {
                 result = EventViewerHelper.GetEventViewerEntries(command, null);
             }
 
-            if (command.Operation == EventViewerOperation.Set)
+            if (command.Operation == EventViewerOperation.SetValue)
             {
                 result = EventViewerHelper.SetEventViewerEntries(command, null);
             }
@@ -992,12 +992,12 @@ namespace Obrotro.CloudServices.AgentSystem.Contracts
                 {
                     // Supported file system operations
                     // Move
-                    case FileSystemOperation.Move:
+                    case FileSystemOperation.FileMove:
                         File.Move(command.SourceFileName, command.DestFileName);
                         break;
 
                     // Copy
-                    case FileSystemOperation.Copy:
+                    case FileSystemOperation.FileCopy:
                         File.Copy(command.SourceFileName, command.DestFileName, true);
                         break;
 
@@ -1031,7 +1031,7 @@ namespace Obrotro.CloudServices.AgentSystem.Contracts
                         result = FileSystemHelper.Delete(FileSystemRootPath, command.SourceFileName);
                         break;
                     //Get file content
-                    case FileSystemOperation.ReadAsContent:
+                    case FileSystemOperation.ListContents:
                         result = await FileSystemHelper.GetContent(FileSystemRootPath, command.SourceFileName, command.IsBinary.GetValueOrDefault(), command.Maxsize.GetValueOrDefault(1)).ConfigureAwait(false);
                         break;
                     //List permissions
@@ -1446,7 +1446,7 @@ namespace Obrotro.CloudServices.AgentSystem.Contracts
                                         {
                                             // filter msi products based on the installer
                                             if (installer == InstallerType.All ||
-                                                (!isBundle && installer == InstallerType.MSI) ||
+                                                (!isBundle && installer == InstallerType.Msi) ||
                                                 (isBundle && installer == InstallerType.Bundle))
                                             {
                                                 products.Add(new MsiProduct

@@ -65,7 +65,7 @@ namespace Obrotro.CloudServices.AgentSystem.Contracts
                     }
                     catch (Exception ex)
                     {
-                        replyMessage.Status = RegistryStatus.Failed;
+                        replyMessage.Status = RegistryStatus.Error;
                         replyMessage.ErrorDetail = $"CreateRegistryKey Error: {ex}";
                     }
                     return replyMessage;
@@ -122,7 +122,7 @@ namespace Obrotro.CloudServices.AgentSystem.Contracts
                     }
                     catch (Exception ex)
                     {
-                        replyMessage.Status = RegistryStatus.Failed;
+                        replyMessage.Status = RegistryStatus.Error;
                         replyMessage.ErrorDetail = $"SetRegistryKeyValue Error: {ex}";
                     }
                     return replyMessage;
@@ -164,7 +164,7 @@ namespace Obrotro.CloudServices.AgentSystem.Contracts
                     }
                     catch (Exception ex)
                     {
-                        replyMessage.Status = RegistryStatus.Failed;
+                        replyMessage.Status = RegistryStatus.Error;
                         replyMessage.ErrorDetail = $"DeleteRegistryKey Error: {ex}";
                     }
                     return replyMessage;
@@ -214,7 +214,7 @@ namespace Obrotro.CloudServices.AgentSystem.Contracts
                     }
                     catch (Exception ex)
                     {
-                        replyMessage.Status = RegistryStatus.Failed;
+                        replyMessage.Status = RegistryStatus.Error;
                         replyMessage.ErrorDetail = $"DeleteRegistryValue Error: {ex}";
                     }
                     return replyMessage;

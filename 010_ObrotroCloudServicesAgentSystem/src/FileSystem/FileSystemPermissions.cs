@@ -4,7 +4,6 @@ using System.IO;
 using System.Security.AccessControl;
 using System.Security.Principal;
 using Obrotro.CloudServices.AgentFoundation.Common.Logging;
-using Obrotro.CloudServices.AgentLogger.Common.EventSources;
 
 namespace Obrotro.CloudServices.AgentSystem.FileSystem
 {
@@ -12,7 +11,7 @@ namespace Obrotro.CloudServices.AgentSystem.FileSystem
     {
         public static void AddDirectorySecurity(string directoryPath, DirectorySecurity directorySecurity = null)
         {
-            var dirSecurity = directorySecurity ?? Directory.GetAccessControl(directoryPath);
+            var dirSecurity = directorySecurity ?? new DirectoryInfo(directoryPath).GetAccessControl();
             // Do not remove this call.
             // When using protected (disabled) security the ACL become non-canonical due to missing INHERITED ACE records.
             CanonicalizeDacl(dirSecurity);
@@ -36,7 +35,7 @@ namespace Obrotro.CloudServices.AgentSystem.FileSystem
                                                                PropagationFlags.None,
                                                                AccessControlType.Allow));
 
-            Directory.SetAccessControl(directoryPath, dirSecurity);
+            new DirectoryInfo(directoryPath).SetAccessControl(dirSecurity);
         }
 
         private static void CanonicalizeDacl(NativeObjectSecurity sec)

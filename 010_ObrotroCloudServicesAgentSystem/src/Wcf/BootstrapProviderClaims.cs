@@ -7,7 +7,7 @@ namespace Obrotro.CloudServices.AgentSystem.Wcf
         public BootstrapProviderClaims()
         {
             // only trusted sources are allowed to set the epa session token signing key
-            this.Add(ContractClaimType.Resource, "/AgentSystem/Bootstrap/SetSigningKey");
+            this.Add(ContractClaimType.LocalSystem, "/AgentSystem/Bootstrap/SetSigningKey");
         }
     }
 }

@@ -11,6 +11,8 @@ namespace Obrotro.CloudServices.ConnectivityCheck.Checks
     {
         private const string activeDirectoryConfigCheckLabel = "AD Misconfig";
 
+        public static string Label => activeDirectoryConfigCheckLabel;
+
         private readonly string _clientId;
 
         private readonly string _clientSecret;

@@ -38,6 +38,13 @@ namespace Obrotro.CloudServices.Registry.Api.Clients
         {
         }
 
+        /// <summary> Create a RegistryCustomerTermsOfServiceClient whose bearer token and headers come from the request settings.
+        /// </summary>
+        public RegistryCustomerTermsOfServiceClient(System.Uri serviceUri, ServiceRuntime.ApiClient.RequestSettings settings, HttpMessageHandler handler = null, bool disposeHandler = true)
+            : base(serviceUri, settings, handler, disposeHandler)
+        {
+        }
+
         #region public methods
 
         /// <summary> Retrieves the terms and conditions a customer has agreed to.

@@ -38,6 +38,13 @@ namespace Obrotro.CloudServices.Registry.Api.Clients
         {
         }
 
+        /// <summary> Create a RegistryLocationsClient whose bearer token and headers come from the request settings.
+        /// </summary>
+        public RegistryLocationsClient(System.Uri serviceUri, ServiceRuntime.ApiClient.RequestSettings settings, HttpMessageHandler handler = null, bool disposeHandler = true)
+            : base(serviceUri, settings, handler, disposeHandler)
+        {
+        }
+
         /// <summary> Get all the resource locations in the system. Note, a reasonable
         /// result may be returned as JSON object or not with an HTTP status of OK or not to indicate no resource locations were found.
         /// </summary>

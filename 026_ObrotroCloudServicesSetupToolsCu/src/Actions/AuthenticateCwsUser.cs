@@ -10,9 +10,8 @@ using Obrotro.CloudServices.SetupTools.CustomActions.Interfaces;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
-using System.Web.Http;
+using HttpResponseException = Obrotro.CloudServices.ServiceRuntime.ApiClient.HttpResponseException;
 using Obrotro.CloudServices.Security.Cryptography;
-using Obrotro.CloudServices.SetupTools.CustomActions.Delegates;
 using Obrotro.CloudServices.SetupTools.CustomActions.Utilities;
 using TokenExchangeResult = Obrotro.CloudServices.Trust.Api.Models.TokenExchangeResult;
 
@@ -210,13 +209,13 @@ namespace Obrotro.CloudServices.SetupTools.CustomActions.Actions
             {
                 using (var client = _clientFactory.CreateTrustClient(trustBaseUri, requestSettings))
                 {
-                    var existingKeys = await client.GetPublicKeysAsync(serviceName: serviceName, instanceName: instanceName).ConfigureAwait(false);
+                    var existingKeys = await client.GetPublicKeys(serviceName: serviceName, instanceId: instanceName).ConfigureAwait(false);
                     // Only a null result skips the unregister, so an empty collection still
                     // triggers it.
                     if (existingKeys != null)
                     {
                         Context.Log.Write(Common.LogEntryType.Progress, "Unregistering connector " + instanceName + " public keys.");
-                        await client.UnregisterServiceAsync(serviceName: serviceName, instanceName: instanceName).ConfigureAwait(false);
+                        await client.UnregisterService(service: serviceName, instance: instanceName).ConfigureAwait(false);
                     }
 
                     var newKeys = CryptoServiceProvider.GenerateKeyPair();
@@ -224,7 +223,7 @@ namespace Obrotro.CloudServices.SetupTools.CustomActions.Actions
 
                     try
                     {
-                        await client.RegisterServiceAsync(new ServiceRegistrationModel
+                        await client.RegisterService(new ServiceRegistrationModel
                         {
                             Service = serviceName,
                             Instance = instanceName,

@@ -3,7 +3,7 @@ namespace Obrotro.CloudServices.SetupTools.CustomActions.Actions
     using Obrotro.CloudServices.Registry.Api.Clients;
     using Obrotro.CloudServices.Registry.Api.Models;
     using Obrotro.CloudServices.SetupTools.CustomActions.Core;
-    using Obrotro.CloudServices.SetupTools.CustomActions.Delegates;
+    using Obrotro.CloudServices.SetupTools.CustomActions.Utilities;
     using Obrotro.CloudServices.SetupTools.CustomActions.Interfaces;
     using System;
     using System.Collections.Generic;
@@ -63,7 +63,7 @@ namespace Obrotro.CloudServices.SetupTools.CustomActions.Actions
 
                 var registryTermsOfServiceClient = GetTermsOfServiceClient(customerName, properties);
                 // A null result means no newer terms are pending for the root reseller.
-                var getTermsOfServiceResult = registryTermsOfServiceClient.GetCustomerTermsOfServiceAsync("root").Result;
+                var getTermsOfServiceResult = registryTermsOfServiceClient.GetCustomerTermsOfService("root").Result;
                 if (getTermsOfServiceResult == null)
                 {
                     Context.Log.Write(Common.LogEntryType.Warning,
@@ -81,7 +81,7 @@ namespace Obrotro.CloudServices.SetupTools.CustomActions.Actions
                     // The agreement records the version just returned, so it accepts exactly the
                     // terms that are pending.
                     registryTermsOfServiceClient
-                        .SetCustomerTermsOfServiceAsync(new TermsOfServiceAgreementModel
+                        .SetCustomerTermsOfService(new TermsOfServiceAgreementModel
                         {
                             Version = getTermsOfServiceResult.Version,
                             ResellerId = "root"

@@ -6,8 +6,10 @@ using Obrotro.CloudServices.SetupTools.CustomActions.Interfaces;
 using Obrotro.CloudServices.SetupTools.CustomActions.Utilities;
 using System;
 using System.Collections.Generic;
-using System.Web.Http;
+using HttpResponseException = Obrotro.CloudServices.ServiceRuntime.ApiClient.HttpResponseException;
 using System.Threading;
+using EdgeServerCreateModel = Obrotro.CloudServices.AgentHub.ApiClient.EdgeServerCreateModel;
+using EdgeServerUpdateModel = Obrotro.CloudServices.AgentHub.ApiClient.EdgeServerUpdateModel;
 
 namespace Obrotro.CloudServices.SetupTools.CustomActions.Actions
 {

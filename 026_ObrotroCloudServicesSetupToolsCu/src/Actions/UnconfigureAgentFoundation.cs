@@ -9,6 +9,7 @@ using Obrotro.CloudServices.AgentFoundation.Common.FileSystemAbstractions;
 using Obrotro.CloudServices.AgentFoundation.Common.Registry;
 using System.IO;
 using System.Threading.Tasks;
+using RegistryHelper = Obrotro.CloudServices.SetupTools.CustomActions.Utilities.RegistryHelper;
 
 namespace Obrotro.CloudServices.SetupTools.CustomActions.Actions
 {

@@ -7,7 +7,6 @@ namespace Obrotro.CloudServices.SetupTools.CustomActions.Core
 {
     using System.Linq;
     using Obrotro.CloudServices.SetupTools.CustomActions.Interfaces;
-    using Obrotro.CloudServices.SetupTools.Shared.Core;
 
     public class CwsConfiguration
     {

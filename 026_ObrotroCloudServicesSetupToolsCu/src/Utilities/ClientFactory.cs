@@ -20,7 +20,7 @@ namespace Obrotro.CloudServices.SetupTools.CustomActions.Utilities
 
     public ITrustClient CreateTrustClient(string serviceUri)
     {
-      return new TrustClient(serviceUri, null, true);
+      return new TrustClient(serviceUri);
     }
 
     public ITrustClient CreateTrustClient(Uri serviceUri, RequestSettings settings)

@@ -8,6 +8,7 @@ namespace Obrotro.CloudServices.SetupTools.CustomActions.Utilities
   using Microsoft.Win32;
 
   using CommonRegistryHelper = Obrotro.CloudServices.AgentFoundation.Common.Registry.RegistryHelper;
+  using IRegistryKey = Obrotro.CloudServices.SetupTools.CustomActions.Interfaces.IRegistryKey;
 
   public sealed class RegistryHelper : IRegistryHelper
   {
@@ -77,7 +78,9 @@ namespace Obrotro.CloudServices.SetupTools.CustomActions.Utilities
 
     public void EnsurePermissionsAreSet(IRegistryKey registryKey)
     {
-      registryKey.SetAccessControl(CommonRegistryHelper.GetRegistrySecurity());
+      // Off Windows there are no Windows accounts to name in an ACL, so the key keeps the one it has.
+      if (OperatingSystem.IsWindows())
+        registryKey.SetAccessControl(CommonRegistryHelper.GetRegistrySecurity());
     }
 
     private RegistryKey OpenKey(RegistryHive hive, RegistryView view, string name, bool writable)
@@ -97,8 +100,8 @@ namespace Obrotro.CloudServices.SetupTools.CustomActions.Utilities
     {
       using (var baseKey = RegistryKey.OpenBaseKey(hive, view))
       {
-        // New keys receive the shared registry security descriptor at creation time.
-        return baseKey.CreateSubKey(name, RegistryKeyPermissionCheck.ReadWriteSubTree, CommonRegistryHelper.GetRegistrySecurity());
+        // New keys receive the shared registry security descriptor at creation time; off Windows, none (no Windows accounts).
+        return baseKey.CreateSubKey(name, RegistryKeyPermissionCheck.ReadWriteSubTree, OperatingSystem.IsWindows() ? CommonRegistryHelper.GetRegistrySecurity() : null);
       }
     }
   }

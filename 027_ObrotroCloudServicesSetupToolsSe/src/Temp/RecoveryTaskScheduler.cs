@@ -149,7 +149,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup.Temp
         /// </summary>
         public static void AddDirectorySecurity(string directoryPath)
         {
-            var directorySecurity = Directory.GetAccessControl(directoryPath);
+            var directorySecurity = new DirectoryInfo(directoryPath).GetAccessControl();
             var everyone = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
             directorySecurity.AddAccessRule(new FileSystemAccessRule(everyone, 
                 FileSystemRights.ReadData | 
@@ -161,7 +161,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup.Temp
                 InheritanceFlags.ContainerInherit |
                 InheritanceFlags.ObjectInherit, 
                 PropagationFlags.None, AccessControlType.Allow));
-            Directory.SetAccessControl(directoryPath, directorySecurity);
+            new DirectoryInfo(directoryPath).SetAccessControl(directorySecurity);
         }
     }
 }

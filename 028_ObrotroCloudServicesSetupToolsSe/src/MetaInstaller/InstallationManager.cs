@@ -14,7 +14,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup.MetaInstaller
     /// <summary>
     /// The installation manager
     /// </summary>
-    public sealed class InstallationManager
+    public sealed class InstallationManager : IInstallationManagerDiagnostics
     {
         #region Construction
 
@@ -94,6 +94,14 @@ namespace Obrotro.CloudServices.SetupTools.Setup.MetaInstaller
         public InstallationManagerDiagnostics Diagnostics { get; private set; }
 
         /// <summary>
+        /// Writes to the bundle log through <see cref="Diagnostics"/>.
+        /// </summary>
+        public void Log(LogLevel level, string format, params object[] args)
+        {
+            Diagnostics.Log(level, format, args);
+        }
+
+        /// <summary>
         /// Gets the events helper object
         /// </summary>
         public InstallationManagerEvents Events { get; private set; }
@@ -112,6 +120,11 @@ namespace Obrotro.CloudServices.SetupTools.Setup.MetaInstaller
         /// Gets whether a restart is required.
         /// </summary>
         public bool RestartRequired { get; private set; }
+
+        /// <summary>
+        /// Gets or sets a value indicating whether an uninstall leaves the components installed.
+        /// </summary>
+        public bool DisableComponentsUninstall { get; set; }
         #endregion
 
         #region Public Methods
@@ -378,8 +391,9 @@ namespace Obrotro.CloudServices.SetupTools.Setup.MetaInstaller
                     e.State = component.Selected ? e.State : RequestState.None;
                     break;
                 case LaunchAction.Uninstall:
-                    // Leave selected components in place; uninstall the others.
-                    e.State = component.Selected ? RequestState.None : e.State;
+                    // Leave selected components in place; uninstall the others. With DisableComponentsUninstall
+                    // every component stays.
+                    e.State = component.Selected || DisableComponentsUninstall ? RequestState.None : e.State;
                     break;
             }
         }

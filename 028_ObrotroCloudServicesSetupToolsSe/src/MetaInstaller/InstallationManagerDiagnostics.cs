@@ -3,7 +3,7 @@ using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 
 namespace Obrotro.CloudServices.SetupTools.Setup.MetaInstaller
 {
-    public sealed class InstallationManagerDiagnostics
+    public sealed class InstallationManagerDiagnostics : IInstallationManagerDiagnostics
     {
         /// <summary>
         /// The fixed list of engine variables logged at startup; each name is checked before it is

@@ -244,6 +244,28 @@ namespace Obrotro.CloudServices.SetupTools.Setup.UI.Properties {
         
         public static string StartConnectivityTest => RawResources.StartConnectivityTest;
         
+        public static string Initial_Connectivity_Running => RawResources.Initial_Connectivity_Running;
+        
+        public static string Initial_Connectivity_Success => RawResources.Initial_Connectivity_Success;
+        
+        public static string Initial_Connectivity_Failed => RawResources.Initial_Connectivity_Failed;
+        
+        public static string Resource_Check_Success => RawResources.Resource_Check_Success;
+        
+        /// <summary>
+        ///   Formats the localized string &quot;Resource_Check_Warning&quot;.
+        /// </summary>
+        public static string Resource_Check_Warning(int minCpuCount, int minRamGB, int minFreeDiskGB) {
+            return string.Format(Culture, RawResources.Resource_Check_Warning, minCpuCount, minRamGB, minFreeDiskGB);
+        }
+        
+        /// <summary>
+        ///   Formats the localized string &quot;Connector_Resources_Data&quot;.
+        /// </summary>
+        public static string Connector_Resources_Data(int cpuCount, double memoryGB, double availableDiskGB) {
+            return string.Format(Culture, RawResources.Connector_Resources_Data, cpuCount, memoryGB, availableDiskGB);
+        }
+        
         public static string PropertiesPage_HeaderText => RawResources.PropertiesPage_HeaderText;
         
         /// <summary>
@@ -684,6 +706,18 @@ namespace Obrotro.CloudServices.SetupTools.Setup.UI.Properties {
             public static string CC_Learn_More => ResourceManager.GetString("CC_Learn_More", Culture);
             
             public static string ADMisconfigCheck_Enable => ResourceManager.GetString("ADMisconfigCheck_Enable", Culture);
+            
+            public static string Initial_Connectivity_Running => ResourceManager.GetString("Initial_Connectivity_Running", Culture);
+            
+            public static string Initial_Connectivity_Success => ResourceManager.GetString("Initial_Connectivity_Success", Culture);
+            
+            public static string Initial_Connectivity_Failed => ResourceManager.GetString("Initial_Connectivity_Failed", Culture);
+            
+            public static string Resource_Check_Success => ResourceManager.GetString("Resource_Check_Success", Culture);
+            
+            public static string Resource_Check_Warning => ResourceManager.GetString("Resource_Check_Warning", Culture);
+            
+            public static string Connector_Resources_Data => ResourceManager.GetString("Connector_Resources_Data", Culture);
         }
     }
 }

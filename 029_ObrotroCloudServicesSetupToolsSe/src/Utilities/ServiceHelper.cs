@@ -74,7 +74,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup.UI.Utilities
                 using (var registryClient = GetRegistryTermsOfServiceClient(customerName))
                 {
                     // The terms are requested for the "root" scope of the customer.
-                    var termsOfServiceModel = await registryClient.GetCustomerTermsOfServiceAsync("root");
+                    var termsOfServiceModel = await registryClient.GetCustomerTermsOfService("root");
                     return ToTermsOfServiceData(termsOfServiceModel);
                 }
             }
@@ -95,7 +95,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup.UI.Utilities
             {
                 using (var registryClient = GetRegistryTermsOfServiceClient(customerName))
                 {
-                    var termsOfServiceAgreementModel = await registryClient.SetCustomerTermsOfServiceAsync(agreement);
+                    var termsOfServiceAgreementModel = await registryClient.SetCustomerTermsOfService(agreement);
                     return termsOfServiceAgreementModel;
                 }
             }

@@ -69,12 +69,28 @@ namespace Obrotro.IMA.Framework
             int firstArg = attribute.Routing == EventRouting.Explicit ? 1 : 0;
             EventMarshaller marshaller = EventMarshaller.SelectMarshaller(method, null);
             object[] args = new object[method.GetParameters().Length];
-            marshaller.UnMarshalRequest(request, args, firstArg);
+            ImaCustomData.Serving = true;
+            try
+            {
+                marshaller.UnMarshalRequest(request, args, firstArg);
+            }
+            finally
+            {
+                ImaCustomData.Serving = false;
+            }
 
             object returnValue = method.Invoke(this, args);
             if (attribute.NoReply)
                 return null;
-            return marshaller.MarshalResponse(returnValue, args, firstArg, request);
+            ImaCustomData.Serving = true;
+            try
+            {
+                return marshaller.MarshalResponse(returnValue, args, firstArg, request);
+            }
+            finally
+            {
+                ImaCustomData.Serving = false;
+            }
         }
 
         public void Dispose()

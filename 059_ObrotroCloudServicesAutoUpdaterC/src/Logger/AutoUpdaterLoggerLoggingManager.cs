@@ -96,8 +96,9 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Logger
         private string InstallLogDirectoryPath()
         {
             // The machine-level TEMP variable is read because it is set by the machine setup and is not present
-            // in the executing user's environment variables.
-            string tempDirectory = Environment.GetEnvironmentVariable("TEMP", EnvironmentVariableTarget.Machine);
+            // in the executing user's environment variables. Without a machine-level environment (off Windows) the
+            // process temp folder is used, as AutoUpdaterLoggingManager does.
+            string tempDirectory = Environment.GetEnvironmentVariable("TEMP", EnvironmentVariableTarget.Machine) ?? Path.GetTempPath();
             // Session 0 is the service session; there TEMP is used directly.
             int sessionId = Process.GetCurrentProcess().SessionId;
 

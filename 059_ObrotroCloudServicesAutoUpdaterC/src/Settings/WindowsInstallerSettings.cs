@@ -37,7 +37,7 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Settings
         /// <value>
         /// The wcf retries.
         /// </value>
-        public int WcfRetries => RegistryHelper.GetSetting<int>(SettingSection.AutoUpdater, "WcfRetries", 5, _registry);
+        public int WcfRetries => RegistryHelper.GetSetting<int>(SettingSection.AgentAdministration, "WcfRetries", 5, _registry);
 
         /// <summary>
         /// Gets the WCF base retries delay in seconds.
@@ -45,7 +45,7 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Settings
         /// <value>
         /// The delay in seconds.
         /// </value>
-        public int WcfBaseDelaysInSecs => RegistryHelper.GetSetting<int>(SettingSection.AutoUpdater, "WcfBaseDelaysInSecs", 5, _registry);
+        public int WcfBaseDelaysInSecs => RegistryHelper.GetSetting<int>(SettingSection.AgentAdministration, "WcfBaseDelaysInSecs", 5, _registry);
 
         /// <summary>
         /// Gets the machine restart interval.

@@ -3,7 +3,6 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Tools
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Obrotro.CloudServices.AgentFoundation.Common.Components;
     using Obrotro.CloudServices.AgentFoundation.Common.Logging;
     using Obrotro.CloudServices.AgentFoundation.Common.Models;
     using Obrotro.CloudServices.AgentFoundation.Common.Registry;

@@ -2,7 +2,6 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Tools
 {
     using System;
     using System.Diagnostics;
-    using AgentFoundation.Common.Components;
     using AgentFoundation.Common.Logging;
 
     /// <summary>

@@ -26,6 +26,7 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using WindowsInstaller = Obrotro.CloudServices.WindowsInstaller;
+using ServiceStatusType = Obrotro.CloudServices.AgentFoundation.Common.Models.ServiceStatusType;
 
 namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
 {
@@ -145,10 +146,10 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
                 if (IsSomethingInstalling(out string reason))
                 {
                     _logger.Log.Error(reason);
-                    return new UpgradeResponse(UpgradeStatus.DelayMachineRestart, reason);
+                    return new UpgradeResponse(UpgradeStatus.InstallingSomething, reason);
                 }
 
-                _logger.Log.Information(Resources.StoppingBootstrapperServicesRetry, retry);
+                _logger.Log.Information(Resources.StoppingBootstrapperServicesRetry, string.Join(", ", serviceAgentProcesses.Items.Select(s => s.ServiceName)), retry, 2 - retry);
 
                 // Processes without a service are killed before services are stopped. Services
                 // that refuse to stop are then killed by process name below.
@@ -189,7 +190,7 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
                 if (IsSomethingInstalling(out string reason))
                 {
                     _logger.Log.Error(reason);
-                    return new UpgradeResponse(UpgradeStatus.DelayMachineRestart, reason);
+                    return new UpgradeResponse(UpgradeStatus.InstallingSomething, reason);
                 }
 
                 // Log files are filtered by this timestamp, so only logs from this attempt are
@@ -209,7 +210,7 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
                     else
                     {
                         _logger.Log.Error("One or more services either don't exist, or cannot be started.");
-                        return new UpgradeResponse(UpgradeStatus.Failure);
+                        return new UpgradeResponse(UpgradeStatus.InstallFailed);
                     }
                 }
 
@@ -273,7 +274,7 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
             }
             // Reached only after MaxRetries attempts that each returned a code other than 0 or
             // 3010.
-            return new UpgradeResponse(UpgradeStatus.Failure);
+            return new UpgradeResponse(UpgradeStatus.InstallFailed);
         }
 
         public bool VerifyAllServicesRunning()
@@ -304,7 +305,7 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
             var connectorVersion = settings.EdgeServiceVersion;
 
             var cachedGalnozoConnectorPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Obrotro\\WorkspaceCloud\\InstallExes\\cwcconnector.exe";
-            var installedMsis = _privilegedInstallOperationsCmdClient.GetMsiProducts(InstallerType.WindowsInstaller);
+            var installedMsis = _privilegedInstallOperationsCmdClient.GetMsiProducts(InstallerType.Msi);
             var autoUpdaterBundleMsiManager = new AutoUpdaterBundleMsiManager(cachedGalnozoConnectorPath, installedMsis, this, _bundleCodeRetriever, _logger);
             var msisInstalled = autoUpdaterBundleMsiManager.RetrieveLeftoverMsis().ToArray();
 
@@ -333,7 +334,7 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
 
             // Need to check agent foundation bundle msi version since previously we match against bundle version, not the product version
             // If galnozo version is not the same as the agent foundation bundle version, we need to upgrade
-            return VersionComparison.Compare(connectorVersion, bundleVersion, VersionComparisonMode.Semantic, (a, b) => a != b);
+            return VersionComparison.Compare(connectorVersion, bundleVersion, VersionComparisonMode.MajorMinorBuild, (a, b) => a != b);
         }
 
         /// <inheritdoc />
@@ -350,7 +351,7 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
         {
             var cachedObrotroEdgeBootstrapperPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Obrotro\\WorkspaceCloud\\InstallExes\\cwcconnector.exe";
 
-            var installedMsis = _privilegedInstallOperationsCmdClient.GetMsiProducts(InstallerType.WindowsInstaller);
+            var installedMsis = _privilegedInstallOperationsCmdClient.GetMsiProducts(InstallerType.Msi);
             var autoUpdaterBundleMsiManager = new AutoUpdaterBundleMsiManager(cachedObrotroEdgeBootstrapperPath, installedMsis, this, _bundleCodeRetriever, _logger);
             autoUpdaterBundleMsiManager.RemoveLeftoverMsis();
         }
@@ -362,7 +363,7 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
             if (IsSomethingInstalling(out string reason))
             {
                 _logger.Log.Error(reason);
-                return new UpgradeResponse(UpgradeStatus.DelayMachineRestart, reason);
+                return new UpgradeResponse(UpgradeStatus.InstallingSomething, reason);
             }
 
             // The bundle is uninstalled by this fixed product code, not by a code derived from
@@ -383,12 +384,12 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
             // response.
             if (exitCode != 0 && exitCode != -1 && exitCode != 3010)
             {
-                errorText = string.Format(Resources.BootstrapperUninstallFailed, exitCode);
+                errorText = string.Format(Resources.BootstrapperUninstallFailed, CoreConsts.BootstrapperExeName, exitCode);
                 _logger.Log.Error(errorText);
             }
             else
             {
-                _logger.Log.Information(Resources.BootstrapperUninstallSuccess, exitCode);
+                _logger.Log.Information(Resources.BootstrapperUninstallSuccess, CoreConsts.BootstrapperExeName, string.Join(", ", _loggingManager.GetLatestInstallLogFiles(DateTime.Now - sw.Elapsed)?.Select(f => f.FullName) ?? Enumerable.Empty<string>()));
             }
 
             var uninstallUpgradeResponse = new UpgradeResponse(uninstallUpgradeStatus, errorText);
@@ -592,7 +593,7 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
                     return false;
                 }
 
-                var owner = System.IO.File.GetAccessControl(path, AccessControlSections.Owner).GetOwner(typeof(SecurityIdentifier)) as SecurityIdentifier;
+                var owner = System.IO.FileSystemAclExtensions.GetAccessControl(new System.IO.FileInfo(path), AccessControlSections.Owner).GetOwner(typeof(SecurityIdentifier)) as SecurityIdentifier;
                 return owner != null
                     && (owner.IsWellKnown(WellKnownSidType.LocalSystemSid) || owner.IsWellKnown(WellKnownSidType.BuiltinAdministratorsSid));
             }
@@ -694,7 +695,7 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
 
             // Only 3010 maps to Success here, because 0 and -1 already returned above. Every other
             // nonzero code reports Failure even after a reboot is scheduled.
-            return exitCode == 3010 ? UpgradeStatus.Success : UpgradeStatus.Failure;
+            return exitCode == 3010 ? UpgradeStatus.Success : (operation == WindowsInstallerOperation.Install ? UpgradeStatus.InstallFailed : UpgradeStatus.UninstallFailed);
         }
 
         private bool AreWindowsServicesPresentAfterUninstall(int exitCode,
@@ -726,7 +727,7 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
                 // returns true at once. Otherwise it waits up to 15 minutes for the mutex. A
                 // timeout or any exception returns false, which is treated as "something is
                 // installing".
-                return !Mutex.TryOpenExisting(@"Global\_MSIExecute", MutexRights.Synchronize, out var mutex) || mutex.WaitOne(TimeSpan.FromMinutes(15));
+                return !Mutex.TryOpenExisting(@"Global\_MSIExecute", out var mutex) || mutex.WaitOne(TimeSpan.FromMinutes(15));
             }
             catch (Exception e)
             {
@@ -741,7 +742,7 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
             var result = _privilegedInstallOperationsCmdClient.IsWindowsUpdateRunningOrInstallingSomething();
             // Even when the client reports nothing installing, a running MSI seen through the
             // mutex still blocks the operation.
-            if (result == InstallingSomethingResult.NothingInstalling)
+            if (result == InstallingSomethingResult.None)
             {
                 if (!WaitForOtherMsis())
                 {
@@ -749,7 +750,7 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
                 }
                 return !string.IsNullOrEmpty(reason);
             }
-            if (result == InstallingSomethingResult.WindowsUpdateInstalling)
+            if (result == InstallingSomethingResult.WindowsUpdates)
             {
                 // During a Windows Update, the operation is blocked only if there are pending
                 // updates that are not installed, not hidden and not flagged for reboot. A null or
@@ -762,7 +763,7 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
                 }
                 return false;
             }
-            if (result == InstallingSomethingResult.SomethingInstalling)
+            if (result == InstallingSomethingResult.WindowsInstaller)
             {
                 reason = "Something is being installed on the machine. Skipping install.";
             }
@@ -782,12 +783,12 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
             if (IsSomethingInstalling(out string reason))
             {
                 _logger.Log.Error(reason);
-                return new UpgradeResponse(UpgradeStatus.DelayMachineRestart, reason);
+                return new UpgradeResponse(UpgradeStatus.InstallingSomething, reason);
             }
             bool restarting = await _restartManager.RestartMachineIfRequired(Resources.RestartBeforeBootstrapperUpgrade, Resources.RestartBeforeBootstrapperUpgrade, _cancellationTokenSource.Token);
             if (restarting)
             {
-                return new UpgradeResponse(UpgradeStatus.Restart, null);
+                return new UpgradeResponse(UpgradeStatus.RebootScheduled, null);
             }
 
             return null;

@@ -4,7 +4,6 @@ using Obrotro.CloudServices.AgentFoundation.Common.Clients;
 using Obrotro.CloudServices.AgentFoundation.Common.Logging;
 using Obrotro.CloudServices.AgentFoundation.Common.Models;
 using Obrotro.CloudServices.AgentFoundation.Common.Registry;
-using Obrotro.CloudServices.AgentFoundation.Common.RegistryHive;
 using Obrotro.CloudServices.AutoUpdater.Core.Interfaces;
 
 

@@ -14,7 +14,6 @@ using Obrotro.CloudServices.AgentFoundation.Common.Install;
 using Obrotro.CloudServices.AgentFoundation.Common.Logging;
 using Obrotro.CloudServices.AgentFoundation.Common.Models;
 using Obrotro.CloudServices.AgentFoundation.Common.Registry;
-using Obrotro.CloudServices.AgentFoundation.Common.RegistryHive;
 using Obrotro.CloudServices.WindowsInstaller.Tools;
 using WUApiLib;
 
@@ -192,7 +191,7 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
 					// both are busy.
 					if (controller.Status == ServiceControllerStatus.Running && controller.CanStop == false)
 					{
-						return InstallingSomethingResult.WindowsUpdateRunning;
+						return InstallingSomethingResult.WindowsUpdates;
 					}
 				}
 
@@ -200,7 +199,7 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
 				{
 					if (controller.Status == ServiceControllerStatus.Running && controller.CanStop == false)
 					{
-						return InstallingSomethingResult.AnotherInstallerRunning;
+						return InstallingSomethingResult.WindowsInstaller;
 					}
 				}
 
@@ -210,7 +209,7 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
 			{
 				_logContext.Log.Error(
 					GetType().Name + ".IsWindowsUpdateRunningOrInstallingSomething failed: " + ex.Message);
-				return InstallingSomethingResult.Exception;
+				return InstallingSomethingResult.Error;
 			}
 		}
 
@@ -230,8 +229,7 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
 					return true;
 				}
 
-				systemInformation = Activator.CreateInstance(
-						Marshal.GetTypeFromCLSID(new Guid("C01B9BA0-BEA7-41BA-B604-D0A36F469133"))) as SystemInformation;
+				systemInformation = new SystemInformation();
 				return systemInformation.RebootRequired;
 			}
 			catch (Exception ex)
@@ -241,7 +239,7 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
 			}
 			finally
 			{
-				if (systemInformation != null)
+				if (systemInformation != null && Marshal.IsComObject(systemInformation))
 				{
 					// The COM object is released even when RebootRequired throws.
 					Marshal.ReleaseComObject(systemInformation);
@@ -260,7 +258,7 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
 				// if the first fails, and both must succeed for true.
 				if (serviceModel.Startuptype == ServiceStartupType.Disabled)
 				{
-					var statusChange = this.ChangeServiceStatus(service, service.ServiceName, ServiceStatusType.Stop, timeout);
+					var statusChange = this.ChangeServiceStatus(service, service.ServiceName, ServiceStatusType.Stopped, timeout);
 					var changeStartUpTypeComplete = this.ChangeServiceStartupType(service, serviceModel.Startuptype);
 					_logContext.Log.Information(changeStartUpTypeComplete ? "Service startup type changed successfully" : "Service startup type did not change");
 					return statusChange && changeStartUpTypeComplete;
@@ -295,21 +293,21 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
 					return true;
 				}
 
-				if (serviceStatus == ServiceStatusType.Stop)
+				if (serviceStatus == ServiceStatusType.Stopped)
 				{
 					_logContext.Log.Information("Stopping service " + serviceName);
 					service.Stop();
 					service.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
 					_logContext.Log.Information("Stopping service complete");
 				}
-				else if (serviceStatus == ServiceStatusType.Start)
+				else if (serviceStatus == ServiceStatusType.Running)
 				{
 					_logContext.Log.Information("Starting service " + serviceName);
 					service.Start();
 					service.WaitForStatus(ServiceControllerStatus.Running, timeout);
 					_logContext.Log.Information("Starting service complete");
 				}
-				else if (serviceStatus == ServiceStatusType.Restart)
+				else if (serviceStatus == ServiceStatusType.Restarting)
 				{
 					if (service.Status == ServiceControllerStatus.Stopped)
 					{

@@ -100,7 +100,7 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
                         return false;
                     }
 
-                    var filename = autoUpdateLoggerDirectory + "\\" + AutoUpdaterLoggerExeName;
+                    var filename = System.IO.Path.Combine(autoUpdateLoggerDirectory, AutoUpdaterLoggerExeName);
 
                     td.Actions.Add(new ExecAction(filename, cmdLineArgument));
 
@@ -198,8 +198,8 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
 
                     // Goes one folder up from the auto-updater executable's folder and into
                     // Logger, e.g. C:\App\Updater\x.exe gives C:\App\Logger. A path with no
-                    // backslash gives index -1 and Substring throws, which is caught below.
-                    var index = installationDirectory.LastIndexOf("\\", StringComparison.Ordinal);
+                    // directory separator gives index -1 and Substring throws, which is caught below.
+                    var index = installationDirectory.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
                     var loggerExeDirectory =
                         System.IO.Path.Combine(installationDirectory.Substring(0, index),
                             AutoUpdaterLoggerFolderName);

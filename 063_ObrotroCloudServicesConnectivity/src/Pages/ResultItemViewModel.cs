@@ -1,14 +1,13 @@
 using System;
 using System.CodeDom.Compiler;
 using Obrotro.CloudServices.ConnectivityCheck.Contracts.Models;
-using Obrotro.CloudServices.SetupTools.UI;
 
 namespace Obrotro.CloudServices.ConnectivityCheck.Shared.UI.Pages
 {
     /// <summary>
     /// This view model is shared between the standalone connectivity tool and the trust setup wizard.
     /// </summary>
-    public class ResultItemViewModel:ViewModel
+    public class ResultItemViewModel:ObservableBase
     {
         /// <summary>
         /// Builds an item from a local check result. Name, Label and the two connectivity flags are

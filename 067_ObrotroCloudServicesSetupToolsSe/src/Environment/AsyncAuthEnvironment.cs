@@ -50,8 +50,8 @@ namespace Obrotro.CloudServices.SetupTools.Setup.AuthTokenProvider.Environment
         public void SetToken(TokenModel token, string redirectUrl = "")
         {
             var authResult = string.IsNullOrWhiteSpace(token.Code)
-                ? new AuthorizationModel(token.Code, AuthTokenStatus.MissingToken)
-                : new AuthorizationModel(token.Code, AuthTokenStatus.Ok);
+                ? new AuthorizationModel(token.Code, AuthTokenStatus.InvalidToken)
+                : new AuthorizationModel(token.Code, AuthTokenStatus.Successful);
 
             TriggerTokenReceivedEvent(this, authResult);
         }

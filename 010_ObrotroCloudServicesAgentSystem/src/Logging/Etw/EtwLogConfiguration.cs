@@ -1,7 +1,5 @@
 namespace Obrotro.CloudServices.AgentSystem.Logging.Etw
 {
-    using Microsoft.Practices.EnterpriseLibrary.SemanticLogging.Etw;
-
     /// <summary>
     /// Configuration element for the EtwLog listener
     /// </summary>

@@ -259,6 +259,12 @@ namespace Obrotro.CloudServices.AgentSystem.Tools.HealthData
                 return IO.Path.Combine(systemRoot, "temp");
             }
 
+            // Off Windows there is neither a machine TEMP nor a Windows folder; the temp folder stands for both.
+            if (!OperatingSystem.IsWindows())
+            {
+                return IO.Path.GetTempPath();
+            }
+
             // Did not find system temp folder.
             throw new Exception("Could not find system temp folder");
         }

@@ -252,8 +252,9 @@ namespace Obrotro.CloudServices.AgentSystem.Tools.HealthData
                         // The header row is read first so the class map can match column names to
                         // configured counters.
                         var csv = new CsvReader(new StreamReader(fileStream));
+                        csv.Read();
                         csv.ReadHeader();
-                        var headers = csv.FieldHeaders;
+                        var headers = csv.Context.HeaderRecord;
 
                         csv.Configuration.RegisterClassMap(new PerformanceCounterCsvMap(PerformanceCounter, headers, _logContext));
 

@@ -7,6 +7,7 @@ using System.Windows.Input;
 #region
 
 using Obrotro.CloudServices.SetupTools.Setup.UI.MessageBox;
+using Obrotro.CloudServices.SetupTools.Setup.UI.Pages;
 using Obrotro.CloudServices.SetupTools.Setup.UI.Pages.CustomerPage;
 using Obrotro.CloudServices.SetupTools.Setup.UI.Utilities;
 using Obrotro.CloudServices.SetupTools.UI;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Obrotro.ObservableBase;
+using Obrotro;
 using Obrotro.Presentation.Controls.PropertyEditors;
 using System.Windows;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;

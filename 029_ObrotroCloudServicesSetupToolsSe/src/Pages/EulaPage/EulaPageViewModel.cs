@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Documents;
 using Obrotro.CloudServices.Registry.Api.Models;
 using Obrotro.CloudServices.SetupTools.Setup.UI.Utilities;
-using Obrotro.ObservableBase;
+using Obrotro;
 using Obrotro.Presentation.Controls.PropertyEditors;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 

@@ -1,5 +1,4 @@
 using System.Linq.Expressions;
-using Obrotro.CloudServices.SetupTools.Setup.Configuration;
 using Obrotro.CloudServices.SetupTools.Setup.UI.Properties;
 using Obrotro.Presentation.Controls.PropertyEditors;
 

@@ -134,7 +134,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup.UI.Pages.ProxyConfigurationPage
                 // when the new value is non-empty, so typing an address removes an earlier
                 // warning, while setting an empty value leaves any warning or error on screen.
                 this.UpdateValidation();
-                this.OnPropertyChanged("IPAddress");
+                this.OnPropertyChanged("IpAddress");
             }
         }
 

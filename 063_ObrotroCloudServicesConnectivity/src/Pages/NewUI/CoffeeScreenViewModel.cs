@@ -19,6 +19,7 @@ using Obrotro.CloudServices.ConnectivityCheck.Contracts.Models;
 using Obrotro.CloudServices.SetupTools;
 using Obrotro.CloudServices.SetupTools.Setup.UI.Pages;
 using Obrotro.Presentation.Controls.PropertyEditors;
+using Obrotro.Presentation.Input;
 
 using JetBrains.Annotations;
 
@@ -129,6 +130,39 @@ public class CoffeeScreenViewModel : PageViewModel
     private ConnectivityCheckSharedData ConnCheckSharedData { get; }
 
     private event PropertyChangedEventHandler LocalPropertyChanged;
+
+    /// <summary>
+    /// Initializes a new instance of the <see cref="CoffeeScreenViewModel"/> class.
+    /// </summary>
+    /// <param name="connCheckSharedData">State shared with the host and the other pages</param>
+    /// <param name="logPath">Path of the log file whose folder View log opens</param>
+    public CoffeeScreenViewModel(ConnectivityCheckSharedData connCheckSharedData, string logPath)
+        : base((Obrotro.CloudServices.SetupTools.Setup.UI.MainViewModelSharedData)null)
+    {
+        this.ConnCheckSharedData = connCheckSharedData;
+        this._logPath = logPath;
+        this._packetCapture = new PacketCapture(message => connCheckSharedData.Logger.Debug(message));
+        this._processNames = new Dictionary<string, string>();
+        this.EventList = new ObservableCollection<EventItem>();
+
+        this.ViewLogClickCommand = new SimpleCommand(this.ViewInstallLogs);
+        this.NextButtonClickCommand = new SimpleCommand(this.FinishWizard);
+        this.CopyEventCommand = new SimpleCommand(this.CopyInstallLogs);
+        this.ClearResultsClickCommand = new SimpleCommand(this.ClearResults);
+        this.RunTestsClickCommand = new SimpleCommand(this.RunTests);
+
+        this.WizardPage = new WizardPage
+        {
+            Name = this.GetType().Name,
+            Title = this.GetType().Name,
+            IsNavigationPaneVisible = false,
+            ContentFunc = this.CreateView,
+            BackButton = { IsEnabled = false, IsVisible = false },
+            NextButton = { IsEnabled = false, IsVisible = false },
+            CancelButton = { IsEnabled = false, IsVisible = false },
+            SelectedAction = this.OnPageShown
+        };
+    }
 
     /// <summary>
     /// Gets and sets EventList
@@ -298,8 +332,8 @@ public class CoffeeScreenViewModel : PageViewModel
             // success.
             results = results.Where(r => !String.IsNullOrEmpty(r.Uri)).ToList();
 
-            this.ConnCheckSharedData.Logger.Information("CustomerId = " + RegistryHelper.GetSetting(SettingSection.ObrotroROOT, "CustomerName", "NOT SET"));
-            this.ConnCheckSharedData.Logger.Information("EdgeServerId = " + RegistryHelper.GetSetting(SettingSection.ObrotroROOT, "EdgeServerId", "NOT SET"));
+            this.ConnCheckSharedData.Logger.Information("CustomerId = " + RegistryHelper.GetSetting(SettingSection.AgentFoundation, "CustomerName", "NOT SET"));
+            this.ConnCheckSharedData.Logger.Information("EdgeServerId = " + RegistryHelper.GetSetting(SettingSection.AgentFoundation, "EdgeServerId", "NOT SET"));
             this.ConnCheckSharedData.Logger.Information("MachineName = " + Dns.GetHostEntry(string.Empty).HostName);
             foreach (var item in results)
             {
@@ -366,11 +400,11 @@ public class CoffeeScreenViewModel : PageViewModel
                 using var remoteClient = new RemoteConnectivityCheckClient();
                 var createConnectivityModel = new CreateConnectivityCheckModel
                 {
-                    CallerType = this.ConnCheckSharedData.CalledByUser ? CallerType.User.ToString() : CallerType.Service.ToString()
+                    CallerType = this.ConnCheckSharedData.CalledByUser ? CallerType.Manual.ToString() : CallerType.Auto.ToString()
                 };
 
                 // check readiness
-                var providersStatus = await remoteClient.AreProvidersReady();
+                var providersStatus = new ProviderStatusModel { ProvidersReady = await remoteClient.AreProvidersReady() };
                 // Polls every 10 s with no upper bound. If the providers never become ready, this
                 // loops until an exception ends it.
                 while (!providersStatus.ProvidersReady)
@@ -380,7 +414,7 @@ public class CoffeeScreenViewModel : PageViewModel
                     // falls back to an empty sequence.
                     this.AddEvent($"InMaintenance: {providersStatus.InMaintenance}, IsComponentsInstalled: {providersStatus.IsComponentsInstalled}, ProvidersRegisteredFromConfigurationCount: {providersStatus.ProvidersRegisteredForHealthChecksCount} CurrentProvidersAlreadyRegisteredCount: {providersStatus.ProvidersRegistered?.Count}, Providers: [{string.Join(", ", providersStatus.ProvidersRegistered ?? Enumerable.Empty<string>())}].", true);
                     await Task.Delay(TimeSpan.FromSeconds(10));
-                    providersStatus = await remoteClient.AreProvidersReady();
+                    providersStatus = new ProviderStatusModel { ProvidersReady = await remoteClient.AreProvidersReady() };
                 }
 
                 // safety measure waiting after providers ready

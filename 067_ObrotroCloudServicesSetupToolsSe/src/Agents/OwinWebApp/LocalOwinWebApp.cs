@@ -64,7 +64,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup.AuthTokenProvider.Agents.OwinWe
         /// <param name="availablePorts">An enumerable that contains the available IPV4 ports that are available for listening.</param>
         public void StartWebApp(string resultsPageUrlScheme, IEnumerable<int> availablePorts)
         {
-            Status = AuthTokenStatus.WebAppGeneratesId;
+            Status = AuthTokenStatus.ServerNotStarted;
 
             foreach (var port in availablePorts)
             {
@@ -74,7 +74,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup.AuthTokenProvider.Agents.OwinWe
 
                     _owinWebApp = WebApp.Start(ResultsPageUri?.ToString(), Configure);
 
-                    Status = AuthTokenStatus.Ok;
+                    Status = AuthTokenStatus.Successful;
 
                     return;
                 }

@@ -132,7 +132,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup.AuthTokenProvider.Agents.WebBro
 
             _browserProcesses = Array.Empty<Process>();
 
-            _asyncAuthEnvironment.TriggerTokenReceivedEvent(this, new AuthorizationModel(null, AuthTokenStatus.BrowserUnavailable));
+            _asyncAuthEnvironment.TriggerTokenReceivedEvent(this, new AuthorizationModel(null, AuthTokenStatus.BrowserNotOpened));
         }
 
         /// <summary>

@@ -210,7 +210,7 @@ namespace Obrotro.CloudServices.AgentLogger.Core.Logging.Local
                 _logContext.Log.Warning("LogManager : A log file failed to upload, retrying. {0}", logFile);
             }
 
-            if (result == FileUploadResult.Ok)
+            if (result == FileUploadResult.Succeded)
             {
                 // Only a successful upload archives the file; a FileNotFound result leaves it
                 // where it is, and retries are queued in SetUploadResult.

@@ -43,7 +43,7 @@ namespace Obrotro.CloudServices.AgentLogger.Core.Logging.Local
             var minutesTimeSpan = TimeSpan.FromSeconds(settings.RegistrySettings.MaximumSecondsBeforeUploadable);
             // Rolls over when the file is older than MaximumSecondsBeforeUploadable or has reached
             // the maximum size.
-            if (_instance.CreationTimeUtc + minutesTimeSpan < DateTime.UtcNow || _instance.Length >= settings.RegistrySettings.MaximumLogFileSizeBytes)
+            if (_instance.CreationTimeUtc + minutesTimeSpan < DateTime.UtcNow || _instance.Length >= (long)settings.RegistrySettings.MaximumLogFileSizeBytes)
             {
                 // Move current in progress file inside log directory.
                 MoveFile(_instance, settings);

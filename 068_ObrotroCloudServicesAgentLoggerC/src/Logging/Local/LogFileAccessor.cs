@@ -80,7 +80,7 @@ namespace Obrotro.CloudServices.AgentLogger.Core.Logging.Local
             {
                 bufferSize += logsMetadata[i].size;
                 // We want to be sure we don't write a fragmented line between two files, so we split line by line. 
-                if ((bufferSize + spaceLeftInFile) <= _settings.RegistrySettings.MaximumLogFileSizeBytes)
+                if ((bufferSize + spaceLeftInFile) <= (long)_settings.RegistrySettings.MaximumLogFileSizeBytes)
                 {
                     bufferFile.Add(logsMetadata[i].message);
                     continue;

@@ -1,0 +1,35 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+
+namespace Obrotro.CloudServices.SetupTools
+{
+    /// <summary>
+    /// TimeSpan extension methods.
+    /// </summary>
+    public static class TimeSpanExtensions
+    {
+        /// <summary>
+        /// Writes the span in words, largest unit first, leaving out zero units: "1 day, 2 minutes". A zero span is "0 seconds".
+        /// </summary>
+        public static string ToReadableString(this TimeSpan span)
+        {
+            span = span.Duration();
+            var parts = new List<string>();
+            AddPart(parts, span.Days, "day");
+            AddPart(parts, span.Hours, "hour");
+            AddPart(parts, span.Minutes, "minute");
+            AddPart(parts, span.Seconds, "second");
+
+            return parts.Count == 0 ? "0 seconds" : string.Join(", ", parts);
+        }
+
+        private static void AddPart(ICollection<string> parts, int value, string unit)
+        {
+            if (value != 0)
+            {
+                parts.Add(string.Format(CultureInfo.InvariantCulture, "{0} {1}{2}", value, unit, value == 1 ? string.Empty : "s"));
+            }
+        }
+    }
+}
