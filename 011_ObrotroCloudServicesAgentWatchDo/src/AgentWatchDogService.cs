@@ -7,7 +7,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Obrotro.CloudServices.AgentFoundation.Common.Logging;
 using Obrotro.CloudServices.AgentWatchDog.Core;
-using Obrotro.CloudServices.AgentWatchDog.Core.Operation;
 using Microsoft.Practices.EnterpriseLibrary.SemanticLogging;
 using Microsoft.Practices.EnterpriseLibrary.SemanticLogging.Formatters;
 using Microsoft.Practices.EnterpriseLibrary.SemanticLogging.Utility;
@@ -53,7 +52,7 @@ namespace Obrotro.CloudServices.AgentWatchDog
       // The event log source shares the service name and is set before OnStart enables any
       // logging.
       SerilogLogger.EventLogSourceName = AgentServiceName;
-      this.AgentWatchDogMode = AgentWatchDogMode.Continuous;
+      this.AgentWatchDogMode = AgentWatchDogMode.Normal;
       this._cancelStart = new CancellationTokenSource();
       // Raises the per-host limit on concurrent outgoing HTTP connections above the framework
       // default.

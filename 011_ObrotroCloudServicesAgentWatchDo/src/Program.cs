@@ -39,7 +39,7 @@ namespace Obrotro.CloudServices.AgentWatchDog
       {
         case "/I":
         case "/INTERACTIVE":
-          RunAsInteractive(AgentWatchDogMode.Continuous);
+          RunAsInteractive(AgentWatchDogMode.Normal);
           break;
 
         case "/H":

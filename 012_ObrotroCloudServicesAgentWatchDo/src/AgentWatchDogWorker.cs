@@ -3,13 +3,11 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Obrotro.CloudServices.AgentFoundation.Common.Clients;
-using Obrotro.CloudServices.AgentFoundation.Common.Extensions;
 using Obrotro.CloudServices.AgentFoundation.Common.Install;
 using Obrotro.CloudServices.AgentFoundation.Common.Logging;
 using Obrotro.CloudServices.AgentFoundation.Common.Models;
 using Obrotro.CloudServices.AgentFoundation.Common.Models.HealthData;
 using Obrotro.CloudServices.AgentFoundation.Common.Registry;
-using Obrotro.CloudServices.AgentFoundation.Common.Util;
 using Obrotro.CloudServices.AgentFoundation.OnPremiseCommon;
 using Obrotro.CloudServices.AgentFoundation.OnPremiseContracts;
 using Obrotro.CloudServices.AgentHub.ApiClient;
@@ -136,9 +134,9 @@ namespace Obrotro.CloudServices.AgentWatchDog
 
                             await _messageService.ProcessMessages(cancellationToken).ConfigureAwait(false);
 
-                            // Only the Unavailable state is resolved here; once Enabled or
+                            // Only the Unknown state is resolved here; once Enabled or
                             // Disabled is set, this loop never changes it again.
-                            if (_agentWatchDogSettings.EnabledState == AgentWatchDogEnabled.Unavailable)
+                            if (_agentWatchDogSettings.EnabledState == AgentWatchDogEnabled.Unknown)
                             {
                                 _agentWatchDogSettings.EnabledState = IsConnectorReady() ? AgentWatchDogEnabled.Enabled : AgentWatchDogEnabled.Disabled;
                             }
@@ -303,7 +301,7 @@ namespace Obrotro.CloudServices.AgentWatchDog
                         {
                             Uri generatedUri = new Uri(_configuration.GenerateServiceUri(RegistryHelper.AgentHubServiceName, _agentWatchDogSettings.RegistrySettings.CustomerName, _agentWatchDogSettings));
                             var webProxy = System.Net.WebRequest.DefaultWebProxy as ServiceWebProxy;
-                            _trace.Log.Information(Properties.Resources.ProxySettingSource, webProxy?.GetProxySource(generatedUri) ?? ProxySettingSource.System);
+                            _trace.Log.Information(Properties.Resources.ProxySettingSource, webProxy?.GetProxySource(generatedUri) ?? ProxySettingSource.WinInet);
                         }
                         catch (Exception ex)
                         {
@@ -341,13 +339,13 @@ namespace Obrotro.CloudServices.AgentWatchDog
                         {
 
                             case AgentFoundation.Common.Registry.AgentWatchDog.DiagnosticsDataType.All:
-                                type = HealthDataTypeModel.All;
+                                type = HealthDataTypeModel.MetricsAndConnectivity;
                                 break;
-                            case AgentFoundation.Common.Registry.AgentWatchDog.DiagnosticsDataType.Critical:
-                                type = HealthDataTypeModel.Critical;
+                            case AgentFoundation.Common.Registry.AgentWatchDog.DiagnosticsDataType.Connectivity:
+                                type = HealthDataTypeModel.Connectivity;
                                 break;
-                            case AgentFoundation.Common.Registry.AgentWatchDog.DiagnosticsDataType.Basic:
-                                type = HealthDataTypeModel.Basic;
+                            case AgentFoundation.Common.Registry.AgentWatchDog.DiagnosticsDataType.HealthData:
+                                type = HealthDataTypeModel.Metrics;
                                 break;
                             default:
                                 // An unknown data type throws here and is logged by the general
@@ -359,7 +357,7 @@ namespace Obrotro.CloudServices.AgentWatchDog
                         HealthDataRequestJob job = new HealthDataRequestJob
                         {
                             InLastMinutes = (int)_agentWatchDogSettings.RegistrySettings.AgentWatchDogCheckInterval,
-                            JobType = HealthDataJobType.CCDiagnosticsMetric,
+                            JobType = HealthDataJobType.Interval,
                             RequestId = Guid.NewGuid().ToString(),
                             HealthModel = type
                         };
@@ -397,7 +395,7 @@ namespace Obrotro.CloudServices.AgentWatchDog
             }
             // Only checks for a pending reboot when nothing is installing, so a reboot is not
             // requested in the middle of an update.
-            if (windowsUpdatesManager.IsWindowsUpdateRunningOrInstallingSomething() == InstallingSomethingResult.No)
+            if (windowsUpdatesManager.IsWindowsUpdateRunningOrInstallingSomething() == InstallingSomethingResult.None)
             {
                 if (windowsUpdatesManager.IsSystemRebootRequired())
                 {
@@ -422,9 +420,9 @@ namespace Obrotro.CloudServices.AgentWatchDog
                         };
 
                         var response = await client.GetMessages(getMessageRequest, cancellationToken).ConfigureAwait(false);
-                        // A null message list counts as no reboot queued; any Reboot or
-                        // ForceReboot already queued prevents a duplicate request.
-                        var isMessageAlreadyInQueue = response.EdgeServerMessages?.Any(m => m.Type == MessageType.Reboot || m.Type == MessageType.ForceReboot) == true;
+                        // A null message list counts as no reboot queued; any Reboot message
+                        // already queued prevents a duplicate request.
+                        var isMessageAlreadyInQueue = response.EdgeServerMessages?.Any(m => m.Type == MessageType.Reboot) == true;
                         if (!isMessageAlreadyInQueue)
                         {
                             var edgeServerRebootModel = new EdgeServerRebootModel

@@ -31,7 +31,8 @@ namespace Obrotro.Stubs.CloudServices
     /// Trust token exchanges ("tokens", "tokens/clients", "tokens/dsauth", "tokens/refresh") issue a
     /// new token, a Trust key registration (POST "publicKeys") joins the service's key lists, and an
     /// AgentHub message poll (POST "edgeservers/messages") records the status the connector reports
-    /// and answers its next message. Failures carry {"error","detail"}.
+    /// and answers its next queued message (with none queued it is stored like any POST). Failures
+    /// carry {"error","detail"}.
     /// </summary>
     public static class CloudServicesStandIn
     {
@@ -132,9 +133,9 @@ namespace Obrotro.Stubs.CloudServices
                 }
 
                 if (MessagePollRoute.IsMatch(route) && IsJson(body) && JsonNode.Parse(body) is JsonObject poll
-                    && !string.IsNullOrEmpty(Property(poll, "edgeServerId")))
+                    && !string.IsNullOrEmpty(Property(poll, "edgeServerId")) && NextMessage(store, route, poll) is string next)
                 {
-                    await Answer(context, StatusCodes.Status200OK, NextMessage(store, route, poll));
+                    await Answer(context, StatusCodes.Status200OK, next);
                     return;
                 }
 
@@ -234,7 +235,7 @@ namespace Obrotro.Stubs.CloudServices
         /// "edgeservers/{edgeServerId}/messages" (each with its "messageId", "type" and "information"); a
         /// poll that reports on one ("messageId" and "status") is stored as that message's "report", and a
         /// report with a final status (0 failed, 1 succeeded) takes the message out of the queue. The
-        /// answer is the first message still queued, or an empty reply.
+        /// answer is the first message still queued, or null when none is.
         /// </summary>
         private static string NextMessage(RouteStore store, string route, JsonObject poll)
         {
@@ -251,7 +252,7 @@ namespace Obrotro.Stubs.CloudServices
 
                 var next = messages.FirstOrDefault(m => !(store.TryGet($"{queue}/{Property(m, "id")}/report", out var report)
                                                           && JsonNode.Parse(report) is JsonObject r && (Property(r, "status") == "0" || Property(r, "status") == "1")));
-                return next?.ToJsonString() ?? "{}";
+                return next?.ToJsonString();
             }
         }
 

@@ -76,7 +76,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
 
                 // Uses Descriptor.Location so the failed entity still identifies which package it
                 // was for.
-                return new FileDownloadEntity(Descriptor.Location)
+                return new FileDownloadEntity(Descriptor.Location, Descriptor.LocalPath)
                 {
                     Status = FileDownloadStatus.Error,
                     Message = e.Message
@@ -136,13 +136,13 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
         {
             switch (Descriptor.Kind)
             {
-                case PackageKind.EdgeServiceBootstrapper:
+                case PackageKind.Bootstrapper:
                     return File.Exists(Path.Combine(DownloadManager.DefaultDownloadLocation,
                         "cwcconnector.exe"));
-                case PackageKind.EdgeServiceComponents:
+                case PackageKind.Components:
                     return File.Exists(Path.Combine(DownloadManager.DefaultDownloadLocation,
                         "cwcconnectorcomponents.exe"));
-                case PackageKind.EdgeServicePrerequisites:
+                case PackageKind.Prerequisites:
                     return File.Exists(Path.Combine(DownloadManager.DefaultDownloadLocation,
                         "cwcconnectorprerequisites.exe"));
                 default:
@@ -157,11 +157,11 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
         {
             switch (Descriptor.Kind)
             {
-                case PackageKind.EdgeServiceBootstrapper:
+                case PackageKind.Bootstrapper:
                     return Configuration.EdgeServiceVersion;
-                case PackageKind.EdgeServiceComponents:
+                case PackageKind.Components:
                     return Configuration.EdgeServiceComponentsVersion;
-                case PackageKind.EdgeServicePrerequisites:
+                case PackageKind.Prerequisites:
                     return Configuration.EdgeServicePrerequisitesVersion;
                 default:
                     return null;
@@ -202,14 +202,14 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
                 switch (packageKind)
                 {
                     // Services that will need to be stopped for bootstrapper update
-                    case PackageKind.EdgeServiceBootstrapper:
+                    case PackageKind.Bootstrapper:
                         processModels = agentProcessModels.Where(
                             p => bootstrapperServices.Any(s => s.Equals(p.ServiceName, StringComparison.OrdinalIgnoreCase))).ToList();
                         break;
                     // Services that will need to be stopped for components update.
                     // Do not stop watchdog, logger and system service.
                     // Do not stop SQL writer service.
-                    case PackageKind.EdgeServiceComponents:
+                    case PackageKind.Components:
                         // Components updates leave the three bootstrapper services and SQLWriter
                         // running.
                         processModels = agentProcessModels.Where(

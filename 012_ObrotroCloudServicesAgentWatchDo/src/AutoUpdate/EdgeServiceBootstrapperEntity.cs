@@ -46,8 +46,8 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
                 (installed, expected) => installed != expected);
 
             // A bundle with any chained MSI missing is reinstalled even when the version matches.
-            bool isBundlePartiallyInstalled = (bundleInstallationManager.GetBundleInstallationStatus(PackageKind.EdgeServiceBootstrapper, installedMsis)
-                                               != BundleInstallationStatus.AllChainedMsiInstalled);
+            bool isBundlePartiallyInstalled = (bundleInstallationManager.GetBundleInstallationStatus(PackageKind.Bootstrapper, installedMsis)
+                                               != BundleInstallationStatus.Installed);
 
             return new EdgeServiceBootstrapperEntity
             {
@@ -70,7 +70,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
             {
                 if (!IsUpgradeRequired)
                 {
-                    return new UpgradeResponse(UpgradeStatus.NotRequired);
+                    return new UpgradeResponse(UpgradeStatus.Success);
                 }
 
                 // FileDownloadEntity must already be set by BuildDownloadEntityAsync; a null here
@@ -78,7 +78,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
                 if (FileDownloadEntity.Status == FileDownloadStatus.Error)
                 {
                     // Fail the Job since we failed to download package.
-                    return new UpgradeResponse(UpgradeStatus.Failure, $"Package not downloaded. message=" + FileDownloadEntity.Message);
+                    return new UpgradeResponse(UpgradeStatus.DownloadFailed, $"Package not downloaded. message=" + FileDownloadEntity.Message);
                 }
 
                 // Let watchdog know that bootstrapper update is in progress
@@ -92,7 +92,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
                 });
 
                 // Get the service list for command execution
-                Descriptor.AgentProcessModels = GetAgentProcesses(PackageKind.EdgeServiceBootstrapper, logger, agentWatchDogSettings);
+                Descriptor.AgentProcessModels = GetAgentProcesses(PackageKind.Bootstrapper, logger, agentWatchDogSettings);
 
                 const string upgradeCode = @"{9102F0E8-8E6B-467E-A194-2B2DFFA8857A}";
 
@@ -133,7 +133,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
             catch (Exception exception)
             {
                 logger.Log.Error($"Exception thrown during InstallAsync operation for entity {EdgeServiceBootstrapper} {exception.GetBaseException()}");
-                return new UpgradeResponse(UpgradeStatus.Failure, exception.GetBaseException().Message);
+                return new UpgradeResponse(UpgradeStatus.Unknown, exception.GetBaseException().Message);
             }
         }
     }

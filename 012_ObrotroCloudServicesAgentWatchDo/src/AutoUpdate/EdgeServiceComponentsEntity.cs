@@ -43,7 +43,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
 
             return new EdgeServiceComponentsEntity
             {
-                IsUpgradeRequired = VersionComparison.Compare(currentServiceComponentsVersion, descriptor.ExpectedVersion, VersionComparisonMode.MajorMinorBuild, (installed, expected) => installed != expected) || bundleInstallationManager.GetBundleInstallationStatus(PackageKind.EdgeServiceComponents, installedMsis) != BundleInstallationStatus.AllChainedMsiInstalled,
+                IsUpgradeRequired = VersionComparison.Compare(currentServiceComponentsVersion, descriptor.ExpectedVersion, VersionComparisonMode.MajorMinorBuild, (installed, expected) => installed != expected) || bundleInstallationManager.GetBundleInstallationStatus(PackageKind.Components, installedMsis) != BundleInstallationStatus.Installed,
                 DownloadManager = downloadManager,
                 Orchestrator = bundleInstallationManager,
                 Descriptor = descriptor,
@@ -62,29 +62,29 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
             {
                 if (!IsUpgradeRequired)
                 {
-                    return new UpgradeResponse(UpgradeStatus.NotRequired);
+                    return new UpgradeResponse(UpgradeStatus.Success);
                 }
 
                 if (FileDownloadEntity.Status == FileDownloadStatus.Error)
                 {
                     // Fail the Job since we failed to download package.
-                    return new UpgradeResponse(UpgradeStatus.Failure, $"Bundle not downloaded. message=" + FileDownloadEntity.Message);
+                    return new UpgradeResponse(UpgradeStatus.DownloadFailed, $"Bundle not downloaded. message=" + FileDownloadEntity.Message);
                 }
 
-                Descriptor.AgentProcessModels = GetAgentProcesses(PackageKind.EdgeServiceComponents, logger, agentWatchDogSettings);
+                Descriptor.AgentProcessModels = GetAgentProcesses(PackageKind.Components, logger, agentWatchDogSettings);
                 
                 const string upgradeCode = @"{79591604-E9FB-4B5C-AE64-30C41AEB8AFD}";
 
                 Descriptor.UpgradeCode = upgradeCode;
                 Descriptor.LocalPath = FileDownloadEntity.LocalPath;
 
-                // Install runs only when uninstall reports NotRequired; any other status, even
+                // Install runs only when uninstall reports Success; any other status, even
                 // success, is returned as is and stops here.
                 var uninstallResult = await Orchestrator.Uninstall(context, Descriptor, cancellationToken).ConfigureAwait(false);
 
                 logger.Log.Information($"{EdgeServiceComponents} uninstall result={uninstallResult}");
 
-                if (uninstallResult.Status != UpgradeStatus.NotRequired)
+                if (uninstallResult.Status != UpgradeStatus.Success)
                 {
                     return uninstallResult;
                 }
@@ -100,7 +100,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
                 logger.Log.Error(
                     $"Exception thrown during InstallAsync operation for entity {EdgeServiceComponents} {exception.GetBaseException()}");
 
-                return new UpgradeResponse(UpgradeStatus.Failure, exception.GetBaseException().Message);
+                return new UpgradeResponse(UpgradeStatus.Unknown, exception.GetBaseException().Message);
             }
         }
     }

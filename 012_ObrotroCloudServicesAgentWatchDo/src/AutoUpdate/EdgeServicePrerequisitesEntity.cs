@@ -43,7 +43,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
             descriptor.Name = EdgeServicePrerequisites;
 
             // Stored so InstallAsync can tell a broken bundle from a version upgrade.
-            var bundleInstallationStatus = bundleInstallationManager.GetBundleInstallationStatus(PackageKind.EdgeServicePrerequisites, installedMsis);
+            var bundleInstallationStatus = bundleInstallationManager.GetBundleInstallationStatus(PackageKind.Prerequisites, installedMsis);
 
             var isUpgradeRequiredBasedOnVersion = VersionComparison.Compare(
                 currentServicePrerequisitesVersion, descriptor.ExpectedVersion, VersionComparisonMode.MajorMinorBuild, (installedVersion, expected) => installedVersion<expected);
@@ -52,7 +52,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
             {
                 BundleInstallationStatus = bundleInstallationStatus,
                 IsUpgradeRequiredBasedOnVersion = isUpgradeRequiredBasedOnVersion,
-                IsUpgradeRequired = isUpgradeRequiredBasedOnVersion || (bundleInstallationStatus != BundleInstallationStatus.AllChainedMsiInstalled),
+                IsUpgradeRequired = isUpgradeRequiredBasedOnVersion || (bundleInstallationStatus != BundleInstallationStatus.Installed),
                 DownloadManager = downloadManager,
                 Orchestrator = bundleInstallationManager,
                 Descriptor = descriptor,
@@ -75,13 +75,13 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
             {
                 if (!IsUpgradeRequired)
                 {
-                    return new UpgradeResponse(UpgradeStatus.NotRequired);
+                    return new UpgradeResponse(UpgradeStatus.Success);
                 }
 
                 if (FileDownloadEntity.Status == FileDownloadStatus.Error)
                 {
                     // Fail the Job since we failed to download package.
-                    return new UpgradeResponse(UpgradeStatus.Failure, $"Package not downloaded. message=" + FileDownloadEntity.Message);
+                    return new UpgradeResponse(UpgradeStatus.DownloadFailed, $"Package not downloaded. message=" + FileDownloadEntity.Message);
                 }
 
                 const string upgradeCode = @"{FAF41F87-FC6C-4EA8-A50E-5811BAB9198A}";
@@ -93,16 +93,16 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
 
                 // Only a broken bundle at the right version is uninstalled first; a version
                 // upgrade installs over the existing one directly.
-                if (!IsUpgradeRequiredBasedOnVersion && BundleInstallationStatus != BundleInstallationStatus.AllChainedMsiInstalled)
+                if (!IsUpgradeRequiredBasedOnVersion && BundleInstallationStatus != BundleInstallationStatus.Installed)
                 {
                     // Lets uninstall bundle completely
                     var uninstallResult = await Orchestrator.Uninstall(context, Descriptor, cancellationToken).ConfigureAwait(false);
 
                     logger.Log.Information($"Prerequisites uninstall result : {uninstallResult}");
 
-                    // Any status other than NotRequired ends the job with the uninstall result and
+                    // Any status other than Success ends the job with the uninstall result and
                     // skips the install.
-                    if (uninstallResult.Status != UpgradeStatus.NotRequired)
+                    if (uninstallResult.Status != UpgradeStatus.Success)
                     {
                         return uninstallResult;
                     }
@@ -117,7 +117,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
             catch (Exception exception)
             {
                 logger.Log.Error($"Exception thrown during InstallAsync operation for entity {EdgeServicePrerequisites} {exception.GetBaseException()}");
-                return new UpgradeResponse(UpgradeStatus.Failure, exception.GetBaseException().Message);
+                return new UpgradeResponse(UpgradeStatus.Unknown, exception.GetBaseException().Message);
             }
         }
     }

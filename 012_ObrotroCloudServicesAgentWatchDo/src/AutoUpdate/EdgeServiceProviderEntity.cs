@@ -29,7 +29,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
             // ExpectedVersion; an equal or newer install is left alone.
             return new EdgeServiceProviderEntity()
             {
-                IsUpgradeRequired = VersionComparison.Compare(installedMsiVersion, descriptor.ExpectedVersion, VersionComparisonMode.None, (a, b) => a < b),
+                IsUpgradeRequired = VersionComparison.Compare(installedMsiVersion, descriptor.ExpectedVersion, VersionComparisonMode.Full, (a, b) => a < b),
                 DownloadManager = downloadManager,
                 Orchestrator = bundleInstallationManager,
                 Descriptor = descriptor,
@@ -50,10 +50,10 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
 
             // Inhibit install if the package wasn't downloaded
             if (this.FileDownloadEntity.Status == FileDownloadStatus.Error)
-                return new UpgradeResponse(UpgradeStatus.Error, "Package not downloaded. message=" + this.FileDownloadEntity.Message);
+                return new UpgradeResponse(UpgradeStatus.DownloadFailed, "Package not downloaded. message=" + this.FileDownloadEntity.Message);
 
             // Update the agent process models
-            Descriptor.AgentProcessModels = GetAgentProcesses(PackageKind.EdgeServiceProvider, logger, agentWatchDogSettings);
+            Descriptor.AgentProcessModels = GetAgentProcesses(PackageKind.Provider, logger, agentWatchDogSettings);
 
             // Uninstall runs first and Install only follows on success, so a failed uninstall
             // never leaves two versions installed side by side.

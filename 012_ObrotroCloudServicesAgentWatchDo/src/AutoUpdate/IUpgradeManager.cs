@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Obrotro.CloudServices.AgentWatchDog.Core;
-using Obrotro.CloudServices.ServiceRuntime.ConnectorHub;
 
 namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
 {

@@ -80,26 +80,26 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
             if (!_configurationService.CanGrabMaintenanceLock())
             {
                 _logContext.Log.Warning($"Connector is in LHC Mode. Skipping upgrade message.");
-                return new UpgradeResponse(UpgradeStatus.SkippedInLHCMode, null);
+                return new UpgradeResponse(UpgradeStatus.LhcMode, null);
             }
 
             if (!_settings.RegistrySettings.Configured)
             {
                 _logContext.Log.Information("Starting Upgrade: AgentWatchDog started upgrading while uninstalling. Return and wait for next loop");
-                return new UpgradeResponse(UpgradeStatus.AgentWatchDogIsNotConfigured, null);
+                return new UpgradeResponse(UpgradeStatus.InvalidState, null);
             }
 
             if (!CheckIfMachineIsInValidStateBeforeApplyingUpdate(out var reason))
             {
                 _logContext.Log.Error("Machine is not in a valid state: " + reason);
-                return new UpgradeResponse(UpgradeStatus.MachineIsNotInValidStateToApplyUpdate, reason);
+                return new UpgradeResponse(UpgradeStatus.InvalidState, reason);
             }
 
             // A pending reboot from Windows updates must be taken before installing; a true result
             // means a restart has been scheduled and this run stops.
             if (CheckForPendingRestart(Properties.Resources.RestartBeforeUpgrade, Properties.Resources.RestartBeforeUpgrade, RegistryHelper.MachineRestartInterval))
             {
-                return new UpgradeResponse(UpgradeStatus.AgentWatchDogStartRestartingSoon, null);
+                return new UpgradeResponse(UpgradeStatus.RebootScheduled, null);
             }
 
             // Loaded once and shared by both installer checks below; InstallingSomethingReboot
@@ -109,7 +109,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
             {
                 if (InstallingSomethingReboot(installingSomethingState))
                 {
-                    return new UpgradeResponse(UpgradeStatus.AgentWatchDogStartRestartingSoon, null);
+                    return new UpgradeResponse(UpgradeStatus.RebootScheduled, null);
                 }
 
                 _logContext.Log.Error(reason);
@@ -124,7 +124,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
             if (autoUpdateList.All(pl => pl.IsUpgradeRequired == false))
             {
                 _logContext.Log.Information("All the packages are installed");
-                return new UpgradeResponse(UpgradeStatus.UpgradeFinished, null);
+                return new UpgradeResponse(UpgradeStatus.Success, null);
             }
 
             var entitiesToDownload = autoUpdateList.Where(ps => ps.IsUpgradeRequired).ToList();
@@ -148,7 +148,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
             {
                 if (InstallingSomethingReboot(installingSomethingState))
                 {
-                    return new UpgradeResponse(UpgradeStatus.AgentWatchDogStartRestartingSoon, null);
+                    return new UpgradeResponse(UpgradeStatus.RebootScheduled, null);
                 }
 
                 _logContext.Log.Error(reason);
@@ -160,13 +160,13 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
             // The blocked-installer state is cleared after an install attempt, whatever its
             // outcome, so a later block starts a fresh 30-minute window and may reboot again.
             _installingSomethingStateManager.SaveState(null);
-            if (response.Status != UpgradeStatus.UpgradeFinished)
+            if (response.Status != UpgradeStatus.Success)
             {
                 return response;
             }
 
             _logContext.Log.Information("Upgrade operation finished successfully");
-            return new UpgradeResponse(UpgradeStatus.UpgradeFinished, null);
+            return new UpgradeResponse(UpgradeStatus.Success, null);
         }
 
         private bool CheckIfMachineIsInValidStateBeforeApplyingUpdate(out string reason)
@@ -263,7 +263,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
         {
             // Packages are installed in a fixed order: prerequisites, bootstrapper, components,
             // then all providers. A missing kind yields null and is skipped.
-            var upgradeResponse = await InstallPackage(context, PackageKind.EdgeServicePrerequisites, autoUpdateList, cancellationToken, out var packagePrerequisites)
+            var upgradeResponse = await InstallPackage(context, PackageKind.Prerequisites, autoUpdateList, cancellationToken, out var packagePrerequisites)
                 .ConfigureAwait(false);
             if (upgradeResponse != null)
             {
@@ -271,7 +271,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
                 // prerequisite did not finish; a failed optional prerequisite lets installation
                 // continue.
                 if (_restartManager.RestartMachineIfRequired(Properties.Resources.RestartBeforeUpgrade, Properties.Resources.RestartBeforeUpgrade, RegistryHelper.MachineRestartInterval) ||
-                    packagePrerequisites.Descriptor.Mandatory && upgradeResponse.Status != UpgradeStatus.UpgradeFinished)
+                    packagePrerequisites.Descriptor.Mandatory && upgradeResponse.Status != UpgradeStatus.Success)
                 {
                     return upgradeResponse;
                 }
@@ -279,27 +279,27 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
 
             // For the remaining kinds any non-null response, including a successful one, ends the
             // sequence, so later kinds are installed on a following run.
-            upgradeResponse = await InstallPackage(context, PackageKind.EdgeServiceBootstrapper, autoUpdateList, cancellationToken, out _)
+            upgradeResponse = await InstallPackage(context, PackageKind.Bootstrapper, autoUpdateList, cancellationToken, out _)
                 .ConfigureAwait(false);
             if (upgradeResponse != null)
             {
                 return upgradeResponse;
             }
 
-            upgradeResponse = await InstallPackage(context, PackageKind.EdgeServiceComponents, autoUpdateList, cancellationToken, out _)
+            upgradeResponse = await InstallPackage(context, PackageKind.Components, autoUpdateList, cancellationToken, out _)
                 .ConfigureAwait(false);
             if (upgradeResponse != null)
             {
                 return upgradeResponse;
             }
 
-            upgradeResponse = await InstallPackages(context, PackageKind.EdgeServiceProvider, autoUpdateList, cancellationToken).ConfigureAwait(false);
+            upgradeResponse = await InstallPackages(context, PackageKind.Provider, autoUpdateList, cancellationToken).ConfigureAwait(false);
             if (upgradeResponse != null)
             {
                 return upgradeResponse;
             }
 
-            return new UpgradeResponse(UpgradeStatus.UpgradeFinished, null);
+            return new UpgradeResponse(UpgradeStatus.Success, null);
         }
 
         private Task<UpgradeResponse> InstallPackage(IContext context, PackageKind packageKind, IList<AutoUpdateEntity> autoUpdateList, CancellationToken cancellationToken, out AutoUpdateEntity entity)
@@ -331,13 +331,13 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
             foreach (var entity in entities)
             {
                 var subResponse = await entity.InstallAsync(context, _logContext, _serviceClientFactory, _settings, cancellationToken).ConfigureAwait(false);
-                if (subResponse != null && subResponse.Status != UpgradeStatus.UpgradeFinished)
+                if (subResponse != null && subResponse.Status != UpgradeStatus.Success)
                 {
                     response = subResponse;
                 }
             }
 
-            return response ?? new UpgradeResponse(UpgradeStatus.UpgradeFinished, null);
+            return response ?? new UpgradeResponse(UpgradeStatus.Success, null);
         }
 
         private IEnumerable<AutoUpdateEntity> CreateAutoUpdateEntities(IEnumerable<PackageDescriptor> packages, IList<MsiProduct> installedMsis)
@@ -347,19 +347,19 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
                 // Descriptors of any other kind produce no entity and are ignored.
                 switch (descriptor.Kind)
                 {
-                    case PackageKind.EdgeServicePrerequisites:
+                    case PackageKind.Prerequisites:
                         yield return EdgeServicePrerequisitesEntity.Create(descriptor, _downloadManager, _packageInstallationOrchestrator, _registryConfiguration, _configuration, installedMsis);
                         break;
 
-                    case PackageKind.EdgeServiceBootstrapper:
+                    case PackageKind.Bootstrapper:
                         yield return EdgeServiceBootstrapperEntity.Create(descriptor, _downloadManager, _packageInstallationOrchestrator, _registryConfiguration, _configuration, installedMsis);
                         break;
 
-                    case PackageKind.EdgeServiceComponents:
+                    case PackageKind.Components:
                         yield return EdgeServiceComponentsEntity.Create(descriptor, _downloadManager, _packageInstallationOrchestrator, _registryConfiguration, _configuration, installedMsis);
                         break;
 
-                    case PackageKind.EdgeServiceProvider:
+                    case PackageKind.Provider:
                         yield return EdgeServiceProviderEntity.Create(descriptor, _downloadManager, _packageInstallationOrchestrator, _registryConfiguration, _configuration, installedMsis);
                         break;
                 }
@@ -373,7 +373,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
             {
                 // The Windows Installer service holds this global mutex while an installation
                 // runs; if it does not exist, no installer is active and the method returns true.
-                if (Mutex.TryOpenExisting("Global\\_MSIExecute", MutexRights.Synchronize, out var msiMutex))
+                if (Mutex.TryOpenExisting("Global\\_MSIExecute", out var msiMutex))
                 {
                     // Waits up to 15 minutes for the running installation to release the mutex; a
                     // timeout is reported as "still installing".
@@ -400,7 +400,9 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
             if (_settings.NewInstallingSomethingDisabled || !state.Rebooted)
             {
                 var msiUsage = _windowsUpdatesManager.IsWindowsUpdateRunningOrInstallingSomething();
-                if (msiUsage == InstallingSomethingResult.Something)
+                // Nothing reported installing still waits on the installer mutex, so an MSI that
+                // the service check missed is not run over.
+                if (msiUsage == InstallingSomethingResult.None || msiUsage == InstallingSomethingResult.WindowsInstaller)
                 {
                     if (!WaitForOtherMsis())
                     {
@@ -411,7 +413,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
                     // returns false, so the upgrade continues.
                     return !string.IsNullOrEmpty(reason);
                 }
-                else if (msiUsage == InstallingSomethingResult.WindowsUpdate)
+                else if (msiUsage == InstallingSomethingResult.WindowsUpdates)
                 {
                     var windowsUpdates = _windowsUpdatesManager.GetPendingWindowsUpdates();
                     // A Windows Update activity with no pending updates listed is not treated as
@@ -426,9 +428,9 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
                 }
                 else
                 {
-                    // Any result other than Something or WindowsUpdate blocks the upgrade,
-                    // including Exception and unrecognised values.
-                    reason = msiUsage == InstallingSomethingResult.Exception
+                    // Any other result blocks the upgrade: an error in the check and unrecognised
+                    // values.
+                    reason = msiUsage == InstallingSomethingResult.Error
                             ? "Something is being installed on the machine. Skipping install."
                             : "Encountered unexpected error. Skipping install.";
 

@@ -101,9 +101,9 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate
             catch (Exception exception)
             {
                 _logContext.Log.Error($"WindowsUpdatesManager.IsWindowsUpdateRunningOrInstallingSomething failed: {exception.Message}");
-                // Failure maps to UNKNOWN rather than a yes or no, so callers can tell "could not
+                // Failure maps to Error rather than a yes or no, so callers can tell "could not
                 // ask" apart from "idle".
-                return AgentFoundation.Common.Models.InstallingSomethingResult.UNKNOWN;
+                return AgentFoundation.Common.Models.InstallingSomethingResult.Error;
             }
         }
 

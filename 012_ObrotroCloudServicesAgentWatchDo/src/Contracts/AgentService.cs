@@ -10,7 +10,6 @@ namespace Obrotro.CloudServices.AgentWatchDog.Contracts
     using System.Threading;
     using System.Threading.Tasks;
 
-    using Obrotro.Base;
     using Obrotro.CloudServices.AgentFoundation.Common.Clients;
     using Obrotro.CloudServices.AgentFoundation.Common.Install;
     using Obrotro.CloudServices.AgentFoundation.Common.Logging;
@@ -37,8 +36,13 @@ namespace Obrotro.CloudServices.AgentWatchDog.Contracts
     using Newtonsoft.Json.Linq;
 
     using AgentRegistryWrap = Obrotro.CloudServices.AgentFoundation.Common.Registry.RegistryWrap;
-    using AgentRegistryWrapFactory = Obrotro.CloudServices.AgentFoundation.Common.Registry.RegistryWrapFactory;
+    using AgentRegistryWrapFactory = Obrotro.CloudServices.AgentFoundation.Common.Registry.RegistryFactory;
     using HealthDataTypeModel = Obrotro.CloudServices.AgentHub.ApiClient.HealthData.HealthDataTypeModel;
+    using ServiceStartupType = Obrotro.CloudServices.AgentFoundation.Common.Models.ServiceStartupType;
+    using ServiceStatusType = Obrotro.CloudServices.AgentFoundation.Common.Models.ServiceStatusType;
+    using MsiOperation = Obrotro.CloudServices.AgentFoundation.Common.Models.MsiOperation;
+    using BundleOperation = Obrotro.CloudServices.AgentFoundation.Common.Models.BundleOperation;
+    using ProxyModel = Obrotro.CloudServices.AgentHub.ApiClient.ProxyModel;
     using HealthDataType = Obrotro.CloudServices.AgentFoundation.Common.Models.HealthData.HealthDataType;
 
     /// <summary>Watchdog Service WCF behaviors</summary>
@@ -353,7 +357,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Contracts
             {
                 ServiceName = serviceController.ServiceName,
                 Startuptype = GetServiceStartupType(serviceController.ServiceName),
-                ServiceStatus = serviceController.Status
+                ServiceStatus = (ServiceStatusType)serviceController.Status
             };
 
             return Task.FromResult(
@@ -405,7 +409,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Contracts
         {
             var result = new MsiProductOperationResult()
             {
-                Operation = MsiOperation.GetInstalledProduct,
+                Operation = MsiOperation.GetProducts,
                 ExitCode = 0,
                 Message = "OK"
             };
@@ -414,7 +418,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Contracts
             {
                 var command = JsonConvert.DeserializeObject<GetMsiCommand>(payload);
                 var msiProducts = WcfRetry.Do(
-                    () => _privilegedCmdClient.GetMsiProducts(command?.Installer ?? InstallerType.Agent),
+                    () => _privilegedCmdClient.GetMsiProducts(command?.Installer ?? InstallerType.All),
                     _configuration.WcfRetries,
                     _configuration.WcfBaseDelaysInSecs);
 
@@ -442,7 +446,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Contracts
         {
             var result = new MsiProductOperationResult()
             {
-                Operation = MsiOperation.Uninstall
+                Operation = MsiOperation.UnInstall
             };
 
             try
@@ -524,12 +528,12 @@ namespace Obrotro.CloudServices.AgentWatchDog.Contracts
                 requestId = Guid.TryParse(request?.RequestId, out requestId) ? requestId : Guid.Empty;
                 inLastMinutes = request?.InLastMinutes;
 
-                healthModel = ToHealthDataTypeModel(request?.Type ?? HealthDataType.Default);
+                healthModel = ToHealthDataTypeModel(request?.Type ?? HealthDataType.All);
             }
             catch (Exception ex)
             {
                 requestId = Guid.Empty;
-                healthModel = HealthDataTypeModel.Default;
+                healthModel = HealthDataTypeModel.MetricsAndConnectivity;
                 _logContext.Log.Error("Error encountered while queueing, will continue with defaults. Error: " + ex.Message + ".");
             }
 
@@ -544,7 +548,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Contracts
                 TransactionId = transId,
                 InLastMinutes = inLastMinutes ?? 60,
                 HealthModel = healthModel,
-                JobType = HealthDataJobType.OnDemandReqest
+                JobType = HealthDataJobType.OnDemand
             };
 
             bool canEnqueue = _healthDataService.CanEnqueue(job);
@@ -564,7 +568,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Contracts
                 _lastRequestId = reqId;
             }
 
-            HealthDataAction action = queued ? HealthDataAction.QueueJob : HealthDataAction.ValidateAndReturn;
+            HealthDataAction action = queued ? HealthDataAction.Triggered : HealthDataAction.Rejected;
 
             EdgeServerHealthDataModelInternal result = new EdgeServerHealthDataModelInternal
                                                            {
@@ -608,14 +612,14 @@ namespace Obrotro.CloudServices.AgentWatchDog.Contracts
         {
             switch (type)
             {
-                case HealthDataType.Default:
-                    return HealthDataTypeModel.Default;
-                case HealthDataType.WatchdogHealthData:
-                    return HealthDataTypeModel.WatchdogHealthData;
-                case HealthDataType.PrometheusHealthData:
-                    return HealthDataTypeModel.PrometheusHealthData;
+                case HealthDataType.All:
+                    return HealthDataTypeModel.MetricsAndConnectivity;
+                case HealthDataType.Connectivity:
+                    return HealthDataTypeModel.Connectivity;
+                case HealthDataType.Metrics:
+                    return HealthDataTypeModel.Metrics;
                 default:
-                    return HealthDataTypeModel.Default;
+                    return HealthDataTypeModel.MetricsAndConnectivity;
             }
         }
 
@@ -632,7 +636,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Contracts
             try
             {
                 command = JsonConvert.DeserializeObject<RegistryCommand>(payload);
-                if (command.Operation == RegistryOperation.ReadSubKeyValues)
+                if (command.Operation == RegistryOperation.GetSubKeys)
                 {
                     var result = WcfRetry.Do<RegistrySubKeyResult>(
                      () => _privilegedCmdClient.ExecuteRegistrySubKeyCommand(command),
@@ -656,13 +660,13 @@ namespace Obrotro.CloudServices.AgentWatchDog.Contracts
                 // rather than an error result.
                 if (command != null)
                 {
-                    if (command.Operation == RegistryOperation.ReadSubKeyValues)
+                    if (command.Operation == RegistryOperation.GetSubKeys)
                     {
                         jsonResult = JsonConvert.SerializeObject(
                             new RegistrySubKeyResult
                                 {
                                     OperationMessage = ex.Message,
-                                    OperationResult = RegistryOperationResult.UnknownError,
+                                    OperationResult = RegistryOperationResult.Error,
                                     Value = null
                                 });
                     }
@@ -672,7 +676,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Contracts
                             new RegistryResult
                                 {
                                     Value = ex.Message,
-                                    OperationResult = RegistryOperationResult.UnknownError
+                                    OperationResult = RegistryOperationResult.Error
                                 });
                     }
                 }
@@ -699,7 +703,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Contracts
                 command = JsonConvert.DeserializeObject<FileSystemCommand>(payload);
                 switch (command.Operation)
                 {
-                    case FileSystemOperation.FileDelete:
+                    case FileSystemOperation.Delete:
                     case FileSystemOperation.FileCopy:
                         var result = WcfRetry.Do<FileSystemResult>(() => _privilegedCmdClient.ExecuteFileSystemCommand(command), _configuration.WcfRetries, _configuration.WcfBaseDelaysInSecs);
                         jsonResult = JsonConvert.SerializeObject(result);
@@ -717,7 +721,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Contracts
                         {
                             var apiResult = new FileSystemApiResult
                             {
-                                OperationResult = FileSystemOperationResult.UnknownError,
+                                OperationResult = FileSystemOperationResult.Error,
                                 Message = new List<object>(
                                     new List<string>()
                             {
@@ -738,19 +742,19 @@ namespace Obrotro.CloudServices.AgentWatchDog.Contracts
                 {
                     switch (command.Operation)
                     {
-                        case FileSystemOperation.FileDelete:
+                        case FileSystemOperation.Delete:
                         case FileSystemOperation.FileCopy:
                             jsonResult = JsonConvert.SerializeObject(
                                 new FileSystemResult
                                 {
-                                    OperationResult = FileSystemOperationResult.UnknownError,
+                                    OperationResult = FileSystemOperationResult.Error,
                                     Message = ex.GetBaseException().ToString()
                                 });
                             break;
                         default:
                             var apiResult = new FileSystemApiResult
                                                 {
-                                                    OperationResult = FileSystemOperationResult.UnknownError,
+                                                    OperationResult = FileSystemOperationResult.Error,
                                                     Message = new List<object>(
                                                         new List<string>()
                                                             {
@@ -801,7 +805,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Contracts
                         new EventViewerResult()
                             {
                                 OperationMessage = ex.Message,
-                                OperationResult = EventViewerOperationResult.UnknownError,
+                                OperationResult = EventViewerOperationResult.Error,
                                 Value = null
                             })
                 };
@@ -842,7 +846,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Contracts
                 result = new FileSystemResult
                              {
                                  Message = ex.Message,
-                                 OperationResult = FileSystemOperationResult.UnknownError
+                                 OperationResult = FileSystemOperationResult.Error
                              };
             }
 
@@ -1089,7 +1093,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Contracts
             var scService = serviceControllerWrapperFactory.GetServices().FirstOrDefault(x => x.ServiceName.ToLowerInvariant().Equals(serviceName.ToLowerInvariant()));
             if (scService != null)
             {
-                return scService.Status;
+                return (ServiceStatusType)scService.Status;
             }
 
             // This throws the plain Exception type, and UpdateService turns it into a "Failure"

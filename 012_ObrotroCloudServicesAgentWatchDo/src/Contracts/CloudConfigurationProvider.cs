@@ -108,6 +108,12 @@ namespace Obrotro.CloudServices.AgentWatchDog.Contracts
         }
 
         /// <summary>
+        /// Whether the message broker is enabled
+        /// </summary>
+        /// <returns>Message broker flag</returns>
+        public bool IsMessageBrokerEnabled() => _settings.IsMessageBrokerEnabled;
+
+        /// <summary>
         /// Gets customer name
         /// </summary>
         /// <returns>Customer name</returns>

@@ -21,6 +21,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using IRegistry = Obrotro.CloudServices.AgentFoundation.Common.Registry.IRegistry;
+using ConnectivityCheckContent = Obrotro.CloudServices.ConnectivityCheck.Contracts.Models.ConnectivityCheckContent;
 
 namespace Obrotro.CloudServices.AgentWatchDog.Contracts
 {
@@ -110,7 +111,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Contracts
                         Provider = c.ProviderName,
                         Version = c.ProviderVersion,
                         Description = c.Description,
-                        Target = c.ProviderVersion,
+                        Target = c.TargetUri,
                         Label = c.Label,
                         IsSuccess = c.IsSuccess,
                         IsConnectivity = true
@@ -247,7 +248,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Contracts
             {
                 // Only the value 1 turns the dump on. The absent default of 0 and any other value
                 // leave it off.
-                var isHealthDataDiagnostic = RegistryHelper.GetSetting<int>(SettingSection.Common, "HealthDataDiagnostic", 0, _registry) == 1;
+                var isHealthDataDiagnostic = RegistryHelper.GetSetting<int>(SettingSection.AgentFoundation, "HealthDataDiagnostic", 0, _registry) == 1;
 
                 if (isHealthDataDiagnostic)
                 {
@@ -281,7 +282,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Contracts
         {
             try
             {
-                var ignoredProviders = RegistryHelper.GetSetting<string>(SettingSection.Common, "IgnoredConnectivityProviders", string.Empty, _registry);
+                var ignoredProviders = RegistryHelper.GetSetting<string>(SettingSection.AgentFoundation, "IgnoredConnectivityProviders", string.Empty, _registry);
 
                 if (!string.IsNullOrEmpty(ignoredProviders))
                 {

@@ -110,7 +110,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Factories
             };
 
             // The hub client always targets the customer's own hub, never the global one.
-            return new AgentHubClient(baseUri, requestSettings);
+            return new AgentHubClient(new Uri(baseUri, UriKind.RelativeOrAbsolute), requestSettings);
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Factories
                 }
             };
 
-            return new TrustClient(baseUri, requestSettings);
+            return new TrustClient(new Uri(baseUri, UriKind.RelativeOrAbsolute), requestSettings);
         }
     }
 }

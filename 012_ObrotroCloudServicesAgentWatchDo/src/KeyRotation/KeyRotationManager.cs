@@ -91,13 +91,13 @@ namespace Obrotro.CloudServices.AgentWatchDog.KeyRotation
 
             using (var trustClient = _serviceClientFactory.GetTrustClient())
             {
-                await trustClient.UpdateServiceRegistrationAsync(new ServiceRegistrationModel()
+                await trustClient.UpdateServiceRegistration(new ServiceRegistrationModel()
                 {
                     Service = _agentWatchDogSettings.RegistrySettings.RegisteredServiceName,
                     Instance = _agentWatchDogSettings.RegistrySettings.EdgeServerId,
                     PublicKey = keyPair.PublicKey
                 },
-                cancellationToken).ConfigureAwait(false);
+                cancellationToken: cancellationToken).ConfigureAwait(false);
 
                 return keyPair.PrivateKey;
             }

@@ -25,23 +25,23 @@ namespace Obrotro.CloudServices.AgentWatchDog.LocalConfiguration
 
         public Task<EdgeServerMessageStatus> Configure(ConfigurationInformation configurationInformation, CancellationToken cancellationToken)
         {
-            // A missing message or item list counts as nothing to do and reports Completed, not
+            // A missing message or item list counts as nothing to do and reports Succeeded, not
             // Failed.
             if (configurationInformation?.Items == null)
-                return Task.FromResult(EdgeServerMessageStatus.Completed);
+                return Task.FromResult(EdgeServerMessageStatus.Succeeded);
             // Items are applied oldest first by UpdatedDateTime, so a later change to the same
             // path or value wins; ToList forces every item to run before the results are checked.
             var configureSettingsResult = ConfigureSettings(configurationInformation.Items.OrderBy(i => i.UpdatedDateTime))
                 .ToList();
             // One failed item fails the whole message, but items that succeeded are not rolled
             // back.
-            if (configureSettingsResult.Any(s => s.Status == RegistryStatus.Failure))
+            if (configureSettingsResult.Any(s => s.Status == RegistryStatus.Error))
             {
-                foreach (var failure in configureSettingsResult.Where(s => s.Status == RegistryStatus.Failure))
+                foreach (var failure in configureSettingsResult.Where(s => s.Status == RegistryStatus.Error))
                     _logContext.Log.Error($"Encountered an unexpected exception : {failure.ErrorDetail}");
                 return Task.FromResult(EdgeServerMessageStatus.Failed);
             }
-            return Task.FromResult(EdgeServerMessageStatus.Completed);
+            return Task.FromResult(EdgeServerMessageStatus.Succeeded);
         }
 
         /// <summary>

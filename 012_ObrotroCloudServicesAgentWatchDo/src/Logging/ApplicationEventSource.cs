@@ -221,12 +221,12 @@ namespace Obrotro.CloudServices.AgentWatchDog.Logging
         }
 
         /// <summary>
-        /// The attribute names id 10005 and ConnectivityCheckStatus, but the ids actually written
+        /// The attribute names id 10005 and the healthy-to-failed text, but the ids actually written
         /// depend on stateChange: 10005 when healthy turns to failed, 10006 for a continuing
         /// failure.
         /// </summary>
         [NonEvent]
-        [EventLogEvent(CategoryId = 0, Id = 10005, ResourceName = nameof(Resources.ConnectivityCheckStatus), Level = EventLevel.Error)]
+        [EventLogEvent(CategoryId = 0, Id = 10005, ResourceName = nameof(Resources.ConnectivityCheckHealthyToFailedStatus), Level = EventLevel.Error)]
         public void ConnectivityCheckFailure(string transactionId, string checkName, string providerName, bool stateChange)
         {
             if (stateChange)
@@ -243,7 +243,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Logging
         /// healthy state. The attribute's 10006 is not written by this method.
         /// </summary>
         [NonEvent]
-        [EventLogEvent(CategoryId = 0, Id = 10006, ResourceName = nameof(Resources.ConnectivityCheckStatus), Level = EventLevel.Informational)]
+        [EventLogEvent(CategoryId = 0, Id = 10006, ResourceName = nameof(Resources.ConnectivityCheckFailedToHealthyStatus), Level = EventLevel.Informational)]
         public void ConnectivityCheckHealthy(string transactionId, string checkName, string providerName, bool stateChange)
         {
             if (stateChange)

@@ -73,7 +73,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.NamedPipe
 
             // The pipe name is the server name plus "_ListenPipe". Message mode keeps each write
             // as one whole message. Buffer sizes of 0 leave the buffer sizing to the system.
-            return new NamedPipeServerStream(
+            return NamedPipeServerStreamAcl.Create(
                 ServerName + "_ListenPipe",
                 PipeDirection.InOut,
                 MaxConnections,

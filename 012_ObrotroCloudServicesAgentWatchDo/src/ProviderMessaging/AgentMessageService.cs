@@ -153,7 +153,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.ProviderMessaging
         private static AgentMessageType ToAgentMessageType(string type)
         {
             return string.IsNullOrEmpty(type) || !Enum.TryParse<AgentMessageType>(type, out var messageType)
-                ? AgentMessageType.NotSupported
+                ? AgentMessageType.Unknown
                 : messageType;
         }
 

@@ -131,7 +131,16 @@ namespace Obrotro.CloudServices.AgentWatchDog.ServiceBus
         }
         public void CloseEndpoint(TimeSpan timeout)
         {
-            _kernel.Stop(timeout);
+            // A kernel that cannot close its connections in time aborts them and then throws; the
+            // endpoint is closed either way, so the failure is logged, as the pipe endpoints do.
+            try
+            {
+                _kernel.Stop(timeout);
+            }
+            catch (Exception ex)
+            {
+                _log.Log.Warning("SignalBus endpoint aborted while closing: {0}", (ex.InnerException ?? ex).Message);
+            }
         }
     }
 }

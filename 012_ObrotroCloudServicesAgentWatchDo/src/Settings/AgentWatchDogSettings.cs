@@ -309,6 +309,12 @@ namespace Obrotro.CloudServices.AgentWatchDog.Settings
         /// </remarks>
         public bool NewInstallingSomethingDisabled => _dataAccess.GetRegistryValue<int>(@"SOFTWARE\Obrotro\CloudServices\AgentAdministration",
             "NewInstallingSomethingDisabled", 0) == 1;
+
+        /// <summary>
+        /// The message broker is enabled when the value is set to 1.
+        /// </summary>
+        public bool IsMessageBrokerEnabled => _dataAccess.GetRegistryValue<int>(@"SOFTWARE\Obrotro\CloudServices\AgentFoundation",
+            "MessageBrokerEnabled", 0) == 1;
         #endregion IAgentWatchDogSettings
 
         /// <summary>
@@ -475,7 +481,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Settings
 
                         using (var trustClient = _serviceClientFactory.GetTrustClient())
                         {
-                            PublicKeyCollection keys = await trustClient.GetPublicKeysInfoAsync(RegistrySettings.RegisteredServiceName, RegistrySettings.EdgeServerId, cancellation).ConfigureAwait(false);
+                            PublicKeyCollection keys = await trustClient.GetPublicKeysInfo(RegistrySettings.RegisteredServiceName, RegistrySettings.EdgeServerId, cancellationToken: cancellation).ConfigureAwait(false);
 
                             if (keys == null)
                             {

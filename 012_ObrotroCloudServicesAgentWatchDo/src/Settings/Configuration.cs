@@ -51,7 +51,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Settings
         //
         // Summary:
         //     Gets a value indicating whether there should be support for LHC mode maintenance.
-        public bool SupportLhcModeMaintenance => RegistryHelper.GetSetting(SettingSection.Product, "SupportLhcModeMaintenance", 1, _registry) == 1;
+        public bool SupportLhcModeMaintenance => RegistryHelper.GetSetting(SettingSection.AgentWatchDog, "SupportLhcModeMaintenance", 1, _registry) == 1;
 
         //
         // Summary:
@@ -66,33 +66,33 @@ namespace Obrotro.CloudServices.AgentWatchDog.Settings
         //
         // Summary:
         //     Gets the bits minimum retry delay in seconds for BITS jobs.
-        public uint BitsMinimumRetryDelayInSeconds => (uint)RegistryHelper.GetSetting(SettingSection.Product, "BitsMinimumRetryDelayInSeconds", 15, _registry);
+        public uint BitsMinimumRetryDelayInSeconds => (uint)RegistryHelper.GetSetting(SettingSection.AgentWatchDog, "BitsMinimumRetryDelayInSeconds", 15, _registry);
 
         //
         // Summary:
         //     Gets the number of providers registered for health checks.
-        public uint ProvidersRegisteredForHealthChecksCount => (uint)RegistryHelper.GetSetting(SettingSection.Product, "ProvidersRegisteredForHealthChecksCount", 4, _registry);
+        public uint ProvidersRegisteredForHealthChecksCount => (uint)RegistryHelper.GetSetting(SettingSection.AgentWatchDog, "ProvidersRegisteredForHealthChecksCount", 4, _registry);
 
         //
         // Summary:
         //     Gets the number of seconds of no progress before timing out a BITS job
-        public uint BitsNoProgressTimeoutInSeconds => (uint)RegistryHelper.GetSetting(SettingSection.Product, "BitsNoProgressTimeoutInSeconds", 120, _registry);
+        public uint BitsNoProgressTimeoutInSeconds => (uint)RegistryHelper.GetSetting(SettingSection.AgentWatchDog, "BitsNoProgressTimeoutInSeconds", 120, _registry);
 
         //
         // Summary:
         //     Gets a value indicating there should be a deep check or even a shallow check whenverifying a
         //     cached bundle. .
-        public bool DisableDeepBundleCheckOptimization => RegistryHelper.GetSetting(SettingSection.Product, "DisableDeepBundleCheckOptimization", 0, _registry) == 1;
+        public bool DisableDeepBundleCheckOptimization => RegistryHelper.GetSetting(SettingSection.AgentWatchDog, "DisableDeepBundleCheckOptimization", 0, _registry) == 1;
 
         //
         // Summary:
         //     Gets number of retries when couldn't connect agent registration via WCF
-        public int WcfRetries => RegistryHelper.GetSetting(SettingSection.Product, "WcfRetries", 5, _registry);
+        public int WcfRetries => RegistryHelper.GetSetting(SettingSection.AgentWatchDog, "WcfRetries", 5, _registry);
 
         //
         // Summary:
         //     Gets base delays in seconds when couldn't connect agent registration via WCF
-        public int WcfBaseDelaysInSecs => RegistryHelper.GetSetting(SettingSection.Product, "WcfBaseDelaysInSecs", 5, _registry);
+        public int WcfBaseDelaysInSecs => RegistryHelper.GetSetting(SettingSection.AgentWatchDog, "WcfBaseDelaysInSecs", 5, _registry);
 
         //
         // Summary:
@@ -131,7 +131,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Settings
         /// Only a stored value of exactly 1 turns this on; 0, a missing value or any other number
         /// leaves it off.
         /// </summary>
-        public bool SafeRebootDisabled => RegistryHelper.GetSetting(SettingSection.Product, "SafeRebootDisabled", 0, _registry) == 1;
+        public bool SafeRebootDisabled => RegistryHelper.GetSetting(SettingSection.AgentWatchDog, "SafeRebootDisabled", 0, _registry) == 1;
 
         //
         // Summary:
@@ -142,7 +142,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Settings
         /// Like the other flags here, any value other than 1, including a missing setting, reads as
         /// false.
         /// </summary>
-        public bool AdvancedConnectivityChecks => RegistryHelper.GetSetting(SettingSection.Product, "AdvancedConnectivityChecks", 0, _registry) == 1;
+        public bool AdvancedConnectivityChecks => RegistryHelper.GetSetting(SettingSection.AgentWatchDog, "AdvancedConnectivityChecks", 0, _registry) == 1;
 
         //
         // Summary:

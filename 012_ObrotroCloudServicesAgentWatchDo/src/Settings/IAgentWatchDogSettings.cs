@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using Obrotro.CloudServices.ServiceRuntime.ConnectorHub;
 
 namespace Obrotro.CloudServices.AgentWatchDog.Settings
 {
@@ -49,6 +48,10 @@ namespace Obrotro.CloudServices.AgentWatchDog.Settings
         /// These switches turn off newer behaviour and keep the older path in use.
         /// </summary>
         bool NewInstallingSomethingDisabled { get; }
+        /// <summary>
+        /// Whether the local message broker carries the providers' SignalBus traffic.
+        /// </summary>
+        bool IsMessageBrokerEnabled { get; }
 
 
         /// <summary>

@@ -129,7 +129,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Tools
             {
                 case PackageKind.FullPackage:
                 case PackageKind.DeltaPackage:
-                    return VersionComparisonMode.AllowGreaterBuildsOnly;
+                    return VersionComparisonMode.MajorMinorBuild;
                 case PackageKind.RecoveryDpv:
                 case PackageKind.RecoveryLpv:
                     // The listed codes have no braces, so a value like "{2068C218-...}" has them
@@ -137,7 +137,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Tools
                     upgradeCode = upgradeCode?.TrimStart('{').TrimEnd('}');
                     if (!InternalProvidersUpgradeCodes.Any(c => c.Equals(upgradeCode, StringComparison.OrdinalIgnoreCase)))
                         return VersionComparisonMode.ExactBuildMatch;
-                    return VersionComparisonMode.AllowGreaterBuildsOnly;
+                    return VersionComparisonMode.MajorMinorBuild;
                 default:
                     return VersionComparisonMode.ExactBuildMatch;
             }
@@ -215,7 +215,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Tools
                         // The uninstall command blocks, so it runs on a pool thread. The token
                         // only stops a run that has not started yet.
                         var exitCode = await Task.Run(
-                            () => _installationManager.RunUninstallCommand(package.ProductName, productCode, PackageType.Cloud), cancellation).ConfigureAwait(false);
+                            () => _installationManager.RunUninstallCommand(package.ProductName, productCode, PackageType.Msi), cancellation).ConfigureAwait(false);
 
                         _logger.Log.Warning($"Finished uninstalling package: {package.ProductName} Exit Code: {exitCode}");
                         if (exitCode != 0)

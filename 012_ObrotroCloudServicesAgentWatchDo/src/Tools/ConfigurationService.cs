@@ -109,7 +109,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Tools
             }
             catch (Exception)
             {
-                result = new RegistryResult { OperationResult = RegistryOperationResult.Failed, Value = 0 };
+                result = new RegistryResult { OperationResult = RegistryOperationResult.Error, Value = 0 };
             }
 
             return result;

@@ -1,4 +1,3 @@
-using Obrotro.CloudServices.AgentHub.ApiClient.Contracts;
 using Obrotro.CloudServices.AgentHub.ApiClient.HealthData;
 using Obrotro.CloudServices.AgentFoundation.Common.Models.HealthData;
 

@@ -1,5 +1,7 @@
-using Obrotro.CloudServices.WindowsService;
+using Obrotro.CloudServices.AgentHub.ApiClient.HealthData;
 using System;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace Obrotro.CloudServices.AgentWatchDog.Tools
 {
@@ -11,5 +13,9 @@ namespace Obrotro.CloudServices.AgentWatchDog.Tools
         /// </summary>
         bool Enqueue(HealthDataRequestJob job);
         bool CanEnqueue(HealthDataRequestJob job);
+        /// <summary>
+        /// Runs the connectivity checks now and returns them as health data, without posting them.
+        /// </summary>
+        Task<ConnectorHealthDataModel> LocalConnectivityCheck(CancellationToken cancellationToken);
     }
 }

@@ -11,58 +11,58 @@ namespace Obrotro.CloudServices.AgentWatchDog.Wcf
     {
         public AgentWatchDogContractClaims()
         {
-            Add(ContractClaimType.All, "/Foundation/Ping/Ping");
-            // Each configuration read is listed once for ReadOnly and once for Admin rather than
-            // as All, so a new read operation needs both lines.
-            Add(ContractClaimType.ReadOnly, "/Foundation/GetCloudConfiguration/IsEnabled");
-            Add(ContractClaimType.Admin, "/Foundation/GetCloudConfiguration/IsEnabled");
-            Add(ContractClaimType.ReadOnly, "/Foundation/GetCloudConfiguration/GetServiceAddress");
-            Add(ContractClaimType.Admin, "/Foundation/GetCloudConfiguration/GetServiceAddress");
-            Add(ContractClaimType.ReadOnly, "/Foundation/GetCloudConfiguration/GetSigningKey");
-            Add(ContractClaimType.Admin, "/Foundation/GetCloudConfiguration/GetSigningKey");
-            Add(ContractClaimType.ReadOnly, "/Foundation/GetCloudConfiguration/GetServiceKeySigningAlgorithm");
-            Add(ContractClaimType.Admin, "/Foundation/GetCloudConfiguration/GetServiceKeySigningAlgorithm");
-            Add(ContractClaimType.ReadOnly, "/Foundation/GetCloudConfiguration/GetSignedKey");
-            Add(ContractClaimType.Admin, "/Foundation/GetCloudConfiguration/GetSignedKey");
-            Add(ContractClaimType.ReadOnly, "/Foundation/GetCloudConfiguration/GetServiceBusConnectionString");
-            Add(ContractClaimType.Admin, "/Foundation/GetCloudConfiguration/GetServiceBusConnectionString");
-            Add(ContractClaimType.ReadOnly, "/Foundation/GetCloudConfiguration/GetSignalBusConnectionString");
-            Add(ContractClaimType.Admin, "/Foundation/GetCloudConfiguration/GetSignalBusConnectionString");
-            Add(ContractClaimType.ReadOnly, "/Foundation/GetCloudConfiguration/GetResourceLocationId");
-            Add(ContractClaimType.Admin, "/Foundation/GetCloudConfiguration/GetResourceLocationId");
-            Add(ContractClaimType.ReadOnly, "/Foundation/GetCloudConfiguration/GetCustomerName");
-            Add(ContractClaimType.Admin, "/Foundation/GetCloudConfiguration/GetCustomerName");
-            Add(ContractClaimType.ReadOnly, "/Foundation/GetCloudConfiguration/GetServiceProfileName");
-            Add(ContractClaimType.Admin, "/Foundation/GetCloudConfiguration/GetServiceProfileName");
-            Add(ContractClaimType.ReadOnly, "/Foundation/GetCloudConfiguration/GetCustomerOrgId");
-            Add(ContractClaimType.Admin, "/Foundation/GetCloudConfiguration/GetCustomerOrgId");
-            Add(ContractClaimType.ReadOnly, "/Foundation/GetCloudConfiguration/GetEdgeServerId");
-            Add(ContractClaimType.Admin, "/Foundation/GetCloudConfiguration/GetEdgeServerId");
-            Add(ContractClaimType.ReadOnly, "/Foundation/GetCloudConfiguration/GetRegisteredServiceName");
-            Add(ContractClaimType.Admin, "/Foundation/GetCloudConfiguration/GetRegisteredServiceName");
-            Add(ContractClaimType.ReadOnly, "/Foundation/GetCloudConfiguration/GetEdgeServerVersion");
-            Add(ContractClaimType.Admin, "/Foundation/GetCloudConfiguration/GetEdgeServerVersion");
-            Add(ContractClaimType.ReadOnly, "/Foundation/GetCloudConfiguration/IsInMaintenance");
-            Add(ContractClaimType.Admin, "/Foundation/GetCloudConfiguration/IsInMaintenance");
-            Add(ContractClaimType.ReadOnly, "/Foundation/GetCloudConfiguration/GetLogQueueConnectionString");
-            Add(ContractClaimType.Admin, "/Foundation/GetCloudConfiguration/GetLogQueueConnectionString");
-            Add(ContractClaimType.ReadOnly, "/Foundation/GetCloudConfiguration/GetLogQueueName");
-            Add(ContractClaimType.Admin, "/Foundation/GetCloudConfiguration/GetLogQueueName");
-            Add(ContractClaimType.ReadOnly, "/Foundation/GetCloudConfiguration/NetBiosQueryTimeout");
-            Add(ContractClaimType.Admin, "/Foundation/GetCloudConfiguration/NetBiosQueryTimeout");
-            // Unregister and the connectivity operations are granted to All, the same as Ping.
-            Add(ContractClaimType.All, "/AgentWatchDog/Unregister/UnregisterConnector");
-            Add(ContractClaimType.All, "/AgentWatchDog/ConnectivityCheck/Check");
-            Add(ContractClaimType.All, "/AgentWatchDog/ConnectivityCheck/AreProvidersReady");
-            // SendMessage has only an Admin entry; unlike the configuration reads, it has no
-            // ReadOnly line.
-            Add(ContractClaimType.Admin, "/AgentWatchDog/Messaging/SendMessage");
+            Add(ContractClaimType.Everyone, "/Foundation/Ping/Ping");
+            // Each configuration read is listed once for NetworkService and once for BuiltInAdministrators rather than
+            // for Everyone, so a new read operation needs both lines.
+            Add(ContractClaimType.NetworkService, "/Foundation/GetCloudConfiguration/IsEnabled");
+            Add(ContractClaimType.BuiltInAdministrators, "/Foundation/GetCloudConfiguration/IsEnabled");
+            Add(ContractClaimType.NetworkService, "/Foundation/GetCloudConfiguration/GetServiceAddress");
+            Add(ContractClaimType.BuiltInAdministrators, "/Foundation/GetCloudConfiguration/GetServiceAddress");
+            Add(ContractClaimType.NetworkService, "/Foundation/GetCloudConfiguration/GetSigningKey");
+            Add(ContractClaimType.BuiltInAdministrators, "/Foundation/GetCloudConfiguration/GetSigningKey");
+            Add(ContractClaimType.NetworkService, "/Foundation/GetCloudConfiguration/GetServiceKeySigningAlgorithm");
+            Add(ContractClaimType.BuiltInAdministrators, "/Foundation/GetCloudConfiguration/GetServiceKeySigningAlgorithm");
+            Add(ContractClaimType.NetworkService, "/Foundation/GetCloudConfiguration/GetSignedKey");
+            Add(ContractClaimType.BuiltInAdministrators, "/Foundation/GetCloudConfiguration/GetSignedKey");
+            Add(ContractClaimType.NetworkService, "/Foundation/GetCloudConfiguration/GetServiceBusConnectionString");
+            Add(ContractClaimType.BuiltInAdministrators, "/Foundation/GetCloudConfiguration/GetServiceBusConnectionString");
+            Add(ContractClaimType.NetworkService, "/Foundation/GetCloudConfiguration/GetSignalBusConnectionString");
+            Add(ContractClaimType.BuiltInAdministrators, "/Foundation/GetCloudConfiguration/GetSignalBusConnectionString");
+            Add(ContractClaimType.NetworkService, "/Foundation/GetCloudConfiguration/GetResourceLocationId");
+            Add(ContractClaimType.BuiltInAdministrators, "/Foundation/GetCloudConfiguration/GetResourceLocationId");
+            Add(ContractClaimType.NetworkService, "/Foundation/GetCloudConfiguration/GetCustomerName");
+            Add(ContractClaimType.BuiltInAdministrators, "/Foundation/GetCloudConfiguration/GetCustomerName");
+            Add(ContractClaimType.NetworkService, "/Foundation/GetCloudConfiguration/GetServiceProfileName");
+            Add(ContractClaimType.BuiltInAdministrators, "/Foundation/GetCloudConfiguration/GetServiceProfileName");
+            Add(ContractClaimType.NetworkService, "/Foundation/GetCloudConfiguration/GetCustomerOrgId");
+            Add(ContractClaimType.BuiltInAdministrators, "/Foundation/GetCloudConfiguration/GetCustomerOrgId");
+            Add(ContractClaimType.NetworkService, "/Foundation/GetCloudConfiguration/GetEdgeServerId");
+            Add(ContractClaimType.BuiltInAdministrators, "/Foundation/GetCloudConfiguration/GetEdgeServerId");
+            Add(ContractClaimType.NetworkService, "/Foundation/GetCloudConfiguration/GetRegisteredServiceName");
+            Add(ContractClaimType.BuiltInAdministrators, "/Foundation/GetCloudConfiguration/GetRegisteredServiceName");
+            Add(ContractClaimType.NetworkService, "/Foundation/GetCloudConfiguration/GetEdgeServerVersion");
+            Add(ContractClaimType.BuiltInAdministrators, "/Foundation/GetCloudConfiguration/GetEdgeServerVersion");
+            Add(ContractClaimType.NetworkService, "/Foundation/GetCloudConfiguration/IsInMaintenance");
+            Add(ContractClaimType.BuiltInAdministrators, "/Foundation/GetCloudConfiguration/IsInMaintenance");
+            Add(ContractClaimType.NetworkService, "/Foundation/GetCloudConfiguration/GetLogQueueConnectionString");
+            Add(ContractClaimType.BuiltInAdministrators, "/Foundation/GetCloudConfiguration/GetLogQueueConnectionString");
+            Add(ContractClaimType.NetworkService, "/Foundation/GetCloudConfiguration/GetLogQueueName");
+            Add(ContractClaimType.BuiltInAdministrators, "/Foundation/GetCloudConfiguration/GetLogQueueName");
+            Add(ContractClaimType.NetworkService, "/Foundation/GetCloudConfiguration/NetBiosQueryTimeout");
+            Add(ContractClaimType.BuiltInAdministrators, "/Foundation/GetCloudConfiguration/NetBiosQueryTimeout");
+            // Unregister and the connectivity operations are granted to Everyone, the same as Ping.
+            Add(ContractClaimType.Everyone, "/AgentWatchDog/Unregister/UnregisterConnector");
+            Add(ContractClaimType.Everyone, "/AgentWatchDog/ConnectivityCheck/Check");
+            Add(ContractClaimType.Everyone, "/AgentWatchDog/ConnectivityCheck/AreProvidersReady");
+            // SendMessage has only a BuiltInAdministrators entry; unlike the configuration reads, it has no
+            // NetworkService line.
+            Add(ContractClaimType.BuiltInAdministrators, "/AgentWatchDog/Messaging/SendMessage");
 
             // Recovery Channel
-            Add(ContractClaimType.ReadOnly, "/Foundation/Recovery/RecreateServiceHost");
-            // RecreateServiceHost is granted to ReadOnly as well as Admin, the same as the
+            Add(ContractClaimType.NetworkService, "/Foundation/Recovery/RecreateServiceHost");
+            // RecreateServiceHost is granted to NetworkService as well as BuiltInAdministrators, the same as the
             // configuration reads.
-            Add(ContractClaimType.Admin, "/Foundation/Recovery/RecreateServiceHost");
+            Add(ContractClaimType.BuiltInAdministrators, "/Foundation/Recovery/RecreateServiceHost");
         }
     }
 }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Threading;
 using Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install.Download;
-using Obrotro.CloudServices.ServiceRuntime.ConnectorHub;
 
 namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install
 {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Obrotro.CloudServices.AgentWatchDog.Core;
-using Obrotro.CloudServices.ServiceRuntime.ConnectorHub;
 using Obrotro.CloudServices.WindowsInstaller.Bundle;
 
 namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install

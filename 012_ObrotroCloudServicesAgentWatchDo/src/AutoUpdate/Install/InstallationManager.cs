@@ -36,7 +36,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install
             {
                 switch (packageType)
                 {
-                    case PackageType.MSI:
+                    case PackageType.Msi:
                         // For MSI packages the product name goes with the path, while File
                         // packages run only the path as a command.
                         return WcfRetry.Do(
@@ -45,13 +45,13 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install
                             _configuration.WcfBaseDelaysInSecs
                             );
 
-                    case PackageType.File:
+                    case PackageType.Bundle:
                         return WcfRetry.Do(
                             () => _privilegedCmdClient.RunInstallCommand(path),
                             _configuration.WcfRetries,
                             _configuration.WcfBaseDelaysInSecs
                             );
-                    case PackageType.Unknown:
+                    case PackageType.Undefined:
                         return -1;
                     default:
                         return -1;
@@ -76,20 +76,20 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install
             {
                 switch (packageType)
                 {
-                    case PackageType.MSI:
+                    case PackageType.Msi:
                         return WcfRetry.Do(
                             () => _privilegedCmdClient.UninstallMsi(Guid.Parse(upgradeCode), productName),
                             _configuration.WcfRetries,
                             _configuration.WcfBaseDelaysInSecs
                             );
 
-                    case PackageType.File:
+                    case PackageType.Bundle:
                         return WcfRetry.Do(
                             () => _privilegedCmdClient.RunUninstallCommand(upgradeCode),
                             _configuration.WcfRetries,
                             _configuration.WcfBaseDelaysInSecs
                             );
-                    case PackageType.Unknown:
+                    case PackageType.Undefined:
                         return -1;
                     default:
                         return -1;

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Obrotro.CloudServices.AgentFoundation.Common.Clients;
-using Obrotro.CloudServices.AgentFoundation.Common.Infrastructure.Constants;
 using Obrotro.CloudServices.AgentFoundation.Common.Logging;
 using Obrotro.CloudServices.AgentFoundation.Common.Models;
 using Obrotro.CloudServices.AgentFoundation.Common.Registry;
@@ -16,11 +15,9 @@ using Obrotro.CloudServices.AgentHub.ApiClient.Messaging;
 using Obrotro.CloudServices.AgentWatchDog.Properties;
 using Obrotro.CloudServices.AgentWatchDog.Settings;
 using Obrotro.CloudServices.AgentWatchDog.Tools;
-using Obrotro.CloudServices.ServiceRuntime.ApiClient.Core;
 using Obrotro.CloudServices.WindowsInstaller.AutoUpdate;
 using Obrotro.CloudServices.WindowsInstaller.AutoUpdate.Install;
 using Obrotro.CloudServices.WindowsInstaller.Bundle;
-using Obrotro.CloudServices.WindowsInstaller.Common;
 using Obrotro.CloudServices.WindowsInstaller.Registry;
 using Obrotro.CloudServices.WindowsInstaller.Services;
 using Obrotro.CloudServices.AgentWatchDog.Core;
@@ -77,7 +74,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install
         {
             _logger.Log.Information(Resources.UninstallRetry, 1);
             var exitCode = _installationManager.RunUninstallCommand(string.Empty,
-                "{9102F0E8-8E6B-467E-A194-2B2DFFA8857A}", PackageType.ConnectorMsi);
+                "{9102F0E8-8E6B-467E-A194-2B2DFFA8857A}", PackageType.Msi);
             return CalculateStatusFromExitCode(exitCode, WindowsInstallerOperation.Uninstall);
         }
 
@@ -86,7 +83,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install
         {
             // For a connector MSI the version is read from the installer file itself; other
             // package types report the version the descriptor expects.
-            string version = descriptor.Type == PackageType.ConnectorMsi
+            string version = descriptor.Type == PackageType.Msi
                 ? FileVersionInfo.GetVersionInfo(installerLocation).FileVersion
                 : descriptor.ExpectedVersion;
             var watch = Stopwatch.StartNew();
@@ -99,7 +96,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install
             _logger.Log.Information(Resources.InstallTime, watch.ElapsedMilliseconds / 1000, descriptor.Name);
 
             var status = CalculateStatusFromExitCode(exitCode, WindowsInstallerOperation.Install);
-            if (status == UpgradeStatus.Failed)
+            if (status == UpgradeStatus.InstallFailed)
             {
                 _logger.Log.Error(Resources.InstallFailed, version, exitCode, descriptor.Name);
             }
@@ -108,7 +105,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install
                 _logger.Log.Information(Resources.InstallSuccess, version, exitCode, descriptor.Name);
             }
 
-            // Post-processing can change the status, for example RebootPending becomes
+            // Post-processing can change the status, for example SuccessRebootRequired becomes
             // RebootScheduled once a restart is scheduled.
             status = await ProcessUpgradeStatus(context, status, descriptor, exitCode, WindowsInstallerOperation.Install, cancellationToken).ConfigureAwait(false);
       
@@ -121,14 +118,14 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install
         {
             var exitCode = _installationManager.BootStrapperUpgrade(bootstrapperInstallerFullPath, backupBootstrapperInstallerFullPath,
                 logQueueConnectionString, logQueueName, disableVersionCompare);
-            // Only exit code 0 counts as success here; 3010 and every other code give Failed.
-            return exitCode == 0 ? UpgradeStatus.Completed : UpgradeStatus.Failed;
+            // Only exit code 0 counts as success here; 3010 and every other code give InstallFailed.
+            return exitCode == 0 ? UpgradeStatus.Success : UpgradeStatus.InstallFailed;
         }
 
         public UpgradeStatus InPlaceUpgrade(string installerPath, CancellationToken cancellationToken)
         {
             var exitCode = _installationManager.InPlaceUpgrade(installerPath);
-            return exitCode == 0 ? UpgradeStatus.Completed : UpgradeStatus.Failed;
+            return exitCode == 0 ? UpgradeStatus.Success : UpgradeStatus.InstallFailed;
         }
 
         public BundleInstallationStatus GetBundleInstallationStatus(PackageKind packageKind, IEnumerable<MsiProduct> installedMsis)
@@ -171,7 +168,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install
         {
             try
             {
-                return WcfRetry.Do(() => _privilegedCmdClient.GetMsiProducts(InstallerType.WindowsInstaller), _configuration.WcfRetries, _configuration.WcfBaseDelaysInSecs);
+                return WcfRetry.Do(() => _privilegedCmdClient.GetMsiProducts(InstallerType.Msi), _configuration.WcfRetries, _configuration.WcfBaseDelaysInSecs);
             }
             catch (Exception ex)
             {
@@ -182,7 +179,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install
             }
         }
         /// <summary>
-        /// Makes at most two passes: each pass asks for the services to be NotRunning and kills the
+        /// Makes at most two passes: each pass asks for the services to be Stopped and kills the
         /// processes of any that still report back. An empty status list ends the loop early.
         /// </summary>
         private void StopServices(IList<AgentProcessModel> agentProcessModels, CancellationToken cancellationToken)
@@ -200,7 +197,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install
                 _logger.Log.Information(Resources.StoppingServicesRetry, retryCount);
                 var statuses =
                     _agentServicesManager.UpdateServicesStatus(agentProcessModels.Select(s=>new AgentServiceInfo{ ServiceName = s.ServiceName, ProcessName = s.ProcessName}).ToList(),
-                        ServiceStatusType.NotRunning).ToList();
+                        AgentFoundation.Common.Models.ServiceStatusType.Stopped).ToList();
                 if (statuses.Count == 0)
                 {
                     break;
@@ -236,41 +233,41 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install
         
         /// <summary>
         /// Adjusts the status after install or uninstall. Leftover MSIs are removed on a
-        /// ConnectorComponents retry, or when services survive a successful uninstall. A restart is
-        /// attempted on Failed, Retry, RebootPending or surviving services.
+        /// Components retry, or when services survive a successful uninstall. A restart is
+        /// attempted on InstallFailed, UninstallFailed, SuccessRebootRequired or surviving services.
         /// </summary>
         private async Task<UpgradeStatus> ProcessUpgradeStatus(IContext context, UpgradeStatus state, PackageDescriptor descriptor, int exitCode, WindowsInstallerOperation operation, CancellationToken cancellationToken)
         {
             // This is only true for an uninstall that reported Success but left agent services
             // present.
             var servicesPresent = AreWindowsServicesPresentAfterSuccessfulUninstall(descriptor, exitCode, operation, state);
-            if ((state == UpgradeStatus.Retry
-                 && descriptor.Kind == PackageKind.ConnectorComponents)
+            if ((state == UpgradeStatus.UninstallFailed
+                 && descriptor.Kind == PackageKind.Components)
                 || servicesPresent)
             {
                 var success = await RemoveLeftOverMsis(descriptor.LocalPath, cancellationToken).ConfigureAwait(false);
                 _logger.Log.Information($"RemoveLeftOverMsis result={success}");
             }
 
-            if ((state == UpgradeStatus.Failed || state == UpgradeStatus.Retry || state == UpgradeStatus.RebootPending)
+            if ((state == UpgradeStatus.InstallFailed || state == UpgradeStatus.UninstallFailed || state == UpgradeStatus.SuccessRebootRequired)
                 || servicesPresent)
             {
                 _logger.Log.Information($"TryApplyReboot, WindowsServicesPresent={servicesPresent}, ExitCode={exitCode}, DisableAutoReboot={_settings.DisableAutoReboot}, " +
                                         $"CurrentRetryCount={context.RetryInformation?.Count}, MaxRetryCount={context.RetryInformation?.Max}");
 
                 bool rebooted = TryScheduleReboot(operation);
-                if (rebooted && state == UpgradeStatus.RebootPending)
+                if (rebooted && state == UpgradeStatus.SuccessRebootRequired)
                 {
                     // adjust status if reboot started successfully
                     state = UpgradeStatus.RebootScheduled;
                 }
 
                 // A successful uninstall that still needed a restart because services were left is
-                // turned into Retry, so the caller treats it as not finished.
+                // turned into UninstallFailed, so the caller treats it as not finished.
                 if (rebooted && operation == WindowsInstallerOperation.Uninstall && state == UpgradeStatus.Success)
                 {
                     // adjust status to behave as failure
-                    state = UpgradeStatus.Retry;
+                    state = UpgradeStatus.UninstallFailed;
                 }
             }
 
@@ -278,8 +275,8 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install
         }
 
         /// <summary>
-        /// Both -1 and 0 map to Success, and 3010 maps to RebootPending. Any other code is Failed
-        /// for an install but Retry for an uninstall.
+        /// Both -1 and 0 map to Success, and 3010 maps to SuccessRebootRequired. Any other code is InstallFailed
+        /// for an install but UninstallFailed for an uninstall.
         /// </summary>
         private static UpgradeStatus CalculateStatusFromExitCode(int exitCode, WindowsInstallerOperation operation)
         {
@@ -289,9 +286,9 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install
                 case 0:
                     return UpgradeStatus.Success;
                 case 3010:
-                    return UpgradeStatus.RebootPending;
+                    return UpgradeStatus.SuccessRebootRequired;
                 default:
-                    return operation == WindowsInstallerOperation.Install ? UpgradeStatus.Failed : UpgradeStatus.Retry;
+                    return operation == WindowsInstallerOperation.Install ? UpgradeStatus.InstallFailed : UpgradeStatus.UninstallFailed;
             }
         }
 
@@ -330,11 +327,11 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install
         {
             switch (packageKind)
             {
-                case PackageKind.Prerequisite:
+                case PackageKind.Prerequisites:
                     return "cwcconnectorprerequisites.exe";
-                case PackageKind.Connector:
+                case PackageKind.Bootstrapper:
                     return "cwcconnector.exe";
-                case PackageKind.ConnectorComponents:
+                case PackageKind.Components:
                     return "cwcconnectorcomponents.exe";
                 default:
                     return string.Empty;

@@ -5,7 +5,6 @@ using Obrotro.CloudServices.AgentFoundation.Common.Registry;
 using Obrotro.CloudServices.AgentFoundation.Common.Tools;
 using Obrotro.CloudServices.AgentWatchDog.Properties;
 using Obrotro.CloudServices.AgentWatchDog.Settings;
-using Obrotro.CloudServices.ServiceRuntime.ApiClient.Core;
 using Obrotro.CloudServices.WindowsInstaller.AutoUpdate.Install;
 using System;
 

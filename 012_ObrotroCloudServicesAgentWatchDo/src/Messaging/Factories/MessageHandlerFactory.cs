@@ -41,14 +41,14 @@ namespace Obrotro.CloudServices.AgentWatchDog.Messaging.Factories
         {
             switch (messageType)
             {
-                case MessageType.Null:
+                case MessageType.Empty:
                     return new EmptyMessageHandler(_logContext);
                 case MessageType.Reboot:
                     return new RebootMessageHandler(_logContext, _restartManager, _settings, _configuration, _configurationService);
                 // Both upgrade message types share one handler. The type is not passed to it, so
                 // they are processed the same way.
                 case MessageType.Upgrade:
-                case MessageType.ShadowCopyUpgrade:
+                case MessageType.Outdated:
                     return new UpgradeMessageHandler(_logContext, _upgradeManager);
                 case MessageType.Configuration:
                     return new ConfigurationMessageHandler(_logContext, _registryConfiguration,  _configurationService);

@@ -38,7 +38,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Messaging.Handlers
 
             cancellationToken.ThrowIfCancellationRequested();
             _logContext.Log.Error("Received an empty message.");
-            return Task.FromResult(EdgeServerMessageStatus.Success);
+            return Task.FromResult(EdgeServerMessageStatus.Succeeded);
         }
 
         #endregion

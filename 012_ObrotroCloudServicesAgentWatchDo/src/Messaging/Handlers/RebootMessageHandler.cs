@@ -76,17 +76,17 @@ namespace Obrotro.CloudServices.AgentWatchDog.Messaging.Handlers
                 // again.
                 if ((_agentWatchDogSettings.RebootDateTime < currentDateTimeMinusBoot)
                     && _agentWatchDogSettings.RebootMessageId == edgeServerMessage.Id
-                    && _agentWatchDogSettings.RebootReason == RebootReason.HardwareUpdateDueToHealthCheck
+                    && _agentWatchDogSettings.RebootReason == RebootReason.Message
                 )
                 {
-                    return EdgeServerMessageStatus.Success;
+                    return EdgeServerMessageStatus.Succeeded;
                 }
 
                 // Recorded before restarting so that, after reboot, the same message is recognised
                 // by the check above.
                 _agentWatchDogSettings.RebootDateTime = DateTime.UtcNow;
                 _agentWatchDogSettings.RebootMessageId = edgeServerMessage.Id;
-                _agentWatchDogSettings.RebootReason = RebootReason.HardwareUpdateDueToHealthCheck;
+                _agentWatchDogSettings.RebootReason = RebootReason.Message;
 
                 if (_restartManager.RestartMachineIfRequired(
                                         Resources.RestartForMaintenancePurposes,

@@ -15,7 +15,7 @@ using Newtonsoft.Json;
 namespace Obrotro.CloudServices.AgentWatchDog.Messaging.Handlers
 {
     /// <summary>
-    /// Handles both Upgrade and ShadowCopyUpgrade messages. Returns a status and, on failure,
+    /// Handles both Upgrade and Outdated messages. Returns a status and, on failure,
     /// writes the failed reason and error text back into the original message's Information.
     /// </summary>
     internal class UpgradeMessageHandler : IMessageHandler
@@ -60,15 +60,15 @@ namespace Obrotro.CloudServices.AgentWatchDog.Messaging.Handlers
 
                 var upgradeResponse = await _upgradeManager.UpgradeAsync(context, packages, cancellationToken).ConfigureAwait(false);
 
-                // Only NotNeeded and AlreadyPresent count as success. Every other status,
+                // Only Success and AlreadyPresent count as success. Every other status,
                 // including any added later, falls into the failed branch.
                 switch (upgradeResponse.Status)
                 {
                     //Successful Branches
-                    case UpgradeStatus.NotNeeded:
-                        return EdgeServerMessageStatus.Processed;
+                    case UpgradeStatus.Success:
+                        return EdgeServerMessageStatus.Succeeded;
                     case UpgradeStatus.AlreadyPresent:
-                        return EdgeServerMessageStatus.ProcessedPreviously;
+                        return EdgeServerMessageStatus.Succeeded;
                     // The typed model is changed and then copied back to the original message's
                     // Information, because the caller only sees edgeServerMessage. Skipping the
                     // copy would drop the reason.
@@ -89,9 +89,9 @@ namespace Obrotro.CloudServices.AgentWatchDog.Messaging.Handlers
             catch (Exception exception)
             {
                 // This handler also catches failures from BuildPackages and BuildContext, and
-                // reports them as InternalError carrying the exception's message.
+                // reports them as Unknown carrying the exception's message.
                 _logContext.Log.Critical("Encountered an unexpected exception while upgrading. : {0}", exception);
-                upgradeMessage.InformationModel.FailedReason = FailedUpgradeReason.InternalError;
+                upgradeMessage.InformationModel.FailedReason = FailedUpgradeReason.Unknown;
                 upgradeMessage.InformationModel.ErrorMessage = exception.Message;
                 edgeServerMessage.Information = upgradeMessage.Information;
                 return EdgeServerMessageStatus.Failed;
@@ -112,7 +112,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Messaging.Handlers
                 var prerequisitePackage = upgradeMessage.InformationModel.PrerequisitesInformation;
                 // Kind and Type are set on the message's own information objects, so the model is
                 // changed in place before it is wrapped.
-                prerequisitePackage.Kind = PackageKind.Prerequisite;
+                prerequisitePackage.Kind = PackageKind.Prerequisites;
                 prerequisitePackage.Type = PackageType.Msi;
                 packages.Add(new PackageDescriptor(prerequisitePackage));
             }
@@ -120,7 +120,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Messaging.Handlers
             if (upgradeMessage.InformationModel.BootstrapperInformation != null)
             {
                 var bootstrapperPackage = upgradeMessage.InformationModel.BootstrapperInformation;
-                bootstrapperPackage.Kind = PackageKind.BootstrapperPackage;
+                bootstrapperPackage.Kind = PackageKind.Bootstrapper;
                 bootstrapperPackage.Type = PackageType.Msi;
                 packages.Add(new PackageDescriptor(bootstrapperPackage));
             }
@@ -128,7 +128,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Messaging.Handlers
             if (upgradeMessage.InformationModel.ComponentsInformation != null)
             {
                 var componentPackage = upgradeMessage.InformationModel.ComponentsInformation;
-                componentPackage.Kind = PackageKind.ComponentPackage;
+                componentPackage.Kind = PackageKind.Components;
                 componentPackage.Type = PackageType.Msi;
                 packages.Add(new PackageDescriptor(componentPackage));
             }
@@ -178,23 +178,23 @@ namespace Obrotro.CloudServices.AgentWatchDog.Messaging.Handlers
         /// <summary>
         /// This maps an upgrade status to the reason reported back to the sender.
         /// AppLockerFeatureNotAvailable, and any status not listed here, are reported as
-        /// InternalError.
+        /// Unknown.
         /// </summary>
         public static FailedUpgradeReason ToFailedUpgradeReason(UpgradeStatus status)
         {
             switch (status)
             {
-                case UpgradeStatus.AlreadyUpgrading:
-                    return FailedUpgradeReason.AlreadyUpgrading;
+                case UpgradeStatus.InProgress:
+                    return FailedUpgradeReason.InProgress;
 
                 case UpgradeStatus.CannotFindInstaller:
                     return FailedUpgradeReason.CannotFindInstaller;
 
                 case UpgradeStatus.DownloadFailed:
-                    return FailedUpgradeReason.DownloadFailed;
+                    return FailedUpgradeReason.DownloadsFailed;
 
-                case UpgradeStatus.InstallationProblem:
-                    return FailedUpgradeReason.InstallationProblem;
+                case UpgradeStatus.InstallFailed:
+                    return FailedUpgradeReason.InstallFailed;
 
                 case UpgradeStatus.InvalidPackage:
                     return FailedUpgradeReason.InvalidPackage;
@@ -205,8 +205,8 @@ namespace Obrotro.CloudServices.AgentWatchDog.Messaging.Handlers
                 case UpgradeStatus.NotEnoughDiskSpace:
                     return FailedUpgradeReason.NotEnoughDiskSpace;
 
-                case UpgradeStatus.PrerequisitesNotMet:
-                    return FailedUpgradeReason.PrerequisitesNotMet;
+                case UpgradeStatus.NoPrerequisites:
+                    return FailedUpgradeReason.NoPrerequisites;
 
                 case UpgradeStatus.Timeout:
                     return FailedUpgradeReason.Timeout;
@@ -215,10 +215,10 @@ namespace Obrotro.CloudServices.AgentWatchDog.Messaging.Handlers
                     return FailedUpgradeReason.BlockedForPolicyReasons;
 
                 case UpgradeStatus.AppLockerFeatureNotAvailable:
-                    return FailedUpgradeReason.InternalError;
+                    return FailedUpgradeReason.Unknown;
 
                 default:
-                    return FailedUpgradeReason.InternalError;
+                    return FailedUpgradeReason.Unknown;
             }
         }
     }

@@ -98,7 +98,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Messaging.StateStrategies
                 Type = messageResponse.EdgeServerMessageResponse.Type.GetValueOrDefault(),
                 Id = messageResponse.EdgeServerMessageResponse.MessageId,
                 Information = messageResponse.EdgeServerMessageResponse.Information,
-                MessageStatus = EdgeServerMessageStatus.Success,
+                MessageStatus = EdgeServerMessageStatus.Succeeded,
                 Outdated = messageResponse.EdgeServerMessageResponse.BootstrapperVersionOutdated,
                 RetryInformation = messageResponse.EdgeServerMessageResponse.RetryInformation,
             };

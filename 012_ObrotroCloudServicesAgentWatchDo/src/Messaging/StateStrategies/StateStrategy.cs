@@ -112,7 +112,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Messaging.StateStrategies
         private string GetBundleVersion(PackageKind packageKind, bool performDeepBundleCheck, IEnumerable<MsiProduct> installedMsis)
         {
             Obrotro.CloudServices.WindowsInstaller.Bundle.BundleInstallationStatus status =
-                Obrotro.CloudServices.WindowsInstaller.Bundle.BundleInstallationStatus.NotInstalled;
+                Obrotro.CloudServices.WindowsInstaller.Bundle.BundleInstallationStatus.Unknown;
 
             // A deep check needs it to be requested, not disabled in the registry, and an MSI list
             // to be available.
@@ -122,8 +122,10 @@ namespace Obrotro.CloudServices.AgentWatchDog.Messaging.StateStrategies
                 LogContext.Log.Information($"GetBundleVersion bundle installation status = {status} for bundle type = {packageKind}.");
             }
 
-            if (status == Obrotro.CloudServices.WindowsInstaller.Bundle.BundleInstallationStatus.NotInstalled
-                || status == Obrotro.CloudServices.WindowsInstaller.Bundle.BundleInstallationStatus.DeepCheckNotPerformed)
+            // An installed bundle, or one not checked, reports the version in the registry; a deep
+            // check that finds the bundle's MSIs missing reports 0.0.0.1, the not-installed version.
+            if (status == Obrotro.CloudServices.WindowsInstaller.Bundle.BundleInstallationStatus.Installed
+                || status == Obrotro.CloudServices.WindowsInstaller.Bundle.BundleInstallationStatus.Unknown)
             {
                 switch (packageKind)
                 {

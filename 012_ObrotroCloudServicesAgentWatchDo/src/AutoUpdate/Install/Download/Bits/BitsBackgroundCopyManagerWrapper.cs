@@ -7,10 +7,9 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install.Download.Bits
     public sealed class BitsBackgroundCopyManagerWrapper : IBitsBackgroundCopyManagerWrapper
     {
         /// <summary>
-        /// Creates the BITS manager COM object from its CLSID when the wrapper is built. This fails
-        /// if the BITS service is not available.
+        /// Creates the BITS manager (coclass CLSID F087771F-D74F-4C1A-BB8A-E16ACA9124EA) when the wrapper is built.
         /// </summary>
-        private readonly BackgroundCopyManager1_5 _backgroundCopyManager = (BackgroundCopyManager1_5)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("F087771F-D74F-4C1A-BB8A-E16ACA9124EA")));
+        private readonly BackgroundCopyManager1_5 _backgroundCopyManager = new BackgroundCopyManager1_5();
 
         public IBitsBackgroundCopyJobWrapper CreateJob()
         {

@@ -1,6 +1,4 @@
 using Obrotro.CloudServices.AgentFoundation.Common.Models;
-using Obrotro.CloudServices.Utilities;
-using Obrotro.CloudServices.ServiceRuntime.ConnectorHub;
 
 namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install.Download.Bits
 {
