@@ -787,7 +787,7 @@ namespace Obrotro.Cmp
                 int rc;
 
                 // Controls what is captured
-                rc = capabilities.GetCapabilityBool(CMP_CAP_ID.CAPID_CAPTURE, (int)CAP_CAPTURE.CAP_CAPTURE_ENABLE, out result);
+                rc = capabilities.GetCapabilityBool(CMP_CAP_ID.CAPID_CAPTURE, (int)CMP_CAP_CAPTURE.CAP_CAPTURE_ENABLE, out result);
                 // A failed query counts as false, so a host error reads as unsupported instead of
                 // throwing.
                 bool captureEnabled = CmpStatus.Succeeded(rc) ? result : false;
@@ -800,7 +800,7 @@ namespace Obrotro.Cmp
                 // stays false.
                 if (captureEnabled)
                 {
-                    rc = capabilities.GetCapabilityBool(CMP_CAP_ID.CAPID_CAPTURE, (int)CAP_CAPTURE.CAP_CAPTURE_AUDIO, out result);
+                    rc = capabilities.GetCapabilityBool(CMP_CAP_ID.CAPID_CAPTURE, (int)CMP_CAP_CAPTURE.CAP_CAPTURE_AUDIO, out result);
                     captureAudioCap = CmpStatus.Succeeded(rc) ? result : false;
                     if (!CmpStatus.Succeeded(rc))
                     {
@@ -809,63 +809,63 @@ namespace Obrotro.Cmp
 
                     if (captureAudioCap)
                     {
-                        rc = capabilities.GetCapabilityBool(CMP_CAP_ID.CAPID_CAPTURE, (int)CAP_CAPTURE.CAP_CAPTURE_AUDIO_SET_QUALITY, out result);
+                        rc = capabilities.GetCapabilityBool(CMP_CAP_ID.CAPID_CAPTURE, (int)CMP_CAP_CAPTURE.CAP_CAPTURE_AUDIO_SET_QUALITY, out result);
                         controlAudioQualityCap = CmpStatus.Succeeded(rc) ? result : false;
                         if (!CmpStatus.Succeeded(rc))
                         {
                             Diagnostics.TraceCmpComError(MethodBase.GetCurrentMethod(), "ICapabilities.GetCapabilityBool: CAPID_CAPTURE / CAP_CAPTURE_AUDIO_SET_QUALITY", rc);
                         }
 
-                        rc = capabilities.GetCapabilityBool(CMP_CAP_ID.CAPID_CAPTURE, (int)CAP_CAPTURE.CAP_CAPTURE_AUDIO_SET_DURATION, out result);
+                        rc = capabilities.GetCapabilityBool(CMP_CAP_ID.CAPID_CAPTURE, (int)CMP_CAP_CAPTURE.CAP_CAPTURE_AUDIO_SET_DURATION, out result);
                         controlAudioDurationCap = CmpStatus.Succeeded(rc) ? result : false;
                         if (!CmpStatus.Succeeded(rc))
                         {
                             Diagnostics.TraceCmpComError(MethodBase.GetCurrentMethod(), "ICapabilities.GetCapabilityBool: CAPID_CAPTURE / CAP_CAPTURE_AUDIO_SET_DURATION", rc);
                         }
 
-                        rc = capabilities.GetCapabilityBool(CMP_CAP_ID.CAPID_CAPTURE, (int)CAP_CAPTURE.CAP_CAPTURE_AUDIO_ENCODING_MPEG4, out result);
+                        rc = capabilities.GetCapabilityBool(CMP_CAP_ID.CAPID_CAPTURE, (int)CMP_CAP_CAPTURE.CAP_CAPTURE_AUDIO_ENCODING_MPEG4, out result);
                         captureAudioEncodingMpeg4Cap = CmpStatus.Succeeded(rc) ? result : false;
                         if (!CmpStatus.Succeeded(rc))
                         {
                             Diagnostics.TraceCmpComError(MethodBase.GetCurrentMethod(), "ICapabilities.GetCapabilityBool: CAPID_CAPTURE / CAP_CAPTURE_AUDIO_ENCODING_MPEG4", rc);
                         }
 
-                        rc = capabilities.GetCapabilityBool(CMP_CAP_ID.CAPID_CAPTURE, (int)CAP_CAPTURE.CAP_CAPTURE_AUDIO_ENCODING_MP3, out result);
+                        rc = capabilities.GetCapabilityBool(CMP_CAP_ID.CAPID_CAPTURE, (int)CMP_CAP_CAPTURE.CAP_CAPTURE_AUDIO_ENCODING_MP3, out result);
                         captureAudioEncodingMp3Cap = CmpStatus.Succeeded(rc) ? result : false;
                         if (!CmpStatus.Succeeded(rc))
                         {
                             Diagnostics.TraceCmpComError(MethodBase.GetCurrentMethod(), "ICapabilities.GetCapabilityBool: CAPID_CAPTURE / CAP_CAPTURE_AUDIO_ENCODING_MP3", rc);
                         }
 
-                        rc = capabilities.GetCapabilityBool(CMP_CAP_ID.CAPID_CAPTURE, (int)CAP_CAPTURE.CAP_CAPTURE_AUDIO_ENCODING_3GPP, out result);
+                        rc = capabilities.GetCapabilityBool(CMP_CAP_ID.CAPID_CAPTURE, (int)CMP_CAP_CAPTURE.CAP_CAPTURE_AUDIO_ENCODING_3GPP, out result);
                         captureAudioEncoding3gppCap = CmpStatus.Succeeded(rc) ? result : false;
                         if (!CmpStatus.Succeeded(rc))
                         {
                             Diagnostics.TraceCmpComError(MethodBase.GetCurrentMethod(), "ICapabilities.GetCapabilityBool: CAPID_CAPTURE / CAP_CAPTURE_AUDIO_ENCODING_3GPP", rc);
                         }
 
-                        rc = capabilities.GetCapabilityBool(CMP_CAP_ID.CAPID_CAPTURE, (int)CAP_CAPTURE.CAP_CAPTURE_AUDIO_ENCODING_WAV, out result);
+                        rc = capabilities.GetCapabilityBool(CMP_CAP_ID.CAPID_CAPTURE, (int)CMP_CAP_CAPTURE.CAP_CAPTURE_AUDIO_ENCODING_WAV, out result);
                         captureAudioEncodingWavCap = CmpStatus.Succeeded(rc) ? result : false;
                         if (!CmpStatus.Succeeded(rc))
                         {
                             Diagnostics.TraceCmpComError(MethodBase.GetCurrentMethod(), "ICapabilities.GetCapabilityBool: CAPID_CAPTURE / CAP_CAPTURE_AUDIO_ENCODING_WAV", rc);
                         }
 
-                        rc = capabilities.GetCapabilityBool(CMP_CAP_ID.CAPID_CAPTURE, (int)CAP_CAPTURE.CAP_CAPTURE_AUDIO_ENCODING_AAC_ADTS, out result);
+                        rc = capabilities.GetCapabilityBool(CMP_CAP_ID.CAPID_CAPTURE, (int)CMP_CAP_CAPTURE.CAP_CAPTURE_AUDIO_ENCODING_AAC_ADTS, out result);
                         captureAudioAacAdtsCap = CmpStatus.Succeeded(rc) ? result : false;
                         if (!CmpStatus.Succeeded(rc))
                         {
                             Diagnostics.TraceCmpComError(MethodBase.GetCurrentMethod(), "ICapabilities.GetCapabilityBool: CAPID_CAPTURE / CAP_CAPTURE_AUDIO_ENCODING_AAC_ADTS", rc);
                         }
 
-                        rc = capabilities.GetCapabilityBool(CMP_CAP_ID.CAPID_CAPTURE, (int)CAP_CAPTURE.CAP_CAPTURE_AUDIO_ENCODING_AMR_NB, out result);
+                        rc = capabilities.GetCapabilityBool(CMP_CAP_ID.CAPID_CAPTURE, (int)CMP_CAP_CAPTURE.CAP_CAPTURE_AUDIO_ENCODING_AMR_NB, out result);
                         captureAudioEncodingAmrNbCap = CmpStatus.Succeeded(rc) ? result : false;
                         if (!CmpStatus.Succeeded(rc))
                         {
                             Diagnostics.TraceCmpComError(MethodBase.GetCurrentMethod(), "ICapabilities.GetCapabilityBool: CAPID_CAPTURE / CAP_CAPTURE_AUDIO_ENCODING_AMR_NB", rc);
                         }
 
-                        rc = capabilities.GetCapabilityBool(CMP_CAP_ID.CAPID_CAPTURE, (int)CAP_CAPTURE.CAP_CAPTURE_AUDIO_ENCODING_AMR_WB, out result);
+                        rc = capabilities.GetCapabilityBool(CMP_CAP_ID.CAPID_CAPTURE, (int)CMP_CAP_CAPTURE.CAP_CAPTURE_AUDIO_ENCODING_AMR_WB, out result);
                         captureAudioEncodingAmrWbCap = CmpStatus.Succeeded(rc) ? result : false;
                         if (!CmpStatus.Succeeded(rc))
                         {

@@ -339,7 +339,7 @@ namespace Obrotro.Cmp
                 ushort num4 = 0;
                 ushort num5 = 0;
                 ushort type = 0;
-                int returnValue = safeCom.GetCapabilityBool(CMP_CAP_ID.CAPID_DEVICE_INFO, System.Convert.ToUInt32(DeviceCaps.CAP_DEVICE_ENABLE), out flag);
+                int returnValue = safeCom.GetCapabilityBool(CMP_CAP_ID.CAPID_DEVICE_INFO, (short)DeviceCaps.CAP_DEVICE_ENABLE, out flag);
                 // If the enable query fails, the out value is not trusted, so the flag is forced
                 // to false and the OS, version and type queries below are skipped.
                 flag = CmpStatus.Succeeded(returnValue) ? flag : false;
@@ -349,34 +349,34 @@ namespace Obrotro.Cmp
                 }
                 if (flag)
                 {
-                    returnValue = safeCom.GetCapabilityUInt16(CMP_CAP_ID.CAPID_DEVICE_INFO, System.Convert.ToUInt32(DeviceCaps.CAP_DEVICE_OS), out val);
+                    returnValue = safeCom.GetCapabilityUInt16(CMP_CAP_ID.CAPID_DEVICE_INFO, (short)DeviceCaps.CAP_DEVICE_OS, out val);
                     // A failed individual query is only traced; its out value is still used below,
                     // and the remaining queries still run.
                     if (!CmpStatus.Succeeded(returnValue))
                     {
                         Diagnostics.TraceCmpComError(System.Reflection.MethodBase.GetCurrentMethod(), "GetCapabilityUInt16: CAP_DEVICE_OS", returnValue);
                     }
-                    returnValue = safeCom.GetCapabilityUInt16(CMP_CAP_ID.CAPID_DEVICE_INFO, System.Convert.ToUInt32(DeviceCaps.CAP_DEVICE_OS_VER_HIGH), out num2);
+                    returnValue = safeCom.GetCapabilityUInt16(CMP_CAP_ID.CAPID_DEVICE_INFO, (short)DeviceCaps.CAP_DEVICE_OS_VER_HIGH, out num2);
                     if (!CmpStatus.Succeeded(returnValue))
                     {
                         Diagnostics.TraceCmpComError(System.Reflection.MethodBase.GetCurrentMethod(), "GetCapabilityUInt16: CAP_DEVICE_OS_VER_HIGH", returnValue);
                     }
-                    returnValue = safeCom.GetCapabilityUInt16(CMP_CAP_ID.CAPID_DEVICE_INFO, System.Convert.ToUInt32(DeviceCaps.CAP_DEVICE_OS_VER_LOW), out num3);
+                    returnValue = safeCom.GetCapabilityUInt16(CMP_CAP_ID.CAPID_DEVICE_INFO, (short)DeviceCaps.CAP_DEVICE_OS_VER_LOW, out num3);
                     if (!CmpStatus.Succeeded(returnValue))
                     {
                         Diagnostics.TraceCmpComError(System.Reflection.MethodBase.GetCurrentMethod(), "GetCapabilityUInt16: CAP_DEVICE_OS_VER_LOW", returnValue);
                     }
-                    returnValue = safeCom.GetCapabilityUInt16(CMP_CAP_ID.CAPID_DEVICE_INFO, System.Convert.ToUInt32(DeviceCaps.CAP_DEVICE_OS_VER_MINOR), out num4);
+                    returnValue = safeCom.GetCapabilityUInt16(CMP_CAP_ID.CAPID_DEVICE_INFO, (short)DeviceCaps.CAP_DEVICE_OS_VER_MINOR, out num4);
                     if (!CmpStatus.Succeeded(returnValue))
                     {
                         Diagnostics.TraceCmpComError(System.Reflection.MethodBase.GetCurrentMethod(), "GetCapabilityUInt16: CAP_DEVICE_OS_VER_MINOR", returnValue);
                     }
-                    returnValue = safeCom.GetCapabilityUInt16(CMP_CAP_ID.CAPID_DEVICE_INFO, System.Convert.ToUInt32(DeviceCaps.CAP_DEVICE_OS_VER_BUILD), out num5);
+                    returnValue = safeCom.GetCapabilityUInt16(CMP_CAP_ID.CAPID_DEVICE_INFO, (short)DeviceCaps.CAP_DEVICE_OS_VER_BUILD, out num5);
                     if (!CmpStatus.Succeeded(returnValue))
                     {
                         Diagnostics.TraceCmpComError(System.Reflection.MethodBase.GetCurrentMethod(), "GetCapabilityUInt16: CAP_DEVICE_OS_VER_BUILD", returnValue);
                     }
-                    returnValue = safeCom.GetCapabilityUInt16(CMP_CAP_ID.CAPID_DEVICE_INFO, System.Convert.ToUInt32(DeviceCaps.CAP_DEVICE_TYPE), out type);
+                    returnValue = safeCom.GetCapabilityUInt16(CMP_CAP_ID.CAPID_DEVICE_INFO, (short)DeviceCaps.CAP_DEVICE_TYPE, out type);
                     if (!CmpStatus.Succeeded(returnValue))
                     {
                         Diagnostics.TraceCmpComError(System.Reflection.MethodBase.GetCurrentMethod(), "GetCapabilityUInt16: CAP_DEVICE_TYPE", returnValue);

@@ -263,7 +263,7 @@ namespace Obrotro.Cmp
                             // Signalling the named event asks the session host to disconnect;
                             // success here means the event was set, not that the disconnect has
                             // finished.
-                            using (EventWaitHandle disconnectEvent = EventWaitHandle.OpenExisting(XenDesktopDisconnectEventName, EventWaitHandleRights.Modify))
+                            using (EventWaitHandle disconnectEvent = EventWaitHandleAcl.OpenExisting(XenDesktopDisconnectEventName, EventWaitHandleRights.Modify))
                             {
                                 disconnectEvent.Set();
                                 return true;
@@ -574,7 +574,7 @@ namespace Obrotro.Cmp
             {
                 // If the event does not exist, OpenExisting throws
                 // WaitHandleCannotBeOpenedException, which is caught below and returns false.
-                hotCacheChanged = EventWaitHandle.OpenExisting(XenDesktopHotCacheEventName, EventWaitHandleRights.Synchronize);
+                hotCacheChanged = EventWaitHandleAcl.OpenExisting(XenDesktopHotCacheEventName, EventWaitHandleRights.Synchronize);
 
                 // The array is rebuilt on every open because hotCacheChanged is a new handle each
                 // time.

@@ -388,7 +388,7 @@ namespace Obrotro.Cmp
       // sizes are known.
       verticalScrollBar.SetValue(ScrollBar.MinimumProperty, 0.0);
       verticalScrollBar.SetValue(ScrollBar.MaximumProperty, 0.0);
-      verticalScrollBar.SetValue(ScrollBar.OrientationProperty, Orientation.Vertical);
+      verticalScrollBar.SetValue(ScrollBar.OrientationProperty, System.Windows.Controls.Orientation.Vertical);
       verticalScrollBar.SetValue(Control.CursorProperty, System.Windows.Input.Cursors.Arrow);
       verticalScrollBar.SetBinding(ScrollBar.ViewportSizeProperty, actualHeightBinding);
       verticalScrollBar.SetValue(UIElement.VisibilityProperty, Visibility.Collapsed);
@@ -400,7 +400,7 @@ namespace Obrotro.Cmp
       horizontalScrollBar.SetValue(Grid.RowProperty, 1);
       horizontalScrollBar.SetValue(ScrollBar.MinimumProperty, 0.0);
       horizontalScrollBar.SetValue(ScrollBar.MaximumProperty, 0.0);
-      horizontalScrollBar.SetValue(ScrollBar.OrientationProperty, Orientation.Horizontal);
+      horizontalScrollBar.SetValue(ScrollBar.OrientationProperty, System.Windows.Controls.Orientation.Horizontal);
       horizontalScrollBar.SetValue(Control.CursorProperty, System.Windows.Input.Cursors.Arrow);
       horizontalScrollBar.SetBinding(ScrollBar.ViewportSizeProperty, actualHeightBinding);
       horizontalScrollBar.SetValue(UIElement.VisibilityProperty, Visibility.Collapsed);

@@ -580,7 +580,7 @@ namespace Obrotro.Cmp
         /// </summary>
         private static void LayoutWindow(Window window, ViewportInfo viewport, ClientState connection)
         {
-            if (connection != null && connection.Protocol == Protocol.ObrotroIca)
+            if (connection != null && connection.IsObrotroProtocol)
             {
                 DoViewportMatch(window, viewport);
             }
