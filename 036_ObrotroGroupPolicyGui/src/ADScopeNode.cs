@@ -7,7 +7,7 @@ using Obrotro.GroupPolicy.DataModel;
 using Obrotro.GroupPolicy.DataModel.Templates;
 using Obrotro.GroupPolicy.Utilities.ActiveDirectory;
 using Microsoft.ManagementConsole;
-using Microsoft.Practices.Unity;
+using Unity;
 using InteropSnapin = Obrotro.GroupPolicy.Gui.InteropSnapin;
 using ResourceStrings = Obrotro.GroupPolicy.Gui.Resources.Strings;
 
@@ -218,11 +218,11 @@ namespace Obrotro.GroupPolicy.Gui
             {
                 if (channel != null)
                 {
-                    if (channel.State == CommunicationState.Faulted)
+                    if (((ICommunicationObject)channel).State == CommunicationState.Faulted)
                     {
                         try
                         {
-                            channel.Abort();
+                            ((ICommunicationObject)channel).Abort();
                         }
                         catch (System.Exception e)
                         {
@@ -233,13 +233,13 @@ namespace Obrotro.GroupPolicy.Gui
                     {
                         try
                         {
-                            channel.Close();
+                            ((ICommunicationObject)channel).Close();
                         }
                         catch (System.Exception)
                         {
                             // If a graceful close fails, the channel is aborted so that its
                             // resources are still released.
-                            channel.Abort();
+                            ((ICommunicationObject)channel).Abort();
                         }
                     }
                 }

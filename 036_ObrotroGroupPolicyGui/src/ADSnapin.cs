@@ -2,7 +2,7 @@ using Obrotro.GroupPolicy.Utilities.Diagnostics;
 using Obrotro.Console.CommonControls.DialogHost;
 using Microsoft.ManagementConsole;
 using Microsoft.ManagementConsole.Advanced;
-using Microsoft.Practices.Unity;
+using Unity;
 using ResourceStrings = Obrotro.GroupPolicy.Gui.Resources.Strings;
 
 namespace Obrotro.GroupPolicy.Gui

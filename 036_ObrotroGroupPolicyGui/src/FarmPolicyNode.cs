@@ -4,16 +4,18 @@ using System.IO;
 using System.Windows.Controls;
 using System.Diagnostics;
 using Obrotro.GroupPolicy.DataModel;
+using Obrotro.Console.CommonControls.DialogHost;
 using Obrotro.GroupPolicy.Filters;
+using Obrotro.GroupPolicy.Utilities;
 using Obrotro.GroupPolicy.Gui.Views;
 using Obrotro.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Obrotro.GroupPolicy.Gui
 {
     /// <summary>
     /// Hosts one farm policy document, either the computer or the user one, and supplies its
-    /// editing view. Passing computerPolicy as true selects Phase.Farm, and false selects
+    /// editing view. Passing computerPolicy as true selects Phase.Machine, and false selects
     /// Phase.User.
     /// </summary>
     public class FarmPolicyNode : IDisposable
@@ -42,7 +44,7 @@ namespace Obrotro.GroupPolicy.Gui
             Trace.WriteLine("useXml is set to: " + useXml);
             _container.RegisterInstance(dialogHost);
 
-            _phase = computerPolicy ? Phase.Farm : Phase.User;
+            _phase = computerPolicy ? Phase.Machine : Phase.User;
             _scope = new Scope(document, _phase, useXml, saveDocumentAction);
 
             // The view is read-only when no save action is supplied.
@@ -55,6 +57,7 @@ namespace Obrotro.GroupPolicy.Gui
             _container.RegisterInstance<IScopeContext>(scopeContext);
             _container.RegisterInstance(_scope);
             _container.RegisterInstance<IScope>(_scope);
+            _container.RegisterInstance(_phase == Phase.Machine ? "computerScope" : "userScope", _scope);
             // The bridge is registered as an instance so that the view and Refresh share one
             // bridge. Without this, Unity would build a new one on each Resolve.
             _container.RegisterInstance(_container.Resolve<ActionBridge>());

@@ -5,10 +5,12 @@ using System.Windows.Controls;
 using System.Diagnostics;
 using Obrotro.GroupPolicy.DataModel;
 using Obrotro.GroupPolicy.DataModel.Templates;
+using Obrotro.Console.CommonControls.DialogHost;
 using Obrotro.GroupPolicy.Filters;
+using Obrotro.GroupPolicy.Utilities;
 using Obrotro.GroupPolicy.Gui.Views;
 using Obrotro.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Obrotro.GroupPolicy.Gui
 {
@@ -47,7 +49,7 @@ namespace Obrotro.GroupPolicy.Gui
             _container.RegisterInstance(dialogHost);
 
             _scope = TemplateManager.LoadTemplates();
-            _computerScope = new Scope(computerDocument, Phase.Farm, useXml, computerDocumentSaveAction);
+            _computerScope = new Scope(computerDocument, Phase.Machine, useXml, computerDocumentSaveAction);
             _userScope = new Scope(userDocument, Phase.User, useXml, userDocumentSaveAction);
 
             // The node is writable when either document can be saved. The summary node requires

@@ -4,10 +4,12 @@ using System.IO;
 using System.Windows.Controls;
 using System.Diagnostics;
 using Obrotro.GroupPolicy.DataModel;
+using Obrotro.Console.CommonControls.DialogHost;
 using Obrotro.GroupPolicy.Filters;
+using Obrotro.GroupPolicy.Utilities;
 using Obrotro.GroupPolicy.Gui.Views;
 using Obrotro.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Obrotro.GroupPolicy.Gui
 {
@@ -57,7 +59,7 @@ namespace Obrotro.GroupPolicy.Gui
 
             _container.RegisterInstance<IScopeContext>(scopeContext);
 
-            _computerScope = new Scope(computerDocument, Phase.Farm, useXml, computerDocumentSaveAction);
+            _computerScope = new Scope(computerDocument, Phase.Machine, useXml, computerDocumentSaveAction);
             _userScope = new Scope(userDocument, Phase.User, useXml, userDocumentSaveAction);
             
             _container.RegisterInstance(dialogHost);

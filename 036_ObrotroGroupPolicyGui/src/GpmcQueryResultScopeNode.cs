@@ -5,7 +5,7 @@ using Obrotro.GroupPolicy.Gui.ViewModel;
 using Obrotro.GroupPolicy.Gui.Views;
 using Microsoft.ManagementConsole;
 using Microsoft.ManagementConsole.Advanced;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Obrotro.GroupPolicy.Gui
 {
@@ -50,7 +50,7 @@ namespace Obrotro.GroupPolicy.Gui
             var resultsView = new FormViewDescription
                                   {
                                       ControlType = typeof(MmcFormViewHostControl),
-                                      DisplayName = Strings.GpmcModelingResults_ViewTitle,
+                                      DisplayName = Strings.ModelingWizard_ResultsPageTitle,
                                       ViewType = typeof(FormView),
                                       Tag = Container
                                   };

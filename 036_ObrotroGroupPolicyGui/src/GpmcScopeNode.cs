@@ -7,7 +7,7 @@ using Obrotro.GroupPolicy.Gui.Resources;
 using Obrotro.GroupPolicy.Gui.Views;
 using Obrotro.Windows.Controls;
 using Microsoft.ManagementConsole;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Obrotro.GroupPolicy.Gui
 {

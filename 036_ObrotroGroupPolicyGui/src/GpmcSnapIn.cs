@@ -1,7 +1,7 @@
 using Obrotro.Console.CommonControls.DialogHost;
 using Microsoft.ManagementConsole;
 using Microsoft.ManagementConsole.Advanced;
-using Microsoft.Practices.Unity;
+using Unity;
 using ResourceStrings = Obrotro.GroupPolicy.Gui.Resources.Strings;
 
 namespace Obrotro.GroupPolicy.Gui

@@ -5,7 +5,7 @@ namespace Obrotro.GroupPolicy.Gui {
 
     using Obrotro.GroupPolicy.Gui.Resources;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Holds resources and properties that can be modified by the host of a GPM, including MMC.

@@ -9,7 +9,7 @@ namespace Obrotro.GroupPolicy.Gui {
     using Obrotro.GroupPolicy.Gui.Views;
 
     using Microsoft.ManagementConsole;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using UserControl = System.Windows.Forms.UserControl;
 

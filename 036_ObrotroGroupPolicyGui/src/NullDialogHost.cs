@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Forms;
+using Obrotro.Console.CommonControls.DialogHost;
 using Obrotro.Windows;
 using CommonDialog = System.Windows.Forms.CommonDialog;
 

@@ -1,4 +1,4 @@
-using Obrotro.GroupPolicy.Filters;
+using Obrotro.GroupPolicy.Utilities;
 
 namespace Obrotro.GroupPolicy.Gui
 {

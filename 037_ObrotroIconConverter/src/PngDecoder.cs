@@ -91,7 +91,13 @@ namespace Obrotro.IconConverter
 
             byte[] raw;
             idat.Position = 0;
+#if NET48
+            // No ZLibStream before .NET 6: the deflate data starts after the 2-byte zlib header.
+            idat.Position = 2;
+            using (var inflater = new DeflateStream(idat, CompressionMode.Decompress))
+#else
             using (var inflater = new ZLibStream(idat, CompressionMode.Decompress))
+#endif
             using (var output = new MemoryStream())
             {
                 inflater.CopyTo(output);

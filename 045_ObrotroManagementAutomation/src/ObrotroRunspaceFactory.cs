@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Management.Automation;
 using System.Management.Automation.Runspaces;
 using System.Diagnostics.CodeAnalysis;
@@ -27,13 +29,10 @@ namespace Obrotro.Management.Automation
         [SuppressMessage("Microsoft.Reliability", "CA2000:Dispose objects before losing scope", Justification = "Object is returned to caller.")]
         public static Runspace CreateLocalRunspace()
         {
-            var configuration = RunspaceConfiguration.Create();
-            PSSnapInException warning;
-            // Non-fatal snap-in problems are reported through the out parameter, not thrown. The
-            // second call reuses the same variable, so only its result remains in it.
-            configuration.AddPSSnapIn("Obrotro.XenApp.Commands", out warning);
-            configuration.AddPSSnapIn("Obrotro.Common.Commands", out warning);
-            // Both snap-ins go into the configuration before the runspace is built, so their
+            var configuration = InitialSessionState.CreateDefault2();
+            // PowerShell 7 has no snap-ins: the XenApp and common-command modules are imported.
+            configuration.ImportPSModule(SnapInModules());
+            // Both modules go into the configuration before the runspace is built, so their
             // commands are available to the first pipeline run on it.
             var runspace = RunspaceFactory.CreateRunspace(configuration);
             // Open is synchronous, so the runspace is usable on return. The caller owns it and
@@ -94,11 +93,7 @@ namespace Obrotro.Management.Automation
         public static RunspacePool CreateLocalRunspacePool()
         {
             var sessionState = InitialSessionState.Create();
-            PSSnapInException warning;
-            // A pool is built from InitialSessionState, which imports snap-ins, rather than from
-            // RunspaceConfiguration as the single local runspace is.
-            sessionState.ImportPSSnapIn("Obrotro.XenApp.Commands", out warning);
-            sessionState.ImportPSSnapIn("Obrotro.Common.Commands", out warning);
+            sessionState.ImportPSModule(SnapInModules());
             var pool = RunspaceFactory.CreateRunspacePool(sessionState);
             pool.Open();
             return pool;
@@ -147,6 +142,19 @@ namespace Obrotro.Management.Automation
                     _defaultRunspacePool = CreateLocalRunspacePool();
                 return _defaultRunspacePool;
             }
+        }
+
+        /// <summary>
+        /// Gets the modules that stand for the XenApp and common-command snap-ins: the module
+        /// assembly of that name beside this one, else the module of that name on the module path.
+        /// </summary>
+        /// <returns>The module paths or names.</returns>
+        private static string[] SnapInModules()
+        {
+            var directory = Path.GetDirectoryName(typeof(ObrotroRunspaceFactory).Assembly.Location);
+            return new[] { "Obrotro.XenApp.Commands", "Obrotro.Common.Commands" }
+                .Select(name => File.Exists(Path.Combine(directory, name + ".dll")) ? Path.Combine(directory, name + ".dll") : name)
+                .ToArray();
         }
 
         /// <summary>

@@ -39,7 +39,8 @@ namespace Obrotro.Management.Automation
 
                 Collection<PSObject> results = powerShell.Invoke(input ?? new object[0]);
 
-                errors = powerShell.Streams.Error;
+                // A copy: disposing the PowerShell clears its own error collection.
+                errors = new PSDataCollection<ErrorRecord>(powerShell.Streams.Error);
 
                 return command.ParseResult(results);
             }
@@ -163,7 +164,8 @@ namespace Obrotro.Management.Automation
 
                 Collection<PSObject> results = powerShell.Invoke(input ?? new object[0]);
 
-                errors = powerShell.Streams.Error;
+                // A copy: disposing the PowerShell clears its own error collection.
+                errors = new PSDataCollection<ErrorRecord>(powerShell.Streams.Error);
 
                 return results.Select(item => (T)PSObjectHelper.ConvertTo<T>(item));
             }

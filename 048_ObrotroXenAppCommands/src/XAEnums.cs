@@ -681,7 +681,7 @@ namespace Obrotro.XenApp.Commands
     public enum ProductEdition
     {
         /// <summary>
-        /// Product Edition not designated as Advanced, Enterprise, or Platinum.
+        /// Product Edition not designated as Standard, Advanced, Enterprise, or Platinum.
         /// </summary>
         Other = 0,
         /// <summary>
@@ -695,7 +695,11 @@ namespace Obrotro.XenApp.Commands
         /// <summary>
         /// Product Edition: Platinum.
         /// </summary>
-        Platinum = 3
+        Platinum = 3,
+        /// <summary>
+        /// Product Edition: Standard.
+        /// </summary>
+        Standard = 4
     }
 
     /// <summary>

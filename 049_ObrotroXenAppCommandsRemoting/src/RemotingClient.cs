@@ -1,5 +1,4 @@
 #define TRACE
-using Obrotro.XenApp.Commands.Remoting.Data;
 using Obrotro.XenApp.Service;
 using System;
 using System.Diagnostics;
@@ -14,7 +13,7 @@ namespace Obrotro.XenApp.Commands.Remoting
 	/// matching remote service contract through Invoke, so a new task needs only a wrapper that
 	/// names the contract, the parameter and result types, and the service call.
 	/// </summary>
-	public class RemotingClient : 
+	public partial class RemotingClient : 
 		IAccountTasks, 
 		IAdministratorTasks, 
 		IAppTasks, 

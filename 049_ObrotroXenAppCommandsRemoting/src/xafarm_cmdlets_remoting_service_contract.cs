@@ -116,7 +116,10 @@ namespace Obrotro.XenApp.Commands.Remoting
         {
             NetTcpBinding tcpBinding = new NetTcpBinding();
             // The reliable session setting decides which set of quotas and timeouts below applies.
-            tcpBinding.ReliableSession.Enabled = reliableSession;
+            // Mono's NetTcpBinding has no reliable session (null there): the TCP transport session
+            // still gives each client its own session.
+            if (tcpBinding.ReliableSession != null)
+                tcpBinding.ReliableSession.Enabled = reliableSession;
 
             if (reliableSession)
             {

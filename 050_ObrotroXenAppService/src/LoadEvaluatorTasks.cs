@@ -96,5 +96,10 @@ namespace Obrotro.XenApp.Service
         [DataMember]
         public String[] TargetNames { get; set; }
 
+        /** bool: TargetNames are application names; false, server names */
+
+        [DataMember]
+        public bool IsTargetApp { get; set; }
+
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Configuration.Install;
 using System.ServiceProcess;
@@ -20,7 +21,12 @@ namespace Obrotro.XenApp.Commands.Remoting
             OnStop();
             LocalTrace.Instance.TraceMsg("Adding remoting service endpoints");
             hosts.Add(RemotingService.CreateRemotingServiceHost());
-            hosts.Add(RemotingService.CreateCommandsServiceHost());
+            // Mono's net.tcp opens one socket per listen address and cannot share port 2513 with the
+            // remoting host, so there the commands service endpoints are left out.
+            if (Type.GetType("Mono.Runtime") == null)
+                hosts.Add(RemotingService.CreateCommandsServiceHost());
+            else
+                LocalTrace.Instance.TraceMsg("Commands service endpoints not added: the port cannot be shared on Mono");
             LocalTrace.Instance.TraceMsg("Remoting service started");
         }
 

@@ -1438,7 +1438,7 @@ namespace Obrotro.XenApp.Service
             if (input == null || input.TargetNames == null) throw new ArgumentNullException("input");
             using (LoadEvaluatorModel model = new LoadEvaluatorModel("AttachLoadEvaluator"))
             {
-                model.AttachLoadEvaluator(input.Name, input.TargetNames);
+                model.AttachLoadEvaluator(input.Name, input.TargetNames, input.IsTargetApp);
                 return model.TaskResults;
             }
         }

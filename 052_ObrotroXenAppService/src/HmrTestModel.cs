@@ -107,7 +107,7 @@ namespace Obrotro.XenApp.Service
             if (String.IsNullOrEmpty(serverName))
             {
                 if (!this.Handler.CheckImaError(ImaInterop.ComSrv.GetFarmHcaTests(false, out oldTests), LocalizedStrings.ErrorEnumeratingHmrTests, "GetFarmHcaTests", null))
-                    return null;
+                    return newTests.ToArray();
 
                 foreach (HcaTestConfig t in oldTests) newTests.Add(ToXAHmrTest(t, null));
             }

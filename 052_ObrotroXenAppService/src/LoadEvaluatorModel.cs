@@ -159,7 +159,7 @@ namespace Obrotro.XenApp.Service {
         /// A null name keeps evaluator uid 0 for the attach call. All targets must resolve before
         /// one attach call is made for all of them, so no app is changed if any name fails.
         /// </summary>
-        internal void AttachLoadEvaluator(string name, string[] targetNames) {
+        internal void AttachLoadEvaluator(string name, string[] targetNames, bool isTargetApp) {
             ulong evalUid = 0;
             var appUid = new ulong[targetNames.Length];
 
@@ -171,7 +171,7 @@ namespace Obrotro.XenApp.Service {
             }
 
             for (var i = 0; i < targetNames.Length; i++) {
-                appUid[i] = AppConverter.ResolveAppUid(targetNames[i], Handler);
+                appUid[i] = isTargetApp ? AppConverter.ResolveAppUid(targetNames[i], Handler) : ServerConverter.GetServerUid(targetNames[i], Handler);
                 if (appUid[i] == 0)
                     return;
             }

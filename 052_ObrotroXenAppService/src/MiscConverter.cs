@@ -566,6 +566,8 @@ namespace Obrotro.XenApp.Service
             // The codes are matched case-sensitively; a null or unknown code gives Unknown.
             switch (edition)
             {
+                case "STD":
+                    return ProductEdition.Standard;
                 case "ADV":
                     return ProductEdition.Advanced;
                 case "ENT":

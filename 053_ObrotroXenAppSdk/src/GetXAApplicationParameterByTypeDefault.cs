@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Management.Automation;
 using System.Management.Automation.Runspaces;
-using System.Web.Services.Protocols;
 using Obrotro.Management.Automation;
 using Obrotro.XenApp.Commands;
 

@@ -7,7 +7,6 @@ namespace Obrotro.XenApp.Sdk
 	using System.Management.Automation.Runspaces;
 	using System.Resources;
 	using Obrotro.Management.Automation;
-	using Obrotro.Management.Automation.Internal;
 
 	/// <summary>
 	/// <para type="synopsis">Command generator for Get-XALoadBalancingPolicyFilter.</para>

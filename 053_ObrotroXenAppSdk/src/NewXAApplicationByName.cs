@@ -162,6 +162,14 @@ namespace Obrotro.XenApp.Sdk
         
         private bool _MaximizedOnStartup_set;
         
+        private System.Nullable<bool> _LoadBalancingApplicationCheckEnabled;
+        
+        private bool _LoadBalancingApplicationCheckEnabled_set;
+        
+        private System.Nullable<bool> _PreLaunch;
+        
+        private bool _PreLaunch_set;
+        
         private string _ProfileLocation;
         
         private bool _ProfileLocation_set;
@@ -690,6 +698,32 @@ namespace Obrotro.XenApp.Sdk
             }
         }
         
+        public System.Nullable<bool> LoadBalancingApplicationCheckEnabled
+        {
+            get
+            {
+                return this._LoadBalancingApplicationCheckEnabled;
+            }
+            set
+            {
+                this._LoadBalancingApplicationCheckEnabled_set = true;
+                this._LoadBalancingApplicationCheckEnabled = value;
+            }
+        }
+        
+        public System.Nullable<bool> PreLaunch
+        {
+            get
+            {
+                return this._PreLaunch;
+            }
+            set
+            {
+                this._PreLaunch_set = true;
+                this._PreLaunch = value;
+            }
+        }
+        
         public string ProfileLocation
         {
             get
@@ -972,6 +1006,14 @@ namespace Obrotro.XenApp.Sdk
                 if (this._MaximizedOnStartup_set)
                 {
                     command.Parameters.Add("MaximizedOnStartup", this.MaximizedOnStartup);
+                }
+                if (this._LoadBalancingApplicationCheckEnabled_set)
+                {
+                    command.Parameters.Add("LoadBalancingApplicationCheckEnabled", this.LoadBalancingApplicationCheckEnabled);
+                }
+                if (this._PreLaunch_set)
+                {
+                    command.Parameters.Add("PreLaunch", this.PreLaunch);
                 }
                 if (this._ProfileLocation_set)
                 {

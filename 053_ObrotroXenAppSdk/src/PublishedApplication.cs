@@ -1,15 +1,14 @@
 using System.Collections.Generic;
 using System.Management.Automation;
-using Management = Obrotro.Management.Automation;
+using ManagementAutomation = Obrotro.Management.Automation;
 using Obrotro.XenApp.Commands;
-using Obrotro.XenApp.Commands.Data;
 
 namespace Obrotro.XenApp.Sdk
 {
 	/// <summary>
 	/// </summary>
 	[global::System.CodeDom.Compiler.GeneratedCode("CommandGeneratorGenerator.tt", "1.0.0.0")]
-	public class GetXASessionProcessByName : Management.CommandGeneratorBase, Management.ICommandGenerator<global::Obrotro.XenApp.Commands.XASessionProcess>
+	public class GetXASessionProcessByName : ManagementAutomation.CommandGeneratorBase, ManagementAutomation.ICommandGenerator<global::Obrotro.XenApp.Commands.XASessionProcess>
 	{
 		private string _ServerName;
 
@@ -87,7 +86,7 @@ namespace Obrotro.XenApp.Sdk
 			// than the shell output.
 			if (results != null)
 				foreach (var r in results)
-					if (Management.PSObjectHelper.ConvertTo<global::Obrotro.XenApp.Commands.XASessionProcess>(r) is var result && result != null)
+					if (ManagementAutomation.PSObjectHelper.ConvertTo<global::Obrotro.XenApp.Commands.XASessionProcess>(r) is var result && result != null)
 						yield return result;
 		}
 	}
@@ -98,7 +97,7 @@ namespace Obrotro.XenApp.Sdk
 	/// <summary>
 	/// </summary>
 	[global::System.CodeDom.Compiler.GeneratedCode("CommandGeneratorGenerator.tt", "1.0.0.0")]
-	public class GetXASessionProcessByObject : Management.CommandGeneratorBase, Management.ICommandGenerator<global::Obrotro.XenApp.Commands.XASessionProcess>
+	public class GetXASessionProcessByObject : ManagementAutomation.CommandGeneratorBase, ManagementAutomation.ICommandGenerator<global::Obrotro.XenApp.Commands.XASessionProcess>
 	{
 		private global::Obrotro.XenApp.Commands.XASession[] _InputObject;
 
@@ -138,7 +137,7 @@ namespace Obrotro.XenApp.Sdk
 			// fail to convert are skipped lazily.
 			if (results != null)
 				foreach (var r in results)
-					if (Management.PSObjectHelper.ConvertTo<global::Obrotro.XenApp.Commands.XASessionProcess>(r) is var result && result != null)
+					if (ManagementAutomation.PSObjectHelper.ConvertTo<global::Obrotro.XenApp.Commands.XASessionProcess>(r) is var result && result != null)
 						yield return result;
 		}
 	}
@@ -149,7 +148,7 @@ namespace Obrotro.XenApp.Sdk
 	/// <summary>
 	/// </summary>
 	[global::System.CodeDom.Compiler.GeneratedCode("CommandGeneratorGenerator.tt", "1.0.0.0")]
-	public class GetXAStreamingSessionByStreaming : Management.CommandGeneratorBase, Management.ICommandGenerator<global::Obrotro.XenApp.Commands.XAStreamingSession>
+	public class GetXAStreamingSessionByStreaming : ManagementAutomation.CommandGeneratorBase, ManagementAutomation.ICommandGenerator<global::Obrotro.XenApp.Commands.XAStreamingSession>
 	{
 		/// <summary>
 		/// This class has no constructor. With neither property set, the command carries only the
@@ -197,7 +196,7 @@ namespace Obrotro.XenApp.Sdk
 		{
 			if (results != null)
 				foreach (var r in results)
-					if (Management.PSObjectHelper.ConvertTo<global::Obrotro.XenApp.Commands.XAStreamingSession>(r) is var result && result != null)
+					if (ManagementAutomation.PSObjectHelper.ConvertTo<global::Obrotro.XenApp.Commands.XAStreamingSession>(r) is var result && result != null)
 						yield return result;
 		}
 	}
@@ -208,7 +207,7 @@ namespace Obrotro.XenApp.Sdk
 	/// <summary>
 	/// </summary>
 	[global::System.CodeDom.Compiler.GeneratedCode("CommandGeneratorGenerator.tt", "1.0.0.0")]
-	public class ImportXALegacyApplicationByName : Management.ShouldProcessCommandGeneratorBase, Management.ICommandGenerator<global::Obrotro.XenApp.Commands.XAApplication>
+	public class ImportXALegacyApplicationByName : ManagementAutomation.ShouldProcessCommandGeneratorBase, ManagementAutomation.ICommandGenerator<global::Obrotro.XenApp.Commands.XAApplication>
 	{
 		private string _BrowserName;
 
@@ -276,7 +275,7 @@ namespace Obrotro.XenApp.Sdk
 		{
 			if (results != null)
 				foreach (var r in results)
-					if (Management.PSObjectHelper.ConvertTo<global::Obrotro.XenApp.Commands.XAApplication>(r) is var result && result != null)
+					if (ManagementAutomation.PSObjectHelper.ConvertTo<global::Obrotro.XenApp.Commands.XAApplication>(r) is var result && result != null)
 						yield return result;
 		}
 	}
@@ -287,7 +286,7 @@ namespace Obrotro.XenApp.Sdk
 	/// <summary>
 	/// </summary>
 	[global::System.CodeDom.Compiler.GeneratedCode("CommandGeneratorGenerator.tt", "1.0.0.0")]
-	public class ImportXALegacyApplicationByObject : Management.ShouldProcessCommandGeneratorBase, Management.ICommandGenerator<global::Obrotro.XenApp.Commands.XAApplication>
+	public class ImportXALegacyApplicationByObject : ManagementAutomation.ShouldProcessCommandGeneratorBase, ManagementAutomation.ICommandGenerator<global::Obrotro.XenApp.Commands.XAApplication>
 	{
 		private global::Obrotro.XenApp.Commands.XAApplication _InputObject;
 
@@ -353,7 +352,7 @@ namespace Obrotro.XenApp.Sdk
 			// The import may return no objects. That gives an empty sequence here, not an error.
 			if (results != null)
 				foreach (var r in results)
-					if (Management.PSObjectHelper.ConvertTo<global::Obrotro.XenApp.Commands.XAApplication>(r) is var result && result != null)
+					if (ManagementAutomation.PSObjectHelper.ConvertTo<global::Obrotro.XenApp.Commands.XAApplication>(r) is var result && result != null)
 						yield return result;
 		}
 	}

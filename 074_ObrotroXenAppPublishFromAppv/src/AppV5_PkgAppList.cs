@@ -22,14 +22,14 @@ namespace Obrotro.XenApp.PublishFromAppv
         {
             MyPkgList = new List<VPKG5>();
             try {
-                RunspaceConfiguration runspaceConfiguration = RunspaceConfiguration.Create();
+                InitialSessionState runspaceConfiguration = InitialSessionState.CreateDefault();
                 Runspace runspace = RunspaceFactory.CreateRunspace(runspaceConfiguration);
                 runspace.Open();
 
-                RunspaceInvoke scriptInvoker = new RunspaceInvoke(runspace);
+                Pipeline scriptInvoker = runspace.CreatePipeline("Import-Module appvclient\r\n");
                 // The module has to be imported in this runspace before Get-AppvClientPackage can
                 // resolve.
-                scriptInvoker.Invoke("Import-Module appvclient\r\n");
+                scriptInvoker.Invoke();
 
                 Pipeline pipeline = runspace.CreatePipeline();
 

@@ -820,7 +820,7 @@ namespace Obrotro.XenApp.PublishFromAppv
 
             catch (Exception e)
             {
-                MessageBox.Show(e.Message, Resources.ProductName + ": Error accessing Farm to Add Apps");
+                MessageBox.Show(e.Message, Properties.Resources.ProductName + ": Error accessing Farm to Add Apps");
                 Publish_Message += "Failure to Publish " + vapp4.MyName + "  " + e.Message;
                 return false;
             }
@@ -924,7 +924,7 @@ namespace Obrotro.XenApp.PublishFromAppv
 
             catch (Exception e)
             {
-                MessageBox.Show(e.Message, Resources.ProductName + ": Error accessing Farm to Add Apps");
+                MessageBox.Show(e.Message, Properties.Resources.ProductName + ": Error accessing Farm to Add Apps");
                 Publish_Message += "Failure to Publish " + vapp5.MyName + "  " + e.Message;
                 return false;
             }

@@ -41,6 +41,10 @@ namespace Obrotro.Stubs.ImaRaClient
         [EventHandler(3)]
         IMAResult DeleteApplication(ulong appUid);
 
+        // IMA_EVENT_READ_APPLICATION_V7
+        [EventHandler(0x49)]
+        IMAResult ReadApplicationV7(ulong appUid, bool readLhc, out MFAppDetailsV6 app);
+
         // IMA_EVENT_WRITE_APPLICATION_V7
         [EventHandler(0x48)]
         IMAResult WriteApplicationV7(ulong id, bool validateLogOn, string appProtocol, bool notify, MFAppDetailsV6 app,
@@ -265,6 +269,22 @@ namespace Obrotro.Stubs.ImaRaClient
                     return IMAResult.EntryNotFound;
                 }
                 app = published.Details.App5;
+                return IMAResult.Success;
+            }
+        }
+
+        public IMAResult ReadApplicationV7(ulong appUid, bool readLhc, out MFAppDetailsV6 app)
+        {
+            lock (this.applications.Sync)
+            {
+                PublishedApplication published = this.applications.ByUid(appUid);
+                if (published == null)
+                {
+                    app = new MFAppDetailsV6();
+                    app.SetDefaults();
+                    return IMAResult.EntryNotFound;
+                }
+                app = published.Details;
                 return IMAResult.Success;
             }
         }

@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
-using Obrotro.GroupPolicy.MXCOMWrapper;
 using Console = System.Console;
 
 namespace Obrotro.GroupPolicy.Gui.InteropSnapin

@@ -1,16 +1,13 @@
 using Obrotro.Collections;
 using Obrotro.Console.CommonControls.DialogHost;
-using Obrotro.Console.MMCLib;
 using Obrotro.GroupPolicy.DataModel;
-using Obrotro.GroupPolicy.DataModel.PropertiesSecurity;
 using Obrotro.GroupPolicy.DataModel.Templates;
 using Obrotro.GroupPolicy.Gui.Resources;
 using Obrotro.GroupPolicy.Utilities;
 using Obrotro.GroupPolicy.Utilities.Transactions;
 using Obrotro.Windows;
-using Obrotro.Windows.Input;
-using Obrotro.WindowsIntegration;
-using Microsoft.Practices.Unity;
+using Obrotro.Presentation.Input;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -249,7 +246,7 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
                     Caption = Obrotro.GroupPolicy.Gui.Resources.Strings.TemplatesCompare_CompareTemplatesDialogTitle,
                     Icon = CtxMessageBoxIcon.Information,
                     Text = Obrotro.GroupPolicy.Gui.Resources.Strings.TemplatesCompare_CompareTemplatesDialogError,
-                    Buttons = CtxMessageBoxButton.Ok,
+                    Buttons = CtxMessageBoxButton.OK,
                 };
                 Container.Resolve<IDialogHost>().ShowDialog(msgBox);
                 // Accept is not raised on this path.

@@ -12,8 +12,8 @@ using Obrotro.GroupPolicy.Gui.Resources;
 using Obrotro.GroupPolicy.Gui.Views;
 using Obrotro.GroupPolicy.Utilities.Transactions;
 using Obrotro.Windows;
-using Obrotro.Windows.Input;
-using Microsoft.Practices.Unity;
+using Obrotro.Presentation.Input;
+using Unity;
 
 namespace Obrotro.GroupPolicy.Gui.ViewModel
 {
@@ -203,12 +203,12 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
                     catch (Exception ex)
                     {
                         System.Diagnostics.Trace.WriteLine(ex);
-                        var errorDialog = new GalretiaMessageBox
+                        var errorDialog = new CtxMessageBox
                         {
                             Caption = Strings.Main_MessageBoxCaption,
-                            Icon = GalretiaMessageBoxIcon.Error,
+                            Icon = CtxMessageBoxIcon.Error,
                             Text = ex.Message,
-                            Buttons = GalretiaMessageBoxButton.OK,
+                            Buttons = CtxMessageBoxButton.OK,
                         };
                         Container.Resolve<IDialogHost>().ShowDialog(errorDialog);
                     }

@@ -1,11 +1,9 @@
 using Obrotro.GroupPolicy.DataModel;
 using Obrotro.GroupPolicy.Filters;
-using Obrotro.GroupPolicy.Gui.ViewModel.MessageBoxServices;
 using Obrotro.GroupPolicy.Gui.Views.EditControls;
-using Obrotro.GroupPolicy.MXFrameworkBase;
 using Obrotro.GroupPolicy.Utilities;
 using Obrotro.GroupPolicy.Utilities.Transactions;
-using Obrotro.Windows.Input;
+using Obrotro.Presentation.Input;
 
 namespace Obrotro.GroupPolicy.Gui.ViewModel
 {

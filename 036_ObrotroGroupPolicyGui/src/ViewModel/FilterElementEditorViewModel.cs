@@ -9,14 +9,11 @@ using Obrotro.GroupPolicy.DataModel;
 using Obrotro.GroupPolicy.Filters;
 using Obrotro.GroupPolicy.Gui.Images;
 using Obrotro.GroupPolicy.Gui.Resources;
-using Obrotro.GroupPolicy.Gui.ViewModel.MessageBoxServices;
 using Obrotro.GroupPolicy.Gui.Views.EditControls;
-using Obrotro.GroupPolicy.MXFrameworkBase;
-using Obrotro.GroupPolicy.MXFrameworkBase.MessageBoxServices;
 using Obrotro.GroupPolicy.Utilities;
 using Obrotro.GroupPolicy.Utilities.Transactions;
-using Obrotro.Windows.Input;
-using Microsoft.Practices.Unity;
+using Obrotro.Presentation.Input;
+using Unity;
 
 namespace Obrotro.GroupPolicy.Gui.ViewModel
 {

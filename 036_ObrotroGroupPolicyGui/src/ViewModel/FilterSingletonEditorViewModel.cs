@@ -7,13 +7,13 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Obrotro;
 using Obrotro.Console.CommonControls.DialogHost;
-using Obrotro.Windows.Input;
+using Obrotro.Presentation.Input;
 using Obrotro.GroupPolicy.DataModel;
 using Obrotro.GroupPolicy.Filters;
 using Obrotro.GroupPolicy.Gui.Images;
 using Obrotro.GroupPolicy.Utilities;
 using Obrotro.GroupPolicy.Utilities.Transactions;
-using Microsoft.Practices.Unity;
+using Unity;
 using Obrotro.GroupPolicy.Gui.Resources;
 
 
@@ -227,7 +227,7 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
                                 Caption = Strings.Main_MessageBoxCaption,
                                 Icon = Obrotro.Windows.CtxMessageBoxIcon.Error,
                                 Text = ex.Message,
-                                Buttons = Obrotro.Windows.CtxMessageBoxButton.Ok
+                                Buttons = Obrotro.Windows.CtxMessageBoxButton.OK
                             };
 
                             var dlgbox = Container.Resolve<IDialogHost>();
@@ -254,7 +254,7 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
                             Caption = Strings.Main_MessageBoxCaption,
                             Icon = Obrotro.Windows.CtxMessageBoxIcon.Error,
                             Text = ex.Message,
-                            Buttons = Obrotro.Windows.CtxMessageBoxButton.Ok
+                            Buttons = Obrotro.Windows.CtxMessageBoxButton.OK
                         };
 
                         var dlgbox = Container.Resolve<IDialogHost>();

@@ -6,12 +6,12 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using Obrotro;
 using Obrotro.Console.CommonControls.DialogHost;
-using Obrotro.Windows.Input;
+using Obrotro.Presentation.Input;
 using Obrotro.Collections;
 using Obrotro.GroupPolicy.DataModel;
 using Obrotro.GroupPolicy.Gui.ViewModel;
 using Obrotro.GroupPolicy.Gui.Views;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Obrotro.GroupPolicy.Gui.ViewModel
 {

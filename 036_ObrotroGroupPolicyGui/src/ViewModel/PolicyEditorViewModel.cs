@@ -13,17 +13,15 @@ using System.Windows.Threading;
 using Obrotro.Collections;
 using Obrotro.Console.CommonControls.DialogHost;
 using Obrotro.GroupPolicy.DataModel;
-using Obrotro.GroupPolicy.DataModel.Editing;
 using Obrotro.GroupPolicy.DataModel.Templates;
 using Obrotro.GroupPolicy.Filters;
 using Obrotro.GroupPolicy.Gui.Images;
-using Obrotro.GroupPolicy.Gui.Properties;
 using Obrotro.GroupPolicy.Gui.Resources;
 using Obrotro.GroupPolicy.Utilities;
 using Obrotro.Windows;
-using Obrotro.Windows.Controls.PropertyEditors;
-using Obrotro.Windows.Input;
-using Microsoft.Practices.Unity;
+using Obrotro.Presentation.Controls.PropertyEditors;
+using Obrotro.Presentation.Input;
+using Unity;
 
 namespace Obrotro.GroupPolicy.Gui.ViewModel
 {
@@ -317,8 +315,8 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
             var propertySheet = new PropertySheet
             {
                 ApplyButton = { IsVisible = false },
-                AcceptFunc = x => UpdatePolicy(),
-                CancelFunc = x => { CancelPolicy(); return true; }
+                PreviewAcceptFunc = x => UpdatePolicy(),
+                PreviewCancelFunc = x => { CancelPolicy(); return true; }
             };
             List<PropertyEditorPage> pages;
             pages = new List<PropertyEditorPage>
@@ -328,7 +326,7 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
                     Name = "Identity",
                     Title = Strings.PolicyEditor_IdentityPropertySheetPageTitle,
                     ContentFunc = x => CreateContent("PolicyEditorIdentityPageTemplate"),
-                    AcceptFunc = x => Validate()
+                    PreviewAcceptFunc = x => Validate()
                 },
                 new PropertySheetPage
                 {
@@ -356,7 +354,7 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
 
         void InitializeWizard()
         {
-            var wizard = new Wizard { IsOrientationPaneVisible = true, FinishButton = { Text = Strings.PolicyEditor_CreateButton }, CancelFunc = x => { CancelPolicy(); return true; } };
+            var wizard = new Wizard { IsOrientationPaneVisible = true, FinishButton = { Text = Strings.PolicyEditor_CreateButton }, PreviewCancelFunc = x => { CancelPolicy(); return true; } };
             var pages = new List<PropertyEditorPage>();
             pages.Add(new WizardPage
             {
@@ -364,7 +362,7 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
                 Title = Strings.PolicyEditor_PageTitleIdentity,
                 InstructionText = IsNewPolicy ? Strings.PolicyEditor_IdentityPageInstructionText : Strings.PolicyEditor_TemplateIdentityPageInstructionText,
                 ContentFunc = x => CreateContent("PolicyEditorIdentityPageTemplate"),
-                NextFunc = x => Validate()
+                PreviewNextFunc = x => Validate()
             });
             pages.Add(new WizardPage
             {
@@ -382,7 +380,7 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
                 ContentFunc = x => CreateContent("PolicyEditorSettingsWizardPageTemplate"),
                 NextButton = { IsEnabled = IsNewPolicy },
                 FinishButton = { IsEnabled = IsNewTemplate },
-                FinishFunc = x => ((WizardPage)x).Owner.NextButton.Execute(),
+                FinishAction = x => ((WizardPage)x).Owner.NextButton.Execute(),
                 SelectedAction = x => ResetPolicyDetailsSelections(),
                 UpdateAction = x => x.IsSelectable = IsNewPolicy && ! IsUsingBaseTemplate || IsNewPolicy && IsUsingBaseTemplate && IsTemplateCustomizationEnabled || IsNewTemplate
             });
@@ -403,7 +401,7 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
                 ContentFunc = x => CreateContent("PolicyEditorEnablePageTemplate"),
                 NextButton = { IsEnabled = false },
                 FinishButton = { IsEnabled = true },
-                FinishFunc = x => ((WizardPage)x).Owner.NextButton.Execute(),
+                FinishAction = x => ((WizardPage)x).Owner.NextButton.Execute(),
                 IsSelectable = IsNewPolicy,
                 SelectedAction = x => UpdateSummary()
             });

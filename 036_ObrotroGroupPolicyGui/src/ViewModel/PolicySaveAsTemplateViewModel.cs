@@ -7,8 +7,8 @@ using Obrotro.GroupPolicy.DataModel;
 using Obrotro.GroupPolicy.DataModel.Templates;
 using Obrotro.GroupPolicy.Gui.Resources;
 using Obrotro.Windows;
-using Obrotro.Windows.Input;
-using Microsoft.Practices.Unity;
+using Obrotro.Presentation.Input;
+using Unity;
 
 namespace Obrotro.GroupPolicy.Gui.ViewModel
 {

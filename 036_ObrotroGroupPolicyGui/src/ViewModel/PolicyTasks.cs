@@ -6,7 +6,7 @@ using Obrotro.GroupPolicy.Gui.Resources;
 using Obrotro.GroupPolicy.Gui.Views;
 using Obrotro.GroupPolicy.Utilities;
 using Obrotro.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Obrotro.GroupPolicy.Gui.ViewModel
 {
@@ -67,7 +67,7 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
 
             // The named registration is picked by the policy's Phase: Computer goes to
             // "computerScope", and every other phase goes to "userScope".
-            var scope = Container.Resolve<Scope>(filterSet.Phase == Phase.Computer ? "computerScope" : "userScope");
+            var scope = Container.Resolve<Scope>(filterSet.Phase == Phase.Machine ? "computerScope" : "userScope");
             scope.DeleteFilterSet(filterSet);
             return true;
         }

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Obrotro.Collections;
-using Obrotro.Windows.Input;
+using Obrotro.Presentation.Input;
 using System.Windows.Threading;
 using System.ComponentModel;
 using Obrotro.GroupPolicy.Utilities;
@@ -50,12 +50,12 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
         {
             get
             {
-                return PropertyBag.Get<ProductSelectorItemViewModel>();
+                return PropertyBag.Get<ProductSelectorItemViewModel>("SelectedItem");
             }
             
             set
             {
-                PropertyBag.Set(value);
+                PropertyBag.Set("SelectedItem", value);
             }
         }
 
@@ -63,12 +63,12 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
         {
             get
             {
-                return PropertyBag.Get<bool>();
+                return PropertyBag.Get<bool>("IsDropDownOpen");
             }
             
             set
             {
-                PropertyBag.Set(value);
+                PropertyBag.Set("IsDropDownOpen", value);
             }                
         }        
 
@@ -78,11 +78,11 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
         {
             get
             {
-                return PropertyBag.Get<string>();
+                return PropertyBag.Get<string>("SelectedDescription");
             }
             private set
             {
-                PropertyBag.Set(value);
+                PropertyBag.Set("SelectedDescription", value);
             }
         }
 
@@ -92,11 +92,11 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
         {
             get
             {
-                return PropertyBag.Get<VersionToken>();
+                return PropertyBag.Get<VersionToken>("VersionToken");
             }
             private set
             {
-                PropertyBag.Set(value);
+                PropertyBag.Set("VersionToken", value);
             }
         }
 
@@ -285,12 +285,12 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
             {
                 get
                 {
-                    return PropertyBag.Get<string>();
+                    return PropertyBag.Get<string>("Text");
                 }
                 
                 set
                 {
-                    PropertyBag.Set(value);
+                    PropertyBag.Set("Text", value);
                 }                
             }
 
@@ -298,12 +298,12 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
             {
                 get
                 {
-                    return PropertyBag.Get<bool>();
+                    return PropertyBag.Get<bool>("IsChecked");
                 }
                 
                 set
                 {
-                    PropertyBag.Set(value);
+                    PropertyBag.Set("IsChecked", value);
                 }                
             }
 
@@ -311,11 +311,11 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
             {
                 get
                 {
-                    return PropertyBag.Get<string>();
+                    return PropertyBag.Get<string>("SelectedDescription");
                 }
                 set
                 {
-                    PropertyBag.Set(value);
+                    PropertyBag.Set("SelectedDescription", value);
                 }
             }
 

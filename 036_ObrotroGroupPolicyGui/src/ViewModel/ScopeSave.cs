@@ -7,7 +7,7 @@ using System.Diagnostics;
 using System.Data;
 using System.Runtime.InteropServices;
 using Obrotro.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Obrotro.GroupPolicy.Gui.ViewModel
 {
@@ -67,7 +67,7 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
                     Caption = Strings.Main_MessageBoxCaption,
                     Icon = CtxMessageBoxIcon.Error,
                     Text = errorMsg,
-                    Buttons = CtxMessageBoxButton.Ok
+                    Buttons = CtxMessageBoxButton.OK
                 };
                 Container.Resolve<IDialogHost>().ShowDialog(dialog);
 
@@ -87,7 +87,7 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
                 Caption = Strings.Main_MessageBoxCaption,
                 Icon = CtxMessageBoxIcon.Error,
                 Text = Strings.PolicyEditor_FatalError,
-                Buttons = CtxMessageBoxButton.Ok
+                Buttons = CtxMessageBoxButton.OK
             };
             Container.Resolve<IDialogHost>().ShowDialog(dialog);
 

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Windows.Threading;
 using System.Windows.Input;
 using Obrotro.Collections;
-using Obrotro.Windows.Input;
+using Obrotro.Presentation.Input;
 
 namespace Obrotro.GroupPolicy.Gui.ViewModel
 {
@@ -35,11 +35,11 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
         {
             get
             {
-                return PropertyBag.Get<bool>();
+                return PropertyBag.Get<bool>("SearchHasFocus");
             }
             set
             {
-                PropertyBag.Set(value);
+                PropertyBag.Set("SearchHasFocus", value);
             }
         }
 
@@ -47,11 +47,11 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
         {
             get
             {
-                return PropertyBag.Get<string>();
+                return PropertyBag.Get<string>("SearchText");
             }
             set
             {
-                PropertyBag.Set(value);
+                PropertyBag.Set("SearchText", value);
             }
         }
 
@@ -59,11 +59,11 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
         {
             get
             {
-                return PropertyBag.Get<string>();
+                return PropertyBag.Get<string>("SearchHintText");
             }
             set
             {
-                PropertyBag.Set(value);
+                PropertyBag.Set("SearchHintText", value);
             }
         }
 
@@ -71,11 +71,11 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
         {
             get
             {
-                return PropertyBag.Get<bool>();
+                return PropertyBag.Get<bool>("IsSearchActive");
             }
             private set
             {
-                PropertyBag.Set(value);
+                PropertyBag.Set("IsSearchActive", value);
             }
         }
 

@@ -15,10 +15,11 @@ using Obrotro.GroupPolicy.Gui.Resources;
 using Obrotro.GroupPolicy.Utilities;
 using Obrotro.GroupPolicy.Utilities.Transactions;
 using Obrotro.Windows;
-using Obrotro.Windows.Input;
-using Microsoft.Practices.ObjectBuilder2;
-using Microsoft.Practices.Unity;
-using Microsoft.Practices.Unity.ObjectBuilder;
+using Obrotro.Presentation.Input;
+using Unity.Builder;
+using Unity.Extension;
+using Unity;
+using Unity.Strategies;
 
 namespace Obrotro.GroupPolicy.Gui.ViewModel
 {
@@ -313,7 +314,7 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
         /// <summary>
         /// Wires up setting instances to constructors in the GUI.
         /// </summary>
-        private class DataObjectResolutionExtension : UnityContainerExtension, IBuilderStrategy
+        private class DataObjectResolutionExtension : UnityContainerExtension
         {
             private readonly IEnumerable<SettingInstance> _settings;
 
@@ -330,19 +331,27 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
             {
                 // PreCreation runs before Unity constructs an object. A requested type matching a
                 // setting's SettingType is answered with that setting's data object.
-                Context.Strategies.Add(this, UnityBuildStage.PreCreation);
+                Context.Strategies.Add(new DataObjectStrategy(_settings), UnityBuildStage.PreCreation);
             }
 
-            #region IBuilderStrategy Members
-
-            public void PreBuildUp(IBuilderContext context)
+            /// <summary>
+            /// The build strategy of the extension (Unity 5 keeps strategies apart from extensions).
+            /// </summary>
+            private sealed class DataObjectStrategy : BuilderStrategy
             {
-                var buildKey = context.BuildKey as NamedTypeBuildKey;
-                if (buildKey != null)
+                private readonly IEnumerable<SettingInstance> _settings;
+
+                public DataObjectStrategy(IEnumerable<SettingInstance> settings)
+                {
+                    _settings = settings;
+                }
+
+                public override void PreBuildUp(ref BuilderContext context)
                 {
                     // If several settings share a type, the first wins. With no match, Unity
                     // builds the type normally.
-                    var settingInstance = _settings.FirstOrDefault(s => s.Definition.SettingType == buildKey.Type);
+                    var type = context.Type;
+                    var settingInstance = _settings.FirstOrDefault(s => s.Definition.SettingType == type);
                     if (settingInstance != null)
                     {
                         context.Existing = settingInstance.DataObject;
@@ -350,20 +359,6 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
                     }
                 }
             }
-
-            public void PostBuildUp(IBuilderContext context)
-            {
-            }
-
-            public void PreTearDown(IBuilderContext context)
-            {
-            }
-
-            public void PostTearDown(IBuilderContext context)
-            {
-            }
-
-            #endregion
         }
     }
 }

@@ -3,9 +3,7 @@ using System.Windows;
 using System.ComponentModel;
 
 using Obrotro.GroupPolicy.DataModel;
-using Obrotro.GroupPolicy.DataModel.Editors;
-using Obrotro.GroupPolicy.Gui.Controllers.DialogHost;
-using Obrotro.Windows.Input;
+using Obrotro.Presentation.Input;
 using Obrotro.Windows;
 
 namespace Obrotro.GroupPolicy.Gui.ViewModel

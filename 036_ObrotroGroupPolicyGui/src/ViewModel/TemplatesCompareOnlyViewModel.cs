@@ -1,16 +1,14 @@
 using System;
 using System.Security.Principal;
 using Obrotro.GroupPolicy.Filters;
-using Microsoft.Practices.Unity;
-using Obrotro.Windows.Input;
+using Unity;
+using Obrotro.Presentation.Input;
 using System.Collections.Generic;
 using Obrotro.GroupPolicy.Gui.Resources;
 using Obrotro.GroupPolicy.DataModel.Templates;
-using Obrotro.GroupPolicy.Filters.Templates;
 using Obrotro.GroupPolicy.DataModel;
 using System.ComponentModel;
 using System.Windows.Input;
-using Obrotro.ManagementConsoleService;
 using Obrotro.Collections;
 using System.Windows;
 

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using System.ComponentModel;
 
-using Microsoft.Practices.Unity;
+using Unity;
 using Obrotro.Collections;
-using Obrotro.Windows.Input;
+using Obrotro.Presentation.Input;
 
 using Obrotro.GroupPolicy.DataModel;
 using Obrotro.GroupPolicy.DataModel.Templates;

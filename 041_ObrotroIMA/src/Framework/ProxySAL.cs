@@ -26,7 +26,12 @@ namespace Obrotro.IMA.Framework
                 throw new ArgumentNullException("interfaceType");
             if (messageFactory == null)
                 throw new ArgumentNullException("messageFactory");
+#if NET48
+            // The net48 package has only the generic Create<T, TProxy>.
+            ProxySAL proxy = (ProxySAL)typeof(DispatchProxy).GetMethod("Create").MakeGenericMethod(interfaceType, typeof(ProxySAL)).Invoke(null, null);
+#else
             ProxySAL proxy = (ProxySAL)DispatchProxy.Create(interfaceType, typeof(ProxySAL));
+#endif
             proxy.messageFactory = messageFactory;
             proxy.destHost = destHost;
             return proxy;

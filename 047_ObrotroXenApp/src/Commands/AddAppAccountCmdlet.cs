@@ -4,14 +4,14 @@ using Obrotro.XenApp.Service;
 namespace Obrotro.XenApp.Commands
 {
     /// <summary>The "Add-XAApplicationAccount" cmdlet grants users the right to run applications on a XenApp server.</summary>
-    [Cmdlet(VerbsCommon.Add, CmdUtility.Noun.XAApplicationAccount,
-            DefaultParameterSetName = CmdUtility.ParameterSet.ByName, SupportsShouldProcess = true)]
+    [Cmdlet(VerbsCommon.Add, ObrotroNouns.ApplicationAccount,
+            DefaultParameterSetName = ObrotroParameterSets.Name, SupportsShouldProcess = true)]
     [XAOutputType(typeof(XAApplication))]
     public class AddAppAccountCmdlet : SetAppAccountCmdletBase
     {
         /// <summary>Name of the specified application</summary>
         [Alias("Name")]
-        [Parameter(Position = 0, Mandatory = true, ParameterSetName = CmdUtility.ParameterSet.ByName, ValueFromPipelineByPropertyName = true)]
+        [Parameter(Position = 0, Mandatory = true, ParameterSetName = ObrotroParameterSets.Name, ValueFromPipelineByPropertyName = true)]
         public string[] BrowserName
         {
             get { return InputParams.Name; }
@@ -21,7 +21,7 @@ namespace Obrotro.XenApp.Commands
 
         /// <summary>Application object to be applied to</summary>
         [ValidateNotNull]
-        [Parameter(Mandatory = true, ParameterSetName = CmdUtility.ParameterSet.ByObject)]
+        [Parameter(Mandatory = true, ParameterSetName = ObrotroParameterSets.Object)]
         public XAApplication[] InputObject
         {
             get { return InputParams.InputApp; }

@@ -5,14 +5,14 @@ using Obrotro.XenApp.Service;
 namespace Obrotro.XenApp.Commands
 {
     /// <summary>The "Add-XAApplicationFileType" cmdlet adds file types associated with a published application.</summary>
-    [Cmdlet(VerbsCommon.Add, CmdUtility.Noun.XAApplicationFileType, 
-            DefaultParameterSetName = CmdUtility.ParameterSet.ByName, SupportsShouldProcess = true)]
+    [Cmdlet(VerbsCommon.Add, ObrotroNouns.ApplicationFileType, 
+            DefaultParameterSetName = ObrotroParameterSets.Name, SupportsShouldProcess = true)]
     [XAOutputType(typeof(XAApplication))]
     public class AddAppFileTypeCmdlet : SetAppFileTypeCmdletBase
     {
         /// <summary>Name(s) of the application to be configured</summary>
         [Alias("Name")]
-        [Parameter(Position = 0, Mandatory = true, ParameterSetName = CmdUtility.ParameterSet.ByName, ValueFromPipelineByPropertyName = true)]
+        [Parameter(Position = 0, Mandatory = true, ParameterSetName = ObrotroParameterSets.Name, ValueFromPipelineByPropertyName = true)]
         public string[] BrowserName
         {
             get { return InputParams.Name; }
@@ -21,7 +21,7 @@ namespace Obrotro.XenApp.Commands
 
 
         /// <summary>Application object to be configured</summary>
-        [Parameter(Mandatory = true, ParameterSetName = CmdUtility.ParameterSet.ByObject)]
+        [Parameter(Mandatory = true, ParameterSetName = ObrotroParameterSets.Object)]
         [ValidateNotNull]
         public XAApplication[] InputObject
         {

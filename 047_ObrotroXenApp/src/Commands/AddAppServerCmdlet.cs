@@ -5,14 +5,14 @@ namespace Obrotro.XenApp.Commands
 {
     /// <summary>The "Add-XAApplicationServer" cmdlet creates an association between servers and an application</summary>
     [XAOutputType(typeof(XAApplication))]
-    [Cmdlet(VerbsCommon.Add, CmdUtility.Noun.XAApplicationServer,
-            DefaultParameterSetName = CmdUtility.ParameterSet.ByName,
+    [Cmdlet(VerbsCommon.Add, ObrotroNouns.ApplicationServer,
+            DefaultParameterSetName = ObrotroParameterSets.Name,
             SupportsShouldProcess = true)]
     public class AddAppServerCmdlet : SetAppServerCmdletBase
     {
         /// <summary>Name(s) of the application(s) for server association</summary>
         [Alias("Name")]
-        [Parameter(Position = 0, Mandatory = true, ParameterSetName = CmdUtility.ParameterSet.ByName, ValueFromPipelineByPropertyName = true)]
+        [Parameter(Position = 0, Mandatory = true, ParameterSetName = ObrotroParameterSets.Name, ValueFromPipelineByPropertyName = true)]
         public string[] BrowserName
         {
             // The bound value goes straight into InputParams.Name. This property keeps no state of
@@ -23,7 +23,7 @@ namespace Obrotro.XenApp.Commands
 
 
         /// <summary>Application objects for server association</summary>
-        [Parameter(Mandatory = true, ParameterSetName = CmdUtility.ParameterSet.ByObject)]
+        [Parameter(Mandatory = true, ParameterSetName = ObrotroParameterSets.Object)]
         [ValidateNotNull]
         public XAApplication[] InputObject
         {

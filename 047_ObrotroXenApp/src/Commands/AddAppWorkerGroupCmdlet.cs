@@ -7,7 +7,7 @@ namespace Obrotro.XenApp.Commands
     /// Adds worker groups to existing applications; IsAddCmdlet tells the shared base to add to the
     /// current list rather than replace it.
     /// </summary>
-    [Cmdlet(VerbsCommon.Add, "XAApplicationWorkerGroup", DefaultParameterSetName = XAConstants.ByNameParamSet, SupportsShouldProcess = true)]
+    [Cmdlet(VerbsCommon.Add, "XAApplicationWorkerGroup", DefaultParameterSetName = ObrotroParameterSets.Name, SupportsShouldProcess = true)]
     [XAOutputType(typeof(XAApplication))]
     public class AddAppWorkerGroupCmdlet : SetAppWorkerGroupCmdletBase
     {
@@ -16,8 +16,8 @@ namespace Obrotro.XenApp.Commands
         /// the base class.
         /// </summary>
         [Parameter(Mandatory = true, Position = 0, ValueFromPipelineByPropertyName = true,
-            ParameterSetName = ByNameParamSet)]
-        [Alias(XAConstants.NameAlias)]
+            ParameterSetName = ObrotroParameterSets.Name)]
+        [Alias("Name")]
         public string[] BrowserName
         {
             get
@@ -30,7 +30,7 @@ namespace Obrotro.XenApp.Commands
             }
         }
 
-        [Parameter(Mandatory = true, ParameterSetName = ByObjectParamSet)]
+        [Parameter(Mandatory = true, ParameterSetName = ObrotroParameterSets.Object)]
         [ValidateNotNull]
         public XAApplication[] InputObject
         {
@@ -50,7 +50,7 @@ namespace Obrotro.XenApp.Commands
         /// application names without a parameter name.
         /// </summary>
         [Parameter(Mandatory = true, Position = 1, ValueFromPipelineByPropertyName = true)]
-        [Alias(XAConstants.WorkerGroupNameAlias)]
+        [Alias("WorkerGroupName")]
         [ValidateNotNull]
         public string[] WorkerGroupNames
         {

@@ -7,13 +7,13 @@ namespace Obrotro.XenApp.Commands
     /// Adds servers, server groups or directory units to worker groups; all three lists are
     /// optional, so a call may supply any combination.
     /// </summary>
-    [Cmdlet(VerbsCommon.Add, "XAWorkerGroupServer", DefaultParameterSetName = XAConstants.ByNameParamSet, SupportsShouldProcess = true)]
+    [Cmdlet(VerbsCommon.Add, "XAWorkerGroupServer", DefaultParameterSetName = ObrotroParameterSets.Name, SupportsShouldProcess = true)]
     [XAOutputType(typeof(XAWorkerGroup))]
     public class AddWorkerGroupServerCmdlet : SetWorkerGroupServerCmdletBase
     {
         [Parameter(Mandatory = true, Position = 0, ValueFromPipelineByPropertyName = true,
-            ParameterSetName = ByNameParamSet)]
-        [Alias(XAConstants.NameAlias)]
+            ParameterSetName = ObrotroParameterSets.Name)]
+        [Alias("Name")]
         public string[] WorkerGroupName
         {
             get
@@ -27,7 +27,7 @@ namespace Obrotro.XenApp.Commands
             }
         }
 
-        [Parameter(Mandatory = true, ParameterSetName = ByObjectParamSet)]
+        [Parameter(Mandatory = true, ParameterSetName = ObrotroParameterSets.Object)]
         [ValidateNotNull]
         public XAWorkerGroup[] InputObject
         {
@@ -47,7 +47,7 @@ namespace Obrotro.XenApp.Commands
         /// groups being changed.
         /// </summary>
         [Parameter(Position = 1, ValueFromPipelineByPropertyName = true)]
-        [Alias(XAConstants.ServerNameAlias)]
+        [Alias("ServerName")]
         [ValidateNotNull]
         public string[] ServerNames
         {

@@ -72,55 +72,55 @@ namespace Obrotro.XenApp.Commands
             // StreamingLocation and AlternateProfiles both include.
             AddPage(AppPage.Location,
                     ApplicationType.ServerInstalled,
-                    ApplicationType.ContentRedirection);
+                    ApplicationType.StreamedToClientOrInstalled);
             AddPage(AppPage.Servers,
                     ApplicationType.ServerInstalled,
                     ApplicationType.ServerDesktop,
-                    ApplicationType.ContentRedirection,
-                    ApplicationType.StreamedInstalled,
-                    ApplicationType.StreamedVirtualApplication);
+                    ApplicationType.StreamedToClientOrInstalled,
+                    ApplicationType.StreamedToClientOrStreamedToServer,
+                    ApplicationType.StreamedToServer);
             AddPage(AppPage.ContentRedirection,
                     ApplicationType.ServerInstalled,
-                    ApplicationType.ContentWithService,
-                    ApplicationType.ContentRedirection,
-                    ApplicationType.StreamedInstalled,
-                    ApplicationType.StreamedVirtualApplication);
+                    ApplicationType.StreamedToClient,
+                    ApplicationType.StreamedToClientOrInstalled,
+                    ApplicationType.StreamedToClientOrStreamedToServer,
+                    ApplicationType.StreamedToServer);
             AddPage(AppPage.Limits,
                     ApplicationType.ServerInstalled,
                     ApplicationType.ServerDesktop,
-                    ApplicationType.ContentRedirection,
-                    ApplicationType.StreamedInstalled,
-                    ApplicationType.StreamedVirtualApplication);
+                    ApplicationType.StreamedToClientOrInstalled,
+                    ApplicationType.StreamedToClientOrStreamedToServer,
+                    ApplicationType.StreamedToServer);
             AddPage(AppPage.ClientOptions,
                     ApplicationType.ServerInstalled,
                     ApplicationType.ServerDesktop,
-                    ApplicationType.ContentRedirection,
-                    ApplicationType.StreamedInstalled,
-                    ApplicationType.StreamedVirtualApplication);
+                    ApplicationType.StreamedToClientOrInstalled,
+                    ApplicationType.StreamedToClientOrStreamedToServer,
+                    ApplicationType.StreamedToServer);
             AddPage(AppPage.Appearance,
                     ApplicationType.ServerInstalled,
                     ApplicationType.ServerDesktop,
-                    ApplicationType.ContentRedirection,
-                    ApplicationType.StreamedInstalled,
-                    ApplicationType.StreamedVirtualApplication);
+                    ApplicationType.StreamedToClientOrInstalled,
+                    ApplicationType.StreamedToClientOrStreamedToServer,
+                    ApplicationType.StreamedToServer);
             AddPage(AppPage.StreamingLocation,
-                    ApplicationType.ContentWithService,
-                    ApplicationType.ContentRedirection,
-                    ApplicationType.StreamedInstalled,
-                    ApplicationType.StreamedVirtualApplication);
+                    ApplicationType.StreamedToClient,
+                    ApplicationType.StreamedToClientOrInstalled,
+                    ApplicationType.StreamedToClientOrStreamedToServer,
+                    ApplicationType.StreamedToServer);
             AddPage(AppPage.AlternateProfiles,
-                    ApplicationType.ContentWithService,
-                    ApplicationType.ContentRedirection,
-                    ApplicationType.StreamedInstalled,
-                    ApplicationType.StreamedVirtualApplication);
+                    ApplicationType.StreamedToClient,
+                    ApplicationType.StreamedToClientOrInstalled,
+                    ApplicationType.StreamedToClientOrStreamedToServer,
+                    ApplicationType.StreamedToServer);
             AddPage(AppPage.OfflineAccess,
-                    ApplicationType.ContentWithService,
-                    ApplicationType.ContentRedirection,
-                    ApplicationType.StreamedInstalled);
+                    ApplicationType.StreamedToClient,
+                    ApplicationType.StreamedToClientOrInstalled,
+                    ApplicationType.StreamedToClientOrStreamedToServer);
             AddPage(AppPage.UserPrivilege,
-                    ApplicationType.ContentWithService,
-                    ApplicationType.ContentRedirection,
-                    ApplicationType.StreamedInstalled);
+                    ApplicationType.StreamedToClient,
+                    ApplicationType.StreamedToClientOrInstalled,
+                    ApplicationType.StreamedToClientOrStreamedToServer);
             // Plain Content appears only here, so ContentLocation is the one page that applies to
             // it.
             AddPage(AppPage.ContentLocation,

@@ -8,7 +8,7 @@ namespace Obrotro.XenApp.Commands
     /// <summary>
     /// The base for Cmdlets that deals with attaching a load evaluator rule to an existing XenApp application
     /// </summary>
-    public class AttachAppLoadEvaluatorCmdletBase : SetLoadEvaluatorCmdletBase
+    public class AttachAppLoadEvaluatorCmdletBase : SetAppLoadEvaluatorCmdletBase
     {
         /// <summary>
         /// The by-name set resolves applications by name; any other set needs InputApp and silently
@@ -19,14 +19,14 @@ namespace Obrotro.XenApp.Commands
             // The mode is always Attach here, even though derived cmdlets such as the clear cmdlet
             // share this method.
             var action = ClearOrAttachApplicationLoadEvaluatorTasksParams.Mode.Attach;
-            if (ParameterSetName == ByNameParamSet)
+            if (ParameterSetName == ObrotroParameterSets.Name)
             {
                 WriteObject(SetAppLoadEvaluatorCmdletBase.AttachOrClearLoadEvaluatorByName(this, GetActionName(ClearOrAttachApplicationLoadEvaluatorTasksParams.Mode.Attach), action), true);
             } else {
                 if (this.InputParams.InputApp == null || this.InputParams.InputApp.Length == 0)
                     return;
 
-                if (ParameterSetName == ByObjectParamSet)
+                if (ParameterSetName == ObrotroParameterSets.Object)
                 {
                     WriteObject(SetAppLoadEvaluatorCmdletBase.AttachOrClearApplicationLoadEvaluators(this.InputParams.InputApp, this), true);
 
@@ -43,9 +43,9 @@ namespace Obrotro.XenApp.Commands
         /// <summary>
         /// Processes the end.
         /// </summary>
-        protected override void EndProcessing()
+        protected override void EndProcessingInternal()
         {
-            base.EndProcessing();
+            base.EndProcessingInternal();
         }
     }
 }

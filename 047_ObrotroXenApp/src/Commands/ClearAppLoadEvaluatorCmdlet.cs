@@ -6,7 +6,7 @@ namespace Obrotro.XenApp.Commands
     /// <summary>
     /// Clears the load evaluator assigned to an existing XenApp application
     /// </summary>
-    [Cmdlet(VerbsCommon.Clear, "XAApplicationLoadEvaluator", DefaultParameterSetName = XAConstants.ByNameParamSet, SupportsShouldProcess = true)]
+    [Cmdlet(VerbsCommon.Clear, "XAApplicationLoadEvaluator", DefaultParameterSetName = ObrotroParameterSets.Name, SupportsShouldProcess = true)]
     [XAOutputType(typeof(XAApplication))]
     public class ClearAppLoadEvaluatorCmdlet : AttachAppLoadEvaluatorCmdletBase
     {
@@ -15,7 +15,7 @@ namespace Obrotro.XenApp.Commands
         /// cmdlet select themselves by BrowserName.
         /// </summary>
         [Parameter(Mandatory = true, Position = 0, ValueFromPipelineByPropertyName = true,
-            ParameterSetName = ByNameParamSet)]
+            ParameterSetName = ObrotroParameterSets.Name)]
         [ValidateNotNullOrEmpty]
         public string[] BrowserName
         {
@@ -33,7 +33,7 @@ namespace Obrotro.XenApp.Commands
         /// Only accepted in the by-object parameter set; the base class returns early when this
         /// array is empty.
         /// </summary>
-        [Parameter(Mandatory = true, ParameterSetName = ByObjectParamSet)]
+        [Parameter(Mandatory = true, ParameterSetName = ObrotroParameterSets.Object)]
         [ValidateNotNull]
         public XAApplication[] InputObject
         {

@@ -2,11 +2,12 @@ namespace Obrotro.XenApp.Commands
 {
     using System.Management.Automation;
     using Obrotro.XenApp.Service;
+    using Obrotro.XenApp.Core;
 
     /// <summary>
     /// The clear-XAConfigurationLog cmdlet is used to clear all entries in the server's configuration log.
     /// </summary>
-    [Cmdlet(VerbsCommon.Clear, "XAConfigurationLog", SupportsShouldProcess = true, DefaultParameterSetName = XAConstants.ByObjectParamSet)]
+    [Cmdlet(VerbsCommon.Clear, "XAConfigurationLog", SupportsShouldProcess = true, DefaultParameterSetName = ObrotroParameterSets.Object)]
     [XAOutputType(null)]
     public class ClearConfigurationLogCmdlet : ObrotroCmdletBase
     {
@@ -14,7 +15,7 @@ namespace Obrotro.XenApp.Commands
         /// Only accepted in the by-object parameter set, which is also the default, so the cmdlet
         /// binds without arguments.
         /// </summary>
-        [Parameter(ParameterSetName = XAConstants.ByObjectParamSet)]
+        [Parameter(ParameterSetName = ObrotroParameterSets.Object)]
         [Credential()]
         public PSCredential Credential { get; set; }
 

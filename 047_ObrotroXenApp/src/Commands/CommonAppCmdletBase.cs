@@ -1,9 +1,7 @@
 using System.Linq;
-using Obrotro.XenApp.Commands.Resources;
 using Obrotro.XenApp.Service;
 using System.Management.Automation;
 using Serv = Obrotro.XenApp.Service;
-using Obrotro.XenApp.Service.Data;
 
 namespace Obrotro.XenApp.Commands
 {

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Management.Automation;
 
-using Obrotro.XenApp.Commands.Remoting;
-using Obrotro.XenApp.Commands.Remoting.Data;
 using Obrotro.XenApp.Service;
 
 namespace Obrotro.XenApp.Commands

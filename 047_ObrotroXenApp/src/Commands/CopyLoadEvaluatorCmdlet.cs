@@ -7,16 +7,16 @@ namespace Obrotro.XenApp.Commands
     /// Copies each selected load evaluator and writes the resulting evaluators to the pipeline;
     /// ShouldProcess lets -WhatIf and -Confirm skip individual copies.
     /// </summary>
-    [Cmdlet(VerbsCommon.Copy, "XALoadEvaluator", DefaultParameterSetName = XAConstants.ByNameParamSet, SupportsShouldProcess = true)]
+    [Cmdlet(VerbsCommon.Copy, "XALoadEvaluator", DefaultParameterSetName = ObrotroParameterSets.Name, SupportsShouldProcess = true)]
     [XAOutputType(typeof(XALoadEvaluator))]
     public class CopyLoadEvaluatorCmdlet : GetLoadEvaluatorCmdletBase
     {
         #region Cmdlet Parameters
 
         [Parameter(Mandatory = true, Position = 0,
-            ParameterSetName = ByNameParamSet, ValueFromPipelineByPropertyName = true)]
+            ParameterSetName = ObrotroParameterSets.Name, ValueFromPipelineByPropertyName = true)]
         [ValidateNotNullOrEmpty]
-        [Alias(XAConstants.NameAlias)]
+        [Alias("Name")]
         public string[] LoadEvaluatorName
         {
             get
@@ -34,7 +34,7 @@ namespace Obrotro.XenApp.Commands
         /// Only accepted in the by-object parameter set, so names and objects cannot both be
         /// supplied in one call.
         /// </summary>
-        [Parameter(Mandatory = true, ParameterSetName = XAConstants.ByObjectParamSet)]
+        [Parameter(Mandatory = true, ParameterSetName = ObrotroParameterSets.Object)]
         [ValidateNotNull]
         public XALoadEvaluator[] InputObject
         {

@@ -18,7 +18,7 @@ namespace Obrotro.XenApp.Commands
         {
             if (aa == NTDomTypeDescriptor)
             {
-                return AccountAuthorityType.Nt;
+                return AccountAuthorityType.NTDomain;
             }
 
             if (aa == NdsTypeDescriptor)

@@ -17,13 +17,13 @@ namespace Obrotro.XenApp.Commands
     /// </summary>
 
     [XAOutputType(typeof(XAAdministrator))]
-    [Cmdlet(VerbsCommon.Get, CmdUtility.Noun.XAAdministrator, DefaultParameterSetName = CmdUtility.ParameterSet.ByName)]
+    [Cmdlet(VerbsCommon.Get, ObrotroNouns.Administrator, DefaultParameterSetName = ObrotroParameterSets.Name)]
     public class GetAdministratorCmdlet : GetAdministratorCmdletBase
     {
         /// <summary>
         /// <para type="description">Specifies the name of an existing administrator</para>
         /// </summary>
-        [Parameter(Position = 0, ParameterSetName = CmdUtility.ParameterSet.ByName, ValueFromPipelineByPropertyName = true)]
+        [Parameter(Position = 0, ParameterSetName = ObrotroParameterSets.Name, ValueFromPipelineByPropertyName = true)]
         [Alias("Name", "DisplayName", "AccountDisplayName")]
         [ValidateNotNullOrEmpty]
         public string[] AdministratorName
@@ -38,7 +38,7 @@ namespace Obrotro.XenApp.Commands
         /// <summary>
         /// <para type="description">Specifies the folder in which all administrators contained by or in subfolders should be returned</para>
         /// </summary>
-        [Parameter(Mandatory = true, ParameterSetName = CmdUtility.ParameterSet.ByFolderPath, ValueFromPipelineByPropertyName = false)]
+        [Parameter(Mandatory = true, ParameterSetName = ObrotroParameterSets.FolderPath, ValueFromPipelineByPropertyName = false)]
         public string[] FolderPath
         {
             // FolderPath is mandatory only in ByFolderPath. It does not bind from pipeline
@@ -50,7 +50,7 @@ namespace Obrotro.XenApp.Commands
         /// <summary>
         /// Get the administrator on this machine
         /// </summary>
-        [Parameter(Mandatory = true, ParameterSetName = CmdUtility.ParameterSet.ByCurrentAdmin)]
+        [Parameter(Mandatory = true, ParameterSetName = ObrotroParameterSets.CurrentAdmin)]
         public SwitchParameter Current { get; set; }
 
 
@@ -58,7 +58,7 @@ namespace Obrotro.XenApp.Commands
         /// InputObject is mandatory only in ByObject, so passing administrator objects selects that
         /// set. ValidateNotNull rejects a null array.
         /// </summary>
-        [Parameter(Mandatory = true, ParameterSetName = CmdUtility.ParameterSet.ByObject)]
+        [Parameter(Mandatory = true, ParameterSetName = ObrotroParameterSets.Object)]
         [ValidateNotNull]
         public XAAdministrator[] InputObject
         {

@@ -20,7 +20,7 @@ namespace Obrotro.XenApp.Commands
     /// </summary>
     ///
     [Example("C:\\PS>{0}", Remarks = "Gets the configuration settings for the farm.")]
-    [Cmdlet(VerbsCommon.Get, CmdletNames.FarmConfiguration)]
+    [Cmdlet(VerbsCommon.Get, "XAFarmConfiguration")]
     [RelatedLink(typeof(SetFarmConfigurationCmdlet))]
     [RelatedLink(typeof(GetFarmCmdlet))]
     public class GetFarmConfigurationCmdlet : ObrotroCmdletBase

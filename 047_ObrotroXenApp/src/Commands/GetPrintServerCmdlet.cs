@@ -1,7 +1,6 @@
 using System.Management.Automation;
 using Obrotro.XenApp.Core;
 using Obrotro.XenApp.Service;
-using Obrotro.XenApp.Commands.Properties;
 using Obrotro.Commands.HelpGenerator.Attributes;
 
 namespace Obrotro.XenApp.Commands

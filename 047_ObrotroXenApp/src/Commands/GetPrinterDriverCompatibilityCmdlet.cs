@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Management.Automation;
 using Obrotro.XenApp.Core;
 using Obrotro.XenApp.Service;
-using Obrotro.XenApp.Commands.Properties;
 using Obrotro.Commands.HelpGenerator.Attributes;
 
 namespace Obrotro.XenApp.Commands

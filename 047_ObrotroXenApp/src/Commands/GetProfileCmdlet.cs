@@ -24,7 +24,7 @@ namespace Obrotro.XenApp.Commands
         /// <summary>
         /// The full path to the hosted application's profile file.
         /// </summary>
-        [Parameter(Mandatory = true, Position = 0, ParameterSetName = Constants.ParameterSetName.BYPROFILELOCATION, ValueFromPipelineByPropertyName = true)]
+        [Parameter(Mandatory = true, Position = 0, ParameterSetName = ObrotroParameterSets.ProfileLocation, ValueFromPipelineByPropertyName = true)]
         [ValidateNotNullOrEmpty]
         public String[] ProfileLocation
         {

@@ -1,15 +1,16 @@
 using System.Management.Automation;
 using Obrotro.XenApp.Service;
+using Obrotro.XenApp.Core;
 
 namespace Obrotro.XenApp.Commands
 {
-    [Cmdlet(VerbsCommon.Get, Nouns.XAStreamingSession, DefaultParameterSetName = "ByStreaming")]
+    [Cmdlet(VerbsCommon.Get, ObrotroNouns.StreamingSession, DefaultParameterSetName = "ByStreaming")]
     [XAOutputType(typeof(XAStreamingSession))]
     public class GetStreamingSessionCmdlet : ObrotroCmdletBase
     {
         readonly GetStreamingSessionParams InputParams = new GetStreamingSessionParams();
 
-        [Parameter(ParameterSetName = Nouns.ParameterSet.ByStreaming,
+        [Parameter(ParameterSetName = ObrotroParameterSets.Streaming,
             ValueFromPipelineByPropertyName = true,
             Position = 0)]
         public string[] ServerName
@@ -18,7 +19,7 @@ namespace Obrotro.XenApp.Commands
             set { InputParams.ServerName = value; }
         }
 
-        [Parameter(ParameterSetName = Nouns.ParameterSet.ByStreaming,
+        [Parameter(ParameterSetName = ObrotroParameterSets.Streaming,
             ValueFromPipelineByPropertyName = true)]
         [ValidateNotNullOrEmpty]
         public string[] BrowserName

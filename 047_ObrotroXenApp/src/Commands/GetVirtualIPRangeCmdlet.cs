@@ -25,7 +25,7 @@ namespace Obrotro.XenApp.Commands
     /// </summary>
     ///
     [Example("C:\\PS>{0}", Remarks = "Gets all of the virtual IP address ranges.")]
-    [Cmdlet(VerbsCommon.Get, CmdletNames.VirtualIPRange)]
+    [Cmdlet(VerbsCommon.Get, "XAVirtualIPRange")]
     [RelatedLink(typeof(NewVirtualIPRangeCmdlet))]
     [RelatedLink(typeof(RemoveVirtualIPRangeCmdlet))]
     public class GetVirtualIPRangeCmdlet : ObrotroCmdletBase

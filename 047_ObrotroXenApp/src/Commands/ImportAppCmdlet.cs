@@ -14,7 +14,7 @@ namespace Obrotro.XenApp.Commands
     /// With no BrowserName or InputObject, every application in the file is created as a new one.
     /// With either of them, the file's settings are applied to that one existing application.
     /// </summary>
-    [Cmdlet(VerbsData.Import, Nouns.XALegacyApplication, DefaultParameterSetName = "ByName",
+    [Cmdlet(VerbsData.Import, ObrotroNouns.LegacyApp, DefaultParameterSetName = "ByName",
         SupportsShouldProcess = true)]
     [XAOutputType(typeof(XAApplication))]
     public class ImportAppCmdlet : SetAppCmdletBase
@@ -34,7 +34,7 @@ namespace Obrotro.XenApp.Commands
             }
         }
         
-        [Parameter(ParameterSetName = Nouns.ParameterSet.ByObject, Mandatory = true)]
+        [Parameter(ParameterSetName = ObrotroParameterSets.Object, Mandatory = true)]
         [ValidateNotNull]
         public XAApplication InputObject
         {

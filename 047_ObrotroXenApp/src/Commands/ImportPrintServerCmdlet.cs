@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Obrotro.XenApp.Core;
 using System.Collections;
 using Obrotro.XenApp.Service;
-using Obrotro.XenApp.Commands.Properties;
 using Obrotro.Commands.HelpGenerator.Attributes;
 
 namespace Obrotro.XenApp.Commands

@@ -4,7 +4,7 @@ namespace Obrotro.XenApp.Commands {
     /// </summary>
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Obrotro.DevTools.ResXFileCodeGenerator.ResXFileCodeGeneratorEx", "1.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-    internal class LocalizedStrings {
+    internal partial class LocalizedStrings {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
@@ -711,7 +711,7 @@ namespace Obrotro.XenApp.Commands {
         /// <summary>
         ///   Looks up a localized string similar to Raw Strings.
         /// </summary>
-        internal class Raw {
+        internal partial class Raw {
             private Raw() {
             }
             

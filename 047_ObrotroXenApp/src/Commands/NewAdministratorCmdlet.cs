@@ -8,13 +8,13 @@ namespace Obrotro.XenApp.Commands
     /// The "New-XAAdministrator" cmdlet creates a new administrator rights for the XenApp farm.
     /// </summary>
     [XAOutputType(typeof(XAAdministrator))]
-    [Cmdlet(VerbsCommon.New, CmdUtility.Noun.XAAdministrator, SupportsShouldProcess = true)]
+    [Cmdlet(VerbsCommon.New, ObrotroNouns.Administrator, SupportsShouldProcess = true)]
     public class NewAdministratorCmdlet : SetAdministratorCmdletBase
     {
         /// <summary>
         /// Specifies the name of the new administrator
         /// </summary>
-        [Parameter(Mandatory = true, Position = 0, ParameterSetName = CmdUtility.ParameterSet.ByName, ValueFromPipelineByPropertyName = true)]
+        [Parameter(Mandatory = true, Position = 0, ParameterSetName = ObrotroParameterSets.Name, ValueFromPipelineByPropertyName = true)]
         [Alias("Name")]
         [ValidateNotNullOrEmpty]
         public string AdministratorName

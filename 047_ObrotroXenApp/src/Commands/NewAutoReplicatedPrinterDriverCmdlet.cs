@@ -63,9 +63,7 @@ namespace Obrotro.XenApp.Commands
             {
                 ParameterSetName = ParameterSetName,
                 DriverName = new string[] { DriverName },
-                OSVersion = OSVersion,
-                Is64Bit = Is64Bit,
-                InputObject = new XAPrinterDriver[] { InputObject },
+                InputDriver = new XAPrinterDriver[] { InputObject },
             };
 
             // Only the first resolved driver is registered, even when a wildcard matches several.
@@ -80,12 +78,12 @@ namespace Obrotro.XenApp.Commands
             // version and bitness are not.
             NewAutoReplicatedPrinterDriverParams input = new NewAutoReplicatedPrinterDriverParams
             {
-                Driver = new XAAutoReplicatedPrinterDriver
+                Driver = new[] { new XAAutoReplicatedPrinterDriver
                 {
                     ServerName = SourceServerName,
                     DriverName = drv_obj.DriverName,
                     Overwrite = Overwrite
-                },
+                } },
                 ParameterSetName = ParameterSetName
             };
 

@@ -3,6 +3,7 @@ namespace Obrotro.XenApp.Commands
     using System.Management.Automation;
     using Obrotro.XenApp.Commands;
     using Obrotro.XenApp.Service;
+    using Obrotro.XenApp.Core;
 
     /// <summary>
     /// Creates one folder per pipeline record. WhatIf or a declined confirmation returns before the

@@ -3,7 +3,7 @@ using Obrotro.XenApp.Service;
 
 namespace Obrotro.XenApp.Commands
 {
-    [Cmdlet(VerbsCommon.New, Nouns.XALoadBalancingPolicy, SupportsShouldProcess = true)]
+    [Cmdlet(VerbsCommon.New, ObrotroNouns.Policy, SupportsShouldProcess = true)]
     [XAOutputType(typeof(XAPolicy))]
     public class NewPolicyCmdlet : SetPolicyCmdletBase
     {
@@ -14,7 +14,7 @@ namespace Obrotro.XenApp.Commands
             Policy.Description = "";
         }
         
-        [Parameter(ParameterSetName = Nouns.ParameterSet.ByName, ValueFromPipelineByPropertyName = true,
+        [Parameter(ParameterSetName = ObrotroParameterSets.Name, ValueFromPipelineByPropertyName = true,
             Position = 0, Mandatory = true),
             Alias("Name"), ValidateNotNullOrEmpty]
         public string PolicyName

@@ -3,6 +3,7 @@ using System.Runtime.Serialization;
 using System.Management.Automation;
 using System.Security;
 using System.Security.Permissions;
+using Obrotro.XenApp.Core;
 
 namespace Obrotro.XenApp.Commands
 {

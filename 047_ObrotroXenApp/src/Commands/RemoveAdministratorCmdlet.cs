@@ -11,15 +11,15 @@ namespace Obrotro.XenApp.Commands
     /// The "Remove-XAAdministrator" cmdlet removes a single administrator from the XenApp farm.
     /// </summary>
     [XAOutputType(typeof(XAAdministrator))]
-    [Cmdlet(VerbsCommon.Remove, CmdUtility.Noun.XAAdministrator,
-            DefaultParameterSetName = CmdUtility.ParameterSet.ByName,
+    [Cmdlet(VerbsCommon.Remove, ObrotroNouns.Administrator,
+            DefaultParameterSetName = ObrotroParameterSets.Name,
             SupportsShouldProcess = true)]
     public class RemoveAdministratorCmdlet : GetAdministratorCmdletBase
     {
         /// <summary>
         /// Specifies the name of administrator to be removed
         /// </summary>
-        [Parameter(Mandatory = true, Position = 0, ParameterSetName = CmdUtility.ParameterSet.ByName, ValueFromPipelineByPropertyName = true)]
+        [Parameter(Mandatory = true, Position = 0, ParameterSetName = ObrotroParameterSets.Name, ValueFromPipelineByPropertyName = true)]
         [Alias("Name", "DisplayName", "AccountDisplayName")]
         public string[] AdministratorName
         {
@@ -31,7 +31,7 @@ namespace Obrotro.XenApp.Commands
         /// Input administrator object of "Remove-XAAdministrator" cmdlet. It will be used to generate administrator names for administrators to be removed.
         /// Required with ParameterSet "ByObject".
         /// </summary>
-        [Parameter(Mandatory = true, ParameterSetName = CmdUtility.ParameterSet.ByObject)]
+        [Parameter(Mandatory = true, ParameterSetName = ObrotroParameterSets.Object)]
         [ValidateNotNull]
         public XAAdministrator[] InputObject
         {

@@ -53,9 +53,9 @@ namespace Obrotro.XenApp.Commands
             // FolderPath and FolderPrivileges must be given together. Either one alone stops the
             // command before any record is processed.
             if (FolderPrivileges != null && FolderPath == null)
-                ThrowArgumentError(Resources.LocalizedStrings.ErrorFolderPathNotSpecified, "FolderPath", null);
+                ThrowArgumentError(LocalizedStrings.ErrorFolderPathNotSpecified, "FolderPath", null);
             if (FolderPrivileges == null && FolderPath != null)
-                ThrowArgumentError(Resources.LocalizedStrings.ErrorFolderPrivilegesNotSpecified, "FolderPrivs", null);
+                ThrowArgumentError(LocalizedStrings.ErrorFolderPrivilegesNotSpecified, "FolderPrivs", null);
         }
 
         protected override void ProcessRecordInternal()

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Management.Automation;
-using Obrotro.XenApp.Commands.Resources;
 using Obrotro.XenApp.Service;
+using Obrotro.XenApp.Core;
 
 namespace Obrotro.XenApp.Commands
 {

@@ -2,7 +2,6 @@ using System.Management.Automation;
 using System.Linq;
 using Obrotro.XenApp.Core;
 using Obrotro.XenApp.Service;
-using Obrotro.XenApp.Commands.Properties;
 using Obrotro.Commands.HelpGenerator.Attributes;
 using System.Management.Automation.Runspaces;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Management.Automation;
-using Obrotro.XenApp.Commands.Resources;
 using Obrotro.XenApp.Service;
 
 namespace Obrotro.XenApp.Commands

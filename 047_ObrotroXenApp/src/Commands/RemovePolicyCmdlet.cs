@@ -5,12 +5,12 @@ using Obrotro.XenApp.Service;
 
 namespace Obrotro.XenApp.Commands
 {
-    [Cmdlet(VerbsCommon.Remove, Nouns.XALoadBalancingPolicy, DefaultParameterSetName = "ByName",
+    [Cmdlet(VerbsCommon.Remove, ObrotroNouns.Policy, DefaultParameterSetName = "ByName",
         SupportsShouldProcess = true)]
     [XAOutputType(typeof(XAPolicy))]
     public class RemovePolicyCmdlet : GetPolicyCmdletBase
     {
-        [Parameter(ParameterSetName = Nouns.ParameterSet.ByName, Mandatory = true, Position = 0,
+        [Parameter(ParameterSetName = ObrotroParameterSets.Name, Mandatory = true, Position = 0,
             ValueFromPipelineByPropertyName = true),
             Alias("Name")]
         public string[] PolicyName
@@ -19,7 +19,7 @@ namespace Obrotro.XenApp.Commands
             set { Input.Name = value; }
         }
 
-        [Parameter(ParameterSetName = Nouns.ParameterSet.ByObject, Mandatory = true), ValidateNotNull]
+        [Parameter(ParameterSetName = ObrotroParameterSets.Object, Mandatory = true), ValidateNotNull]
         public XAPolicy[] InputObject
         {
             get { return Input.InputObject; }

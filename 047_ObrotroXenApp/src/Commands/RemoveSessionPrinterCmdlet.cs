@@ -11,7 +11,7 @@ namespace Obrotro.XenApp.Commands
     /// <summary>
     /// Removes the policy-based printers from a policy at Farm level.
     /// </summary>
-    [Cmdlet(VerbsCommon.Remove, CmdSet.XASESSIONPRINTER, SupportsShouldProcess = true, DefaultParameterSetName = Constants.ParameterSetName.BYNAME)]
+    [Cmdlet(VerbsCommon.Remove, ObrotroNouns.SessionPrinter, SupportsShouldProcess = true, DefaultParameterSetName = ObrotroParameterSets.Name)]
     [Example("C:\\PS>{0} Policy1 -PrinterName Printer1 -ServerName Server1")]
     [RelatedLink(typeof(AddSessionPrinterCmdlet))]
     [RelatedLink(typeof(GetSessionPrinterCmdlet))]
@@ -22,26 +22,26 @@ namespace Obrotro.XenApp.Commands
         /// <summary>
         /// The name of an existing policy.
         /// </summary>
-        [Parameter(Mandatory = true, ParameterSetName = Constants.ParameterSetName.BYNAME, Position = 0, ValueFromPipelineByPropertyName = true)]
+        [Parameter(Mandatory = true, ParameterSetName = ObrotroParameterSets.Name, Position = 0, ValueFromPipelineByPropertyName = true)]
         [Alias("Name")]
         public String PolicyName { get; set; }
         
         /// <summary>
         /// The name of an existing policy-based printer. Valid values are the server non-mapped and client printers set in Device Manager or in the printer administration utility on the server.
         /// </summary>
-        [Parameter(Mandatory = true, Position = 2, ParameterSetName = Constants.ParameterSetName.BYNAME, ValueFromPipelineByPropertyName = true)]
+        [Parameter(Mandatory = true, Position = 2, ParameterSetName = ObrotroParameterSets.Name, ValueFromPipelineByPropertyName = true)]
         public String PrinterName { get; set; }
 
         /// <summary>
         /// The server to which the client printer for this policy is mapped.
         /// </summary>
-        [Parameter(Mandatory = true, Position = 1, ParameterSetName = Constants.ParameterSetName.BYNAME, ValueFromPipelineByPropertyName = true)]
+        [Parameter(Mandatory = true, Position = 1, ParameterSetName = ObrotroParameterSets.Name, ValueFromPipelineByPropertyName = true)]
         public String ServerName { get; set; }
 
         /// <summary>
         /// Policy-based session printers.
         /// </summary>
-        [Parameter(ParameterSetName = Constants.ParameterSetName.BYOBJECT, ValueFromPipeline = true)]
+        [Parameter(ParameterSetName = ObrotroParameterSets.Object, ValueFromPipeline = true)]
         public XASessionPrinter[] InputObject { get; set; }
 
         /// <summary>

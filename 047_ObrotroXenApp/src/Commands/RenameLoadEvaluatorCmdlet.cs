@@ -1,5 +1,4 @@
 using System.Management.Automation;
-using Obrotro.XenApp.Commands.Resources;
 using Obrotro.XenApp.Service;
 
 namespace Obrotro.XenApp.Commands

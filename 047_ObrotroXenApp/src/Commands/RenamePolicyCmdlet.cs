@@ -2,12 +2,12 @@ using System.Management.Automation;
 
 namespace Obrotro.XenApp.Commands
 {
-    [Cmdlet(VerbsCommon.Rename, Nouns.XALoadBalancingPolicy, DefaultParameterSetName = "ByName",
+    [Cmdlet(VerbsCommon.Rename, ObrotroNouns.Policy, DefaultParameterSetName = "ByName",
         SupportsShouldProcess = true)]
     [XAOutputType(typeof(XAPolicy))]
     public class RenamePolicyCmdlet : SetPolicyCmdletBase
     {
-        [Parameter(ParameterSetName = Nouns.ParameterSet.ByName, Mandatory = true, Position = 0,
+        [Parameter(ParameterSetName = ObrotroParameterSets.Name, Mandatory = true, Position = 0,
             ValueFromPipelineByPropertyName = true), Alias("Name"), ValidateNotNullOrEmpty]
         public string PolicyName
         {
@@ -23,7 +23,7 @@ namespace Obrotro.XenApp.Commands
             }
         }
 
-        [Parameter(ParameterSetName = Nouns.ParameterSet.ByObject, Mandatory = true), ValidateNotNull]
+        [Parameter(ParameterSetName = ObrotroParameterSets.Object, Mandatory = true), ValidateNotNull]
         public new XAPolicy InputObject
         {
             get

@@ -11,7 +11,7 @@ namespace Obrotro.XenApp.Commands
     /// Copies the selected drivers from one source server to every listed target server in a single
     /// service request.
     /// </summary>
-    [CmdletAttribute(VerbsData.Replicate, "XAPrinterDriver", DefaultParameterSetName = "ByName", SupportsShouldProcess = true)]
+    [CmdletAttribute("Replicate", "XAPrinterDriver", DefaultParameterSetName = "ByName", SupportsShouldProcess = true)]
     [Example("C:\\PS>{0} -DriverName DRIVER1 -SourceServerName SERVER1 -TargetServerName SERVER2, SERVER3", 1)]
     [RelatedLink(typeof(GetPrinterDriverCmdlet))]
     [RelatedLink(typeof(GetAutoReplicatedPrinterDriverCmdlet))]
@@ -55,8 +55,9 @@ namespace Obrotro.XenApp.Commands
         
         /// <summary>
         /// Resolves names or piped objects through the driver-listing cmdlet's shared helper, so
-        /// wildcards and the OS version and bitness filters select drivers the same way there and
-        /// here. This cmdlet makes no ShouldProcess call of its own.
+        /// wildcards select drivers the same way there and here. Farm drivers carry no OS version
+        /// or bitness, so OSVersion and Is64Bit narrow nothing. This cmdlet makes no ShouldProcess
+        /// call of its own.
         /// </summary>
         IEnumerable<XAPrinterDriver> EnumShouldProcessDrivers()
         {
@@ -64,9 +65,7 @@ namespace Obrotro.XenApp.Commands
             {
                 ParameterSetName = ParameterSetName,
                 DriverName = DriverName,
-                OSVersion = OSVersion,
-                Is64Bit = Is64Bit,
-                InputObject = InputObject
+                InputDriver = InputObject
             };
 
             return GetPrinterDriverCmdlet.EnumShouldProcessDrivers(this, input);
@@ -87,7 +86,7 @@ namespace Obrotro.XenApp.Commands
             if (drivers.Length == 0)
                 return;
 
-            input.Driver = drivers;
+            input.Driver = drivers.Select(d => d.DriverName).ToArray();
             input.SourceServerName = SourceServerName;
             input.TargetServerName = TargetServerName;
             input.Overwrite = Overwrite;

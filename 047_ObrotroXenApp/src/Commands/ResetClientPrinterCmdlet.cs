@@ -10,7 +10,7 @@ namespace Obrotro.XenApp.Commands
     /// <summary>
     /// Resets the settings of existing client printers.
     /// </summary>
-    [Cmdlet(VerbsCommon.Reset, CmdSet.XACLIENTPRINTER, SupportsShouldProcess = true, DefaultParameterSetName = Constants.ParameterSetName.BYNAME)]
+    [Cmdlet(VerbsCommon.Reset, "XAClientPrinter", SupportsShouldProcess = true, DefaultParameterSetName = ObrotroParameterSets.Name)]
     [Example("C:\\PS>{0} ClientPrt1")]
     [RelatedLink(typeof(NewClientPrinterCmdlet))]
     [RelatedLink(typeof(GetClientPrinterCmdlet))]
@@ -22,7 +22,7 @@ namespace Obrotro.XenApp.Commands
         /// <summary>
         /// The name of the existing client printer.
         /// </summary>
-        [Parameter(Mandatory = true, Position = 0, ParameterSetName = Constants.ParameterSetName.BYNAME, ValueFromPipelineByPropertyName = true)]
+        [Parameter(Mandatory = true, Position = 0, ParameterSetName = ObrotroParameterSets.Name, ValueFromPipelineByPropertyName = true)]
         [ValidateNotNullOrEmpty]
         [AcceptWildcard]
         public String[] ClientName { get; set; }
@@ -31,7 +31,7 @@ namespace Obrotro.XenApp.Commands
         /// Specifies an object that describes the new settings for the printer.
         /// </summary>
         [ValidateNotNull]
-        [Parameter(Mandatory = true, ParameterSetName = Constants.ParameterSetName.BYOBJECT, ValueFromPipeline = true)]
+        [Parameter(Mandatory = true, ParameterSetName = ObrotroParameterSets.Object, ValueFromPipeline = true)]
         public XAClientPrinter[] InputObject { get; set; }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace Obrotro.XenApp.Commands
                 // For PassThru the printers are looked up again by name in their state after the
                 // reset. Only names the service reported back are used. InputObject is cleared so
                 // the piped objects do not feed into this lookup.
-                input.ParameterSetName = Constants.ParameterSetName.BYNAME;
+                input.ParameterSetName = ObrotroParameterSets.Name;
                 input.InputObject = null;
                 input.ClientName = res.PassthruItems;
                 GetClientPrinterCmdlet.EnumPrinters(this, input);

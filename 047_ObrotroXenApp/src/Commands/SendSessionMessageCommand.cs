@@ -4,8 +4,8 @@ using Obrotro.XenApp.Service;
 
 namespace Obrotro.XenApp.Commands
 {
-    [Cmdlet(VerbsCommunications.Send, Nouns.XASessionMessage, 
-        SupportsShouldProcess = true, DefaultParameterSetName = Nouns.ParameterSet.ByServerName)]
+    [Cmdlet(VerbsCommunications.Send, ObrotroNouns.SessionMessage, 
+        SupportsShouldProcess = true, DefaultParameterSetName = ObrotroParameterSets.ServerName)]
     [XAOutputType(null)]
     public class SendSessionMessageCommand : SessionCmdletBase
     {
@@ -24,7 +24,7 @@ namespace Obrotro.XenApp.Commands
             Timeout = -1;
         }
 
-        [Parameter(ParameterSetName = Nouns.ParameterSet.ByServerName,
+        [Parameter(ParameterSetName = ObrotroParameterSets.ServerName,
             ValueFromPipelineByPropertyName = true)]
         public string ServerName
         {
@@ -34,7 +34,7 @@ namespace Obrotro.XenApp.Commands
             set { Input.ServerName = value; }
         }
 
-        [Parameter(ParameterSetName = Nouns.ParameterSet.ByServerName, Mandatory = true, Position = 0,
+        [Parameter(ParameterSetName = ObrotroParameterSets.ServerName, Mandatory = true, Position = 0,
             ValueFromPipelineByPropertyName = true)]
         public int[] SessionId
         {
@@ -42,7 +42,7 @@ namespace Obrotro.XenApp.Commands
             set { Input.SessionId = value; }
         }
 
-        [Parameter(ParameterSetName = Nouns.ParameterSet.ByServerName)]
+        [Parameter(ParameterSetName = ObrotroParameterSets.ServerName)]
         public SwitchParameter LocalhostOnly
         {
             get { return Input.LocalhostOnly; }
@@ -79,7 +79,7 @@ namespace Obrotro.XenApp.Commands
             set { MsgInput.Timeout = value; }
         }
 
-        [Parameter(Mandatory = true, ParameterSetName = Nouns.ParameterSet.ByObject)]
+        [Parameter(Mandatory = true, ParameterSetName = ObrotroParameterSets.Object)]
         public XASession[] InputObject
         {
             get { return Input.InputObject; }

@@ -19,8 +19,8 @@ namespace Obrotro.XenApp.Commands
     /// <para type="Link">Get-XAServer</para>
     /// </summary>
     [Example("C:\\PS>{0} Server1", Remarks = "Gets the configuration settings for the server Server1.")]
-    [CmdletAttribute(VerbsCommon.Get, CmdletNames.ServerConfiguration,
-        DefaultParameterSetName = ParameterSet.ByName,
+    [CmdletAttribute(VerbsCommon.Get, "XAServerConfiguration",
+        DefaultParameterSetName = ObrotroParameterSets.Name,
         SupportsShouldProcess = true)]
     [RelatedLink(typeof(GetServerCmdlet))]
     public class GetServerConfigurationCmdlet : GetServerCmdletBase
@@ -43,7 +43,7 @@ namespace Obrotro.XenApp.Commands
         /// </para>
         /// </summary>
         [AcceptWildcard]
-        [Parameter(Position = 0, ParameterSetName = ParameterSet.ByName, ValueFromPipelineByPropertyName = true)]
+        [Parameter(Position = 0, ParameterSetName = ObrotroParameterSets.Name, ValueFromPipelineByPropertyName = true)]
         public string[] ServerName
         {
             get { return this.InputParams.Name; }
@@ -55,7 +55,7 @@ namespace Obrotro.XenApp.Commands
         /// The servers for which to get the configuration settings.
         /// </para>
         /// </summary>
-        [Parameter(Mandatory = true, ParameterSetName = ParameterSet.ByObject, ValueFromPipeline = true)]
+        [Parameter(Mandatory = true, ParameterSetName = ObrotroParameterSets.Object, ValueFromPipeline = true)]
         [ValidateNotNull]
         public XAServer[] InputObject
         {
@@ -171,8 +171,8 @@ namespace Obrotro.XenApp.Commands
     /// </summary>
     ///
     [Example("C:\\PS>{0} Server1 -AcrEnabled $true", Remarks = "Sets one server configuration value.")]
-    [Cmdlet(VerbsCommon.Set, CmdletNames.ServerConfiguration,
-        DefaultParameterSetName = ParameterSet.ByName,
+    [Cmdlet(VerbsCommon.Set, "XAServerConfiguration",
+        DefaultParameterSetName = ObrotroParameterSets.Name,
         SupportsShouldProcess = true)]
     [RelatedLink(typeof(GetServerConfigurationCmdlet))]
     [RelatedLink(typeof(GetServerCmdlet))]
@@ -190,7 +190,7 @@ namespace Obrotro.XenApp.Commands
         //Param: ServerName
         //This is the default parameter for this cmdlet.
         [Alias(new String[] { "Name" })]
-        [Parameter(Mandatory = true, Position = 0, ParameterSetName = ParameterSet.ByName, ValueFromPipelineByPropertyName = true)]
+        [Parameter(Mandatory = true, Position = 0, ParameterSetName = ObrotroParameterSets.Name, ValueFromPipelineByPropertyName = true)]
         [AcceptWildcard]
         [ValidateNotNullOrEmpty]
         public string[] ServerName
@@ -200,7 +200,7 @@ namespace Obrotro.XenApp.Commands
         }
 
         //Param: InputObject
-        [Parameter(Mandatory = true, ParameterSetName = ParameterSet.ByObject, ValueFromPipeline = true)]
+        [Parameter(Mandatory = true, ParameterSetName = ObrotroParameterSets.Object, ValueFromPipeline = true)]
         [ValidateNotNull]
         public XAServer[] InputObject
         {

@@ -2,8 +2,6 @@ using System.Management.Automation;
 using System.Management.Automation.Runspaces;
 using Obrotro.XenApp.Service;
 using Obrotro.XenApp.Data;
-using Obrotro.XenApp.Commands.Data;
-using MFarmLogEntry = Obrotro.XenApp.Data.MFarmLogEntry;
 
 #pragma warning disable 0419,1574,1584,1591
 

@@ -8,13 +8,13 @@ namespace Obrotro.XenApp.Commands
     /// Modifies configuration of an existing administrator in the targeted farm.
     /// </summary>    
     [XAOutputType(typeof(XAAdministrator))]
-    [Cmdlet(VerbsCommon.Set, CmdUtility.Noun.XAAdministrator,
-            DefaultParameterSetName = CmdUtility.ParameterSet.ByName,
+    [Cmdlet(VerbsCommon.Set, ObrotroNouns.Administrator,
+            DefaultParameterSetName = ObrotroParameterSets.Name,
             SupportsShouldProcess = true)]
     public class SetAdministratorCmdlet : SetAdministratorCmdletBase
     {
         /// <summary>Specifies the name of an existing administrator</summary>
-        [Parameter(Mandatory = true, Position = 0, ParameterSetName = CmdUtility.ParameterSet.ByName, ValueFromPipelineByPropertyName = true)]
+        [Parameter(Mandatory = true, Position = 0, ParameterSetName = ObrotroParameterSets.Name, ValueFromPipelineByPropertyName = true)]
         [Alias("Name", "DisplayName", "AccountDisplayName")]
         [ValidateNotNullOrEmpty]
         public string[] AdministratorName 
@@ -29,7 +29,7 @@ namespace Obrotro.XenApp.Commands
         /// InputObject is mandatory only in ByObject, so passing administrator objects selects that
         /// parameter set.
         /// </summary>
-        [Parameter(Mandatory = true, ParameterSetName = CmdUtility.ParameterSet.ByObject)]
+        [Parameter(Mandatory = true, ParameterSetName = ObrotroParameterSets.Object)]
         [ValidateNotNull]
         public XAAdministrator[] InputObject
         {

@@ -10,7 +10,7 @@ namespace Obrotro.XenApp.Commands
     /// <summary>
     /// Changes printer driver compatibilities.
     /// </summary>
-    [Cmdlet(VerbsCommon.Set, CmdSet.XAPRINTERDRIVERCOMPATIBILITY, SupportsShouldProcess = true, DefaultParameterSetName = Constants.ParameterSetName.BYNAME)]
+    [Cmdlet(VerbsCommon.Set, "XAPrinterDriverCompatibility", SupportsShouldProcess = true, DefaultParameterSetName = ObrotroParameterSets.Name)]
     [Example("C:\\PS>{0} -DriverName DRIVER1 -OSVersionMajor 6 -OSVersionMinor 0 -Is64Bit -Allowed $false")]
     [RelatedLink(typeof(GetPrinterDriverCompatibilityCmdlet))]
     [RelatedLink(typeof(NewPrinterDriverCompatibilityCmdlet))]
@@ -28,7 +28,7 @@ namespace Obrotro.XenApp.Commands
         /// The name of an existing printer driver, or a wildcarded filter for multiple drivers.
         /// </summary>
         [ValidateNotNullOrEmpty]
-        [Parameter(Mandatory = true, Position = 0, ParameterSetName = Constants.ParameterSetName.BYNAME, ValueFromPipelineByPropertyName = true)]
+        [Parameter(Mandatory = true, Position = 0, ParameterSetName = ObrotroParameterSets.Name, ValueFromPipelineByPropertyName = true)]
         [AcceptWildcard]
         public String[] DriverName
         {
@@ -39,7 +39,7 @@ namespace Obrotro.XenApp.Commands
         /// <summary>
         /// The major and minor revision numbers of the operating system that the printer driver is running on.
         /// </summary>
-        [Parameter(Mandatory = true, Position = 1, ParameterSetName = Constants.ParameterSetName.BYNAME, ValueFromPipelineByPropertyName = true)]
+        [Parameter(Mandatory = true, Position = 1, ParameterSetName = ObrotroParameterSets.Name, ValueFromPipelineByPropertyName = true)]
         public Version OSVersion
         {
             get { return Input.OSVersion; }
@@ -49,7 +49,7 @@ namespace Obrotro.XenApp.Commands
         /// <summary>
         /// Indicates whether the operating system is 64-bit. By default, the operating system is 32-bit.
         /// </summary>
-        [Parameter(Mandatory = true, ParameterSetName = Constants.ParameterSetName.BYNAME, ValueFromPipelineByPropertyName = true)]
+        [Parameter(Mandatory = true, ParameterSetName = ObrotroParameterSets.Name, ValueFromPipelineByPropertyName = true)]
         public Boolean? Is64Bit
         {
             get { return Input.Is64Bit; }
@@ -60,7 +60,7 @@ namespace Obrotro.XenApp.Commands
         /// Specifies an object that describes the new settings for the printer driver.
         /// </summary>
         [ValidateNotNull]
-        [Parameter(Mandatory = true, ParameterSetName = Constants.ParameterSetName.BYOBJECT, ValueFromPipeline = true)]
+        [Parameter(Mandatory = true, ParameterSetName = ObrotroParameterSets.Object, ValueFromPipeline = true)]
         public XAPrinterDriverCompatibility[] InputObject
         {
             get { return Input.InputObject; }
@@ -117,7 +117,7 @@ namespace Obrotro.XenApp.Commands
                 // only, using the names the service reported, whichever parameter set the cmdlet
                 // was called with.
                 GetPrinterDriverCompatibilityParams query = new GetPrinterDriverCompatibilityParams();
-                query.ParameterSetName = Constants.ParameterSetName.BYNAME;
+                query.ParameterSetName = ObrotroParameterSets.Name;
                 query.DriverName = res.PassthruItems;
                 WriteObject(GetPrinterDriverCompatibilityCmdlet.EnumDrivers(this, query), true);
             }

@@ -10,7 +10,7 @@ namespace Obrotro.XenApp.Commands
     /// <summary>
     /// Changes printer driver mappings between client and server.
     /// </summary>
-    [Cmdlet(VerbsCommon.Set, CmdSet.XAPRINTERDRIVERMAPPING, SupportsShouldProcess = true, DefaultParameterSetName = Constants.ParameterSetName.BYNAME)]
+    [Cmdlet(VerbsCommon.Set, "XAPrinterDriverMapping", SupportsShouldProcess = true, DefaultParameterSetName = ObrotroParameterSets.Name)]
     [Example("C:\\PS>{0} -ClientDriverName DRIVER1 -ServerDriverName DRIVER2")]
     [RelatedLink(typeof(GetPrinterDriverMappingCmdlet))]
     [RelatedLink(typeof(NewPrinterDriverMappingCmdlet))]
@@ -28,7 +28,7 @@ namespace Obrotro.XenApp.Commands
         /// The client-side printer driver name, or wildcarded filter for multiple drivers.
         /// </summary>
         [ValidateNotNullOrEmpty]
-        [Parameter(Mandatory = true, Position = 0, ParameterSetName = Constants.ParameterSetName.BYNAME, ValueFromPipelineByPropertyName = true)]
+        [Parameter(Mandatory = true, Position = 0, ParameterSetName = ObrotroParameterSets.Name, ValueFromPipelineByPropertyName = true)]
         [AcceptWildcard]
         public String[] ClientDriverName
         {
@@ -40,7 +40,7 @@ namespace Obrotro.XenApp.Commands
         /// Specifies an object that describes the new settings for the printer driver.
         /// </summary>
         [ValidateNotNull]
-        [Parameter(Mandatory = true, ParameterSetName = Constants.ParameterSetName.BYOBJECT, ValueFromPipeline = true)]
+        [Parameter(Mandatory = true, ParameterSetName = ObrotroParameterSets.Object, ValueFromPipeline = true)]
         public XAPrinterDriverMapping[] InputObject
         {
             get { return Input.InputObject; }
@@ -113,7 +113,7 @@ namespace Obrotro.XenApp.Commands
                 // PassThru queries by name again with the client driver names the service
                 // reported, so the output shows the mappings after the change.
                 GetPrinterDriverMappingParams query = new GetPrinterDriverMappingParams();
-                query.ParameterSetName = Constants.ParameterSetName.BYNAME;
+                query.ParameterSetName = ObrotroParameterSets.Name;
                 query.ClientDriverName = res.PassthruItems;
                 WriteObject(GetPrinterDriverMappingCmdlet.EnumDrivers(this, query), true);
             }

@@ -52,12 +52,12 @@ namespace Obrotro.XenApp.Commands
         protected override void BeginProcessingInternal()
         {
             if (OtherEdition == null &&
-                (!Edition.HasValue || Edition.Value == ProductEdition.None))
+                (!Edition.HasValue || Edition.Value == ProductEdition.Other))
                 ThrowArgumentError(LocalizedStrings.EditionMustBeEntered,
                     "EditionMustBeEntered",
                     null);
 
-            if (OtherEdition != null && Edition.HasValue && (Edition.Value != ProductEdition.None))
+            if (OtherEdition != null && Edition.HasValue && (Edition.Value != ProductEdition.Other))
                 ThrowArgumentError(LocalizedStrings.InvalidOtherEdition,
                     "InvalidOtherEdition",
                     null);

@@ -9,7 +9,7 @@ namespace Obrotro.XenApp.Commands
     /// <summary>
     /// Modifies the settings for a policy-based printer.
     /// </summary>
-    [Cmdlet(VerbsCommon.Set, CmdSet.XASESSIONPRINTER, DefaultParameterSetName = Constants.ParameterSetName.BYNAME, SupportsShouldProcess = true)]
+    [Cmdlet(VerbsCommon.Set, ObrotroNouns.SessionPrinter, DefaultParameterSetName = ObrotroParameterSets.Name, SupportsShouldProcess = true)]
     [RelatedLink(typeof(SetPolicyConfigurationCmdlet))]
     [RelatedLink(typeof(GetSessionPrinterCmdlet))]
     [Example("C:\\PS>{0} Policy1 -PrinterName Printer1 -ServerName Server1 -PaperSize Letter")]
@@ -36,7 +36,7 @@ namespace Obrotro.XenApp.Commands
         /// <summary>
         /// The name of an existing policy.
         /// </summary>
-        [Parameter(Mandatory = true, Position = 0, ParameterSetName = Constants.ParameterSetName.BYNAME, ValueFromPipelineByPropertyName = true)]
+        [Parameter(Mandatory = true, Position = 0, ParameterSetName = ObrotroParameterSets.Name, ValueFromPipelineByPropertyName = true)]
         [Alias("Name")]
         public String PolicyName
         {
@@ -288,7 +288,7 @@ namespace Obrotro.XenApp.Commands
             {
                 // PassThru reads the printer back from the same policy by name, using the names
                 // the service reported. The query always uses the BYNAME set.
-                GetSessionPrinterParams query = new GetSessionPrinterParams() { ParameterSetName = Constants.ParameterSetName.BYNAME, PolicyName = new String[] { this.PolicyName }, PrinterName = res.PassthruItems };
+                GetSessionPrinterParams query = new GetSessionPrinterParams() { ParameterSetName = ObrotroParameterSets.Name, PolicyName = new String[] { this.PolicyName }, PrinterName = res.PassthruItems };
                 GetSessionPrinterCmdlet.EnumPrinters(this as ObrotroCmdletBase, query);
             }
         }

@@ -6,6 +6,7 @@ namespace Obrotro.XenApp.Commands
     using System.Management.Automation;
     using Obrotro.XenApp.Commands;
     using Obrotro.XenApp.Service;
+    using Obrotro.XenApp.Core;
 
     [CmdletAttribute(VerbsLifecycle.Start, "XAPrinterDriverReplication", DefaultParameterSetName = "ByName", SupportsShouldProcess = true)]
     [XAOutputTypeAttribute(typeof(string))]

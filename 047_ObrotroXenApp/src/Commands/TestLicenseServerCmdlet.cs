@@ -9,7 +9,7 @@ namespace Obrotro.XenApp.Commands
     /// <summary>
     /// Tests whether a license server is reachable.
     /// </summary>
-    [Cmdlet(VerbsDiagnostic.Test, CmdSet.XALICENSESERVER, SupportsShouldProcess = true)]
+    [Cmdlet(VerbsDiagnostic.Test, "XALicenseServer", SupportsShouldProcess = true)]
     [Example("C:\\PS>{0} SERVER1")]
     [RelatedLink(typeof(GetServerConfigurationCmdlet))]
     [RelatedLink(typeof(GetFarmConfigurationCmdlet))]
@@ -25,7 +25,7 @@ namespace Obrotro.XenApp.Commands
         /// </summary>
         [ValidateNotNull]
         [ValidateLength(0, 255)]
-        [Parameter(Mandatory = true, Position = 0, ValueFromPipelineByPropertyName = true, ParameterSetName = Constants.ParameterSetName.BYNAME)]
+        [Parameter(Mandatory = true, Position = 0, ValueFromPipelineByPropertyName = true, ParameterSetName = ObrotroParameterSets.Name)]
         public String LicenseServerName { get; set; }
 
         /// <summary>

@@ -104,7 +104,7 @@ namespace Obrotro.XenApp.Commands
                     return;
                 }
 
-                updateArgs.PrintServerName = printServersToProcess;
+                updateArgs.ServerName = printServersToProcess;
             }
 
             TaskResults result = imaPrint.UpdatePrintServer(updateArgs);

@@ -14,7 +14,7 @@ namespace Obrotro.XenApp.Commands
     [RelatedLink("about_provider")]
     public class XAApplicationDeliveryProvider : NavigationCmdletProvider, IErrorHandler, IProviderHelp
     {
-        static string rootPath = @"\";
+        static string rootPath = System.IO.Path.DirectorySeparatorChar.ToString();
         static string[] rootFolders = new string[] { "Applications", "Servers", "Administrators", "LoadEvaluators", "Policies", "Printers", "PrinterDrivers", "Zones" };
         bool showErrors = true;
 

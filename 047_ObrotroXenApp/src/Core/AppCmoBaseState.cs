@@ -1,6 +1,5 @@
 using System;
 using System.Management.Automation;
-using Obrotro.XenApp.Commands.Remoting.Data;
 using Obrotro.XenApp.Service;
 using Obrotro.XenApp.Commands;
 
@@ -9,7 +8,6 @@ using System.Net;
 using System.Collections.Generic;
 using System.Globalization;
 using Obrotro.XenApp;
-using Obrotro.XenApp.Commands.Data;
 
 namespace Obrotro.XenApp.Core
 {
@@ -189,12 +187,12 @@ namespace Obrotro.XenApp.Core
 
         private static StreamedAppCachingOption GetCachingOption(bool opt)
         {
-            return opt ? StreamedAppCachingOption.PreCache : StreamedAppCachingOption.NoPreCache;
+            return opt ? StreamedAppCachingOption.PreLaunch : StreamedAppCachingOption.AtLaunch;
         }
 
         private static AudioType GetAudio(bool audio)
         {
-            return audio ? AudioType.Legacy : AudioType.Server;
+            return audio ? AudioType.Basic : AudioType.None;
         }
 
         /// <summary>
@@ -207,14 +205,14 @@ namespace Obrotro.XenApp.Core
             {
                 case ColorDepths.Colors16:
                 case ColorDepths.Colors256:
-                    return ColorDepth.ColorDepth16Bit;
+                    return ColorDepth.Colors8Bit;
                 case ColorDepths.HighColor:
-                    return ColorDepth.ColorDepth16BitHighColor;
+                    return ColorDepth.Colors16Bit;
                 case ColorDepths.TrueColor:
                 case ColorDepths.Colors32Bit:
-                    return ColorDepth.ColorDepth24BitTrueColor;
+                    return ColorDepth.Colors32Bit;
                 default:
-                    return ColorDepth.ColorDepthDefault;
+                    return ColorDepth.Unknown;
             }
         }
 
@@ -256,13 +254,13 @@ namespace Obrotro.XenApp.Core
             switch (cpu)
             {
                 case CpuPriority.AboveNormal:
-                    return CpuPriorityLevel.Above;
+                    return CpuPriorityLevel.AboveNormal;
                 case CpuPriority.BelowNormal:
                     return CpuPriorityLevel.Low;
                 case CpuPriority.High:
                     return CpuPriorityLevel.High;
                 case CpuPriority.Low:
-                    return CpuPriorityLevel.Idle;
+                    return CpuPriorityLevel.Low;
                 default:
                     return CpuPriorityLevel.Normal;
             }
@@ -301,24 +299,24 @@ namespace Obrotro.XenApp.Core
             {
                 if (types.Contains(AppProtocolTypes.InstalledIca))
                 {
-                    return ApplicationType.ServerInstalledStreamToClient;
+                    return ApplicationType.StreamedToClientOrInstalled;
                 }
                 else if (types.Contains(AppProtocolTypes.StreamedIca))
                 {
-                    return ApplicationType.ServerStreamedStreamToClient;
+                    return ApplicationType.StreamedToClientOrStreamedToServer;
                 }
             }
             if (types.Contains(AppProtocolTypes.Content))
                 return ApplicationType.Content;
             if (types.Contains(AppProtocolTypes.DesktopIca))
-                return ApplicationType.EntireDesktop;
+                return ApplicationType.ServerDesktop;
             if (types.Contains(AppProtocolTypes.InstalledIca))
                 return ApplicationType.ServerInstalled;
             if (types.Contains(AppProtocolTypes.StreamedToDesktop))
-                return ApplicationType.StreamToClient;
+                return ApplicationType.StreamedToClient;
             if (types.Contains(AppProtocolTypes.StreamedIca))
-                return ApplicationType.ServerStreamed;
-            return ApplicationType.None;
+                return ApplicationType.StreamedToServer;
+            return ApplicationType.Unknown;
         }
 
         /// <summary>
@@ -389,7 +387,7 @@ namespace Obrotro.XenApp.Core
         /// </summary>
         private static AccountAuthorityType GetAccountAuthorityType(MFAccountAuthorityType aaType)
         {
-            return (aaType == MFAccountAuthorityType.MFAccountAuthorityNDS) ? AccountAuthorityType.Nds : AccountAuthorityType.Nt;
+            return (aaType == MFAccountAuthorityType.MFAccountAuthorityNDS) ? AccountAuthorityType.Nds : AccountAuthorityType.NTDomain;
         }
 
         /// <summary>
@@ -408,7 +406,7 @@ namespace Obrotro.XenApp.Core
                 case MetaFrameAccountType.MFAccountDomainLocalGroup:
                     return AccountTypes.Group;
                 default:
-                    return AccountTypes.Unknown;
+                    return AccountTypes.None;
             }
         }
         #endregion

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Management.Automation;
 using Obrotro.XenApp.Service;
+using Obrotro.XenApp.Commands;
 
 namespace Obrotro.XenApp.Core
 {
@@ -145,6 +146,50 @@ namespace Obrotro.XenApp.Core
             }
             return false;
         }
+
+        /// <summary>
+        /// True when the values are missing or any of them holds a wildcard character, so the
+        /// names have to be matched against the farm instead of being taken as they are.
+        /// </summary>
+        protected internal static bool IsWildcard(string[] values)
+        {
+            if (values == null)
+            {
+                return true;
+            }
+            foreach (string value in values)
+            {
+                if (WildcardPattern.ContainsWildcardCharacters(value))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Yields the names that ShouldProcess confirms, one prompt per name.
+        /// </summary>
+        protected System.Collections.Generic.IEnumerable<string> ShouldProcessString(System.Collections.Generic.IEnumerable<string> names)
+        {
+            if (names == null)
+            {
+                yield break;
+            }
+            foreach (string name in names)
+            {
+                if (base.ShouldProcess(name))
+                {
+                    yield return name;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Set by the LocalhostOnly switches: the command works on this server only. The service
+        /// runs in process, so it always reaches the local farm server.
+        /// </summary>
+        protected bool ForceLocal { get; set; }
 
         /// <summary>
         /// Terminating. The message text is used both as the exception message and as the record's

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Management.Automation;
-using Obrotro.GarbeVio.Commands.Remoting;
+using Obrotro.XenApp.Service;
 
-namespace Obrotro.GarbeVio.Commands
+namespace Obrotro.XenApp.Commands
 {
     /// <summary>
     /// Cmdlet class to create a new GarbeVio application.

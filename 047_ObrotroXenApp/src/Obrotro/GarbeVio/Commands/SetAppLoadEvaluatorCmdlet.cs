@@ -1,6 +1,6 @@
 using System.Management.Automation;
 
-namespace Obrotro.GarbeVio.Commands
+namespace Obrotro.XenApp.Commands
 {
     /// <summary>
     /// Cmdlet class to set the load evaluator of an application.

@@ -1,7 +1,8 @@
 using System.Management.Automation;
-using Obrotro.GarbeVio.Commands.Remoting;
+using Obrotro.XenApp.Service;
+using Obrotro.XenApp.Core;
 
-namespace Obrotro.GarbeVio.Commands
+namespace Obrotro.XenApp.Commands
 {
     /// <summary>
     /// Cmdlet class to set the configuration logging.
@@ -156,11 +157,11 @@ namespace Obrotro.GarbeVio.Commands
                 return;
             }
 
-            Obrotro.GarbeVio.Service.IConfigLogTasks service =
-                GetService<Obrotro.GarbeVio.Service.IConfigLogTasks>();
+            Obrotro.XenApp.Service.IConfigLogTasks service =
+                GetService<Obrotro.XenApp.Service.IConfigLogTasks>();
 
-            Obrotro.GarbeVio.Service.SetConfigurationLogParams param =
-                new Obrotro.GarbeVio.Service.SetConfigurationLogParams();
+            Obrotro.XenApp.Service.SetConfigurationLogParams param =
+                new Obrotro.XenApp.Service.SetConfigurationLogParams();
             // Parameters that were not bound stay null in the setting object, and the whole object
             // is sent to the service as it is.
             param.Setting = this.ConfigLogSetting;
@@ -171,7 +172,7 @@ namespace Obrotro.GarbeVio.Commands
                 param.Credential = DataConverter.ToObrotroCredential(DatabaseUser);
             }
 
-            Obrotro.GarbeVio.Service.TaskResults results =
+            Obrotro.XenApp.Service.TaskResults results =
                 service.SetConfigurationLog(param);
 
             // Service errors are checked before passthru so that a failed update never outputs a
@@ -182,8 +183,8 @@ namespace Obrotro.GarbeVio.Commands
             {
                 // Passthru fetches the setting again after the update, so the output is the farm's
                 // stored state and not just the values that were submitted.
-                Obrotro.GarbeVio.Service.GetConfigurationLogResults result =
-                    service.GetConfigurationLog(new Obrotro.GarbeVio.Service.GetConfigurationLogParams());
+                Obrotro.XenApp.Service.GetConfigurationLogResults result =
+                    service.GetConfigurationLog(new Obrotro.XenApp.Service.GetConfigurationLogParams());
                 
                 WriteObject(result.Setting);
             }

@@ -1,0 +1,76 @@
+using System.Linq;
+using System.ServiceModel;
+using Obrotro.XenApp.Commands;
+using Obrotro.XenApp.Commands.Remoting;
+using Obrotro.XenApp.Service;
+using Xunit;
+
+namespace Remoting.Tests
+{
+    /// <summary>
+    /// 049's RemotingClient calling the remoting contracts of the service (051) that runs under Mono in another
+    /// process, over net.tcp with the chunked XAStream transfer; the service answers from the farm stand-in.
+    /// </summary>
+    public class RemotingClientTests : IClassFixture<RemotingServiceFixture>
+    {
+        private readonly RemotingClient client = new RemotingClient("localhost");
+
+        [Fact]
+        public void FarmIsReadFromTheRemoteServer()
+        {
+            GetFarmResults farm = this.client.GetFarm(new GetFarmParams());
+
+            Assert.Empty(farm.ErrorItems);
+            Assert.Equal("ObrotroFarm", farm.Farm.FarmName);
+        }
+
+        [Fact]
+        public void NewApplicationLargerThanAChunkIsListedUntilRemoved()
+        {
+            // A description past 64 KiB sends the request, and the reply that lists it, in several chunks.
+            string description = new string('d', 100000);
+            XAApplication template = new XAApplication("Calc");
+            Set(template, "ApplicationType", ApplicationType.ServerInstalled);
+            Set(template, "DisplayName", "Calc");
+            Set(template, "Description", description);
+            Set(template, "CommandLineExecutable", @"C:\Windows\calc.exe");
+            TaskResults created = this.client.NewApp(new AppTaskParams { Apps = new[] { "Calc" }, AppTemplate = template, ServerNames = new[] { "XA-SRV01" } });
+            Assert.Empty(created.ErrorItems);
+
+            XAApplication app = Assert.Single(this.client.GetApp(new GetAppParams { ParameterSetName = "ByName", Name = new[] { "Calc" } }).Apps);
+            Assert.Equal(description, app.Description);
+
+            Assert.Empty(this.client.RemoveApp(new AppTaskParams { Apps = new[] { "Calc" } }).ErrorItems);
+            Assert.DoesNotContain(this.client.GetApp(new GetAppParams { ParameterSetName = "ByName" }).Apps, a => a != null && a.BrowserName == "Calc");
+        }
+
+        [Fact]
+        public void ServersOfTheRemoteFarmAreListed()
+        {
+            GetServerResults servers = this.client.GetServer(new GetServerParams { ParameterSetName = "ByName" });
+
+            Assert.Equal(new[] { "XA-SRV01", "XA-SRV02", "XA-SRV03" }, servers.Servers.Select(s => s.ServerName).OrderBy(n => n));
+        }
+
+        [Fact]
+        public void SessionsOfARemoteServerAreListed()
+        {
+            GetSessionResults sessions = this.client.GetSession(new GetSessionParams { ParameterSetName = "ByServerName", ServerName = "XA-SRV01" });
+
+            Assert.Equal(new[] { @"OBROTRO\alice", @"OBROTRO\bob" }, sessions.Sessions.Select(s => s.AccountName).OrderBy(n => n));
+        }
+
+        [Fact]
+        public void CommandThatFailsOnTheServerComesBackAsAFault()
+        {
+            // GetApp refuses a request without a parameter set; the service's exception reaches the client as a fault.
+            Assert.Throws<FaultException>(() => this.client.GetApp(new GetAppParams()));
+        }
+
+        /// <summary>Sets a data member as the contract's deserializer does (its setters are internal).</summary>
+        private static void Set(object target, string property, object value)
+        {
+            target.GetType().GetProperty(property).SetValue(target, value);
+        }
+    }
+}
