@@ -4,6 +4,10 @@ using System.IO;
 using System.Linq;
 using System.Management.Automation;
 using System.Management.Automation.Runspaces;
+using Xunit;
+
+// The farm stand-in is one per process: the test classes run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace XenAppCommands.Tests
 {

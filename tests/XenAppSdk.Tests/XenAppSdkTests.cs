@@ -7,6 +7,9 @@ using Obrotro.XenApp.Commands;
 using Obrotro.XenApp.Sdk;
 using Xunit;
 
+// The farm stand-in is one per process: the test classes run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace XenAppSdk.Tests
 {
     /// <summary>The local runspace of 045 with the XenApp and common-command modules, shared by the tests.</summary>
