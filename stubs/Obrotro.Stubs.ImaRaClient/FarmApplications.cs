@@ -14,7 +14,7 @@ namespace Obrotro.Stubs.ImaRaClient
 {
     /// <summary>The calls of IComApp (Obrotro.IMA.SubSystems) that the farm serves.</summary>
     [SubSystemInterface(SubSystemId.Application)]
-    internal interface IFarmCommonApplications
+    internal partial interface IFarmCommonApplications
     {
         [EventHandler(0x0200, Routing = EventRouting.Best)]
         IMAResult GetRootFolderId(out ulong rootFolderUid);
@@ -31,7 +31,7 @@ namespace Obrotro.Stubs.ImaRaClient
 
     /// <summary>The calls of IMFApp (Obrotro.IMA.Interop) that the farm serves.</summary>
     [SubSystemInterface(SubSystemId.MFApp)]
-    internal interface IFarmInstalledApplications
+    internal partial interface IFarmInstalledApplications
     {
         // IMA_EVENT_READ_APPLICATION_BY_BROWSER_NAME_V5
         [EventHandler(0x40)]
@@ -54,7 +54,7 @@ namespace Obrotro.Stubs.ImaRaClient
     /// <summary>
     /// The published applications of the farm, all in its one application folder.
     /// </summary>
-    internal sealed class FarmApplications
+    internal sealed partial class FarmApplications
     {
         private const string RootFolderName = "Applications";
 
@@ -203,7 +203,7 @@ namespace Obrotro.Stubs.ImaRaClient
         }
     }
 
-    internal sealed class CommonApplicationService : SubSystem, IFarmCommonApplications
+    internal sealed partial class CommonApplicationService : SubSystem, IFarmCommonApplications
     {
         private readonly FarmApplications applications;
 
@@ -248,7 +248,7 @@ namespace Obrotro.Stubs.ImaRaClient
         }
     }
 
-    internal sealed class InstalledApplicationService : SubSystem, IFarmInstalledApplications
+    internal sealed partial class InstalledApplicationService : SubSystem, IFarmInstalledApplications
     {
         private readonly FarmApplications applications;
 

@@ -14,8 +14,11 @@ namespace Obrotro.Stubs.ImaRaClient
 {
     /// <summary>The calls of IMFSrv (Obrotro.IMA.SubSystems) that the farm serves.</summary>
     [SubSystemInterface(SubSystemId.MFServer)]
-    internal interface IFarmServers
+    internal partial interface IFarmServers
     {
+        [EventHandler(14, Routing = EventRouting.Best)]
+        IMAResult GetNameByUid(ulong serverUid, out string serverName);
+
         [EventHandler(12, Routing = EventRouting.Best)]
         IMAResult GetUidByName(string name, out ulong uid);
 
@@ -37,8 +40,12 @@ namespace Obrotro.Stubs.ImaRaClient
 
     /// <summary>The calls of IComSrv (Obrotro.IMA.Interop) that the farm serves.</summary>
     [SubSystemInterface(SubSystemId.COMSrv)]
-    internal interface IFarmCommonServers
+    internal partial interface IFarmCommonServers
     {
+        // IMA_EVENT_GET_SERVER_UID
+        [EventHandler(0x001f, Routing = EventRouting.Best)]
+        IMAResult GetServerUid(string serverName, ushort type, out ulong serverUid);
+
         // IMA_EVENT_GET_HID_BY_SN
         [EventHandler(0x0037)]
         IMAResult GetHostIdByServerName(string serverName, out uint hostId);
@@ -52,7 +59,7 @@ namespace Obrotro.Stubs.ImaRaClient
         IMAResult EnumServers(ushort prodType, out ImaNode[] nodes);
     }
 
-    internal sealed class ServerService : SubSystem, IFarmServers
+    internal sealed partial class ServerService : SubSystem, IFarmServers
     {
         /// <summary>The one server folder of the farm.</summary>
         internal static readonly ulong RootFolderUid = new UID(1, ImaUtil.ImaObjectCommonServerFolder, 1).Value;
@@ -73,6 +80,13 @@ namespace Obrotro.Stubs.ImaRaClient
         {
             FarmHost host = this.farm.HostForName(name);
             uid = host == null ? 0 : host.Uid;
+            return host == null ? IMAResult.EntryNotFound : IMAResult.Success;
+        }
+
+        public IMAResult GetNameByUid(ulong serverUid, out string serverName)
+        {
+            FarmHost host = this.farm.Hosts.FirstOrDefault(h => h.Uid == serverUid);
+            serverName = host == null ? String.Empty : host.Name;
             return host == null ? IMAResult.EntryNotFound : IMAResult.Success;
         }
 
@@ -171,7 +185,7 @@ namespace Obrotro.Stubs.ImaRaClient
         }
     }
 
-    internal sealed class CommonServerService : SubSystem, IFarmCommonServers
+    internal sealed partial class CommonServerService : SubSystem, IFarmCommonServers
     {
         private readonly ImaFarm farm;
 
@@ -184,6 +198,14 @@ namespace Obrotro.Stubs.ImaRaClient
         {
             FarmHost host = this.farm.HostForName(serverName);
             hostId = host == null ? 0 : host.Id;
+            return host == null ? IMAResult.EntryNotFound : IMAResult.Success;
+        }
+
+        /// <summary>The UID of a server of the farm (all of its servers are of the server type).</summary>
+        public IMAResult GetServerUid(string serverName, ushort type, out ulong serverUid)
+        {
+            FarmHost host = type == ImaUtil.ImaObjectMFServer ? this.farm.HostForName(serverName) : null;
+            serverUid = host == null ? 0 : host.Uid;
             return host == null ? IMAResult.EntryNotFound : IMAResult.Success;
         }
 

@@ -12,7 +12,7 @@ using Obrotro.IMA.SubSystems;
 
 namespace Obrotro.Stubs.ImaRaClient
 {
-    internal sealed class RuntimeService : SubSystem, IRuntime
+    internal sealed partial class RuntimeService : SubSystem, IRuntime
     {
         private readonly ImaFarm farm;
 
@@ -51,7 +51,7 @@ namespace Obrotro.Stubs.ImaRaClient
         }
     }
 
-    internal sealed class AdminToolService : SubSystem, IAdminTool
+    internal sealed partial class AdminToolService : SubSystem, IAdminTool
     {
         private const ushort AdminTypeId = (ushort)SubSystemId.AdminTool;
 
@@ -203,7 +203,7 @@ namespace Obrotro.Stubs.ImaRaClient
         }
     }
 
-    internal sealed class WorkerGroupService : SubSystem, IWorkerGroup
+    internal sealed partial class WorkerGroupService : SubSystem, IWorkerGroup
     {
         private const ushort WorkerGroupTypeId = ImaUtil.ImaObjectWorkerGroup;
         private const ushort FolderTypeId = ImaUtil.ImaObjectWorkerGroupFolder;

@@ -13,7 +13,7 @@ namespace Obrotro.Stubs.ImaRaClient
 {
     /// <summary>The calls of ISessions (Obrotro.IMA.SubSystems) that the farm serves.</summary>
     [SubSystemInterface(SubSystemId.Sessions)]
-    internal interface IFarmSessions
+    internal partial interface IFarmSessions
     {
         [EventHandler(1795, Routing = EventRouting.Best)]
         IMAResult EnumServerBasicSessions(HostId hostId, out BasicSessionInfo[] sessionList);
@@ -25,7 +25,7 @@ namespace Obrotro.Stubs.ImaRaClient
         IMAResult GetFarmSessionCount(out uint count);
     }
 
-    internal sealed class SessionService : SubSystem, IFarmSessions
+    internal sealed partial class SessionService : SubSystem, IFarmSessions
     {
         private const uint ProtocolIca = 1;
 
