@@ -60,7 +60,7 @@ namespace Obrotro.XenApp.Service
             return new XAServerCounter()
             {
                 ServerName = server,
-                BytesSentPreCompression = (long)smc.TotalBytesSentPostCompression,
+                BytesSentPreCompression = (long)smc.TotalBytesSentPreCompression,
                 BytesSentPostCompression = (long)smc.TotalBytesSentPostCompression,
                 BytesReceivedPreExpansion = (long)smc.TotalBytesReceivedPreExpansion,
                 BytesReceivedPostExpansion = (long)smc.TotalBytesReceivedPostExpansion,

@@ -421,6 +421,11 @@ namespace Obrotro.XenApp.Service
             {
                 retVal.Add(new XElement("LogonControl", server.LogOnMode.Value.ToLogOnControl()));
             }
+
+            if (server.ObrotroEditionString != null)
+            {
+                retVal.Add(new XElement("CpsEdition", server.ObrotroEditionString));
+            }
             return retVal.ToArray();
         }
 

@@ -103,7 +103,7 @@ namespace Obrotro.XenApp.Service
             {
                 ServerName = server,
                 SessionId = sessionId,
-                BytesSentPreCompression = (long)smc.TotalBytesSentPostCompression,
+                BytesSentPreCompression = (long)smc.TotalBytesSentPreCompression,
                 BytesSentPostCompression = (long)smc.TotalBytesSentPostCompression,
                 BytesReceivedPreExpansion = (long)smc.TotalBytesReceivedPreExpansion,
                 BytesReceivedPostExpansion = (long)smc.TotalBytesReceivedPostExpansion,

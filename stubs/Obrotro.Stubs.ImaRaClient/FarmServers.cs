@@ -157,7 +157,7 @@ namespace Obrotro.Stubs.ImaRaClient
 
         private CpsServerData2 ToServerData(FarmHost host)
         {
-            return new CpsServerData2
+            return WithSettings(host, new CpsServerData2
             {
                 ServerName = host.Name,
                 ServerUid = host.Uid,
@@ -181,7 +181,7 @@ namespace Obrotro.Stubs.ImaRaClient
                 EnableLogOn = host.Online,
                 InstallLocation = @"C:\Program Files (x86)\Obrotro\",
                 Result = (uint)IMAResult.Success.Value,
-            };
+            });
         }
     }
 

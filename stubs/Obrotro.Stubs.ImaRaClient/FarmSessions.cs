@@ -39,6 +39,9 @@ namespace Obrotro.Stubs.ImaRaClient
             AddSession(farm.Hosts[0], 1, "alice", ImaUtil.ImaSessionStateActive, "Calculator");
             AddSession(farm.Hosts[0], 2, "bob", ImaUtil.ImaSessionStateDisconnected, "Calculator");
             AddSession(farm.Hosts[1], 1, "carol", ImaUtil.ImaSessionStateActive, "Calculator");
+            // Two desktop sessions (one disconnected) on this machine's own server.
+            AddSession(farm.LocalHost, 1, "dave", ImaUtil.ImaSessionStateActive, String.Empty);
+            AddSession(farm.LocalHost, 2, "erin", ImaUtil.ImaSessionStateDisconnected, String.Empty);
         }
 
         /// <summary>The sessions of the server a host id names (the local host is the connected server).</summary>
@@ -96,6 +99,7 @@ namespace Obrotro.Stubs.ImaRaClient
                 ColorDepth = 8,
                 EncryptionLevel = 1,
             });
+            AddClient(this.sessions[this.sessions.Count - 1]);
         }
     }
 }

@@ -17,7 +17,7 @@ using Obrotro.IMA.RemoteAccessClient;
 
 namespace Obrotro.Stubs.ImaRaClient
 {
-    public sealed class ImaFarm
+    public sealed partial class ImaFarm
     {
         /// <summary>Reply timeout for a message handed to a port served in this process.</summary>
         private static readonly TimeSpan PortReplyTimeout = TimeSpan.FromSeconds(30);
@@ -48,6 +48,8 @@ namespace Obrotro.Stubs.ImaRaClient
             AddHost(1, "XA-SRV01", "Zone-A", 1);
             AddHost(2, "XA-SRV02", "Zone-A", 3);
             AddHost(3, "XA-SRV03", "Zone-B", 1);
+            // This machine is a server of the farm too: the one a client reaches when it names none.
+            AddHost(4, Environment.MachineName, "Zone-B", 3);
             foreach (FarmHost host in this.hosts)
             {
                 if (!this.zoneMasters.ContainsKey(host.Zone))
@@ -144,8 +146,8 @@ namespace Obrotro.Stubs.ImaRaClient
         {
             lock (this.sync)
             {
-                // No server name means the nearest server, which is the first one of the farm.
-                FarmHost host = String.IsNullOrEmpty(serverName) ? this.hosts[0] : FindHost(serverName);
+                // No server name means this machine's own server.
+                FarmHost host = FindHost(String.IsNullOrEmpty(serverName) ? Environment.MachineName : serverName);
                 if (host == null || !host.Online)
                     return IMAResult.DestinationUnreachable.Value;
                 this.connected = host;

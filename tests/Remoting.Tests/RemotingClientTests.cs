@@ -49,7 +49,8 @@ namespace Remoting.Tests
         {
             GetServerResults servers = this.client.GetServer(new GetServerParams { ParameterSetName = "ByName" });
 
-            Assert.Equal(new[] { "XA-SRV01", "XA-SRV02", "XA-SRV03" }, servers.Servers.Select(s => s.ServerName).OrderBy(n => n));
+            // The service runs where the machine name is "localhost", which is a server of its farm too.
+            Assert.Equal(new[] { "XA-SRV01", "XA-SRV02", "XA-SRV03", "localhost" }.OrderBy(n => n), servers.Servers.Select(s => s.ServerName).OrderBy(n => n));
         }
 
         [Fact]

@@ -36,7 +36,7 @@ namespace XenAppCommands.Tests
         [Fact]
         public void Servers_AreSelectedByZoneAndByWildcard()
         {
-            Assert.Equal(new[] { "XA-SRV03" }, Strings("(Get-XAServer -ZoneName Zone-B).ServerName"));
+            Assert.Equal(new[] { "XA-SRV03", System.Environment.MachineName }, Strings("(Get-XAServer -ZoneName Zone-B).ServerName"));
             Assert.Equal(new[] { "XA-SRV01", "XA-SRV02" }, Strings("(Get-XAServer XA-SRV0[12]).ServerName | Sort-Object"));
         }
 

@@ -111,7 +111,7 @@ namespace XenAppService.Tests
             Assert.Empty(farm.ErrorItems);
             Assert.Equal("ObrotroFarm", farm.Farm.FarmName);
             Assert.NotNull(farm.Farm.ServerVersion);
-            Assert.Equal(3, farm.Farm.SessionCount);
+            Assert.Equal(5, farm.Farm.SessionCount);
         }
 
         [Fact]
@@ -151,7 +151,7 @@ namespace XenAppService.Tests
             GetServerResults servers = this.service.GetServer(new GetServerParams { ParameterSetName = "ByName" });
 
             Assert.Empty(servers.ErrorItems);
-            Assert.Equal(new[] { "XA-SRV01", "XA-SRV02", "XA-SRV03" }, servers.Servers.Select(s => s.ServerName).OrderBy(n => n));
+            Assert.Equal(new[] { "XA-SRV01", "XA-SRV02", "XA-SRV03", System.Environment.MachineName }.OrderBy(n => n), servers.Servers.Select(s => s.ServerName).OrderBy(n => n));
             Assert.Equal("Zone-B", servers.Servers.Single(s => s.ServerName == "XA-SRV03").ZoneName);
         }
 
