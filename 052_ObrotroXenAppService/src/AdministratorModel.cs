@@ -138,11 +138,11 @@ namespace Obrotro.XenApp.Service
                     // discarded, so ToFarmPrivileges depends only on the type.
                     xenAppPrivields = null;
                 }
-                // The name comes from the Windows identity of the running process, not from the
-                // farm's admin record.
+                // The name is the account of the running process as DOMAIN\user (the name its
+                // Windows identity gives, which exists only on Windows), not the farm's admin record.
                 this.Add(new XAAdministrator
                 {
-                    AdministratorName = System.Security.Principal.WindowsIdentity.GetCurrent().Name,
+                    AdministratorName = Environment.UserDomainName + @"\" + Environment.UserName,
                     AdministratorType = AdministratorConverter.ToObrotroAdminType(type),
                     FarmPrivileges = AdministratorConverter.ToFarmPrivileges(type, xenAppPrivields),
                     FolderPrivileges = AdministratorConverter.ToAdministratorFolders(null, folders, this.Handler),

@@ -1,7 +1,7 @@
 // Stand-in for the published-application subsystems of the XenApp farm behind the native remote
 // access client: the common application subsystem (IComApp) and the installed application
-// subsystem (IMFApp), sharing one in-memory list of published applications in one application
-// folder. Only the calls that the application jobs make are served. Each is declared below as the
+// subsystem (IMFApp), sharing one in-memory list of published applications in the application
+// folders. Only the calls that the application jobs make are served. Each is declared below as the
 // product's interface declares it (subsystem, event code, parameters), so requests and replies go
 // through the product's own marshalling (SubSystem.HandleMessage).
 using System;
@@ -52,7 +52,7 @@ namespace Obrotro.Stubs.ImaRaClient
     }
 
     /// <summary>
-    /// The published applications of the farm, all in its one application folder.
+    /// The published applications of the farm, each in one of its application folders.
     /// </summary>
     internal sealed partial class FarmApplications
     {
@@ -87,7 +87,7 @@ namespace Obrotro.Stubs.ImaRaClient
 
         public string FolderDN(ulong folderUid)
         {
-            return folderUid == RootFolderUid ? RootFolderName : null;
+            return this.folders.PathOf(folderUid);
         }
 
         public IEnumerable<PublishedApplication> All

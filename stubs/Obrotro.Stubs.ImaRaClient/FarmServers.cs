@@ -1,6 +1,6 @@
 // Stand-in for the server subsystems of the XenApp farm behind the native remote access client:
 // the server subsystem (IMFSrv) and the common server subsystem (IComSrv), answering from the
-// farm's servers (ImaFarm.Hosts), all in one server folder. Only the calls that the farm, server
+// farm's servers (ImaFarm.Hosts), in the server folders. Only the calls that the farm, server
 // and application jobs make are served. Each is declared below as the product's interface
 // declares it (subsystem, event code, routing, parameters), so requests and replies go through
 // the product's own marshalling (SubSystem.HandleMessage).
@@ -61,7 +61,7 @@ namespace Obrotro.Stubs.ImaRaClient
 
     internal sealed partial class ServerService : SubSystem, IFarmServers
     {
-        /// <summary>The one server folder of the farm.</summary>
+        /// <summary>The root server folder of the farm.</summary>
         internal static readonly ulong RootFolderUid = new UID(1, ImaUtil.ImaObjectCommonServerFolder, 1).Value;
         internal const string RootFolderName = "Servers";
 
@@ -161,7 +161,7 @@ namespace Obrotro.Stubs.ImaRaClient
             {
                 ServerName = host.Name,
                 ServerUid = host.Uid,
-                ServerFolderUid = RootFolderUid,
+                ServerFolderUid = this.farm.Service<CommonServerService>(SubSystemId.COMSrv).FolderOf(host),
                 Product = "Obrotro Farm Server",
                 CpsVersion = this.farm.ProductVersion,
                 CpsBuild = 0,
@@ -211,7 +211,7 @@ namespace Obrotro.Stubs.ImaRaClient
 
         public IMAResult GetFolderDN(ulong folderUid, out string folderDN)
         {
-            folderDN = folderUid == ServerService.RootFolderUid ? ServerService.RootFolderName : String.Empty;
+            folderDN = this.folders.PathOf(folderUid) ?? String.Empty;
             return folderDN.Length == 0 ? IMAResult.EntryNotFound : IMAResult.Success;
         }
 

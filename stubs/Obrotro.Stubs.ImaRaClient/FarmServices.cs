@@ -2,7 +2,7 @@
 // serves one SAL interface on the farm side: requests are decoded and replies encoded by the
 // product's own server-side marshalling (SubSystem.HandleMessage), and the data lives in memory.
 // Served: IRuntime (zones and masters), IAdminTool (farm administrators) and IWorkerGroup
-// (worker groups and their folders).
+// (worker groups and their folders); FarmServices.Accounts.cs holds more of the last two.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -62,30 +62,33 @@ namespace Obrotro.Stubs.ImaRaClient
         public AdminToolService(ImaFarm farm)
         {
             this.farm = farm;
-            // Every farm has the full administrator that created it.
+            // Every farm has the full administrator that created it: the account this process runs as.
+            Add(NewAdmin(UserService.ProcessAccountDN, UserService.ProcessDomain + @"\" + Environment.UserName, FullAdmin, new uint[0]), new ImaFolderTask[0]);
             Add(new ImaAdminCreateInfo
             {
                 User = new ImaAdminUserInfo
                 {
-                    UserDN = @"OBROTRO\FarmAdmin",
+                    UserDN = UserService.AccountDN("OBROTRO", "FarmAdmin"),
                     FriendlyName = "FarmAdmin",
                     Info = new ImaAdminBasicInfo { Enabled = 1, UserType = 1, Privileges = new uint[0] },
                 },
                 Contact = new ImaAdminContactInfo { EmailAddress = String.Empty, SmsNumber = String.Empty, SmsGateway = String.Empty },
             }, new ImaFolderTask[0]);
+            // A custom administrator who may view the farm, and the servers and their sessions.
+            Add(NewAdmin(UserService.AccountDN("OBROTRO", "operator"), @"OBROTRO\operator", CustomAdmin, new uint[] { ViewFarm, ViewServers, ViewSessions }),
+                new[] { new ImaFolderTask { FolderUid = ServerService.RootFolderUid, TaskArray = new uint[] { ViewServers, ViewSessions } } });
         }
 
         /// <summary>
-        /// The administrator record of the user this process runs as, or null when that user is
-        /// no farm administrator.
+        /// The administrator record of the account this process runs as, or null when that
+        /// account is no farm administrator.
         /// </summary>
         internal ImaAdminEnumInfo CurrentAdmin()
         {
             lock (this.admins)
             {
                 return this.admins.Values.FirstOrDefault(a =>
-                    String.Equals(a.User.FriendlyName, Environment.UserName, StringComparison.OrdinalIgnoreCase)
-                    || String.Equals(a.User.UserDN, Environment.UserName, StringComparison.OrdinalIgnoreCase));
+                    String.Equals(a.User.UserDN, UserService.ProcessAccountDN, StringComparison.OrdinalIgnoreCase));
             }
         }
 
@@ -220,6 +223,12 @@ namespace Obrotro.Stubs.ImaRaClient
         {
             this.farm = farm;
             this.rootId = NewFolder(0, RootFolderName).UID;
+            // The farm comes with two worker groups: Accounting, in the Departments folder, on the
+            // servers of Zone-A, and Engineering on the servers of Zone-B.
+            ulong departments;
+            CreateFolder(this.rootId, "Departments", out departments);
+            AddGroup("Accounting", "accounting applications", departments, "Zone-A");
+            AddGroup("Engineering", "engineering tools", this.rootId, "Zone-B");
         }
 
         public IMAResult ForceSync()
@@ -442,6 +451,7 @@ namespace Obrotro.Stubs.ImaRaClient
                     folder = new WorkerGroupFolder { Name = String.Empty, SubFolderUIDs = new ulong[0], WorkerGroupUIDs = new ulong[0] };
                     return IMAResult.EntryNotFound;
                 }
+                folder = NamedByDN(folder);
                 return IMAResult.Success;
             }
         }

@@ -1,7 +1,7 @@
 // Stand-in for the XenApp farm that the native IMA remote access client reaches: one in-process
-// farm (zones, servers, a zone master per zone, the subsystems in FarmServices.cs,
-// FarmApplications.cs, FarmServers.cs and FarmSessions.cs, the dynamic store tables in
-// FarmTables.cs, generic event queues and the message ports a hub registers).
+// farm (zones, servers, a zone master per zone, the subsystems in the other Farm*.cs files
+// (FarmServices.cs, FarmApplications.cs, FarmServers.cs, FarmSessions.cs, ...), the dynamic store
+// tables in FarmTables.cs, generic event queues and the message ports a hub registers).
 // Its entry points are the ones UnsafeNativeMethods64 forwards; results are IMA result codes.
 using System;
 using System.Collections.Concurrent;
@@ -63,6 +63,8 @@ namespace Obrotro.Stubs.ImaRaClient
             AddService(new ServerService(this));
             AddService(new CommonServerService(this));
             AddService(new SessionService(this));
+            AddService(new UserService());
+            AddService(new GroupService(this));
             // The farm name goes out as a count and UTF-16 units with no terminator.
             this.rawHandlers[new MessageCode(SubSystemId.Runtime, 200)] = (reader, writer) =>
             {
@@ -126,6 +128,12 @@ namespace Obrotro.Stubs.ImaRaClient
         {
             this.hosts.Add(new FarmHost { Id = id, Name = name, Zone = zone, Port = 2512, AdminPort = 2513, Ranking = ranking, Version = 1, Online = true,
                 Address = "192.0.2." + (10 + id), DnsDomain = "obrotro.test", InstallDate = new DateTime(2026, 1, 5, 9, 0, 0, DateTimeKind.Utc).AddDays(id) });
+        }
+
+        /// <summary>The service object that serves a subsystem, for the calls one subsystem answers from another's objects.</summary>
+        internal T Service<T>(SubSystemId id) where T : SubSystem
+        {
+            return (T)this.services[id];
         }
 
         private void AddService(SubSystem service)
