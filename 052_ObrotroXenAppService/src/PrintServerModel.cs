@@ -101,9 +101,10 @@ namespace Obrotro.XenApp.Service
 
         internal void RemovePrintServers(string [] serverName)
         {
-            // Removal produces no pass-through items; only failures are recorded.
+            // Each removed server is passed through; failures are recorded.
             foreach (string name in serverName)
-                Handler.CheckImaError(ImaInterop.Printer.DisconnectNetworkServerByName(name.ToUpperInvariant()), LocalizedStrings.ErrorRemovingPrintServer(name), "DisconnectNetworkServerByName", name);
+                if (Handler.CheckImaError(ImaInterop.Printer.DisconnectNetworkServerByName(name.ToUpperInvariant()), LocalizedStrings.ErrorRemovingPrintServer(name), "DisconnectNetworkServerByName", name))
+                    Handler.AddPassThruItem(name);
         }
 
         static XAPrintServer ToXAPrintServer(NetworkPrintServer server)

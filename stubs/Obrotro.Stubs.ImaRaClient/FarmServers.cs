@@ -201,11 +201,11 @@ namespace Obrotro.Stubs.ImaRaClient
             return host == null ? IMAResult.EntryNotFound : IMAResult.Success;
         }
 
-        /// <summary>The UID of a server of the farm (all of its servers are of the server type).</summary>
+        /// <summary>The UID of a server of the farm, as a server or as a common server object.</summary>
         public IMAResult GetServerUid(string serverName, ushort type, out ulong serverUid)
         {
-            FarmHost host = type == ImaUtil.ImaObjectMFServer ? this.farm.HostForName(serverName) : null;
-            serverUid = host == null ? 0 : host.Uid;
+            FarmHost host = type == ImaUtil.ImaObjectMFServer || type == ImaUtil.ImaObjectCommonServer ? this.farm.HostForName(serverName) : null;
+            serverUid = host == null ? 0 : new UID((ushort)host.Id, type, host.Id).Value;
             return host == null ? IMAResult.EntryNotFound : IMAResult.Success;
         }
 

@@ -63,6 +63,9 @@ namespace Obrotro.Stubs.ImaRaClient
             AddService(new ServerService(this));
             AddService(new CommonServerService(this));
             AddService(new SessionService(this));
+            AddService(new BrowserService(this));
+            AddService(new PrinterService(this));
+            AddService(new StreamedApplicationService());
             // The farm name goes out as a count and UTF-16 units with no terminator.
             this.rawHandlers[new MessageCode(SubSystemId.Runtime, 200)] = (reader, writer) =>
             {

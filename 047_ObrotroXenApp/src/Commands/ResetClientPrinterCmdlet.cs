@@ -76,7 +76,7 @@ namespace Obrotro.XenApp.Commands
                 input.ParameterSetName = ObrotroParameterSets.Name;
                 input.InputObject = null;
                 input.ClientName = res.PassthruItems;
-                GetClientPrinterCmdlet.EnumPrinters(this, input);
+                WriteObject(GetClientPrinterCmdlet.EnumPrinters(this, input), true);
             }
         }
 
