@@ -40,9 +40,6 @@ namespace Obrotro.Stubs.ImaRaClient
         [EventHandler(543, Routing = EventRouting.Local)]
         IMAResult QueryLocalServerProductFeature(out string edition);
 
-        [EventHandler(514, Routing = EventRouting.Best)]
-        IMAResult GetLSSettings(bool isFarm, bool readFromLhc, out bool inherit, out string hostName, out uint port);
-
         [EventHandler(512, Routing = EventRouting.ByHostIdParam)]
         IMAResult GetSmcServerCounters(HostId hostId, SmcServerCountersQuery req, out SmcServerCountersResponse smc);
 
@@ -80,7 +77,7 @@ namespace Obrotro.Stubs.ImaRaClient
         private const string LogonControlElement = "LogonControl";
 
         /// <summary>The settings written to each server (element name and text), by host id.</summary>
-        private readonly Dictionary<uint, Dictionary<string, string>> settings = new Dictionary<uint, Dictionary<string, string>>();
+        private readonly Dictionary<uint, Dictionary<string, string>> serverSettings = new Dictionary<uint, Dictionary<string, string>>();
 
         /// <summary>
         /// Writes settings to servers: Servers/Server elements, each naming its server first
@@ -167,20 +164,6 @@ namespace Obrotro.Stubs.ImaRaClient
             return IMAResult.Success;
         }
 
-        /// <summary>
-        /// The license server setting of the server the request reached, as written to it
-        /// (LicenseServerName, LicenseServerPort, UseFarmLicenseServerSetting). The farm's own
-        /// setting (isFarm) is not held here.
-        /// </summary>
-        public IMAResult GetLSSettings(bool isFarm, bool readFromLhc, out bool inherit, out string hostName, out uint port)
-        {
-            CpsServerData2 server = ToServerData(ImaFarm.ServingHost);
-            inherit = !isFarm && server.UseFarmLicenseServerSetting;
-            hostName = isFarm ? String.Empty : server.LicenseServerName ?? String.Empty;
-            port = isFarm ? 0 : (uint)server.LicenseServerPort;
-            return isFarm ? IMAResult.EntryNotFound : IMAResult.Success;
-        }
-
         /// <summary>The traffic of a server: the sum of its sessions' counters.</summary>
         public IMAResult GetSmcServerCounters(HostId hostId, SmcServerCountersQuery req, out SmcServerCountersResponse smc)
         {
@@ -229,10 +212,10 @@ namespace Obrotro.Stubs.ImaRaClient
         /// </summary>
         internal T WithSettings<T>(FarmHost host, T record)
         {
-            lock (this.settings)
+            lock (this.serverSettings)
             {
                 Dictionary<string, string> written;
-                if (this.settings.TryGetValue(host.Id, out written))
+                if (this.serverSettings.TryGetValue(host.Id, out written))
                 {
                     foreach (KeyValuePair<string, string> setting in written)
                         Apply(record, setting.Key, setting.Value);
@@ -243,11 +226,11 @@ namespace Obrotro.Stubs.ImaRaClient
 
         private void Write(FarmHost host, string name, string value)
         {
-            lock (this.settings)
+            lock (this.serverSettings)
             {
                 Dictionary<string, string> written;
-                if (!this.settings.TryGetValue(host.Id, out written))
-                    this.settings[host.Id] = written = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                if (!this.serverSettings.TryGetValue(host.Id, out written))
+                    this.serverSettings[host.Id] = written = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                 written[name] = value;
             }
         }
