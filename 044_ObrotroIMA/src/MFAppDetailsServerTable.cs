@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace Obrotro.IMA 
 {
@@ -13,33 +14,30 @@ namespace Obrotro.IMA
         /// </summary>
         public MFAppServerConfig[] Servers 
         { 
-            // Builds fresh config objects on each read, so changing their program, directory or
-            // settings has no effect.
+            // The entries themselves are kept, so a change to an entry's program, directory or
+            // settings is written with the table.
             get
             {
-                // A null ServerArray yields an empty array.
-                int count = (ServerArray != null) ? ServerArray.Length : 0;
-                MFAppServerConfig[] configs = new MFAppServerConfig[count];
-                for (int i = 0; i < count; i++)
-                {
-                    configs[i] = new MFAppServerConfig { ServerUid = ServerArray[i] };
-                }
-                return configs;
+                // A table with no entries yields an empty array.
+                return this.servers ?? new MFAppServerConfig[0];
             }
             set
             {
-                // Only ServerUid of each entry is kept; other fields are dropped, and a null
-                // element throws.
-                int count = (value != null) ? value.Length : 0;
-                ServerArray = new ulong[count];
-                for (int i = 0; i < count; i++)
-                {
-                    ServerArray[i] = value[i].ServerUid;
-                }
+                this.servers = value ?? new MFAppServerConfig[0];
             }
         }
 
-        public ulong[] ServerArray { get; set; }
+        /// <summary>
+        /// The server uids of the entries; setting it makes one entry with no program, directory
+        /// or settings per uid.
+        /// </summary>
+        public ulong[] ServerArray
+        {
+            get { return this.servers == null ? null : this.servers.Select(s => s.ServerUid).ToArray(); }
+            set { this.servers = value == null ? null : value.Select(uid => new MFAppServerConfig { ServerUid = uid }).ToArray(); }
+        }
+
+        private MFAppServerConfig[] servers;
 
    
 
@@ -54,21 +52,15 @@ namespace Obrotro.IMA
             if (writer == null)
                 throw new ArgumentNullException("writer");
 
-            // A null ServerArray throws; the count is cast to ushort.
-            UInt16 numTableEntries = (UInt16)ServerArray.Length;
+            // A table never given entries throws; the count is cast to ushort.
+            UInt16 numTableEntries = (UInt16)this.servers.Length;
             writer.Write(numTableEntries);
-            foreach (ulong serverUid in ServerArray)
+            foreach (MFAppServerConfig server in this.servers)
             {
-                writer.Write(serverUid);
-
-                // Each entry always carries an empty program, an empty directory and zero
-                // settings, whatever the configs held.
-                String initialProgram = "";
-                String workingDirectory = "";
-                byte settings = 0;
-                writer.Write(initialProgram);
-                writer.Write(workingDirectory);
-                writer.Write(settings);
+                writer.Write(server.ServerUid);
+                writer.Write(server.InitialProgram ?? "");
+                writer.Write(server.WorkingDirectory ?? "");
+                writer.Write(server.Settings);
             }
         }
         /// <summary>
@@ -82,16 +74,12 @@ namespace Obrotro.IMA
             if (reader == null)
                 throw new ArgumentNullException("reader");
 
-            // Each entry holds a uid, two strings and a settings byte; only the uid is kept.
+            // Each entry holds a uid, two strings and a settings byte.
             UInt16 numTableEntries = reader.ReadUShort();
-            ServerArray = new ulong[numTableEntries];
+            this.servers = new MFAppServerConfig[numTableEntries];
             for (int i = 0; i < numTableEntries; i++)
             {
-                ServerArray[i] = reader.ReadULong();
-                // Read to advance the stream; the values are discarded.
-                reader.ReadString();
-                reader.ReadString();
-                reader.ReadByte();
+                this.servers[i] = new MFAppServerConfig { ServerUid = reader.ReadULong(), InitialProgram = reader.ReadString(), WorkingDirectory = reader.ReadString(), Settings = reader.ReadByte() };
             }
         }
     }

@@ -166,7 +166,7 @@ namespace Obrotro.XenApp.Service
         }
 
         /// <summary>
-        /// Dispatches the write by application type. Content and server desktop apps use the
+        /// Dispatches the write by application type. Installed and server desktop apps use the
         /// installed path, and the three streamed types use the streamed path. Any other type
         /// records an error and returns false.
         /// </summary>
@@ -184,7 +184,7 @@ namespace Obrotro.XenApp.Service
 
             switch (type)
             {
-                case ApplicationType.Content:
+                case ApplicationType.ServerInstalled:
                 case ApplicationType.ServerDesktop:
                     return WriteServerInstalledApp(name, appId, protocol, serverTable.Servers, this);
 

@@ -112,8 +112,8 @@ namespace Obrotro.Stubs.ImaRaClient
 
         /// <summary>
         /// Publishes a new application (id 0) or replaces the details of an existing one. The
-        /// browser name must be unique in the farm, the folder must exist and every server in the
-        /// server table must be a server of the farm.
+        /// browser name must be unique in the farm, the folder must exist and every entry in the
+        /// server table must be a server or a worker group of the farm.
         /// </summary>
         public IMAResult Write(ulong id, string protocol, MFAppDetailsV6 details, out ulong appUid, out string browserName)
         {
@@ -129,7 +129,7 @@ namespace Obrotro.Stubs.ImaRaClient
             if (FolderDN(app.CommonAppFolder) == null)
                 return IMAResult.EntryNotFound;
             ulong[] servers = app.ServerTable == null ? new ulong[0] : (app.ServerTable.ServerArray ?? new ulong[0]);
-            if (servers.Any(uid => !this.farm.Hosts.Any(h => h.Uid == uid)))
+            if (servers.Any(uid => !this.farm.Hosts.Any(h => h.Uid == uid) && GroupByUid(uid) == null))
                 return IMAResult.EntryNotFound;
             PublishedApplication named = ByBrowserName(app.BrowserName);
 
@@ -170,6 +170,8 @@ namespace Obrotro.Stubs.ImaRaClient
         public ulong CommonUid;
         public string Protocol;
         public MFAppDetailsV6 Details;
+        /// <summary>The content object as written, for a published content item (else null).</summary>
+        public ImaContentDataObject4 Content;
 
         /// <summary>The application as the common application subsystem describes it.</summary>
         public ImaCommonAppDetails Common
@@ -194,7 +196,7 @@ namespace Obrotro.Stubs.ImaRaClient
                     AppProtocolType = Protocol,
                     Users = app.UserTable == null ? new string[0] : app.UserTable.Users,
                     Folder = app.Folder,
-                    ContentPath = String.Empty,
+                    ContentPath = Content == null ? String.Empty : Content.Content3.ContentPath,
                     DesktopIntegrate = app.DesktopIntegrate,
                     AccessSettings = app.AccessSettings,
                     AccessConditions = app.AccessConditions,

@@ -63,6 +63,7 @@ namespace Obrotro.Stubs.ImaRaClient
             AddService(new ServerService(this));
             AddService(new CommonServerService(this));
             AddService(new SessionService(this));
+            AddService(new ContentService(applications));
             // The farm name goes out as a count and UTF-16 units with no terminator.
             this.rawHandlers[new MessageCode(SubSystemId.Runtime, 200)] = (reader, writer) =>
             {
@@ -136,6 +137,12 @@ namespace Obrotro.Stubs.ImaRaClient
                 if (attribute != null)
                     this.services[attribute.SubSystemId] = service;
             }
+        }
+
+        /// <summary>The service object that serves a subsystem.</summary>
+        internal SubSystem Service(SubSystemId id)
+        {
+            return this.services[id];
         }
 
         #region connection

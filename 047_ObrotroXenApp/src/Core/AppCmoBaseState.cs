@@ -174,14 +174,15 @@ namespace Obrotro.XenApp.Core
         }
 
         /// <summary>
-        /// With no large icon the string icon data is used. Otherwise the large icon bytes are
+        /// With no large icon the string icon data is used, and with neither no icon is given (the
+        /// application then gets its icon as a new one does). Otherwise the large icon bytes are
         /// used, and icon.IconStream is never reached because largeIcon is already known to be
         /// non-null there.
         /// </summary>
         private static XAApplicationIcon ToXAIcon(string iconData, CtxIcon icon, byte[] largeIcon)
         {
             if(largeIcon == null)
-                return new XAApplicationIcon(iconData);
+                return String.IsNullOrEmpty(iconData) ? null : new XAApplicationIcon(iconData);
             return new XAApplicationIcon(largeIcon == null ? icon.IconStream : largeIcon);
         }
 
