@@ -70,6 +70,7 @@ namespace Obrotro.Stubs.ImaRaClient
             AddService(new BrowserService(this));
             AddService(new PrinterService(this));
             AddService(new StreamedApplicationService());
+            AddService(new ContentService(applications));
             // The farm name goes out as a count and UTF-16 units with no terminator.
             this.rawHandlers[new MessageCode(SubSystemId.Runtime, 200)] = (reader, writer) =>
             {
@@ -149,6 +150,12 @@ namespace Obrotro.Stubs.ImaRaClient
                 if (attribute != null)
                     this.services[attribute.SubSystemId] = service;
             }
+        }
+
+        /// <summary>The service object that serves a subsystem.</summary>
+        internal SubSystem Service(SubSystemId id)
+        {
+            return this.services[id];
         }
 
         #region connection
