@@ -11,10 +11,15 @@ namespace Obrotro.IconConverter
     {
         /// <summary>
         /// Returns the format (size and bits per pixel) of each image in the ICO file, in
-        /// directory order.
+        /// directory order; no icon (null, as a profile application without a default icon has)
+        /// has no formats.
         /// </summary>
         public static IEnumerable<IconFormatInfo> GetIconFormatInfo(this byte[] ico)
         {
+            if (ico == null)
+            {
+                return new IconFormatInfo[0];
+            }
             return IcoFile.Read(ico).Select(IcoFile.GetFormat).ToList();
         }
 

@@ -115,9 +115,13 @@ namespace Obrotro.XenApp.Service
 
             foreach (string name in names)
             {
-                // retApp is dereferenced without a null check, so a lookup that returns null would
-                // throw here.
+                // An application that is not found is reported by the lookup and skipped.
                 ImaCommonAppDetailsV1 retApp = AppConverter.GetCommonApp(name, this.Handler);
+                if (retApp == null)
+                {
+                    continue;
+                }
+
                 // An empty credential is passed, so accounts are resolved under the current
                 // identity.
                 XAAccount[] accts = AccountConverter.ToXAAccountArray(retApp.App.Users, new ImaCredential(), this.Handler);

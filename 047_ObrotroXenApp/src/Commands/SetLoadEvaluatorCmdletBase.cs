@@ -31,6 +31,11 @@ namespace Obrotro.XenApp.Commands
         }
 
         internal bool InputPassThru { get; set; }
+
+        /// <summary>
+        /// The rules to take off the load evaluators.
+        /// </summary>
+        internal List<LoadEvaluatorRuleType> RemovedRules { get; } = new List<LoadEvaluatorRuleType>();
         #endregion
 
         #region Override methods
@@ -56,7 +61,7 @@ namespace Obrotro.XenApp.Commands
             if (names.Count == 0)
                 return;
 
-            string[] passthru = WriteLoadEvaluator(LoadEvaluator, names.ToArray(), null, false, conn, this);
+            string[] passthru = WriteLoadEvaluator(LoadEvaluator, names.ToArray(), RemovedRules.ToArray(), false, conn, this);
             if (passthru != null && InputPassThru)
                 WriteObject(GetLoadEvaluatorByName(passthru, conn, this), true);
         }
