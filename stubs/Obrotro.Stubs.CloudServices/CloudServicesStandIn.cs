@@ -1,6 +1,8 @@
 // Stands in for the cloud REST services (AgentHub, Core, Customers, Registry, Trust, Identity Management,
-// connect-url, log shipping) on 127.0.0.1: PUT and POST store, GET returns, DELETE removes.
+// connect-url, log shipping) on 127.0.0.1: PUT and POST store, GET returns, DELETE removes; the routes the
+// clients call for a look-up, merge, computation or refusal are answered by the services' files beside this one.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -11,15 +13,19 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Http.Extensions;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 
 namespace Obrotro.Stubs.CloudServices
 {
     /// <summary>
-    /// Every service sits under its own base path (e.g. "/trust/root", "/customers"), so they share
-    /// one store. Answers:
+    /// Every service sits under a base path that names the customer (e.g. "/acme", "/trust/root"), so
+    /// they share one store. Answers:
     /// <list type="bullet">
+    /// <item>The computed routes of <see cref="AgentHubRoutes"/>, <see cref="TrustRoutes"/>,
+    /// <see cref="RegistryRoutes"/> and <see cref="CustomerRoutes"/> come first.</item>
     /// <item>PUT stores the body at the route (query included) and answers it back; no body stores true.</item>
     /// <item>POST adds the body as a new child of the route, under its "id" (given, or a new one written
     /// into it), and answers it with 201; an id already there is 409.</item>
@@ -27,38 +33,37 @@ namespace Obrotro.Stubs.CloudServices
     /// children as {"items":[...],"count":n}, else 404.</item>
     /// <item>DELETE removes the route, with any query, and everything below it, and answers true, or 404.</item>
     /// </list>
-    /// Computed only where the caller needs an answer that nobody stores: "ping" answers true, the
-    /// Trust token exchanges ("tokens", "tokens/clients", "tokens/dsauth", "tokens/refresh") issue a
-    /// new token, a Trust key registration (POST "publicKeys") joins the service's key lists, and an
-    /// AgentHub message poll (POST "edgeservers/messages") records the status the connector reports
-    /// and answers its next queued message (with none queued it is stored like any POST). Failures
-    /// carry {"error","detail"}.
+    /// "ping" answers true. Failures carry {"error","detail"}. Settings: Trust:SigningKey (base64 of the
+    /// RSA XML private key that signs tokens; without it a new key is made at start), Trust:Clients:ID
+    /// (the secret of client ID), AgentHub:SignalBus (the SignalBus stand-in's address, which tells
+    /// whether an edge server is connected).
     /// </summary>
     public static class CloudServicesStandIn
     {
-        private static readonly Regex TokenRoute = new Regex(@"(^|/)tokens(/clients|/dsauth|/refresh)?$", RegexOptions.IgnoreCase);
-        private static readonly Regex KeyRegistrationRoute = new Regex(@"(^|/)publicKeys$", RegexOptions.IgnoreCase);
-        private static readonly Regex MessagePollRoute = new Regex(@"(^|/)edgeservers/messages$", RegexOptions.IgnoreCase);
+        private static readonly ComputedRoute[] Routes =
+            AgentHubRoutes.Routes.Concat(TrustRoutes.Routes).Concat(RegistryRoutes.Routes).Concat(CustomerRoutes.Routes).ToArray();
 
         public static WebApplication Build(string[] args, RouteStore store = null)
         {
             var builder = WebApplication.CreateBuilder(args);
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
             builder.Services.AddSingleton(store ?? new RouteStore());
+            builder.Services.AddSingleton(new TrustAuthority(builder.Configuration));
 
             var app = builder.Build();
             var routes = app.Services.GetRequiredService<RouteStore>();
-            app.Run(context => HandleAsync(context, routes));
+            var trust = app.Services.GetRequiredService<TrustAuthority>();
+            app.Run(context => HandleAsync(context, routes, trust, app.Configuration));
             return app;
         }
 
         /// <summary>
-        /// Starts the stand-in on <paramref name="url"/> (port 0 picks a free port) and returns it
-        /// running; <see cref="BaseAddress"/> tells where.
+        /// Starts the stand-in on <paramref name="url"/> (port 0 picks a free port) with any further
+        /// settings ("--Trust:Clients:id=secret") and returns it running; <see cref="BaseAddress"/> tells where.
         /// </summary>
-        public static WebApplication Start(string url = "http://127.0.0.1:0")
+        public static WebApplication Start(string url = "http://127.0.0.1:0", params string[] settings)
         {
-            var app = Build(new[] { "--urls", url });
+            var app = Build(new[] { "--urls", url }.Concat(settings).ToArray());
             app.StartAsync().GetAwaiter().GetResult();
             return app;
         }
@@ -71,10 +76,12 @@ namespace Obrotro.Stubs.CloudServices
 
         public static void Main(string[] args)
         {
-            Build(args).Run();
+            var app = Build(args);
+            Console.WriteLine("Trust tokens are signed with (TrustPublicKeys): " + app.Services.GetRequiredService<TrustAuthority>().PublicKeys);
+            app.Run();
         }
 
-        private static async Task HandleAsync(HttpContext context, RouteStore store)
+        private static async Task HandleAsync(HttpContext context, RouteStore store, TrustAuthority trust, IConfiguration settings)
         {
             var request = context.Request;
             var route = Uri.UnescapeDataString(request.Path.Value ?? string.Empty).Trim('/');
@@ -83,6 +90,16 @@ namespace Obrotro.Stubs.CloudServices
             using (var reader = new StreamReader(request.Body))
             {
                 body = await reader.ReadToEndAsync();
+            }
+
+            foreach (var computed in Routes.Where(r => string.Equals(r.Method, request.Method, StringComparison.OrdinalIgnoreCase)))
+            {
+                var match = computed.Pattern.Match(route);
+                if (match.Success && computed.Handle(new Call(context, store, trust, settings, match, body)) is Answer answer)
+                {
+                    await Answer(context, answer.Status, answer.Json);
+                    return;
+                }
             }
 
             if (HttpMethods.IsGet(request.Method))
@@ -118,27 +135,6 @@ namespace Obrotro.Stubs.CloudServices
             }
             else if (HttpMethods.IsPost(request.Method))
             {
-                if (TokenRoute.IsMatch(route))
-                {
-                    await Answer(context, StatusCodes.Status200OK, IssueToken(body));
-                    return;
-                }
-
-                if (KeyRegistrationRoute.IsMatch(route) && IsJson(body) && JsonNode.Parse(body) is JsonObject registration
-                    && !string.IsNullOrEmpty(Property(registration, "service")) && !string.IsNullOrEmpty(Property(registration, "publicKey")))
-                {
-                    RegisterKey(store, route, registration);
-                    await Answer(context, StatusCodes.Status201Created, body);
-                    return;
-                }
-
-                if (MessagePollRoute.IsMatch(route) && IsJson(body) && JsonNode.Parse(body) is JsonObject poll
-                    && !string.IsNullOrEmpty(Property(poll, "edgeServerId")) && NextMessage(store, route, poll) is string next)
-                {
-                    await Answer(context, StatusCodes.Status200OK, next);
-                    return;
-                }
-
                 JsonNode node;
                 try
                 {
@@ -198,90 +194,7 @@ namespace Obrotro.Stubs.CloudServices
             }
         }
 
-        /// <summary>
-        /// A Trust key registration: the key joins the key lists read at "publicKeys/{service}" (every
-        /// instance) and "publicKeys/{service}/{instance}".
-        /// </summary>
-        private static void RegisterKey(RouteStore store, string route, JsonObject registration)
-        {
-            var service = Property(registration, "service");
-            var instance = Property(registration, "instance");
-            var lists = string.IsNullOrEmpty(instance)
-                ? new[] { $"{route}/{service}" }
-                : new[] { $"{route}/{service}", $"{route}/{service}/{instance}" };
-
-            lock (store)
-            {
-                foreach (var list in lists)
-                {
-                    var keys = store.TryGet(list, out var json) && JsonNode.Parse(json) is JsonObject existing
-                        ? existing
-                        : new JsonObject { ["isMultiTenantService"] = false, ["serviceProfile"] = Property(registration, "serviceProfile"), ["items"] = new JsonArray() };
-                    var items = keys["items"] as JsonArray ?? new JsonArray();
-                    var key = Property(registration, "publicKey");
-                    if (!items.Any(i => i?.ToString() == key))
-                    {
-                        items.Add(key);
-                    }
-
-                    keys["items"] = items;
-                    store.Put(list, keys.ToJsonString());
-                }
-            }
-        }
-
-        /// <summary>
-        /// An AgentHub message poll. The connector's messages are the documents under
-        /// "edgeservers/{edgeServerId}/messages" (each with its "messageId", "type" and "information"); a
-        /// poll that reports on one ("messageId" and "status") is stored as that message's "report", and a
-        /// report with a final status (0 failed, 1 succeeded) takes the message out of the queue. The
-        /// answer is the first message still queued, or null when none is.
-        /// </summary>
-        private static string NextMessage(RouteStore store, string route, JsonObject poll)
-        {
-            var queue = route.Substring(0, route.Length - "messages".Length) + Property(poll, "edgeServerId") + "/messages";
-            lock (store)
-            {
-                var messages = store.Children(queue).Select(m => JsonNode.Parse(m) as JsonObject).Where(m => m != null).ToList();
-                var reported = Property(poll, "messageId");
-                var reportedMessage = messages.FirstOrDefault(m => !string.IsNullOrEmpty(reported) && string.Equals(Property(m, "messageId"), reported, StringComparison.OrdinalIgnoreCase));
-                if (reportedMessage != null)
-                {
-                    store.Put($"{queue}/{Property(reportedMessage, "id")}/report", poll.ToJsonString());
-                }
-
-                var next = messages.FirstOrDefault(m => !(store.TryGet($"{queue}/{Property(m, "id")}/report", out var report)
-                                                          && JsonNode.Parse(report) is JsonObject r && (Property(r, "status") == "0" || Property(r, "status") == "1")));
-                return next?.ToJsonString();
-            }
-        }
-
-        private static string Property(JsonObject item, string name)
-        {
-            return item.FirstOrDefault(p => p.Key.Equals(name, StringComparison.OrdinalIgnoreCase)).Value?.ToString();
-        }
-
-        /// <summary>
-        /// A token exchange: any client id or code gets a new bearer token valid for an hour.
-        /// </summary>
-        private static string IssueToken(string body)
-        {
-            string principal = null;
-            if (!string.IsNullOrWhiteSpace(body) && IsJson(body) && JsonNode.Parse(body) is JsonObject o)
-            {
-                principal = Property(o, "clientId");
-            }
-
-            return new JsonObject
-            {
-                ["principal"] = principal,
-                ["subject"] = principal,
-                ["token"] = Convert.ToBase64String(Guid.NewGuid().ToByteArray()) + Convert.ToBase64String(Guid.NewGuid().ToByteArray()),
-                ["expiresIn"] = 3600
-            }.ToJsonString();
-        }
-
-        private static bool IsJson(string text)
+        internal static bool IsJson(string text)
         {
             try
             {
@@ -307,5 +220,95 @@ namespace Obrotro.Stubs.CloudServices
         {
             return Answer(context, status, new JsonObject { ["error"] = error, ["detail"] = detail }.ToJsonString());
         }
+    }
+
+    /// <summary>
+    /// A route that a service answers itself: the method, the route after the base path (a regex;
+    /// whatever stands before it is the "prefix" group), and the handler, whose null answer leaves the
+    /// request to the store.
+    /// </summary>
+    internal sealed class ComputedRoute
+    {
+        public ComputedRoute(string method, string pattern, Func<Call, Answer> handle)
+        {
+            Method = method;
+            Pattern = new Regex("^(?:(?<prefix>.+?)/)?" + pattern + "$", RegexOptions.IgnoreCase);
+            Handle = handle;
+        }
+
+        public string Method { get; }
+
+        public Regex Pattern { get; }
+
+        public Func<Call, Answer> Handle { get; }
+    }
+
+    /// <summary>A status and a JSON body ("" for an empty body).</summary>
+    internal sealed record Answer(int Status, string Json)
+    {
+        public static Answer Ok(JsonNode json) => new Answer(StatusCodes.Status200OK, json?.ToJsonString() ?? "null");
+
+        public static Answer Fail(int status, string error, string detail) =>
+            new Answer(status, new JsonObject { ["error"] = error, ["detail"] = detail }.ToJsonString());
+    }
+
+    /// <summary>One request as a computed route sees it.</summary>
+    internal sealed class Call
+    {
+        private static readonly JsonNodeOptions CaseInsensitive = new JsonNodeOptions { PropertyNameCaseInsensitive = true };
+
+        public Call(HttpContext context, RouteStore store, TrustAuthority trust, IConfiguration settings, Match match, string body)
+        {
+            Context = context;
+            Store = store;
+            Trust = trust;
+            Settings = settings;
+            Match = match;
+            Body = body;
+        }
+
+        public HttpContext Context { get; }
+
+        public RouteStore Store { get; }
+
+        public TrustAuthority Trust { get; }
+
+        public IConfiguration Settings { get; }
+
+        public Match Match { get; }
+
+        public string Body { get; }
+
+        /// <summary>The base path before the service's route; its last segment is the customer.</summary>
+        public string Prefix => Match.Groups["prefix"].Value;
+
+        public string Customer => Prefix.Substring(Prefix.LastIndexOf('/') + 1);
+
+        public string this[string group] => Match.Groups[group].Value;
+
+        /// <summary>The request as its caller addressed (and signed) it.</summary>
+        public string Url => Context.Request.GetEncodedUrl();
+
+        public string Query(string name) => Context.Request.Query[name].ToString();
+
+        /// <summary>The body as JSON with names matched without case, or null.</summary>
+        public JsonNode Json => CloudServicesStandIn.IsJson(Body) ? Parse(Body) : null;
+
+        /// <summary>A route under the same base path.</summary>
+        public string Under(string route) => Prefix.Length == 0 ? route : Prefix + "/" + route;
+
+        /// <summary>The stored document at the route, names matched without case, or null.</summary>
+        public JsonObject Read(string route) => Store.TryGet(route, out var json) ? Parse(json) as JsonObject : null;
+
+        /// <summary>The stored documents one segment below the route.</summary>
+        public IEnumerable<JsonObject> ReadChildren(string route) => Store.Children(route).Select(c => Parse(c) as JsonObject).Where(c => c != null);
+
+        public static JsonNode Parse(string json) => JsonNode.Parse(json, CaseInsensitive);
+
+        public static JsonObject NewObject() => new JsonObject(CaseInsensitive);
+
+        public static string Text(JsonNode item, string name) => item is JsonObject o && o.TryGetPropertyValue(name, out var value) && value != null
+            ? (value is JsonValue v && v.TryGetValue<string>(out var text) ? text : value.ToJsonString())
+            : null;
     }
 }

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.WebSockets;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
@@ -33,6 +34,15 @@ namespace Obrotro.Stubs.SignalBus
         public int CountConnections(string @namespace)
         {
             return _peers.Values.Count(p => string.Equals(p.Namespace, @namespace, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// Connections open now of the customer signed with a service key of the instance (an edge server).
+        /// </summary>
+        public int CountConnections(string customer, string instance)
+        {
+            return _peers.Values.Count(p => string.Equals(p.Customer, customer, StringComparison.OrdinalIgnoreCase)
+                                            && string.Equals(p.Instance, instance, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>
@@ -103,7 +113,8 @@ namespace Obrotro.Stubs.SignalBus
                 headers[SignalBusHeaders.Customer].ToString(),
                 headers[SignalBusHeaders.MessagingNamespace].ToString(),
                 headers[SignalBusHeaders.SubscriberId].ToString(),
-                string.Equals(headers[SignalBusHeaders.StreamingMode].ToString(), "true", StringComparison.OrdinalIgnoreCase));
+                string.Equals(headers[SignalBusHeaders.StreamingMode].ToString(), "true", StringComparison.OrdinalIgnoreCase),
+                InstanceOf(headers.Authorization.ToString()));
             _peers[peer.Id] = peer;
 
             try
@@ -148,6 +159,25 @@ namespace Obrotro.Stubs.SignalBus
             }
         }
 
+        /// <summary>
+        /// The instance named by the service key of a "CWSAuth service=\"KEY\"" header (the last field of
+        /// "CC-RSA-...;time;nonce;signature;service;instance" or "signature;service;instance"), or "".
+        /// </summary>
+        private static string InstanceOf(string authorization)
+        {
+            var start = authorization.IndexOf("service=", StringComparison.OrdinalIgnoreCase);
+            try
+            {
+                var fields = start < 0 ? Array.Empty<string>()
+                    : Encoding.UTF8.GetString(Convert.FromBase64String(authorization.Substring(start + 8).Split(',')[0].Trim().Trim('"'))).Split(';');
+                return fields.Length == 6 || (fields.Length == 3 && !fields[0].StartsWith("CC-RSA-", StringComparison.OrdinalIgnoreCase)) ? fields[^1] : string.Empty;
+            }
+            catch (FormatException)
+            {
+                return string.Empty;
+            }
+        }
+
         private async Task RouteAsync(Peer sender, ProtocolMessage message)
         {
             var @namespace = message.Namespace ?? string.Empty;
@@ -188,7 +218,7 @@ namespace Obrotro.Stubs.SignalBus
         {
             private readonly SemaphoreSlim _sendLock = new SemaphoreSlim(1, 1);
 
-            public Peer(string id, WebSocket socket, string customer, string @namespace, string subscriberId, bool streaming)
+            public Peer(string id, WebSocket socket, string customer, string @namespace, string subscriberId, bool streaming, string instance)
             {
                 Id = id;
                 Socket = socket;
@@ -196,6 +226,7 @@ namespace Obrotro.Stubs.SignalBus
                 Namespace = @namespace;
                 SubscriberId = subscriberId;
                 Streaming = streaming;
+                Instance = instance;
             }
 
             public string Id { get; }
@@ -204,6 +235,7 @@ namespace Obrotro.Stubs.SignalBus
             public string Namespace { get; }
             public string SubscriberId { get; }
             public bool Streaming { get; }
+            public string Instance { get; }
 
             public async Task SendAsync(ProtocolMessage message)
             {

@@ -16,7 +16,9 @@ namespace Obrotro.Stubs.SignalBus
 {
     /// <summary>
     /// Routes: GET /{customer}/connecturl (CWSAuth) answers the messaging address; POST
-    /// /topics/sync stores a subscriber's topics; GET /signalbus is the WebSocket relay. Settings
+    /// /topics/sync stores a subscriber's topics; GET /signalbus is the WebSocket relay; GET
+    /// /{customer}/connections/{instance} answers how many relay connections are signed as that
+    /// instance (the cloud stand-in asks it for an edge server's status). Settings
     /// (section SignalBus): MessagingConnectUrl (default: this host's /signalbus),
     /// AllowAnonymous (WebSockets without CWSAuth), ServiceKeys:NAME (public keys to check
     /// signatures with; without one a well-formed header is taken).
@@ -65,6 +67,8 @@ namespace Obrotro.Stubs.SignalBus
                 var address = section["MessagingConnectUrl"] ?? $"{context.Request.Scheme}://{context.Request.Host}/signalbus";
                 return Results.Json(new { MessagingConnectUrl = address });
             });
+
+            app.MapGet("/{customer}/connections/{instance}", (string customer, string instance) => Results.Json(relay.CountConnections(customer, instance)));
 
             app.MapPost("/topics/sync", (TopicSyncRequest request) =>
             {

@@ -126,6 +126,7 @@ namespace AgentWatchDog.Tests
                 await WaitUntil(() => (posted = HealthData(cloud, requestId)) != null, 120);
                 Assert.Equal(Cloud.EdgeServerId, (string)posted["edgeServerId"]);
                 Assert.Contains(posted["connectivityCheckResults"]["results"].AsArray(), r => (bool)r["isSuccess"] && (string)r["targetUri"] == cloud.Rest + "root/ping");
+                Assert.Contains(posted["connectivityCheckResults"]["results"].AsArray(), r => (bool)r["isSuccess"] && (string)r["targetUri"] == cloud.SignalBus.BaseAddress + "/signalbus");
             }
             finally
             {

@@ -11,6 +11,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Win32;
 using Obrotro.CloudServices.AgentFoundation.Common.Contracts;
 using Obrotro.CloudServices.AgentFoundation.Common.Models;
@@ -82,7 +83,8 @@ namespace AgentWatchDog.Tests
 
     /// <summary>
     /// The cloud the watchdog talks to, on this machine: the REST stand-in (AgentHub, Trust, messaging connect-url) and
-    /// the SignalBus stand-in, with the watchdog's settings in the registry stand-in pointing at them.
+    /// the SignalBus stand-in, with the watchdog's settings in the registry stand-in pointing at them;
+    /// AgentHub holds the edge server and asks the SignalBus stand-in whether it is connected.
     /// </summary>
     internal sealed class Cloud : IAsyncDisposable
     {
@@ -105,8 +107,10 @@ namespace AgentWatchDog.Tests
 
         public static async Task<Cloud> StartAsync(int pollingMilliseconds = 300000)
         {
-            var cloud = new Cloud(CloudServicesStandIn.Start(), await SignalBusStandIn.StartAsync(new Dictionary<string, string> { ["AllowAnonymous"] = "true" }));
+            var signalBus = await SignalBusStandIn.StartAsync(new Dictionary<string, string> { ["AllowAnonymous"] = "true" });
+            var cloud = new Cloud(CloudServicesStandIn.Start("http://127.0.0.1:0", "--AgentHub:SignalBus=" + signalBus.BaseAddress), signalBus);
             await cloud.PutAsync("endpoints/connecturl", "{\"MessagingConnectUrl\":\"" + cloud.SignalBus.BaseAddress + "/signalbus\"}");
+            cloud._rest.Services.GetRequiredService<RouteStore>().Put(Customer + "/edgeservers/" + EdgeServerId, "{\"id\":\"" + EdgeServerId + "\"}");
 
             const string foundation = @"SOFTWARE\Obrotro\CloudServices\AgentFoundation";
             Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Obrotro", false);

@@ -18,16 +18,20 @@ namespace CloudClients.Tests
         }
 
         [Fact]
-        public async Task Create_get_list_and_delete_a_customer()
+        public async Task Created_customers_are_found_by_name_and_org_id_listed_and_deleted_by_name()
         {
             using var client = new CustomersClient(_standIn.Url("customers-svc"));
 
-            var created = await client.CreateCustomerAsync(new CustomerCreateModel { Name = "acme", DisplayName = "Acme Ltd", Country = "GB" });
-            Assert.Equal("Acme Ltd", (await client.GetCustomerAsync(created.Id)).DisplayName);
-            Assert.Contains((await client.GetCustomersAsync()).Items, c => c.Name == "acme");
+            var acme = await client.CreateCustomerAsync(new CustomerCreateModel { Name = "acme", DisplayName = "Acme Ltd", OrgId = "org-1" });
+            await client.CreateCustomerAsync(new CustomerCreateModel { Name = "globex", DisplayName = "Globex", OrgId = "org-2" });
 
-            Assert.True(await client.DeleteCustomerAsync(created.Id));
-            Assert.Null(await client.GetCustomerAsync(created.Id, ignoreNotFound: true));
+            Assert.Equal("acme", acme.Id);
+            Assert.Equal("Globex", (await client.GetCustomerAsync("globex")).DisplayName);
+            Assert.Equal("acme", (await client.GetCustomerByOrgIdAsync("org-1")).Name);
+            Assert.Equal(new[] { "acme", "globex" }, (await client.GetCustomersAsync()).Items.Select(c => c.Name));
+            Assert.True(await client.DeleteCustomerAsync("acme"));
+            Assert.Null(await client.GetCustomerAsync("acme", ignoreNotFound: true));
+            Assert.Null(await client.GetCustomerByOrgIdAsync("org-1", ignoreNotFound: true));
         }
 
         [Fact]

@@ -1,7 +1,9 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using Obrotro.CloudServices.Registry.Api;
+using Obrotro.CloudServices.Registry.Api.CanaryFeatures;
 using Obrotro.CloudServices.Registry.Api.Clients;
 using Obrotro.CloudServices.Registry.Api.Models;
 using Xunit;
@@ -19,14 +21,47 @@ namespace CloudClients.Tests
         }
 
         [Fact]
-        public async Task Master_terms_of_service_set_then_get()
+        public async Task Customer_terms_are_pending_from_a_new_master_version_until_agreed()
         {
-            using var client = new RegistryCustomerTermsOfServiceClient(_standIn.Url("registry-tos"));
+            using var root = new RegistryCustomerTermsOfServiceClient(_standIn.Url("registry-tos/root"));
+            using var customer = new RegistryCustomerTermsOfServiceClient(_standIn.Url("registry-tos/acme"));
 
-            await client.SetMasterTermsOfService(new MasterTermsOfServiceModel { Version = "2024-05", HtmlContentUri = "https://terms.invalid/tos.html", RtfContentUri = "https://terms.invalid/tos.rtf" });
-
-            Assert.Equal("2024-05", (await client.GetMasterTermsOfService()).Version);
+            Assert.Null(await customer.GetCustomerTermsOfService("root"));
+            await root.SetMasterTermsOfService(new MasterTermsOfServiceModel { Version = "2024-05", HtmlContentUri = "https://terms.invalid/tos.html" });
+            Assert.Equal("2024-05", (await customer.GetCustomerTermsOfService("root")).Version);
+            await customer.SetCustomerTermsOfService(new TermsOfServiceAgreementModel { Version = "2024-05", ResellerId = "root" });
+            Assert.Null(await customer.GetCustomerTermsOfService("root"));
+            await root.SetMasterTermsOfService(new MasterTermsOfServiceModel { Version = "2025-01" });
+            Assert.Equal("2025-01", (await customer.GetCustomerTermsOfService("root")).Version);
         }
+
+        [Fact]
+        public async Task Edge_proxy_endpoints_set_are_read_back()
+        {
+            using var client = new RegistryEdgeProxyClient(_standIn.Url("registry-proxy/acme"));
+
+            await client.SetEdgeProxy("acme", new List<EdgeProxyEndpoint> { new EdgeProxyEndpoint { Path = "/a", Endpoint = "10.0.0.1", Port = 80 }, new EdgeProxyEndpoint { Path = "/b", Endpoint = "10.0.0.2", Port = 81 } });
+            await client.SetEdgeProxy("acme", new List<EdgeProxyEndpoint> { new EdgeProxyEndpoint { Path = "/b", Endpoint = "10.0.0.3", Port = 82 } });
+            var read = await client.GetEdgeProxy();
+
+            Assert.Equal(HttpStatusCode.OK, read.HttpStatusCode);
+            Assert.Equal(new[] { "/a 10.0.0.1:80", "/b 10.0.0.3:82" }, read.EdgeProxyConfiguration.Select(e => $"{e.Path} {e.Endpoint}:{e.Port}"));
+        }
+
+#pragma warning disable CS0618 // the features client is marked obsolete
+        [Fact]
+        public async Task Feature_upserted_for_a_customer_is_enabled_for_that_customer_and_feature_only()
+        {
+            using var client = new RegistryFeaturesClient(_standIn.Url("registry-features"));
+
+            await client.UpsertFeatureCustomer("acme", "fastlane", new FeatureCustomerUpdateModel { Enabled = true });
+            await client.UpsertFeatureCustomer("globex", "fastlane", new FeatureCustomerUpdateModel { Enabled = false });
+
+            Assert.True(await client.IsCustomerFeatureEnabled("acme", "fastlane"));
+            Assert.False(await client.IsCustomerFeatureEnabled("acme", "slowlane"));
+            Assert.False(await client.IsCustomerFeatureEnabled("globex", "fastlane"));
+        }
+#pragma warning restore CS0618
 
         [Fact]
         public async Task Created_resource_location_is_listed()

@@ -6,6 +6,8 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using Obrotro.CloudServices.AspNetCore.ApiClient;
 using Obrotro.CloudServices.Registry.Api.Clients;
+using Obrotro.CloudServices.Trust.Api;
+using Obrotro.CloudServices.Trust.Api.Models;
 using Xunit;
 
 namespace CloudClients.Tests
@@ -44,13 +46,17 @@ namespace CloudClients.Tests
         }
 
         [Fact]
-        public async Task Proof_of_identity_is_fetched_from_trust_and_handed_out_as_base64_json()
+        public async Task Proof_of_identity_is_fetched_from_trust_for_the_signing_service_and_handed_out_as_base64_json()
         {
             using var rsa = RSA.Create(2048);
-            var signingKey = Convert.ToBase64String(Encoding.UTF8.GetBytes(rsa.ToXmlString(true)));
-            var expiration = DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeSeconds();
-            await _standIn.Seed("trust-poi/root/publickeys/proof", $"{{\"service\":\"agentsvc\",\"instanceId\":\"edge-1\",\"expiration\":{expiration},\"signature\":\"c2ln\"}}");
-            var proofClient = ProofOfIdentityClientFactory.GetOrCreate(_standIn.Url("trust-poi/root"), "agentsvc-poi-test", signingKey, "edge-1");
+            var publicKey = Convert.ToBase64String(Encoding.UTF8.GetBytes(rsa.ToXmlString(false)));
+            using (var trust = new TrustClient(_standIn.Url("trust-poi/root")))
+            {
+                await trust.RegisterService(new ServiceRegistrationModel { Service = "agentsvc", Instance = "edge-1", PublicKey = publicKey });
+            }
+
+            var proofClient = ProofOfIdentityClientFactory.GetOrCreate(_standIn.Url("trust-poi/root"), "agentsvc",
+                Convert.ToBase64String(Encoding.UTF8.GetBytes(rsa.ToXmlString(true))), "edge-1");
 
             Assert.Equal(string.Empty, proofClient.Get());
             var proof = string.Empty;
@@ -62,7 +68,9 @@ namespace CloudClients.Tests
 
             using var json = JsonDocument.Parse(Convert.FromBase64String(proof));
             Assert.Equal("agentsvc", json.RootElement.GetProperty("service").GetString());
-            Assert.Equal(expiration, json.RootElement.GetProperty("expiration").GetInt64());
+            Assert.Equal("edge-1", json.RootElement.GetProperty("instanceId").GetString());
+            Assert.Equal(publicKey, json.RootElement.GetProperty("publicKeys").GetProperty("items")[0].GetString());
+            Assert.True(json.RootElement.GetProperty("expiration").GetInt64() > DateTimeOffset.UtcNow.ToUnixTimeSeconds());
         }
     }
 }

@@ -10,7 +10,8 @@ namespace CloudClients.Tests
 {
     /// <summary>
     /// One cloud-services stand-in on 127.0.0.1 and a free port for all tests; each test uses its
-    /// own base path, so their stored state does not meet.
+    /// own base path, so their stored state does not meet. Trust knows the client "agent-7" by the
+    /// secret "secret".
     /// </summary>
     public sealed class StandIn : IAsyncLifetime
     {
@@ -32,7 +33,7 @@ namespace CloudClients.Tests
 
         public Task InitializeAsync()
         {
-            _app = CloudServicesStandIn.Start("http://127.0.0.1:0");
+            _app = CloudServicesStandIn.Start("http://127.0.0.1:0", "--Trust:Clients:agent-7=secret");
             BaseAddress = CloudServicesStandIn.BaseAddress(_app);
             return Task.CompletedTask;
         }

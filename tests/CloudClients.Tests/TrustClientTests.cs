@@ -20,26 +20,50 @@ namespace CloudClients.Tests
         }
 
         [Fact]
-        public async Task Ping_and_client_secret_exchange()
+        public async Task Client_secret_exchange_refuses_a_wrong_secret_and_a_refresh_keeps_the_principal()
         {
-            using var client = new TrustClient(_standIn.Url("trust/root"));
+            using var client = new TrustClient(_standIn.Url("trust/acme"));
 
             Assert.True(await client.Ping());
+            var refused = await Assert.ThrowsAsync<TrustClientException>(() => client.ExchangeSecret("agent-7", "wrong"));
             var tokens = await client.ExchangeSecret("agent-7", "secret");
+            var refreshed = await client.RefreshToken(tokens.Token);
+
+            Assert.Equal(HttpStatusCode.Unauthorized, refused.StatusCode);
             Assert.Equal("agent-7", tokens.Principal);
-            Assert.False(string.IsNullOrEmpty(tokens.Token));
+            Assert.Equal("agent-7", refreshed.Principal);
+            Assert.Equal(HttpStatusCode.Unauthorized, (await Assert.ThrowsAsync<TrustClientException>(() => client.RefreshToken(tokens.Token + "x"))).StatusCode);
         }
 
         [Fact]
-        public async Task Registered_key_is_listed_for_the_service_and_its_instance()
+        public async Task Unregistering_an_instance_takes_its_key_out_of_the_service_list()
         {
             using var client = new TrustClient(_standIn.Url("trust-keys/root"));
 
             await client.RegisterService(new ServiceRegistrationModel { Service = "agentsvc", Instance = "edge-1", PublicKey = "PUBKEY-1" });
+            await client.RegisterService(new ServiceRegistrationModel { Service = "agentsvc", Instance = "edge-2", PublicKey = "PUBKEY-2" });
+            await client.UnregisterService("agentsvc", "edge-1");
 
-            Assert.Equal(new[] { "PUBKEY-1" }, (await client.GetPublicKeysInfo("agentsvc", "edge-1")).Items);
-            Assert.Contains("PUBKEY-1", await client.GetPublicKeys("agentsvc"));
-            Assert.Null(await client.GetContactInfo("agentsvc", "edge-1"));
+            Assert.Equal(new[] { "PUBKEY-2" }, await client.GetPublicKeys("agentsvc"));
+            Assert.Equal(new[] { "PUBKEY-2" }, (await client.GetPublicKeysInfo("agentsvc", "edge-2")).Items);
+            Assert.Null(await client.GetPublicKeys("agentsvc", "edge-1"));
+        }
+
+        [Fact]
+        public async Task Authorize_answers_from_the_token_the_customer_and_the_mode()
+        {
+            using var client = new TrustClient(_standIn.Url("trust-auth/acme"));
+            var token = (await client.ExchangeSecret("agent-7", "secret")).Token;
+
+            var ok = await client.Authorize(new AuthorizationModel { Header = "CWSAuth bearer=\"" + token + "\"", Customer = "acme" });
+            var otherCustomer = await client.Authorize(new AuthorizationModel { Header = "CWSAuth bearer=\"" + token + "\"", Customer = "globex" });
+            var keyRequired = await client.Authorize(new AuthorizationModel { Header = "CWSAuth bearer=\"" + token + "\"", Customer = "acme", Mode = AuthorizationMode.ServiceKey });
+
+            Assert.True(ok.IsAuthorized);
+            Assert.Equal(("agent-7", "acme"), (ok.UserId, ok.CustomerId));
+            Assert.Equal(AuthorizationCode.InvalidCustomer, otherCustomer.AuthorizationCode);
+            Assert.Equal(AuthorizationCode.InvalidServiceKey, keyRequired.AuthorizationCode);
+            Assert.False(keyRequired.IsAuthorized);
         }
 
         [Fact]

@@ -33,17 +33,35 @@ namespace CoreClients.Tests
         }
 
         [Fact]
-        public async Task EdgeServer_CreateThenGet()
+        public async Task EdgeServers_CreatedListedAndUpdated_NonGuidIdRefused()
         {
             using var client = new AgentHubClient(_hub);
-            var id = Guid.NewGuid().ToString();
+            var ids = new[] { Guid.NewGuid().ToString(), Guid.NewGuid().ToString() };
 
-            var created = await client.CreateEdgeServersAsync(new EdgeServerCreateModel { Id = id, Fqdn = "conn1.acme.test", Location = "loc1", CurrentVersion = "1.0.0.0" });
-            var read = await client.GetEdgeServerAsync(id, CancellationToken.None);
+            foreach (var id in ids)
+                Assert.Equal(id, (await client.CreateEdgeServersAsync(new EdgeServerCreateModel { Id = id, Fqdn = "conn.acme.test", Location = "loc1", CurrentVersion = "1.0.0.0" })).Id);
+            var updated = await client.UpdateEdgeServersAsync(ids[0], new EdgeServerUpdateModel { DisableUpgrade = true }, CancellationToken.None);
+            var read = await client.GetEdgeServerAsync(ids[0], CancellationToken.None);
+            var listed = await client.GetEdgeServersListAsync(CancellationToken.None);
+            var refused = await Assert.ThrowsAsync<HttpResponseException>(() => client.CreateEdgeServersAsync(new EdgeServerCreateModel { Id = "edge-1", Fqdn = "conn.acme.test" }));
 
-            Assert.Equal(id, created.Id);
-            Assert.Equal("conn1.acme.test", read.Fqdn);
-            Assert.Equal("loc1", read.Location);
+            Assert.Equal((ids[0], "loc1"), (updated.Id, updated.Location));
+            Assert.Equal(("conn.acme.test", true), (read.Fqdn, read.UpgradeDisabled));
+            Assert.Equal(ids.OrderBy(i => i), listed.Select(e => e.Id).OrderBy(i => i));
+            Assert.Equal(HttpStatusCode.BadRequest, refused.Response.StatusCode);
+        }
+
+        [Fact]
+        public async Task UtcTimeAndLogQueue_AreAnsweredForTheCustomer()
+        {
+            using var client = new AgentHubClient(_hub);
+
+            var time = await client.UtcTimeAsync();
+            var queue = await client.GetLogQueueConnectionAsync();
+
+            Assert.InRange(time, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow.AddMinutes(1));
+            Assert.Contains("acme", queue.QueueName);
+            Assert.StartsWith("Endpoint=sb://127.0.0.1/;", queue.ConnectionString);
         }
 
         [Fact]

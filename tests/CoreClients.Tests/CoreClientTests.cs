@@ -5,7 +5,9 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using Obrotro.CloudServices.Core.ApiClient;
 using Obrotro.CloudServices.Core.ApiClient.Models;
+using Obrotro.CloudServices.Core.ApiClient.Models.Customers;
 using Obrotro.CloudServices.ServiceRuntime.ApiClient;
+using Obrotro.CloudServices.Trust.Api;
 using Xunit;
 
 namespace CoreClients.Tests
@@ -26,14 +28,32 @@ namespace CoreClients.Tests
         }
 
         [Fact]
-        public async Task CurrentCustomers_WithBearerToken_AsSetupCallsIt()
+        public async Task CurrentCustomers_AreThoseOfTheTrustToken_AsSetupCallsIt()
         {
-            _standIn.Store.Put("core/customers/current/acme", "{\"name\":\"acme\",\"displayName\":\"Acme Corp\"}");
             using var client = new CoreClient(_core, null, true);
+            await client.CreateCustomerAsync(new CustomerCreateModel { Name = "acme", DisplayName = "Acme Corp" });
+            await client.CreateCustomerAsync(new CustomerCreateModel { Name = "initech", DisplayName = "Initech" });
+            using var trust = new TrustClient(new Uri(_standIn.BaseAddress, "acme").ToString());
+            var token = (await trust.ExchangeSecret("setup", "secret")).Token;
 
-            var customers = await client.GetCurrentCustomersAsync(new RequestSettings { BearerToken = "token-1" });
+            var customers = await client.GetCurrentCustomersAsync(new RequestSettings { BearerToken = token });
 
             Assert.Equal("Acme Corp", customers.Items.Single().DisplayName);
+        }
+
+        [Fact]
+        public async Task CreatedCustomers_FoundByNameAndOrgId_DeletedByName()
+        {
+            using var client = new CoreClient(_core);
+
+            var created = await client.CreateCustomerAsync(new CustomerCreateModel { Name = "umbrella", DisplayName = "Umbrella", OrgId = "org-u" });
+            await client.CreateCustomerAsync(new CustomerCreateModel { Name = "hooli", DisplayName = "Hooli", OrgId = "org-h" });
+
+            Assert.Equal("umbrella", created.Id);
+            Assert.Equal("Hooli", (await client.GetCustomerAsync("hooli")).DisplayName);
+            Assert.Equal("umbrella", (await client.GetCustomerByOrgIdAsync("org-u")).Name);
+            Assert.True(await client.DeleteCustomerAsync("umbrella"));
+            Assert.Null(await client.GetCustomerAsync("umbrella", ignoreNotFound: true));
         }
 
         [Fact]

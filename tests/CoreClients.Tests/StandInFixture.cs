@@ -6,7 +6,8 @@ using Obrotro.Stubs.CloudServices;
 namespace CoreClients.Tests
 {
     /// <summary>
-    /// The local cloud-services stand-in on 127.0.0.1 (a free port), shared by the tests of a class.
+    /// The local cloud-services stand-in on 127.0.0.1 (a free port), shared by the tests of a class;
+    /// Trust knows the client "setup" by the secret "secret".
     /// </summary>
     public sealed class StandInFixture : IDisposable
     {
@@ -14,7 +15,7 @@ namespace CoreClients.Tests
 
         public StandInFixture()
         {
-            _app = CloudServicesStandIn.Start();
+            _app = CloudServicesStandIn.Start("http://127.0.0.1:0", "--Trust:Clients:setup=secret");
             BaseAddress = CloudServicesStandIn.BaseAddress(_app);
             Store = _app.Services.GetRequiredService<RouteStore>();
         }

@@ -5,10 +5,13 @@ using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Obrotro.IdentityManagement.Client;
+using Obrotro.IdentityManagement.Client.Models.Cache;
+using Obrotro.IdentityManagement.Client.Models.Customers;
 using Obrotro.IdentityManagement.Client.Models.Principals;
 using Obrotro.IdentityManagement.Client.Models.Principals.ServicePrincipals;
 using Obrotro.IdentityManagement.Context;
 using Obrotro.IdentityManagement.Interfaces;
+using Obrotro.Stubs.CloudServices;
 using Xunit;
 
 namespace Identity.Tests
@@ -100,6 +103,37 @@ namespace Identity.Tests
                 Assert.Equal("sp1", result.Result.Id);
                 Assert.Equal("sec", result.Result.Secret);
                 Assert.Equal(1700000000UL, result.Result.ExpiresOn);
+            }
+        }
+
+        [Fact]
+        public async Task CreatedCustomersAreListedPageByPage_AndCacheItemsReadBack_OnTheCloudStandIn()
+        {
+            var app = CloudServicesStandIn.Start();
+            try
+            {
+                var client = new IdentityManagementClientFactory().CreateClient(new IdentityManagementClientSettings
+                {
+                    ServiceUrl = new Uri(CloudServicesStandIn.BaseAddress(app), "identity").ToString(), ClientId = "id", ClientSecret = "secret"
+                });
+
+                Assert.Equal("acme", (await client.CreateCustomer(new CustomerCreateModel { name = "acme" })).Result.cust_id);
+                await client.CreateCustomer(new CustomerCreateModel { name = "globex" });
+                var first = await client.GetAllCustomers(null, 1, null);
+                var second = await client.GetAllCustomers(null, 1, first.Result.NextToken);
+                await client.SetCacheItem("sessions", "s1", new SetCacheItemModel { data = "one" });
+                await client.SetCacheItem("sessions", "s2", new SetCacheItemModel { data = "two" });
+
+                Assert.Equal("acme", first.Result.customers.Single().name);
+                Assert.Equal("globex", second.Result.customers.Single().cust_id);
+                Assert.Null(second.Result.NextToken);
+                Assert.Equal("two", (await client.GetCacheItem("sessions", "s2")).Result.data);
+                Assert.Equal("one", (await client.GetCacheItem("sessions", "s1")).Result.data);
+            }
+            finally
+            {
+                await app.StopAsync();
+                await app.DisposeAsync();
             }
         }
 

@@ -7,6 +7,8 @@ using System.Threading.Tasks;
 using Obrotro.CloudServices.Security.CCAuth;
 using Obrotro.CloudServices.Security.CCAuth.Net;
 using Obrotro.CloudServices.Security.CCAuth.Security;
+using Obrotro.CloudServices.Trust.Api;
+using Obrotro.Stubs.CloudServices;
 using Xunit;
 
 namespace Security.Tests
@@ -124,6 +126,30 @@ namespace Security.Tests
             Assert.Equal(new[] { "customer:acme" }, policy.Scopes);
             Assert.True(handle.CheckAccess(policy, new AccessQueryContext { CustomerId = "acme", BearerToken = allowed }));
             Assert.False(handle.CheckAccess(policy, new AccessQueryContext { CustomerId = "acme", BearerToken = readOnly }));
+        }
+
+        [Fact]
+        public async Task BearerToken_IssuedByTheCloudTrustStandIn_ValidatesForItsCustomerOnly()
+        {
+            var app = CloudServicesStandIn.Start("http://127.0.0.1:0", "--Trust:Clients:agent-7=secret",
+                "--Trust:SigningKey=" + Convert.ToBase64String(Encoding.UTF8.GetBytes(TrustRsa.ToXmlString(true))));
+            try
+            {
+                using var trust = new TrustClient(new Uri(CloudServicesStandIn.BaseAddress(app), "acme").ToString());
+                var token = (await trust.ExchangeSecret("agent-7", "secret")).Token;
+                using var handle = Handle();
+
+                var acme = handle.ValidateIdentity(handle.CreateAuthorizationHeader(token, null), new IdentityValidationContext { CustomerId = "acme" });
+                var other = handle.ValidateIdentity(handle.CreateAuthorizationHeader(token, null), new IdentityValidationContext { CustomerId = "globex" });
+
+                Assert.Equal((AuthorizationCode.Ok, "agent-7"), (acme.AuthorizationCode, acme.UserId));
+                Assert.Equal(AuthorizationCode.InvalidCustomer, other.AuthorizationCode);
+            }
+            finally
+            {
+                await app.StopAsync();
+                await app.DisposeAsync();
+            }
         }
     }
 }

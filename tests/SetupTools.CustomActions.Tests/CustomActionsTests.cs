@@ -26,13 +26,15 @@ namespace SetupTools.CustomActions.Tests
         private WebApplication _app;
         private string _serviceAddressFormat;
 
+        private static readonly string EdgeServerId = Guid.NewGuid().ToString();
+
         public async Task InitializeAsync()
         {
             Environment.SetEnvironmentVariable("OBROTRO_REGISTRY_ROOT", Path.Combine(_folder, "registry"));
             Environment.SetEnvironmentVariable("OBROTRO_WINDOWS_STATE_DIR", Path.Combine(_folder, "windows"));
             Environment.SetEnvironmentVariable("OBROTRO_PIPE_ROOT", Path.Combine(_folder, "pipes"));
             Directory.CreateDirectory(Path.Combine(_folder, "pipes"));
-            _app = CloudServicesStandIn.Build(new[] { "--urls", "http://127.0.0.1:0" }, _cloud);
+            _app = CloudServicesStandIn.Build(new[] { "--urls", "http://127.0.0.1:0", "--Trust:Clients:client-1=secret" }, _cloud);
             await _app.StartAsync();
             _serviceAddressFormat = CloudServicesStandIn.BaseAddress(_app).ToString();
         }
@@ -61,7 +63,7 @@ namespace SetupTools.CustomActions.Tests
         private Dictionary<string, string> Properties(string customer) => new Dictionary<string, string>
         {
             ["Reconfigure"] = "true",
-            ["EdgeServerId"] = "edge-" + customer,
+            ["EdgeServerId"] = EdgeServerId,
             ["CustomerName"] = customer,
             ["ServiceAddressFormat"] = _serviceAddressFormat,
             ["ClientId"] = "client-1",
@@ -77,14 +79,15 @@ namespace SetupTools.CustomActions.Tests
         [Fact]
         public void AuthenticateCwsUser_QuietInstall_ResolvesTheCustomerAndRegistersTheConnectorKey()
         {
-            _cloud.Put("root/customers/current", "{\"items\":[{\"name\":\"acme\",\"orgId\":\"org-1\",\"geo\":\"\",\"serviceProfile\":\"Standard\"}]}");
+            _cloud.Put("root/customers/acme", "{\"name\":\"acme\",\"orgId\":\"org-1\",\"geo\":\"\",\"serviceProfile\":\"Standard\"}");
+            _cloud.Put("root/customers/globex", "{\"name\":\"globex\",\"orgId\":\"org-2\"}");
 
             var (exitCode, properties) = Run("AuthenticateCwsUser", Properties("acme"));
 
             Assert.Equal(0, exitCode);
             Assert.Equal("org-1", properties["CustomerOrgId"]);
             Assert.Equal("Standard", properties["ServiceProfileName"]);
-            Assert.True(_cloud.TryGet("acme/publicKeys/EdgeService/edge-acme", out var keys));
+            Assert.True(_cloud.TryGet("acme/publicKeys/EdgeService/" + EdgeServerId, out var keys));
             Assert.Contains("\"items\":[\"", keys);
             Assert.False(string.IsNullOrEmpty(properties["AuthenticationPrivateKey"]));
         }
@@ -99,22 +102,26 @@ namespace SetupTools.CustomActions.Tests
         }
 
         [Fact]
-        public void CheckTermsOfService_PendingTermsAccepted_RecordsTheAgreement()
+        public void CheckTermsOfService_PassesAFreshCustomer_ThenAgreesToNewTermsOnce()
         {
-            _cloud.Put("tos/customertermsofservice", "{\"version\":\"3\"}");
             var properties = Properties("tos");
             properties["AcceptTermsOfService"] = "true";
             properties["AuthenticationPrivateKey"] = CryptoServiceProvider.GenerateKeyPair().PrivateKey;
 
-            var (exitCode, _) = Run("CheckTermsOfService", properties);
+            var (fresh, _) = Run("CheckTermsOfService", properties);
+            Assert.False(_cloud.TryGet("tos/customertermsofservice/root", out _));
+            _cloud.Put("root/mastertermsofservice", "{\"version\":\"3\"}");
+            var (agreed, _) = Run("CheckTermsOfService", properties);
+            properties["AcceptTermsOfService"] = "false";
+            var (again, _) = Run("CheckTermsOfService", properties);
 
-            Assert.Equal(0, exitCode);
-            Assert.True(_cloud.TryGet("tos/customertermsofservice", out var agreement));
-            Assert.Contains("\"resellerId\":\"root\"", agreement);
+            Assert.Equal((0, 0, 0), (fresh, agreed, again));
+            Assert.True(_cloud.TryGet("tos/customertermsofservice/root", out var agreement));
+            Assert.Contains("\"version\":\"3\"", agreement);
         }
 
         [Fact]
-        public void ConfigureAgentFoundation_RegistersTheEdgeServerAndWritesTheSettings()
+        public void ConfigureAgentFoundation_WithMaintenanceDisabled_RegistersTheEdgeServerAndWritesTheSettings()
         {
             var properties = Properties("hub");
             properties["AuthenticationPrivateKey"] = CryptoServiceProvider.GenerateKeyPair().PrivateKey;
@@ -122,13 +129,15 @@ namespace SetupTools.CustomActions.Tests
             properties["DownloadUrl"] = _serviceAddressFormat + "downloads";
             properties["CustomerOrgId"] = "org-1";
             properties["Environment"] = "Staging";
+            properties["DisableMaintenance"] = "true";
 
             var (exitCode, _) = Run("ConfigureAgentFoundation", properties);
 
             Assert.Equal(0, exitCode);
-            Assert.True(_cloud.TryGet("hub/edgeservers/edge-hub", out _));
+            Assert.True(_cloud.TryGet("hub/edgeservers/" + EdgeServerId, out var edgeServer));
+            Assert.Contains("\"upgradeDisabled\":true", edgeServer);
             using var key = Registry.LocalMachine.OpenSubKey(AgentFoundationKey);
-            Assert.Equal("edge-hub", key.GetValue("EdgeServerId"));
+            Assert.Equal(EdgeServerId, key.GetValue("EdgeServerId"));
             Assert.Equal("true", key.GetValue("Staging"));
         }
 

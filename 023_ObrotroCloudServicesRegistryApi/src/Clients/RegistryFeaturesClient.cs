@@ -103,9 +103,8 @@ namespace Obrotro.CloudServices.Registry.Api.Clients
         [System.Obsolete("Use Features SDK instead: https://docs.example/features-sdk")]
         public async Task UpsertFeatureCustomer(string customer, string feature, FeatureCustomerUpdateModel model, CancellationToken token = default)
         {
-            // No slash is inserted between the customer path and the feature, so a feature "x"
-            // yields "featurecustomerx"; the customer comes last.
-            var request = ServiceRequest.Put($"{OverriddenCustomer}/{FeatureCustomerPath}{feature}/{customer}")
+            // The feature and then the customer follow the feature-customer path, as in CreateFeatureCustomer.
+            var request = ServiceRequest.Put($"{OverriddenCustomer}/{FeatureCustomerPath}/{feature}/{customer}")
                                            .WithBodyAsJson(model)
                                            .Build();
 
