@@ -41,6 +41,72 @@ namespace Obrotro.XenApp.Commands
         public string DriverName { get; internal set; }
 
         /// <summary>
+        /// The policy whose session printer this is (none for a printer of a session).
+        /// </summary>
+        [DataMember]
+        public string PolicyName { get; internal set; }
+
+        /// <summary>
+        /// The print server of a policy's session printer.
+        /// </summary>
+        [DataMember]
+        public string ServerName { get; internal set; }
+
+        /// <summary>
+        /// Whether the settings below are applied to the printer.
+        /// </summary>
+        [DataMember]
+        public bool? ApplyCustomSettings { get; internal set; }
+
+        /// <summary>
+        /// Paper size.
+        /// </summary>
+        [DataMember]
+        public PaperSize? PaperSize { get; internal set; }
+
+        /// <summary>
+        /// Page width of a custom paper size, in tenths of a millimetre.
+        /// </summary>
+        [DataMember]
+        public short? Width { get; internal set; }
+
+        /// <summary>
+        /// Page height of a custom paper size, in tenths of a millimetre.
+        /// </summary>
+        [DataMember]
+        public short? Height { get; internal set; }
+
+        /// <summary>
+        /// Number of copies.
+        /// </summary>
+        [DataMember]
+        public short? CopyCount { get; internal set; }
+
+        /// <summary>
+        /// Whether copies are collated.
+        /// </summary>
+        [DataMember]
+        public bool? Collated { get; internal set; }
+
+        /// <summary>
+        /// Print quality.
+        /// </summary>
+        [DataMember]
+        public PrintQuality? PrintQuality { get; internal set; }
+
+        /// <summary>
+        /// Paper orientation.
+        /// </summary>
+        [DataMember]
+        public PaperOrientation? PaperOrientation { get; internal set; }
+
+        /// <summary>
+        /// Whether the settings are applied when the user logs on.
+        /// </summary>
+        [DataMember]
+        public bool? ApplySettingsOnLogOn { get; internal set; }
+
+        /// <summary>
         /// ToString() Override for getting the Printer Name.
         /// </summary>
         public override string ToString()

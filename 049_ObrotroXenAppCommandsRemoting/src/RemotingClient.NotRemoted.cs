@@ -130,6 +130,29 @@ namespace Obrotro.XenApp.Commands.Remoting
 			throw NotRemoted("IPrinterTasksService", "ResetClientPrinter");
 		}
 
+		/// <summary>
+		/// The session printers of policies; GetSessionPrinter on the class lists those of a session.
+		/// </summary>
+		GetSessionPrinterResults IPrinterTasks.GetSessionPrinter(GetSessionPrinterParams input)
+		{
+			throw NotRemoted("IPrinterTasksService", "GetSessionPrinter");
+		}
+
+		public TaskResults AddSessionPrinter(SetSessionPrinterParams input)
+		{
+			throw NotRemoted("IPrinterTasksService", "AddSessionPrinter");
+		}
+
+		public TaskResults SetSessionPrinter(SetSessionPrinterParams input)
+		{
+			throw NotRemoted("IPrinterTasksService", "SetSessionPrinter");
+		}
+
+		public TaskResults RemoveSessionPrinter(RemoveSessionPrinterParams input)
+		{
+			throw NotRemoted("IPrinterTasksService", "RemoveSessionPrinter");
+		}
+
 		public GetPrinterDriverCompatibilityResults GetPrinterDriverCompatibility(GetPrinterDriverCompatibilityParams input)
 		{
 			throw NotRemoted("IPrinterTasksService", "GetPrinterDriverCompatibility");

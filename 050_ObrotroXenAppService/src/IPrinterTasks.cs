@@ -93,6 +93,31 @@ namespace Obrotro.XenApp.Service
         TaskResults ResetClientPrinter(GetClientPrinterParams input);
 
         /// <summary>
+        /// Wrapper for Get-XASessionPrinter; gets the session printers of policies, by policy and
+        /// printer name.
+        /// </summary>
+        [OperationContract]
+        GetSessionPrinterResults GetSessionPrinter(GetSessionPrinterParams input);
+
+        /// <summary>
+        /// Wrapper for Add-XASessionPrinter; adds a session printer to a policy.
+        /// </summary>
+        [OperationContract]
+        TaskResults AddSessionPrinter(SetSessionPrinterParams input);
+
+        /// <summary>
+        /// Wrapper for Set-XASessionPrinter; changes the settings of a policy's session printer.
+        /// </summary>
+        [OperationContract]
+        TaskResults SetSessionPrinter(SetSessionPrinterParams input);
+
+        /// <summary>
+        /// Wrapper for Remove-XASessionPrinter; removes session printers from their policy.
+        /// </summary>
+        [OperationContract]
+        TaskResults RemoveSessionPrinter(RemoveSessionPrinterParams input);
+
+        /// <summary>
         /// Wrapper for Get-XAPrinterDriverCompatibility.
         /// </summary>
         [OperationContract]

@@ -2377,6 +2377,68 @@ namespace Obrotro.XenApp.Service
             }
         }
 
+        /// <summary>
+        /// The session printers of policies (ISessionTasks' GetSessionPrinter, on the class, lists
+        /// those of a session).
+        /// </summary>
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        GetSessionPrinterResults IPrinterTasks.GetSessionPrinter(GetSessionPrinterParams input)
+        {
+            if (input == null) throw new ArgumentNullException("input");
+            using (SessionPrinterModel model = new SessionPrinterModel("GetPolicySessionPrinter"))
+            {
+                switch (input.ParameterSetName)
+                {
+                    case "ByName":
+                        model.GetPolicySessionPrinters(input.PolicyName, input.PrinterName);
+                        break;
+                    case "ByObject":
+                        model.GetPolicySessionPrintersByObject(input.InputObject);
+                        break;
+                    default:
+                        UnexpectedParameterSet(input);
+                        break;
+                }
+                return model.GetSessionPrinterResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public TaskResults AddSessionPrinter(SetSessionPrinterParams input)
+        {
+            if (input == null || input.PolicyName == null || input.Printer == null) throw new ArgumentNullException("input");
+            using (SessionPrinterModel model = new SessionPrinterModel("AddSessionPrinter"))
+            {
+                model.AddPolicySessionPrinter(input.PolicyName, input.Printer);
+                return model.TaskResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public TaskResults SetSessionPrinter(SetSessionPrinterParams input)
+        {
+            if (input == null || input.PolicyName == null || input.Printer == null) throw new ArgumentNullException("input");
+            using (SessionPrinterModel model = new SessionPrinterModel("SetSessionPrinter"))
+            {
+                model.SetPolicySessionPrinter(input.PolicyName, input.Printer);
+                return model.TaskResults;
+            }
+        }
+
+        /// <ExternalApi />
+        [OperationBehavior(Impersonation = ImpersonationOption.Required)]
+        public TaskResults RemoveSessionPrinter(RemoveSessionPrinterParams input)
+        {
+            if (input == null || input.Printers == null) throw new ArgumentNullException("input");
+            using (SessionPrinterModel model = new SessionPrinterModel("RemoveSessionPrinter"))
+            {
+                model.RemovePolicySessionPrinters(input.PolicyName, input.Printers);
+                return model.TaskResults;
+            }
+        }
+
         /// <ExternalApi />
         [OperationBehavior(Impersonation = ImpersonationOption.Required)]
         public GetPrinterDriverCompatibilityResults GetPrinterDriverCompatibility(GetPrinterDriverCompatibilityParams input)

@@ -25,10 +25,15 @@ namespace Obrotro.XenApp.Service
         #region Lookups
 
         /// <summary>
-        /// Resolves a policy name to its uid; 0 when the name does not resolve.
+        /// Resolves a policy name to its uid; 0 when the name does not resolve. A value in ID form
+        /// (as the cmdlets pass the policies they list) is converted directly.
         /// </summary>
         internal static ulong ResolvePolicyUid(string name, ErrorHandler handler)
         {
+            if (CommandsService.IsId(name))
+            {
+                return ImaUtil.UidStringToUInt64(name);
+            }
             ulong uid;
             if (!handler.CheckImaError(ImaInterop.Policy.GetPolicyUidByName(LoadBalancingPolicyType, name, out uid),
                 LocalizedStrings.CannotFindPolicyName(name), "GetPolicyUidByName", name))

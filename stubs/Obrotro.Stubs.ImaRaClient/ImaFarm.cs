@@ -63,6 +63,9 @@ namespace Obrotro.Stubs.ImaRaClient
             AddService(new ServerService(this));
             AddService(new CommonServerService(this));
             AddService(new SessionService(this));
+            AddService(new LoadManagementService(this));
+            AddService(new PolicyService());
+            AddService(new StreamingSessionService(this));
             // The farm name goes out as a count and UTF-16 units with no terminator.
             this.rawHandlers[new MessageCode(SubSystemId.Runtime, 200)] = (reader, writer) =>
             {
@@ -136,6 +139,13 @@ namespace Obrotro.Stubs.ImaRaClient
                 if (attribute != null)
                     this.services[attribute.SubSystemId] = service;
             }
+        }
+
+        /// <summary>The object that serves a subsystem, for a service that reads another's objects.</summary>
+        internal SubSystem ServiceFor(SubSystemId id)
+        {
+            SubSystem service;
+            return this.services.TryGetValue(id, out service) ? service : null;
         }
 
         #region connection

@@ -88,7 +88,7 @@ namespace Obrotro.XenApp.Commands
             // Input is reused for each pipeline record, so the parameter set and credential are
             // refreshed every time.
             Input.ParameterSetName = this.ParameterSetName;
-            Input.Credential = Core.DataConverter.ToObrotroCredential(this.Credential);
+            Input.Credential = DataConverter.ToObrotroCredential(this.Credential);
             TaskResults results = conn.AddSessionPrinter(Input);
             // The added printers are read back from the policy by the names the add returned, then
             // written by EnumPrinters. Nothing is written if the add reported an error.

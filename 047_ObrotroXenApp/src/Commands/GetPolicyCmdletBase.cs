@@ -35,8 +35,8 @@ namespace Obrotro.XenApp.Commands
         }
 
         /// <summary>
-        /// Yields the ids (or names, for objects without an id) of the policies that ShouldProcess
-        /// confirms.
+        /// Yields the names (or ids, for objects without a name) of the policies that ShouldProcess
+        /// confirms: the service names the policies it reads back after the names it was given.
         /// </summary>
         internal IEnumerable<string> EnumShouldProcessPolicies()
         {
@@ -46,7 +46,7 @@ namespace Obrotro.XenApp.Commands
                 if (this.ShouldProcess(name))
                 {
                     this.WriteVerbose(LocalizedStrings.ProcessingPolicyName(name));
-                    yield return policy.PolicyId ?? policy.PolicyName;
+                    yield return policy.PolicyName ?? policy.PolicyId;
                 }
             }
         }

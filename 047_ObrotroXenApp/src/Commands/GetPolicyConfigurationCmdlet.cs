@@ -37,7 +37,7 @@ namespace Obrotro.XenApp.Commands
 
         protected override void ProcessRecordInternal()
         {
-            string[] names = EnumPolicies().Select(policy => policy.PolicyId ?? policy.PolicyName).ToArray();
+            string[] names = EnumPolicies().Select(policy => policy.PolicyName ?? policy.PolicyId).ToArray();
             WriteObject(GetPolicyConfigurationByName(names, GetService<IPolicyTasks>(), this), true);
         }
 
