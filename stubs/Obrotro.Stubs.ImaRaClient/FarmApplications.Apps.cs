@@ -112,7 +112,7 @@ namespace Obrotro.Stubs.ImaRaClient
         public WorkerGroup GroupByUid(ulong uid)
         {
             WorkerGroup group;
-            return ((WorkerGroupService)this.farm.Service(SubSystemId.WorkerGroup)).ReadWorkerGroup(uid, out group).IsError ? null : group;
+            return this.farm.Service<WorkerGroupService>(SubSystemId.WorkerGroup).ReadWorkerGroup(uid, out group).IsError ? null : group;
         }
 
         /// <summary>
