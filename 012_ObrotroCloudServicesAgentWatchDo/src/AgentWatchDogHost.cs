@@ -1,9 +1,11 @@
 using Obrotro.CloudServices.AgentFoundation.Common.Clients;
+using Obrotro.CloudServices.AgentFoundation.Common.NamedPipe;
 using Obrotro.CloudServices.AgentFoundation.Common.Registry;
 using Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install.Download.Bits;
 using Obrotro.CloudServices.AgentWatchDog.Contracts;
 using Obrotro.CloudServices.AgentWatchDog.Factories;
 using Obrotro.CloudServices.AgentWatchDog.Logging;
+using Obrotro.CloudServices.AgentWatchDog.NamedPipe;
 using Obrotro.CloudServices.AgentWatchDog.ProviderMessaging;
 using Obrotro.CloudServices.AgentWatchDog.Settings;
 using Obrotro.CloudServices.AgentWatchDog.Status;
@@ -32,6 +34,7 @@ namespace Obrotro.CloudServices.AgentWatchDog
         private readonly IHealthDataService _healthDataService;
         private readonly IPrivilegedCmdClient _privilegedCmdClient;
         private readonly IRecoveryCmdClient _recoveryCmdClient;
+        private readonly SecuredNamedPipeServer _namedPipeServer;
 
         public AgentWatchDogHost(
             CancellationToken cancellation,
@@ -65,6 +68,7 @@ namespace Obrotro.CloudServices.AgentWatchDog
             // take it as a dependency.
             _healthDataService = HealthDataService.GetService(_trace, _serviceClientFactory, connectivityCheckProvider, agentMessageService, _agentWatchDogSettings, _privilegedCmdClient, eventLogger, providerConnectivityService, null, _cancellation);
             _serviceEndpointHost = new ServiceEndpointHost(_trace, _agentWatchDogSettings, _serviceClientFactory, agentWatchDogContractClaims, agentMessageService, _configuration, bitsManagerWrapperFactory, _healthDataService, eventLogger, _privilegedCmdClient, _recoveryCmdClient, providerConnectivityService);
+            _namedPipeServer = new SecuredNamedPipeServer("AgentWatchDog", new IMessageHandler[] { new GetCloudConfigMessageHandler(_agentWatchDogSettings, _configuration) }, logger: _trace.Log);
             _agentWatchDogWorker = new AgentWatchDogWorker(_agentWatchDogSettings, _serviceClientFactory, agentMessageService, _trace, _configuration, configuration, bitsManagerWrapperFactory, _healthDataService, _privilegedCmdClient);
         }
 
@@ -83,13 +87,14 @@ namespace Obrotro.CloudServices.AgentWatchDog
                     // Settings must be initialised before the startup tasks run, since each of
                     // them receives these settings.
                     await _agentWatchDogSettings.InitAsync(_cancellation).ConfigureAwait(false);
-                    // All four tasks run together and this call blocks until every one has
+                    // All five tasks run together and this call blocks until every one has
                     // finished; a failure or cancellation in any of them surfaces as an
                     // AggregateException, handled below.
                     Task.WaitAll(
                         MachineInfo.ReportOnStartup(_serviceClientFactory, _agentWatchDogSettings, _trace, _cancellation),
                         _agentWatchDogWorker.RunAsync(_cancellation),
                         _serviceEndpointHost.StartAsync(mode, _cancellation),
+                        _namedPipeServer.StartAsync(_cancellation),
                         _agentWatchDogSettings.RunAsync(_secureSettings, _cancellation));
                 }
                 catch (AggregateException ex)
@@ -183,6 +188,7 @@ namespace Obrotro.CloudServices.AgentWatchDog
             // The endpoint host is disposed first, before the health data service and command
             // clients it was given.
             _serviceEndpointHost.Dispose(true);
+            _namedPipeServer.Dispose();
             _healthDataService?.Dispose();
             _privilegedCmdClient?.Dispose();
             _recoveryCmdClient?.Dispose();

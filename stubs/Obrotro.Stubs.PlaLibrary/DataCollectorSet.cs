@@ -2,7 +2,7 @@
 // DataCollectorSetCollection and the collector interfaces), with the members the code calls. Each committed set is a
 // JSON file "pla/<name>.json" in the Windows stand-in state folder (OBROTRO_WINDOWS_STATE_DIR, default
 // <temp>/obrotro-windows) holding its properties, its collectors and whether it runs, so that one process can commit a
-// set and another query, start, stop or delete it. Sets are recorded, not sampled: no counter data is written.
+// set and another query, start, stop or delete it. A started set samples its counters, see CounterSampler.cs.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -308,12 +308,14 @@ namespace PlaLibrary
             }
 
             SetStatus(stored, DataCollectorSetStatus.plaRunning);
+            CounterSampler.Start(stored);
         }
 
         public void Stop(bool synchronous)
         {
             var stored = Bound();
             SetStatus(stored, DataCollectorSetStatus.plaStopped);
+            CounterSampler.Stop(stored.Name);
         }
 
         private void SetStatus(StoredSet stored, DataCollectorSetStatus status)

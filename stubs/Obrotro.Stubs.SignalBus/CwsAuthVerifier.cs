@@ -11,7 +11,8 @@ namespace Obrotro.Stubs.SignalBus
     /// <summary>
     /// Reads "CWSAuth service=\"KEY\"" where KEY is base64 of "CC-RSA-SHA256-2;time;nonce;signature;
     /// service[;instance]" (signature of "url\ntime\nnonce") or "signature;service[;instance]"
-    /// (signature of the url). With a public key set for the service the signature must match it.
+    /// (signature of the url). The signature must match the public key set for the service; a service whose key is
+    /// not set is refused.
     /// </summary>
     public sealed class CwsAuthVerifier
     {
@@ -77,7 +78,7 @@ namespace Obrotro.Stubs.SignalBus
 
             if (!_publicKeys.TryGetValue(service, out var publicKey))
             {
-                return true;
+                return false;
             }
 
             try

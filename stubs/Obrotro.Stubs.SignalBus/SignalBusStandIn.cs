@@ -19,7 +19,7 @@ namespace Obrotro.Stubs.SignalBus
     /// /topics/sync stores a subscriber's topics; GET /signalbus is the WebSocket relay. Settings
     /// (section SignalBus): MessagingConnectUrl (default: this host's /signalbus),
     /// AllowAnonymous (WebSockets without CWSAuth), ServiceKeys:NAME (public keys to check
-    /// signatures with; without one a well-formed header is taken).
+    /// signatures with; a service without one is refused).
     /// </summary>
     public sealed class SignalBusStandIn : IAsyncDisposable
     {

@@ -1,10 +1,11 @@
 // Stand-in for WMI method calls (System.Management: ManagementPath, ManagementObject bound to a path,
 // GetMethodParameters and InvokeMethod). Answers Win32_Service.ChangeStartMode for the services of the service table
-// of ServiceProcess.cs: the new start mode is written to the service's "StartMode" in services.json.
+// of ServiceProcess.cs: the new start mode is written where Windows keeps it, as the value "Start" of the registry key
+// HKLM\SYSTEM\CurrentControlSet\Services\<name> (0 boot, 1 system, 2 automatic, 3 manual, 4 disabled), in the
+// registry stand-in.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Obrotro.Stubs.Windows;
@@ -74,8 +75,11 @@ namespace System.Management
                 throw new ManagementException("Not found");
             }
 
-            entry["StartMode"] = startMode;
-            File.WriteAllText(tablePath, table.ToJsonString(new JsonSerializerOptions { WriteIndented = true }));
+            using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Services\" + (string)entry["ServiceName"]))
+            {
+                key.SetValue("Start", Array.IndexOf(StartModes, startMode), Microsoft.Win32.RegistryValueKind.DWord);
+            }
+
             return new ManagementBaseObject(new Dictionary<string, object> { ["ReturnValue"] = 0u });
         }
 

@@ -1,6 +1,8 @@
 // Stand-in for Windows performance counters (System.Diagnostics.PerformanceCounter, CounterCreationData,
-// PerformanceCounterType). "Processor\% Processor Time" is computed from /proc/stat; other counters are
-// custom counters kept in a store shared by all counters of this process, created by their first writer.
+// PerformanceCounterType). The machine's counters are read from Linux: "Processor\% Processor Time" from /proc/stat,
+// "Memory\Available MBytes" from /proc/meminfo, "LogicalDisk\Free Megabytes" from the drive the instance names and
+// "Network Interface\Bytes Total/sec" from /proc/net/dev; other counters are custom counters kept in a store shared by
+// all counters of this process, created by their first writer.
 using System.Collections.Concurrent;
 using System.ComponentModel;
 using System.IO;
@@ -36,6 +38,7 @@ namespace System.Diagnostics
         private readonly bool _readOnly;
         private readonly string _key;
         private long[] _lastCpuSample;
+        private long[] _lastNetworkSample;
 
         public PerformanceCounter(string categoryName, string counterName, bool readOnly) : this(categoryName, counterName, string.Empty, readOnly)
         {
@@ -76,6 +79,20 @@ namespace System.Diagnostics
         /// </summary>
         public float NextValue()
         {
+            if (IsCounter("Memory", "Available MBytes"))
+                return ReadAvailableKilobytes() / 1024f;
+            if (IsCounter("LogicalDisk", "Free Megabytes"))
+                return new DriveInfo(InstanceName).TotalFreeSpace / 1024f / 1024f;
+            if (IsCounter("Network Interface", "Bytes Total/sec"))
+            {
+                // { bytes received and sent, time in ticks }; the first call returns 0, as for processor time.
+                var network = new[] { ReadNetworkBytes(), Stopwatch.GetTimestamp() };
+                var previous = _lastNetworkSample;
+                _lastNetworkSample = network;
+                if (previous == null || network[1] <= previous[1])
+                    return 0f;
+                return (network[0] - previous[0]) * (float)Stopwatch.Frequency / (network[1] - previous[1]);
+            }
             if (!IsProcessorTime)
                 return Read().Raw;
 
@@ -110,6 +127,32 @@ namespace System.Diagnostics
             if (IsProcessorTime)
                 throw new InvalidOperationException("The requested Performance Counter is not a custom counter, it has to be initialized as ReadOnly.");
             return CustomCounters.GetOrAdd(_key, _ => new Value());
+        }
+
+        private bool IsCounter(string category, string counter) =>
+            string.Equals(CategoryName, category, StringComparison.OrdinalIgnoreCase) &&
+            string.Equals(CounterName, counter, StringComparison.OrdinalIgnoreCase);
+
+        private static long ReadAvailableKilobytes()
+        {
+            var line = File.ReadLines("/proc/meminfo").First(l => l.StartsWith("MemAvailable:", StringComparison.Ordinal));
+            return long.Parse(line.Split(' ', StringSplitOptions.RemoveEmptyEntries)[1]);
+        }
+
+        /// <summary>Bytes received plus bytes sent by the interface that the instance names, from /proc/net/dev.</summary>
+        private long ReadNetworkBytes()
+        {
+            foreach (var line in File.ReadLines("/proc/net/dev").Skip(2))
+            {
+                var separator = line.IndexOf(':');
+                if (separator > 0 && line.Substring(0, separator).Trim() == InstanceName)
+                {
+                    var fields = line.Substring(separator + 1).Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    return long.Parse(fields[0]) + long.Parse(fields[8]);
+                }
+            }
+
+            throw new InvalidOperationException("Instance '" + InstanceName + "' does not exist in the specified Category.");
         }
 
         /// <summary>Returns { total time, busy time } of the instance ("_Total" or a CPU number) from /proc/stat.</summary>

@@ -1,6 +1,8 @@
 // Stand-in for Windows services (System.ServiceProcess.ServiceBase, ServiceController, ServiceControllerStatus,
 // TimeoutException). The service table is "services/services.json" in the stand-in state folder
-// (OBROTRO_WINDOWS_STATE_DIR), a JSON array of { "ServiceName", "DisplayName", "Command", "Arguments", "CanStop" }.
+// (OBROTRO_WINDOWS_STATE_DIR), a JSON array of { "ServiceName", "DisplayName", "Command", "Arguments", "CanStop" };
+// the Windows Modules Installer (TrustedInstaller) and Windows Installer (msiserver) services, which every Windows
+// machine has, are known without being listed, stopped.
 // ServiceBase.Run starts the services through OnStart, records the process id in "services/<name>.pid", and stops
 // them through OnStop on Ctrl+C or SIGTERM. ServiceController starts a service by running its command and stops
 // it by sending SIGTERM to the recorded process.
@@ -160,6 +162,12 @@ namespace System.ServiceProcess
             public bool CanStop { get; set; } = true;
         }
 
+        private static readonly Entry[] WindowsServices =
+        {
+            new Entry { ServiceName = "TrustedInstaller", DisplayName = "Windows Modules Installer" },
+            new Entry { ServiceName = "msiserver", DisplayName = "Windows Installer" }
+        };
+
         private readonly string _name;
         private Process _started;
         private bool _stopRequested;
@@ -267,9 +275,9 @@ namespace System.ServiceProcess
         private static List<Entry> ReadTable()
         {
             var path = Path.Combine(StubState.Folder("services"), "services.json");
-            if (!File.Exists(path))
-                return new List<Entry>();
-            return JsonSerializer.Deserialize<List<Entry>>(File.ReadAllText(path)) ?? new List<Entry>();
+            var table = File.Exists(path) ? JsonSerializer.Deserialize<List<Entry>>(File.ReadAllText(path)) ?? new List<Entry>() : new List<Entry>();
+            table.AddRange(WindowsServices.Where(w => !table.Any(e => string.Equals(e.ServiceName, w.ServiceName, StringComparison.OrdinalIgnoreCase))));
+            return table;
         }
 
         [DllImport("libc", SetLastError = true)]

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Obrotro.CloudServices.AgentFoundation.Common.EventViewer;
@@ -27,6 +28,23 @@ namespace AgentFoundation.Tests
             Assert.Equal(FileSystemOperationResult.Error, delete.OperationResult);
             Assert.Contains("outside the root path", (string)Assert.Single(delete.Message));
             Assert.True(File.Exists(outside));
+        }
+
+        [Fact]
+        public void FileSystemHelper_ListsTheOwnerGroupAndOthersOfTheModeAsRules()
+        {
+            var root = Directory.CreateTempSubdirectory("fs-acl").FullName;
+            var file = Path.Combine(root, "agent.log");
+            File.WriteAllText(file, "started");
+            File.SetUnixFileMode(file, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.GroupRead);
+
+            var result = FileSystemHelper.ListPermissions(root, "agent.log");
+
+            Assert.Equal(FileSystemOperationResult.Success, result.OperationResult);
+            var rules = result.Message.Select(r => Newtonsoft.Json.JsonConvert.SerializeObject(r)).ToList();
+            Assert.Equal(2, rules.Count);
+            Assert.Equal("{\"PermissionType\":\"Allow\",\"User\":\"" + Environment.UserName + "\",\"AccessType\":\"Write, Read\",\"Inherited\":false}", rules[0]);
+            Assert.Contains("\"AccessType\":\"Read\"", rules[1]);
         }
 
         [Fact]

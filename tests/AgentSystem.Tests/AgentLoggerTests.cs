@@ -81,6 +81,11 @@ namespace AgentSystem.Tests
                 UseShellExecute = false
             };
             startInfo.Environment["OBROTRO_SERVICEBUS_ROOT"] = Path.Combine(root, "servicebus");
+            // An installer's log in the temp folder, older than the five minutes in which a log may still be written.
+            startInfo.Environment["TMPDIR"] = TestEnvironment.Folder(Path.Combine("logger", "tmp"));
+            var installLog = Path.Combine(TestEnvironment.Folder(Path.Combine("logger", "tmp", @"ObrotroLogs\CloudServicesSetup")), "GALNOZOConnector_20260102120000.log");
+            File.WriteAllText(installLog, "installer step done");
+            File.SetLastWriteTimeUtc(installLog, DateTime.UtcNow.AddMinutes(-10));
             using (var logger = Process.Start(startInfo))
             {
                 try
@@ -103,6 +108,7 @@ namespace AgentSystem.Tests
                     Assert.Contains("check two passed", body);
 
                     WaitFor(() => Directory.Exists(archive) && Directory.GetFiles(archive, "AgentLoggerLog*.log").Any(), "the uploaded file was not archived");
+                    WaitFor(() => Directory.GetFiles(queue, "*.msg").Any(m => Gunzip(JsonDocument.Parse(File.ReadAllBytes(m)).RootElement.GetProperty("Body").GetBytesFromBase64()).Contains("installer step done")), "the install log was not uploaded");
                 }
                 finally
                 {

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
+using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Win32;
 using Obrotro.CloudServices.AgentFoundation.Common.Clients;
@@ -91,8 +92,8 @@ namespace AgentSystem.Tests
 
             using (var recovery = new RecoveryCmdClient(_log))
             {
-                // The tenth restart is let through to shutdown.exe, which does not exist here, so its start error comes back.
-                Assert.NotEqual(-1, recovery.RestartCommand("maintenance", 60));
+                // The tenth restart is let through to shutdown.exe, whose stand-in records it.
+                Assert.Equal(0, recovery.RestartCommand("maintenance", 60));
                 Assert.Equal(-1, recovery.RestartCommand("maintenance", 60));
             }
 
@@ -105,6 +106,25 @@ namespace AgentSystem.Tests
             {
                 Assert.Equal(10, key.GetValue("RebootNumber"));
             }
+
+            var restart = Assert.Single(File.ReadAllLines(Path.Combine(TestEnvironment.Root, "windows", "programs", "shutdown.log")));
+            Assert.EndsWith("action=restart delay=60 force=yes reason=P:4:2 comment=maintenance", restart);
+        }
+
+        [Fact]
+        public void UninstallMsi_EndsMmcThenCallsMsiExec()
+        {
+            var mmc = StartCopyOfSleep("mmc");
+            var logs = Path.Combine(TestEnvironment.Root, "install-logs");
+
+            using (var client = new PrivilegedCmdClient(_log))
+            {
+                Assert.Equal(0, client.UninstallMsi(Guid.Parse("11111111-2222-3333-4444-555555555555"), "Agent Bundle"));
+            }
+
+            Assert.True(mmc.WaitForExit(5000));
+            var call = Assert.Single(File.ReadAllLines(Path.Combine(TestEnvironment.Root, "windows", "programs", "msiexec.log")));
+            Assert.Matches(@" /x \{11111111-2222-3333-4444-555555555555\} /qn /L\*V " + System.Text.RegularExpressions.Regex.Escape(logs) + @"/GALNOZOConnectorProvider_\d{14}_Agent_Bundle\.log$", call);
         }
 
         [Fact]
@@ -131,14 +151,19 @@ namespace AgentSystem.Tests
             var stray = StartCopyOfSleep(strayName);
             var services = Path.Combine(TestEnvironment.Folder(Path.Combine("windows", "services")));
             File.WriteAllText(Path.Combine(services, "services.json"),
-                "[ { \"ServiceName\": \"AgsysTestService\", \"Command\": \"/bin/true\" }, { \"ServiceName\": \"TrustedInstaller\", \"Command\": \"/bin/true\" }, { \"ServiceName\": \"msiserver\", \"Command\": \"/bin/true\" } ]");
+                "[ { \"ServiceName\": \"AgsysTestService\", \"Command\": \"/bin/true\" } ]");
             File.WriteAllText(Path.Combine(services, "AgsysTestService.pid"), service.Id.ToString());
 
             using (var client = new PrivilegedCmdClient(_log))
             {
-                var model = new ServiceModel { ServiceName = "AgsysTestService", ServiceStatus = ServiceStatusType.Stopped, Startuptype = ServiceStartupType.None };
+                var model = new ServiceModel { ServiceName = "AgsysTestService", ServiceStatus = ServiceStatusType.Stopped, Startuptype = ServiceStartupType.Manual };
                 Assert.True(client.UpdateServiceCommand(model, ServiceStatusType.Running, ServiceStartupType.Automatic, TimeSpan.FromSeconds(10)));
                 Assert.True(service.WaitForExit(5000));
+                // The new start mode is kept where the watchdog's GetService reads it (3: manual).
+                using (var key = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\services\agsystestservice"))
+                {
+                    Assert.Equal(3, key.GetValue("Start"));
+                }
 
                 Assert.True(client.KillProcesses(new List<string> { strayName }));
                 Assert.True(stray.WaitForExit(5000));
@@ -210,6 +235,8 @@ namespace AgentSystem.Tests
         {
             // The memory counter log as the data collector set writes it, in the agent system's temp folder.
             var healthData = TestEnvironment.Folder(Path.Combine("tmp", @"ObrotroLogs\CloudServicesHealthData"));
+            // It replaces the first sample that the running Memory set writes at start.
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(Path.Combine(healthData, "Memory.csv")), TimeSpan.FromSeconds(60)));
             var now = DateTime.UtcNow;
             File.WriteAllLines(Path.Combine(healthData, "Memory.csv"), new[]
             {
@@ -236,6 +263,24 @@ namespace AgentSystem.Tests
                 var encrypted = client.DataProtectorEncrypt("secret text");
                 Assert.NotEqual("secret text", encrypted);
                 Assert.Equal("secret text", client.DataProtectorDecrypt(encrypted));
+            }
+        }
+
+        [Fact]
+        public async Task Metrics_AreSampledByTheDataCollectorSetsThatTheAgentSystemStarts()
+        {
+            using (var client = new PrivilegedCmdClient(_log))
+            {
+                var watch = Stopwatch.StartNew();
+                IList<Obrotro.CloudServices.AgentFoundation.Common.Models.HealthData.MetricData> metrics;
+                while (!(metrics = client.GetMetricsHealthData(TimeSpan.FromMinutes(5), null).ResultObject).Any(m => m.Type == "Disk") || !metrics.Any(m => m.Type == "Processor"))
+                {
+                    Assert.True(watch.Elapsed < TimeSpan.FromSeconds(60), "no counter was sampled");
+                    await Task.Delay(500);
+                }
+
+                Assert.Contains(metrics, m => m.Type == "Disk" && m.SubType == @"\LogicalDisk(/)\Free Megabytes" && m.LiveData.Value > 0 && m.SampledAverageData != null);
+                Assert.Contains(metrics, m => m.Type == "Processor" && m.SubType == @"\Processor(_Total)\% Processor Time" && m.SampledAverageData != null);
             }
         }
 

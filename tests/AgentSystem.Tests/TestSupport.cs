@@ -47,6 +47,9 @@ namespace AgentSystem.Tests
 
         public static string Folder(string name) => Directory.CreateDirectory(Path.Combine(Root, name)).FullName;
 
+        /// <summary>The stand-ins of the Windows programs that the agent system starts, put on its PATH as the README's start commands do.</summary>
+        public static string WindowsPrograms => Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/Obrotro.Stubs.WindowsPrograms"));
+
         public static void SetMachineValue(string key, string name, object value, RegistryValueKind kind)
         {
             using (var subKey = Registry.LocalMachine.CreateSubKey(key))
@@ -70,6 +73,8 @@ namespace AgentSystem.Tests
         {
             TestEnvironment.SetMachineValue(@"SOFTWARE\Obrotro\CloudServices\AgentAdministration", "PluginLogFileLocation", TestEnvironment.Folder("plugins"), RegistryValueKind.String);
             TestEnvironment.SetMachineValue(@"SOFTWARE\Obrotro\CloudServices\AgentAdministration", "InstallLogsFileLocation", TestEnvironment.Folder("install-logs"), RegistryValueKind.String);
+            // The data collector sets sample at start and then hourly, so that a counter log that a test writes stays as written.
+            TestEnvironment.SetMachineValue(@"SOFTWARE\Obrotro\CloudServices\AgentAdministration", "PerformanceCounterIntervalInSeconds", 3600, RegistryValueKind.DWord);
 
             var dll = Path.Combine(AppContext.BaseDirectory, "Obrotro.CloudServices.AgentSystem.dll");
             _process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" /I")
@@ -77,7 +82,7 @@ namespace AgentSystem.Tests
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
                 UseShellExecute = false,
-                Environment = { ["TMPDIR"] = TestEnvironment.Folder("tmp") }
+                Environment = { ["TMPDIR"] = TestEnvironment.Folder("tmp"), ["PATH"] = TestEnvironment.WindowsPrograms + ":" + Environment.GetEnvironmentVariable("PATH") }
             });
             _process.StandardInput.WriteLine();
 

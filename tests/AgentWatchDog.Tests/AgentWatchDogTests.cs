@@ -9,7 +9,10 @@ using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using Obrotro.CloudServices.AgentFoundation.Common.NamedPipe;
+using Obrotro.CloudServices.AgentFoundation.Common.NamedPipe.Messages;
 using Obrotro.CloudServices.AgentFoundation.Common.Registry;
+using Obrotro.CloudServices.AgentFoundation.OnPremiseCommon;
 using Obrotro.CloudServices.AgentFoundation.OnPremiseContracts;
 using Obrotro.CloudServices.AgentHub.ApiClient;
 using Obrotro.CloudServices.AgentWatchDog;
@@ -25,6 +28,7 @@ using Obrotro.CloudServices.WindowsInstaller.AutoUpdate;
 using Xunit;
 using static AgentWatchDog.Tests.TestEnvironment;
 using Message = Obrotro.CloudServices.SignalBus.Client.Message;
+using NamedPipeMessage = Obrotro.CloudServices.AgentFoundation.Common.NamedPipe.Messages.Message;
 
 namespace AgentWatchDog.Tests
 {
@@ -47,6 +51,23 @@ namespace AgentWatchDog.Tests
             Call<IPing>("Foundation/Ping", c => pinged = c.Ping());
             Call<ICloudConfigurationProvider>("Foundation/GetCloudConfiguration", c => customer = c.GetCustomerName());
             Call<IConnectivityCheckProvider>("AgentWatchDog/ConnectivityCheck", c => checks = c.Check(new CreateConnectivityCheckModel { CallerType = "Test" }).Result);
+            using (var configuration = new CloudConfiguration())
+            using (var connector = new ConnectorHealthData())
+            {
+                Assert.False(configuration.IsMessageBrokerEnabled());
+                var health = connector.HealthData();
+                Assert.False(health.HasError, health.Error);
+                Assert.Equal(Cloud.EdgeServerId, health.Value.EdgeServerId);
+                Assert.Contains(health.Value.ConnectivityCheckResults.Results, r => r.IsSuccess && r.TargetUri == cloud.Rest + "root/ping");
+            }
+
+            // A plugin's two-pipe client, as the MessageBroker's health-data service connects, is answered by the watchdog's pipe server.
+            using (var plugin = new NamedPipeClient("AgentWatchDog", "Plugin", Array.Empty<IMessageHandler>(), null, 10))
+            {
+                await plugin.StartAsync(CancellationToken.None).WaitAsync(TimeSpan.FromSeconds(30));
+                var reply = await plugin.GetCloudConfigurationAsync(new NamedPipeMessage { MessageId = "m-1", MessageType = MessageType.GetCloudConfiguration, GetCloudConfiguration = new GetCloudConfiguration { Request = Request.CustomerName } });
+                Assert.Equal(Cloud.Customer, reply.GetCloudConfiguration.CustomerName);
+            }
 
             process.StandardInput.WriteLine();
             Assert.True(process.WaitForExit(60000));

@@ -105,7 +105,9 @@ namespace AgentWatchDog.Tests
 
         public static async Task<Cloud> StartAsync(int pollingMilliseconds = 300000)
         {
-            var cloud = new Cloud(CloudServicesStandIn.Start(), await SignalBusStandIn.StartAsync(new Dictionary<string, string> { ["AllowAnonymous"] = "true" }));
+            // The watchdog signs its SignalBus connection as its registered service, with the signing key that AgentSystem keeps.
+            var keys = CryptoServiceProvider.GenerateKeyPair();
+            var cloud = new Cloud(CloudServicesStandIn.Start(), await SignalBusStandIn.StartAsync(new Dictionary<string, string> { ["AllowAnonymous"] = "true", ["ServiceKeys:connector"] = keys.PublicKey }));
             await cloud.PutAsync("endpoints/connecturl", "{\"MessagingConnectUrl\":\"" + cloud.SignalBus.BaseAddress + "/signalbus\"}");
 
             const string foundation = @"SOFTWARE\Obrotro\CloudServices\AgentFoundation";
@@ -120,6 +122,7 @@ namespace AgentWatchDog.Tests
                 key.SetValue("ServiceAddressFormat", cloud.Rest.ToString().TrimEnd('/'));
                 key.SetValue("Configured", 1, RegistryValueKind.DWord);
                 key.SetValue("DownloadUrl", cloud.Route("downloads"));
+                key.SetValue("EncryptedAuthenticationPrivateKey", keys.PrivateKey);
             }
 
             using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Obrotro\CloudServices\AgentAdministration"))
@@ -177,11 +180,6 @@ namespace AgentWatchDog.Tests
 
         public static (ServiceHost Host, PrivilegedService Service) Start()
         {
-            using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Obrotro\CloudServices\AgentFoundation"))
-            {
-                key.SetValue("EncryptedAuthenticationPrivateKey", CryptoServiceProvider.GenerateKeyPair().PrivateKey);
-            }
-
             var proxy = Create<IPrivilegedCmdProvider, PrivilegedService>();
             var host = new ServiceHost(proxy);
             host.Description.Behaviors.Find<ServiceBehaviorAttribute>().InstanceContextMode = InstanceContextMode.Single;

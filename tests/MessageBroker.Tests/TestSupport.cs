@@ -159,9 +159,10 @@ namespace MessageBroker.Tests
         public static async Task<BrokerEnvironment> StartAsync()
         {
             var environment = new BrokerEnvironment();
-            environment.StandIn = await SignalBusStandIn.StartAsync(new Dictionary<string, string> { ["AllowAnonymous"] = "true" });
             using (var rsa = RSA.Create(2048))
             {
+                // The broker signs its SignalBus connection as its registered service with the foundation's signing key.
+                environment.StandIn = await SignalBusStandIn.StartAsync(new Dictionary<string, string> { ["AllowAnonymous"] = "true", ["ServiceKeys:messagebroker"] = Convert.ToBase64String(Encoding.UTF8.GetBytes(rsa.ToXmlString(false))) });
                 var foundation = new FoundationConfiguration
                 {
                     SignalBusAddress = environment.SignalBusAddress,

@@ -55,6 +55,21 @@ namespace SignalBus.Tests
         }
 
         [Fact]
+        public async Task CwsSignedConnectionOfAServiceWhoseKeyIsNotHeldIsRefused()
+        {
+            using var held = RSA.Create(2048);
+            using var other = RSA.Create(2048);
+            var otherPrivateKey = Convert.ToBase64String(Encoding.UTF8.GetBytes(other.ToXmlString(true)));
+            await using var standIn = await SignalBusStandIn.StartAsync(new Dictionary<string, string> { ["ServiceKeys:watchdog"] = Convert.ToBase64String(Encoding.UTF8.GetBytes(held.ToXmlString(false))) });
+            var authentication = new CwsAuthentication(new CwsAuthCredentials("customer1", new CwsSigningKeyParameters("intruder", "edge1", () => otherPrivateKey)));
+
+            using var connection = new SignalBusConnection(new ConnectionParameters(SocketUri(standIn), authentication, "intruder/edge1", TimeSpan.Zero), Pong);
+
+            await Assert.ThrowsAnyAsync<Exception>(() => connection.OpenAsync(CancellationToken.None).WaitAsync(WaitTime));
+            Assert.Equal(0, standIn.Relay.CountConnections("intruder/edge1"));
+        }
+
+        [Fact]
         public async Task KernelConnectsOnceTheAddressIsKnownAndReopensAConnectionTheServerClosed()
         {
             await using var standIn = await StartAnonymousStandIn();

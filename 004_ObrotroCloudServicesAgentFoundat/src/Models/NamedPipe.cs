@@ -45,6 +45,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.NamedPipe.Models
         private readonly bool _framed;
         private readonly byte[] _header = new byte[4];
         private int _remaining;
+        private bool _ended;
 
         public PipeMessageStream(PipeStream pipe)
         {
@@ -52,7 +53,8 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.NamedPipe.Models
             _framed = !OperatingSystem.IsWindows();
         }
 
-        public bool IsConnected => _pipe.IsConnected;
+        /// <summary>A socket-backed pipe stays connected after the other end closed it; the end of its stream tells.</summary>
+        public bool IsConnected => !_ended && _pipe.IsConnected;
 
         public bool IsMessageComplete => _framed ? _remaining == 0 : _pipe.IsMessageComplete;
 
@@ -67,6 +69,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.NamedPipe.Models
             {
                 if (!await ReadExactlyAsync(_header, cancellationToken).ConfigureAwait(false))
                 {
+                    _ended = true;
                     return 0;
                 }
                 _remaining = BitConverter.ToInt32(_header, 0);
@@ -78,6 +81,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.NamedPipe.Models
             }
             var read = await _pipe.ReadAsync(buffer, offset, Math.Min(count, _remaining), cancellationToken).ConfigureAwait(false);
             _remaining -= read;
+            _ended = read == 0;
             return read;
         }
 

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO.Pipes;
 using System.Linq;
@@ -39,6 +40,12 @@ namespace Obrotro.CloudServices.AgentWatchDog.NamedPipe
         /// </summary>
         protected override NamedPipeServerStream BuildListenPipe()
         {
+            // Pipe access lists exist on Windows only; elsewhere the pipe is built without one.
+            if (!OperatingSystem.IsWindows())
+            {
+                return base.BuildListenPipe();
+            }
+
             var pipeSecurity = new PipeSecurity();
             // The owner SID of the running process is granted the extra rights, including
             // CreateNewInstance. Without that right the server could not open further instances of

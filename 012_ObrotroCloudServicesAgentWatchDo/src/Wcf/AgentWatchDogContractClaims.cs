@@ -12,6 +12,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Wcf
         public AgentWatchDogContractClaims()
         {
             Add(ContractClaimType.Everyone, "/Foundation/Ping/Ping");
+            Add(ContractClaimType.Everyone, "/Foundation/HealthData/HealthData");
             // Each configuration read is listed once for NetworkService and once for BuiltInAdministrators rather than
             // for Everyone, so a new read operation needs both lines.
             Add(ContractClaimType.NetworkService, "/Foundation/GetCloudConfiguration/IsEnabled");
@@ -28,6 +29,8 @@ namespace Obrotro.CloudServices.AgentWatchDog.Wcf
             Add(ContractClaimType.BuiltInAdministrators, "/Foundation/GetCloudConfiguration/GetServiceBusConnectionString");
             Add(ContractClaimType.NetworkService, "/Foundation/GetCloudConfiguration/GetSignalBusConnectionString");
             Add(ContractClaimType.BuiltInAdministrators, "/Foundation/GetCloudConfiguration/GetSignalBusConnectionString");
+            Add(ContractClaimType.NetworkService, "/Foundation/GetCloudConfiguration/IsMessageBrokerEnabled");
+            Add(ContractClaimType.BuiltInAdministrators, "/Foundation/GetCloudConfiguration/IsMessageBrokerEnabled");
             Add(ContractClaimType.NetworkService, "/Foundation/GetCloudConfiguration/GetResourceLocationId");
             Add(ContractClaimType.BuiltInAdministrators, "/Foundation/GetCloudConfiguration/GetResourceLocationId");
             Add(ContractClaimType.NetworkService, "/Foundation/GetCloudConfiguration/GetCustomerName");

@@ -234,8 +234,8 @@ namespace Obrotro.CloudServices.AgentWatchDog.Wcf
         /// </summary>
         public void Stop()
         {
-            // One second per controller. With the seven controllers from GetControllers closed in
-            // turn, a stop can take about seven seconds if each one uses its full timeout.
+            // One second per controller. With the eight controllers from GetControllers closed in
+            // turn, a stop can take about eight seconds if each one uses its full timeout.
             this.Stop(TimeSpan.FromSeconds(1));
         }
 
@@ -408,6 +408,13 @@ namespace Obrotro.CloudServices.AgentWatchDog.Wcf
                         SendTimeoutInMinutes = 5
                     }, 
                     #endregion
+                #region Health data
+                new NamedPipeHostController<IConnectorHealthDataProvider>(
+                    new ConnectorHealthDataProvider(_healthDataService), _trace, _claims)
+                {
+                    ServicePath = "Foundation/HealthData"
+                },
+                #endregion
                     new SignalBusHostController(_trace, _settings,
                         new AgentService(_trace, _configuration, _settings, _bitsFactory, _healthDataService,
                             _privilegedCmdClient, _recoveryCmdClient))

@@ -129,8 +129,8 @@ public class InstallLogsFileDataAccess : IPluginLogFileDataAccess
             }
 
             // The machine-level TEMP is read because the service account's own TEMP may differ
-            // from where the installer writes.
-            var tempFilePath = Environment.GetEnvironmentVariable(TempEnvVariable, EnvironmentVariableTarget.Machine);
+            // from where the installer writes; where there is none, the process's temp folder is used.
+            var tempFilePath = Environment.GetEnvironmentVariable(TempEnvVariable, EnvironmentVariableTarget.Machine) ?? Path.GetTempPath();
 
             if (tempFilePath == null)
             {
