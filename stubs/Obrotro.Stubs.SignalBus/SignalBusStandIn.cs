@@ -21,7 +21,7 @@ namespace Obrotro.Stubs.SignalBus
     /// instance (the cloud stand-in asks it for an edge server's status). Settings
     /// (section SignalBus): MessagingConnectUrl (default: this host's /signalbus),
     /// AllowAnonymous (WebSockets without CWSAuth), ServiceKeys:NAME (public keys to check
-    /// signatures with; without one a well-formed header is taken).
+    /// signatures with; a service without one is refused).
     /// </summary>
     public sealed class SignalBusStandIn : IAsyncDisposable
     {

@@ -107,7 +107,9 @@ namespace AgentWatchDog.Tests
 
         public static async Task<Cloud> StartAsync(int pollingMilliseconds = 300000)
         {
-            var signalBus = await SignalBusStandIn.StartAsync(new Dictionary<string, string> { ["AllowAnonymous"] = "true" });
+            // The watchdog signs its SignalBus connection as its registered service, with the signing key that AgentSystem keeps.
+            var keys = CryptoServiceProvider.GenerateKeyPair();
+            var signalBus = await SignalBusStandIn.StartAsync(new Dictionary<string, string> { ["AllowAnonymous"] = "true", ["ServiceKeys:connector"] = keys.PublicKey });
             var cloud = new Cloud(CloudServicesStandIn.Start("http://127.0.0.1:0", "--AgentHub:SignalBus=" + signalBus.BaseAddress), signalBus);
             await cloud.PutAsync("endpoints/connecturl", "{\"MessagingConnectUrl\":\"" + cloud.SignalBus.BaseAddress + "/signalbus\"}");
             cloud._rest.Services.GetRequiredService<RouteStore>().Put(Customer + "/edgeservers/" + EdgeServerId, "{\"id\":\"" + EdgeServerId + "\"}");
@@ -124,6 +126,7 @@ namespace AgentWatchDog.Tests
                 key.SetValue("ServiceAddressFormat", cloud.Rest.ToString().TrimEnd('/'));
                 key.SetValue("Configured", 1, RegistryValueKind.DWord);
                 key.SetValue("DownloadUrl", cloud.Route("downloads"));
+                key.SetValue("EncryptedAuthenticationPrivateKey", keys.PrivateKey);
             }
 
             using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Obrotro\CloudServices\AgentAdministration"))
@@ -181,11 +184,6 @@ namespace AgentWatchDog.Tests
 
         public static (ServiceHost Host, PrivilegedService Service) Start()
         {
-            using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Obrotro\CloudServices\AgentFoundation"))
-            {
-                key.SetValue("EncryptedAuthenticationPrivateKey", CryptoServiceProvider.GenerateKeyPair().PrivateKey);
-            }
-
             var proxy = Create<IPrivilegedCmdProvider, PrivilegedService>();
             var host = new ServiceHost(proxy);
             host.Description.Behaviors.Find<ServiceBehaviorAttribute>().InstanceContextMode = InstanceContextMode.Single;
