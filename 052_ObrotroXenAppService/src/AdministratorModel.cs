@@ -486,8 +486,8 @@ namespace Obrotro.XenApp.Service
                     // Write update
                     if (this.Handler.CheckImaError(Obrotro.IMA.Interop.ImaInterop.AdminTool.SetPrivilege3(uid, setAdmin), LocalizedStrings.ErrorWritingAdministrator(acct.AccountDisplayName), "SetPrivilege3", acct.AccountDisplayName))
                     {
-                        // Success is reported with AccountId here, whereas the other methods
-                        // report AccountDisplayName.
+                        // Success is reported with AccountId here and in the folder overload,
+                        // whereas SetAdmins and RemoveAdministrators report AccountDisplayName.
                         this.Handler.AddPassThruItem(acct.AccountId);
                     }
                 }
@@ -675,7 +675,7 @@ namespace Obrotro.XenApp.Service
                     // Write update
                     if (this.Handler.CheckImaError(Obrotro.IMA.Interop.ImaInterop.AdminTool.SetPrivilege3(uid, setAdmin), LocalizedStrings.ErrorWritingAdministrator(acct.AccountDisplayName), "SetPrivilege3", acct.AccountDisplayName))
                     {
-                        this.Handler.AddPassThruItem(acct.AccountDisplayName);
+                        this.Handler.AddPassThruItem(acct.AccountId);
                     }
                 }
             }

@@ -16,7 +16,7 @@ namespace Obrotro.Stubs.ImaRaClient
 {
     /// <summary>The calls of IUser (Obrotro.IMA.SubSystems) that the farm serves.</summary>
     [SubSystemInterface(SubSystemId.AAMS)]
-    internal interface IFarmUsers
+    internal partial interface IFarmUsers
     {
         [EventHandler(0x0019, Routing = EventRouting.Best)]
         IMAResult ResolveAccountNameToDN(string aaType, string aaName, ImaAccountBasicInfo acct, out string dn);
@@ -29,16 +29,18 @@ namespace Obrotro.Stubs.ImaRaClient
             out string primaryName, out ImaAccountResolveInfo[] accts);
     }
 
-    internal sealed class UserService : SubSystem, IFarmUsers
+    internal sealed partial class UserService : SubSystem, IFarmUsers
     {
         private const string NTAuthority = "NT";
         private const uint UserAccount = 1;
         private const uint GroupAccount = 2;
 
         private readonly List<FarmAccount> accounts = new List<FarmAccount>();
+        private readonly ImaFarm farm;
 
-        public UserService()
+        public UserService(ImaFarm farm)
         {
+            this.farm = farm;
             foreach (string user in new[] { "FarmAdmin", "operator", "helpdesk", "viewer", "alice", "bob", "carol" })
                 this.accounts.Add(new FarmAccount { Domain = "OBROTRO", Name = user, Type = UserAccount });
             foreach (string group in new[] { "Domain Users", "Farm Operators" })

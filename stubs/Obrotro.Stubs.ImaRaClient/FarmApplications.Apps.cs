@@ -403,13 +403,13 @@ namespace Obrotro.Stubs.ImaRaClient
             }
         }
 
-        /// <summary>The file types that a program (named by its file name) opens.</summary>
+        /// <summary>The file types that a program (named by its file name or its path) opens.</summary>
         public IMAResult GetFileTypesByExecutable(string executable, bool readFromLhc, out ImaFileType[] fileTypes)
         {
             lock (this.applications.Sync)
             {
                 fileTypes = this.applications.FileTypes
-                    .Where(t => t.Type.Executables.Any(e => String.Equals(e, executable, StringComparison.OrdinalIgnoreCase)))
+                    .Where(t => t.Type.Executables.Any(e => String.Equals(e, executable.Split('\\').Last(), StringComparison.OrdinalIgnoreCase)))
                     .Select(t => t.Brief).ToArray();
             }
             return IMAResult.Success;

@@ -19,7 +19,7 @@ namespace Obrotro.Stubs.ImaRaClient
     /// the UID the farm always had (host 1, the folder type, id 1). A folder's DN is the path of
     /// names from the root, e.g. "Servers/Datacenter/Rack1".
     /// </summary>
-    internal sealed class FarmFolderTree
+    internal sealed partial class FarmFolderTree
     {
         private readonly ushort typeId;
         private readonly Dictionary<ulong, FarmFolder> folders = new Dictionary<ulong, FarmFolder>();

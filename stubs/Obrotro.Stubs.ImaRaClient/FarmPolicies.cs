@@ -13,7 +13,7 @@ namespace Obrotro.Stubs.ImaRaClient
 {
     /// <summary>The calls of IPolicy (Obrotro.IMA.SubSystems) that the farm serves.</summary>
     [SubSystemInterface(SubSystemId.Policy)]
-    internal interface IFarmPolicies
+    internal partial interface IFarmPolicies
     {
         [EventHandler(0x0002, Routing = EventRouting.Best)]
         IMAResult GetPolicyUidByName(int policyType, string name, out ulong uid);
@@ -46,7 +46,7 @@ namespace Obrotro.Stubs.ImaRaClient
         IMAResult SetPolicyObjectDetails4(ulong uid, ImaPolicyBody5 policy);
     }
 
-    internal sealed class PolicyService : SubSystem, IFarmPolicies
+    internal sealed partial class PolicyService : SubSystem, IFarmPolicies
     {
         private const ushort PolicyTypeId = (ushort)SubSystemId.Policy;
         private const int LoadBalancingPolicy = 1;

@@ -139,6 +139,8 @@ namespace Obrotro.Stubs.ImaRaClient
                 IcaPortNumber = 1494,
                 ServerNames = names,
             };
+            server.Msi30HotFixes = HotfixesOf(host);
+            server.NumMsi30HotFix = (uint)server.Msi30HotFixes.Length;
             return IMAResult.Success;
         }
 

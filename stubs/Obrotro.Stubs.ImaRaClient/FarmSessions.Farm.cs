@@ -120,6 +120,7 @@ namespace Obrotro.Stubs.ImaRaClient
                 SessionDetails.ServerName = session.ServerName;
                 SessionDetails.SessionId = session.SessionId;
                 SessionDetails.AccessSessionGuid = session.AccessSessionGuid;
+                WithProcesses(SessionDetails, session);
                 return IMAResult.Success;
             }
         }
@@ -243,6 +244,7 @@ namespace Obrotro.Stubs.ImaRaClient
                 OutputSpeedInBytesPerSec = active ? 12000 * n : 0,
                 InputSpeedInBytesPerSec = active ? 2500 * n : 0,
             };
+            StartSession(session);
         }
     }
 }

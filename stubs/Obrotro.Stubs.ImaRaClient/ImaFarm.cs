@@ -1,8 +1,20 @@
 // Stand-in for the XenApp farm that the native IMA remote access client reaches: one in-process
-// farm (zones, servers, a zone master per zone, the subsystems in the other Farm*.cs files
-// (FarmServices.cs, FarmApplications.cs, FarmServers.cs, FarmSessions.cs, ...), the dynamic store
-// tables in FarmTables.cs, generic event queues and the message ports a hub registers).
-// Its entry points are the ones UnsafeNativeMethods64 forwards; results are IMA result codes.
+// farm (zones, servers, a zone master per zone, generic event queues and the message ports a hub
+// registers) that hands each request to the service object of its subsystem. Its entry points are
+// the ones UnsafeNativeMethods64 forwards; results are IMA result codes. The other files:
+// - UnsafeNativeMethods64.cs, InteropNativeMethods64.cs, NativeStructs.cs: the native entry points;
+// - FarmTables.cs: the dynamic store tables;
+// - FarmServices.cs, FarmServices.Accounts.cs: runtime, admin tool (administrators), worker groups;
+// - FarmApplications.cs, .Apps.cs, .Folders.cs, .FileTypes.cs: common and installed applications
+//   (IComApp, IMFApp), application folders, file types, launch files; FarmContent.cs: content;
+// - FarmServers.cs, .ServersAndZones.cs, .Folders.cs, .Configuration.cs, .HealthMonitoring.cs,
+//   .Maintenance.cs: the server subsystems (IMFSrv, IComSrv);
+// - FarmSessions.cs, .Farm.cs, .Processes.cs: sessions, their processes and clients;
+// - FarmAccounts.cs, .Authorities.cs: accounts and account authorities (IUser);
+// - FarmFolders.cs, .RenameAndMove.cs: the folder trees and the group subsystem (IGroup);
+// - FarmBrowser.cs, FarmPrinters.cs, FarmLoadManagement.cs, FarmPolicies.cs, .Resultant.cs,
+//   FarmStreamedApplications.cs, FarmStreaming.cs: browser, printers, load management, policies,
+//   offline users of streamed applications, streaming sessions.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -65,7 +77,7 @@ namespace Obrotro.Stubs.ImaRaClient
             AddService(new ServerService(this));
             AddService(new CommonServerService(this));
             AddService(new SessionService(this));
-            AddService(new UserService());
+            AddService(new UserService(this));
             AddService(new GroupService(this));
             AddService(new BrowserService(this));
             AddService(new PrinterService(this));

@@ -1,6 +1,9 @@
+using System;
 using System.Linq;
 using System.Management.Automation;
 using System.Management.Automation.Runspaces;
+using System.Net;
+using System.Net.Sockets;
 using Obrotro.Management.Automation;
 using Obrotro.XenApp.Commands;
 using Obrotro.XenApp.Sdk;
@@ -10,7 +13,7 @@ namespace XenAppSdk.Tests
 {
     /// <summary>
     /// 053's command classes whose cmdlets the module lacked at first, run through 045's local
-    /// runspace on the farm stand-in, one group each (the groups that the stand-in serves).
+    /// runspace on the farm stand-in, one test for each group of them.
     /// </summary>
     public sealed class SdkCommandClassesTests : IClassFixture<LocalRunspace>
     {
@@ -60,6 +63,134 @@ namespace XenAppSdk.Tests
             var left = Assert.Single(_runspace.ExecuteCommand(group));
             Assert.Equal("XA-SRV01", left.ServerName);
             Assert.Equal("WG-SdkServers", left.WorkerGroupName);
+        }
+
+        [Fact]
+        public void FoldersAreCopiedAndRenamed()
+        {
+            _runspace.ExecuteCommand(new NewXAFolderByName("Applications/SdkCopies")).ToList();
+
+            Assert.Equal("Applications/SdkCopies/Accessories", Assert.Single(_runspace.ExecuteCommand(new CopyXAFolderByName(new[] { "Applications/Accessories" }, "Applications/SdkCopies"))));
+            Assert.Equal("Applications/SdkCopies/Tools", Assert.Single(_runspace.ExecuteCommand(new RenameXAFolderByName("Applications/SdkCopies/Accessories", "Tools") { PassThru = true })));
+            Assert.Equal(new[] { "Applications/SdkCopies/Tools" }, _runspace.ExecuteCommand(new GetXAFolderByObject { FolderPath = new[] { "Applications/SdkCopies" } }));
+        }
+
+        [Fact]
+        public void SessionProcesses_AreStoppedAndSessionsDisconnectAndConnectAgain()
+        {
+            string server = Environment.MachineName;
+            var session = new GetXASessionByServerName { ServerName = server, SessionId = new[] { 1 } };
+            var processes = _runspace.ExecuteCommand(new GetXASessionProcessByName(server) { SessionId = 1 }).ToList();
+            Assert.Equal(new[] { "winlogon.exe", "wfshell.exe", "explorer.exe" }, processes.Select(p => p.ProcessName));
+            Assert.Equal((uint)processes[1].ProcessId, processes[2].ParentId);
+
+            _runspace.ExecuteCommand(new StopXASessionProcessByObject(new[] { processes[2] })).ToList();
+            Assert.Equal(2, _runspace.ExecuteCommand(new GetXASessionProcessByName(server) { SessionId = 1 }).Count());
+            Assert.Contains("wfica32.exe", _runspace.ExecuteCommand(new GetXAClientModuleByObject(_runspace.ExecuteCommand(session).ToArray())).Select(m => m.FileName));
+
+            _runspace.ExecuteCommand(new DisconnectXASessionByServerName(new[] { 1 }) { ServerName = server }).ToList();
+            Assert.Equal(SessionConnectionState.Disconnected, Assert.Single(_runspace.ExecuteCommand(session)).State);
+            var dave = new PSCredential(@"OBROTRO\dave", new NetworkCredential("", "secret").SecurePassword);
+            _runspace.ExecuteCommand(new ConnectXASessionByName(1, "DAVE-TABLET", dave) { ServerName = server }).ToList();
+            var connected = Assert.Single(_runspace.ExecuteCommand(session));
+            Assert.Equal(SessionConnectionState.Active, connected.State);
+            Assert.Equal("DAVE-TABLET", connected.ClientName);
+        }
+
+        [Fact]
+        public void ServersMoveZonesAndShowTheirHotfixesLogOnsAndTrust()
+        {
+            var moved = Assert.Single(_runspace.ExecuteCommand(new SetXAServerZoneByName(new[] { "XA-SRV02" }) { ZoneName = "Zone-B", ElectionPreference = ZoneElectionPreference.DefaultPreference, PassThru = true }));
+            Assert.Equal("Zone-B", moved.ZoneName);
+            _runspace.ExecuteCommand(new RenameXAZoneByName("Zone-B", "Zone-South")).ToList();
+            Assert.Equal(new[] { "XA-SRV02", "XA-SRV03" }, _runspace.ExecuteCommand(new GetXAServerByZoneName { ZoneName = new[] { "Zone-South" } }).Select(s => s.ServerName).Where(n => n.StartsWith("XA-")).OrderBy(n => n));
+            _runspace.ExecuteCommand(new RenameXAZoneByName("Zone-South", "Zone-B")).ToList();
+            _runspace.ExecuteCommand(new SetXAServerZoneByName(new[] { "XA-SRV02" }) { ZoneName = "Zone-A", ElectionPreference = ZoneElectionPreference.DefaultPreference }).ToList();
+            Assert.Equal(new[] { "Zone-A", "Zone-B" }, _runspace.ExecuteCommand(new GetXAZone()).Select(z => z.ZoneName));
+
+            Assert.Equal(new[] { "XA650W2K8R2X64R01" }, _runspace.ExecuteCommand(new GetXAServerHotfixByName(new[] { "XA-SRV03" })).Select(h => h.HotfixName));
+            _runspace.ExecuteCommand(new DisableXAServerLogOnByName(new[] { "XA-SRV01" })).ToList();
+            Assert.Equal(LogOnMode.AllowLogOns, Assert.Single(_runspace.ExecuteCommand(new EnableXAServerLogOnByName(new[] { "XA-SRV01" }) { PassThru = true })).LogOnMode);
+            Assert.Equal(4, _runspace.ExecuteCommand(new GetXAServerByAccountAuthority { AccountAuthorityName = new[] { "OBROTRO" } }).Count());
+        }
+
+        [Fact]
+        public void AccountsOfAnAuthorityAndAdministratorPrivileges()
+        {
+            Assert.Equal("OBROTRO", Assert.Single(_runspace.ExecuteCommand(new GetXAAccountAuthorityByServerName(new[] { "XA-SRV01", "XA-SRV03" }))).PrimaryName);
+            Assert.Equal(new[] { "Domain Users", "Farm Operators" },
+                _runspace.ExecuteCommand(new GetXAAccountByAccountAuthority(new[] { "OBROTRO" }) { AccountType = AccountTypes.Group }).Select(a => a.AccountName));
+
+            _runspace.ExecuteCommand(new NewXAAdministratorByName(@"OBROTRO\helpdesk") { AdministratorType = AdministratorType.Custom, FarmPrivileges = new[] { FarmPrivilege.ViewFarm } }).ToList();
+            _runspace.ExecuteCommand(new AddXAAdministratorPrivilegeByName(new[] { @"OBROTRO\helpdesk" }) { FarmPrivileges = new[] { FarmPrivilege.LogOnConsole } }).ToList();
+            Assert.Equal(new[] { FarmPrivilege.ViewFarm, FarmPrivilege.LogOnConsole }, _runspace.ExecuteCommand(new GetXAAdministratorPrivilegeByName(new[] { @"OBROTRO\helpdesk" })));
+            Assert.Empty(_runspace.ExecuteCommand(new GetXAAdministratorPrivilegeByCurrentAdmin { Current = true }));
+        }
+
+        [Fact]
+        public void LoadEvaluatorsAndPolicies_AreWrittenAndResolved()
+        {
+            _runspace.ExecuteCommand(new NewXALoadEvaluatorByName("LE-Sdk") { CpuUtilization = new[] { 10, 90 } }).ToList();
+            var changed = Assert.Single(_runspace.ExecuteCommand(new SetXALoadEvaluatorByName(new[] { "LE-Sdk" }) { MemoryUsage = new[] { 20, 80 }, PassThru = true }));
+            Assert.Equal(new[] { 10, 90 }, changed.CpuUtilization);
+            Assert.Equal(new[] { 20, 80 }, changed.MemoryUsage);
+            Assert.True(Assert.Single(_runspace.ExecuteCommand(new GetXAServerLoadByName { ServerName = new[] { "XA-SRV01" } })).Load > 0);
+
+            var copy = Assert.Single(_runspace.ExecuteCommand(new CopyXALoadBalancingPolicyByName(new[] { "Streamed Apps" })));
+            Assert.False(Assert.Single(_runspace.ExecuteCommand(new DisableXALoadBalancingPolicyByObject(new[] { copy }) { PassThru = true })).Enabled);
+            var resultant = new GetXAResultantLoadBalancingPolicyByName(new[] { copy.PolicyName });
+            Assert.Equal(PolicyConfigurationState.NotConfigured, Assert.Single(_runspace.ExecuteCommand(resultant)).StreamingDeliveryProtocolState);
+            _runspace.ExecuteCommand(new EnableXALoadBalancingPolicyByObject(new[] { copy })).ToList();
+            Assert.Equal(PolicyConfigurationState.Enabled, Assert.Single(_runspace.ExecuteCommand(resultant)).StreamingDeliveryProtocolState);
+
+            var applied = new GetXAAppliedLoadBalancingPolicyByServerName { ServerName = "XA-SRV01", ClientIPAddress = "10.20.1.5" };
+            Assert.Contains("Branch Offices", _runspace.ExecuteCommand(applied).Select(p => p.PolicyName));
+            applied.ClientIPAddress = "192.168.1.5";
+            Assert.DoesNotContain("Branch Offices", _runspace.ExecuteCommand(applied).Select(p => p.PolicyName));
+        }
+
+        [Fact]
+        public void FileTypesAreUpdatedFromAServerAndByHand()
+        {
+            _runspace.ExecuteCommand(new UpdateXAFileTypeByName(new[] { "XA-SRV01" })).ToList();
+            _runspace.ExecuteCommand(new UpdateXAFileTypeByObject("SdkDoc", new[] { ".sdkdoc" }) { Description = "SDK document" }).ToList();
+
+            var farm = _runspace.ExecuteCommand(new GetXAFileTypeByFarm { Farm = true }).Select(t => t.FileTypeName).ToList();
+            Assert.Contains("AcroExch.Document", farm);
+            Assert.Contains("SdkDoc", farm);
+            Assert.Equal(new[] { "txtfile", "htmlfile" }, _runspace.ExecuteCommand(new GetXAFileTypeByProgramLocation(@"C:\Windows\notepad.exe")).Select(t => t.FileTypeName));
+        }
+
+        [Fact]
+        public void ConfigurationLogIsReadAndItsDatabaseTested()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var user = new PSCredential("cfglog", new NetworkCredential("", "secret").SecurePassword);
+            _runspace.ExecuteCommand(new SetXAConfigurationLog
+            {
+                LoggingEnabled = true,
+                DatabaseType = DatabaseType.SqlServer,
+                AuthenticationMode = AuthenticationMode.Native,
+                ConnectionString = "Server=127.0.0.1," + ((IPEndPoint)listener.LocalEndpoint).Port + ";Database=cfglog",
+                DatabaseUser = user,
+            }).ToList();
+
+            Assert.Equal(DatabaseType.SqlServer, Assert.Single(_runspace.ExecuteCommand(new GetXAConfigurationLog())).DatabaseType);
+            Assert.True(Assert.Single(_runspace.ExecuteCommand(new TestXAConfigurationLog(user))));
+            listener.Stop();
+            PSDataCollection<ErrorRecord> errors;
+            Assert.False(Assert.Single(_runspace.ExecuteCommand(new TestXAConfigurationLog(user), out errors)));
+            Assert.Contains("Cannot reach", Assert.Single(errors).Exception.Message);
+        }
+
+        [Fact]
+        public void PrinterDriversAreReplicatedAutomatically()
+        {
+            _runspace.ExecuteCommand(new AddXAAutoReplicatedPrinterDriverByName("Canon Generic PCL6 Driver") { SourceServerName = "XA-SRV03" }).ToList();
+            _runspace.ExecuteCommand(new UpdateXAPrinterDriverByName { ServerName = new[] { "XA-SRV03" } }).ToList();
+
+            Assert.Contains(_runspace.ExecuteCommand(new GetXAAutoReplicatedPrinterDriverByName()), d => d.DriverName == "Canon Generic PCL6 Driver" && d.ServerName == "XA-SRV03");
         }
     }
 }

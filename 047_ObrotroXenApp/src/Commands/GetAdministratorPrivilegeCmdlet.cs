@@ -5,7 +5,7 @@ namespace Obrotro.XenApp.Commands
 {
     /// <summary>
     /// Gets the farm privileges of administrators or, with FolderPath, their privileges on the
-    /// folders that match it.
+    /// folders that match it. Only custom administrators have privileges of their own to list.
     /// </summary>
     [Cmdlet(VerbsCommon.Get, ObrotroNouns.AdministratorPrivilege, DefaultParameterSetName = ObrotroParameterSets.Name)]
     [XAOutputType(typeof(FarmPrivilege))]
@@ -43,7 +43,8 @@ namespace Obrotro.XenApp.Commands
             {
                 if (FolderPath == null)
                 {
-                    WriteObject(admin.FarmPrivileges, true);
+                    if (admin.FarmPrivileges != null)
+                        WriteObject(admin.FarmPrivileges, true);
                 }
                 else if (admin.FolderPrivileges != null)
                 {

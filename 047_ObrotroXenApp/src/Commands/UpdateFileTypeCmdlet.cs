@@ -40,9 +40,30 @@ namespace Obrotro.XenApp.Commands
             set { input.ProfileProgramName = value; }
         }
 
+        [Parameter(Mandatory = true, Position = 0, ParameterSetName = ObrotroParameterSets.Object, ValueFromPipelineByPropertyName = true)]
+        [ValidateNotNullOrEmpty]
+        public string FileTypeName { get; set; }
+
+        [Parameter(ParameterSetName = ObrotroParameterSets.Object, ValueFromPipelineByPropertyName = true)]
+        public string Description { get; set; }
+
+        [Parameter(Mandatory = true, ParameterSetName = ObrotroParameterSets.Object, ValueFromPipelineByPropertyName = true)]
+        [ValidateNotNullOrEmpty]
+        public string[] Extensions { get; set; }
+
+        [Parameter(ParameterSetName = ObrotroParameterSets.Object, ValueFromPipelineByPropertyName = true)]
+        public string[] MimeTypes { get; set; }
+
+        [Parameter(ParameterSetName = ObrotroParameterSets.Object, ValueFromPipelineByPropertyName = true)]
+        public string[] Executables { get; set; }
+
         protected override void ProcessRecordInternal()
         {
-            string target = ParameterSetName == ObrotroParameterSets.Name ? string.Join(", ", ServerName) : ProfileLocation;
+            if (ParameterSetName == ObrotroParameterSets.Object)
+            {
+                input.FileType = new XAFileType(FileTypeName) { Description = Description, Extensions = Extensions, MimeTypes = MimeTypes, Executables = Executables };
+            }
+            string target = ParameterSetName == ObrotroParameterSets.Name ? string.Join(", ", ServerName) : ProfileLocation ?? FileTypeName;
             if (!ShouldProcess(target))
             {
                 return;
