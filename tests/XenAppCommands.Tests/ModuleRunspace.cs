@@ -50,6 +50,27 @@ namespace XenAppCommands.Tests
             }
         }
 
+        /// <summary>Runs a script that must write no error; its objects as strings.</summary>
+        public string[] Strings(string script)
+        {
+            var output = Run(script, out var errors);
+            Assert.Empty(errors);
+            return output.Select(o => o.BaseObject.ToString()).ToArray();
+        }
+
+        /// <summary>Runs a script that must write exactly one error, and returns it.</summary>
+        public ErrorRecord Error(string script)
+        {
+            Run(script, out var errors);
+            return Assert.Single(errors);
+        }
+
+        /// <summary>The id of the one error a script writes, without the cmdlet's name.</summary>
+        public string ErrorId(string script)
+        {
+            return Error(script).FullyQualifiedErrorId.Split(',')[0];
+        }
+
         public void Dispose()
         {
             _runspace.Dispose();

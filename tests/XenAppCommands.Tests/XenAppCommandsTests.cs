@@ -16,55 +16,48 @@ namespace XenAppCommands.Tests
             _pwsh = pwsh;
         }
 
-        private string[] Strings(string script)
-        {
-            var output = _pwsh.Run(script, out var errors);
-            Assert.Empty(errors);
-            return output.Select(o => o.BaseObject.ToString()).ToArray();
-        }
-
         [Fact]
         public void Zones_AreListedByNameAndInTheXenAppDrive()
         {
-            Assert.Equal(new[] { "Zone-A", "Zone-B" }, Strings("(Get-XAZone).ZoneName | Sort-Object"));
-            Assert.Equal(new[] { "XA-SRV03" }, Strings("(Get-XAZone Zone-B).DataCollector"));
+            Assert.Equal(new[] { "Zone-A", "Zone-B" }, _pwsh.Strings("(Get-XAZone).ZoneName | Sort-Object"));
+            Assert.Equal(new[] { "XA-SRV03" }, _pwsh.Strings("(Get-XAZone Zone-B).DataCollector"));
 
-            Assert.Contains("Zones", Strings("Get-ChildItem XenApp:/"));
-            Assert.Equal(new[] { "Zone-A", "Zone-B" }, Strings("(Get-ChildItem XenApp:/Zones).ZoneName | Sort-Object"));
+            Assert.Contains("Zones", _pwsh.Strings("Get-ChildItem XenApp:/"));
+            Assert.Equal(new[] { "Zone-A", "Zone-B" }, _pwsh.Strings("(Get-ChildItem XenApp:/Zones).ZoneName | Sort-Object"));
         }
 
         [Fact]
         public void Servers_AreSelectedByZoneAndByWildcard()
         {
-            Assert.Equal(new[] { "XA-SRV03", System.Environment.MachineName }, Strings("(Get-XAServer -ZoneName Zone-B).ServerName"));
-            Assert.Equal(new[] { "XA-SRV01", "XA-SRV02" }, Strings("(Get-XAServer XA-SRV0[12]).ServerName | Sort-Object"));
+            Assert.Equal(new[] { "XA-SRV03", System.Environment.MachineName }, _pwsh.Strings("(Get-XAServer -ZoneName Zone-B).ServerName"));
+            Assert.Equal(new[] { "XA-SRV01", "XA-SRV02" }, _pwsh.Strings("(Get-XAServer XA-SRV0[12]).ServerName | Sort-Object"));
         }
 
         [Fact]
         public void WorkerGroups_AreCreatedChangedRenamedAndRemoved()
         {
-            Assert.Equal(new[] { "WG-Test" }, Strings("(New-XAWorkerGroup WG-Test -Description first).WorkerGroupName"));
-            Assert.Equal(new[] { "second" }, Strings("(Set-XAWorkerGroup WG-Test -Description second -PassThru).Description"));
-            Assert.Equal(new[] { "WG-Renamed" }, Strings("(Rename-XAWorkerGroup WG-Test -NewName WG-Renamed -PassThru).WorkerGroupName"));
+            Assert.Equal(new[] { "WG-Test" }, _pwsh.Strings("(New-XAWorkerGroup WG-Test -Description first).WorkerGroupName"));
+            Assert.Equal(new[] { "second" }, _pwsh.Strings("(Set-XAWorkerGroup WG-Test -Description second -PassThru).Description"));
+            Assert.Equal(new[] { "WG-Renamed" }, _pwsh.Strings("(Rename-XAWorkerGroup WG-Test -NewName WG-Renamed -PassThru).WorkerGroupName"));
 
-            Assert.Equal(new[] { "WG-Renamed" }, Strings("(Remove-XAWorkerGroup WG-R* -PassThru).WorkerGroupName"));
-            Assert.Empty(Strings("Get-XAWorkerGroup WG-*"));
+            Assert.Equal(new[] { "WG-Renamed" }, _pwsh.Strings("(Remove-XAWorkerGroup WG-R* -PassThru).WorkerGroupName"));
+            Assert.Empty(_pwsh.Strings("Get-XAWorkerGroup WG-*"));
         }
 
         [Fact]
         public void FarmAndApplications_AreReadAndANewApplicationIsListed()
         {
-            Assert.Equal(new[] { "ObrotroFarm" }, Strings("(Get-XAFarm).FarmName"));
+            Assert.Equal(new[] { "ObrotroFarm" }, _pwsh.Strings("(Get-XAFarm).FarmName"));
 
-            Assert.Equal(new[] { "Editor" }, Strings(
+            Assert.Equal(new[] { "Editor" }, _pwsh.Strings(
                 "(New-XAApplication -ApplicationType ServerInstalled -DisplayName Editor -CommandLineExecutable notepad.exe -ServerNames XA-SRV01).BrowserName"));
-            Assert.Equal(new[] { "ServerInstalled" }, Strings("(Get-XAApplication Edit*).ApplicationType"));
+            Assert.Equal(new[] { "ServerInstalled" }, _pwsh.Strings("(Get-XAApplication Edit*).ApplicationType"));
         }
 
         [Fact]
         public void Sessions_OfAServerAreListed()
         {
-            Assert.Equal(new[] { @"OBROTRO\alice", @"OBROTRO\bob" }, Strings("(Get-XASession -ServerName XA-SRV01).AccountName | Sort-Object"));
+            Assert.Equal(new[] { @"OBROTRO\alice", @"OBROTRO\bob" }, _pwsh.Strings("(Get-XASession -ServerName XA-SRV01).AccountName | Sort-Object"));
         }
 
         [Fact]
