@@ -65,7 +65,7 @@ namespace AgentSystem.Tests
             TestEnvironment.SetMachineValue(AdministrationKey, "PluginLogFileLocation", plugins, RegistryValueKind.String);
             TestEnvironment.SetMachineValue(AdministrationKey, "InstallLogsFileLocation", TestEnvironment.Folder(Path.Combine("logger", "install")), RegistryValueKind.String);
             TestEnvironment.SetMachineValue(AdministrationKey, "MinimumSecondsInLogMessageFrame", 1, RegistryValueKind.DWord);
-            TestEnvironment.SetMachineValue(AdministrationKey, "MaximumSecondsBeforeUploadable", 1, RegistryValueKind.DWord);
+            TestEnvironment.SetMachineValue(AdministrationKey, "MaximumSecondsBeforeUploadable", 3, RegistryValueKind.DWord);
 
             var host = new ServiceHost(new CloudConfigurationProvider());
             host.Description.Behaviors.Find<ServiceBehaviorAttribute>().InstanceContextMode = InstanceContextMode.Single;
@@ -87,6 +87,7 @@ namespace AgentSystem.Tests
             File.WriteAllText(installLog, "installer step done");
             File.SetLastWriteTimeUtc(installLog, DateTime.UtcNow.AddMinutes(-10));
             using (var logger = Process.Start(startInfo))
+            using (var writing = new CancellationTokenSource())
             {
                 try
                 {
@@ -97,9 +98,16 @@ namespace AgentSystem.Tests
                     WritePluginLog(plugins, "ConnectivityCheck.first.log", "check one passed%#End#%check two passed%#End#%");
                     WaitFor(() => !File.Exists(Path.Combine(plugins, "ConnectivityCheck", "ConnectivityCheck.first.log")), "the first log was not collected");
 
-                    // Lines written after the current log file's upload age make it roll over and go to upload.
-                    Thread.Sleep(1500);
-                    WritePluginLog(plugins, "ConnectivityCheck.second.log", "check three passed%#End#%");
+                    // Lines keep coming, in every frame of the logger as on a running machine; the current log file still
+                    // rolls over at its upload age and goes to upload.
+                    Task.Run(async () =>
+                    {
+                        for (var i = 0; !writing.IsCancellationRequested; i++)
+                        {
+                            WritePluginLog(plugins, $"ConnectivityCheck.next{i}.log", "check three passed%#End#%");
+                            await Task.Delay(300);
+                        }
+                    });
 
                     WaitFor(() => Directory.Exists(queue) && Directory.GetFiles(queue, "*.msg").Any(), "nothing was uploaded");
                     var message = JsonDocument.Parse(File.ReadAllBytes(Directory.GetFiles(queue, "*.msg").OrderBy(f => f).First()));
@@ -112,6 +120,7 @@ namespace AgentSystem.Tests
                 }
                 finally
                 {
+                    writing.Cancel();
                     logger.StandardInput.WriteLine();
                     Assert.True(logger.WaitForExit(30000), "the logger did not stop");
                     host.Close();

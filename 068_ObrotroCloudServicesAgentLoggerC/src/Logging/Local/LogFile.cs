@@ -154,7 +154,9 @@ namespace Obrotro.CloudServices.AgentLogger.Core.Logging.Local
 
             var info = new FileInfo(FilePath);
             Length = info.Length;
-            CreationTimeUtc = info.CreationTimeUtc;
+            // Off Windows the file system gives the last status change as the creation time, which every append
+            // moves on; the earliest time seen stays, so that the file still reaches its upload age.
+            CreationTimeUtc = info.CreationTimeUtc < CreationTimeUtc ? info.CreationTimeUtc : CreationTimeUtc;
             LastWriteTimeUtc = info.LastWriteTimeUtc;
         }
 
