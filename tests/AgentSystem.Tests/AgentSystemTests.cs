@@ -235,8 +235,8 @@ namespace AgentSystem.Tests
         {
             // The memory counter log as the data collector set writes it, in the agent system's temp folder.
             var healthData = TestEnvironment.Folder(Path.Combine("tmp", @"ObrotroLogs\CloudServicesHealthData"));
-            // It replaces the first sample that the running Memory set writes at start.
-            Assert.True(SpinWait.SpinUntil(() => File.Exists(Path.Combine(healthData, "Memory.csv")), TimeSpan.FromSeconds(60)));
+            // It replaces the first sample that the running Memory set writes at start, once that sample is written whole.
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(Path.Combine(healthData, "Memory.csv")) && File.ReadAllLines(Path.Combine(healthData, "Memory.csv")).Length >= 2, TimeSpan.FromSeconds(60)));
             var now = DateTime.UtcNow;
             File.WriteAllLines(Path.Combine(healthData, "Memory.csv"), new[]
             {
