@@ -196,6 +196,13 @@ namespace Obrotro.XenApp.Service
                 return null;
             }
 
+            // An account given by id or DN carries no display name, so the farm's name for the UID
+            // is used.
+            if (string.IsNullOrEmpty(name))
+            {
+                return GetAdminByUid(uid, handler);
+            }
+
             Obrotro.IMA.ImaAdminUpdateInfo updateInfo;
             if (!handler.CheckImaError(Obrotro.IMA.Interop.ImaInterop.AdminTool.GetPrivilege3(uid, out updateInfo), LocalizedStrings.CannotFindAdministratorName(name), "GetPrivilege3", name))
             {
@@ -285,9 +292,14 @@ namespace Obrotro.XenApp.Service
             // converted values here instead of getting them
             if (CommandsService.IsId(names))
             {
-                // ID strings are used as given and skip DN resolution, so AccountDisplayName stays
-                // unset for them. Messages for these accounts then carry a null name.
-                accts = names.Select(a => new XAAccount { AccountId = a }).ToArray();
+                // ID strings are used as given and skip DN resolution. The display name is the farm's
+                // name for the UID, as GetAdminByUid reads it, and is empty for a UID the farm lacks.
+                accts = names.Select(a =>
+                {
+                    string dn, disp;
+                    Obrotro.IMA.Interop.ImaInterop.AdminTool.GetAdminNameByUid(Obrotro.IMA.ImaUtil.UidStringToUInt64(a), out dn, out disp);
+                    return new XAAccount { AccountId = a, AccountDisplayName = disp };
+                }).ToArray();
             }
             else
             {
@@ -455,7 +467,7 @@ namespace Obrotro.XenApp.Service
 
 
             // GetAccountsFromNames has already resolved names, and this resolves the accounts a
-            // second time. For ID input it runs over accounts that only have AccountId set.
+            // second time. For ID input it runs over accounts that already have their AccountId.
             AccountConverter.ResolveAccountDN(accts, new Obrotro.IMA.ImaCredential(), this.Handler);
 
             // Do each one

@@ -43,6 +43,27 @@ namespace XenAppCommands.Tests
             Assert.Equal("BatchResolveAccountNameToDN", _pwsh.ErrorId(@"Get-XAAdministrator OBROTRO\NoSuchAdmin"));
         }
 
+        /// <summary>
+        /// Administrators handed to the farm by id or DN (objects given, the privilege cmdlets'
+        /// read-back) are written with the names the farm holds for them.
+        /// </summary>
+        [Fact]
+        public void Administrators_HandedOnByIdAreWrittenWithTheirNames()
+        {
+            Assert.Equal(new[] { @"OBROTRO\alice ViewFarm", @"OBROTRO\bob ViewFarm", @"OBROTRO\alice False", @"OBROTRO\bob False",
+                                 @"OBROTRO\alice True", @"OBROTRO\bob True", @"OBROTRO\alice ViewFarm,LogOnConsole", @"OBROTRO\bob ViewFarm,LogOnConsole",
+                                 @"OBROTRO\alice LogOnConsole", @"OBROTRO\bob LogOnConsole", @"OBROTRO\alice", @"OBROTRO\bob" }, _pwsh.Strings(
+                @"New-XAAdministrator OBROTRO\alice -AdministratorType Custom | Out-Null; New-XAAdministrator OBROTRO\bob -AdministratorType Custom | Out-Null
+                  $admins = Get-XAAdministrator OBROTRO\alice,OBROTRO\bob
+                  Set-XAAdministrator -InputObject $admins -FarmPrivileges ViewFarm -PassThru | ForEach-Object { $_.AdministratorName + ' ' + $_.FarmPrivileges }
+                  Disable-XAAdministrator -InputObject $admins -PassThru | ForEach-Object { $_.AdministratorName + ' ' + $_.Enabled }
+                  Enable-XAAdministrator -InputObject $admins -PassThru | ForEach-Object { $_.AdministratorName + ' ' + $_.Enabled }
+                  Add-XAAdministratorPrivilege -InputObject $admins -FarmPrivileges LogOnConsole | ForEach-Object { $_.AdministratorName + ' ' + ($_.FarmPrivileges -join ',') }
+                  Remove-XAAdministratorPrivilege OBROTRO\alice,OBROTRO\bob -FarmPrivileges ViewFarm -PassThru | ForEach-Object { $_.AdministratorName + ' ' + $_.FarmPrivileges }
+                  (Remove-XAAdministrator -InputObject $admins -PassThru).AdministratorName"));
+            Assert.Equal("GetPrivilege3", _pwsh.ErrorId("Disable-XAAdministrator -InputObject $admins[0] -PassThru"));
+        }
+
         [Fact]
         public void ApplicationAccounts_AreResolvedAndAdded()
         {
