@@ -52,6 +52,34 @@ namespace XenAppSdk.Tests
         }
 
         [Fact]
+        public void Applications_LoseAnAccountAndAreRenamed_SessionsStopByApplication_DriversReplicateFromASource()
+        {
+            _runspace.ExecuteCommand(new NewXAApplicationByName(ApplicationType.ServerInstalled, "SdkEditor")
+            {
+                CommandLineExecutable = @"C:\Windows\notepad.exe",
+                ServerNames = new[] { "XA-SRV01" },
+                Accounts = new[] { @"OBROTRO\alice", @"OBROTRO\bob" },
+            }).ToList();
+
+            var changed = Assert.Single(_runspace.ExecuteCommand(new RemoveXAApplicationAccountByName(new[] { "SdkEditor" }, new[] { @"OBROTRO\alice" }) { PassThru = true }));
+            Assert.Equal(new[] { @"OBROTRO\bob" }, Assert.IsType<XAApplicationReport>(changed).Accounts.Select(a => a.AccountDisplayName));
+            var renamed = Assert.Single(_runspace.ExecuteCommand(new RenameXAApplicationByName("SdkEditor") { NewDisplayName = "SDK Editor", NewBrowserNameHint = "SdkWriter", PassThru = true }));
+            Assert.Equal("SdkWriter SDK Editor", renamed.BrowserName + " " + renamed.DisplayName);
+
+            // Only the sessions of the application named are logged off: SdkWriter has none.
+            _runspace.ExecuteCommand(new StopXASessionByApplicationName { BrowserName = "SdkWriter" }).ToList();
+            Assert.Equal(3, _runspace.ExecuteCommand(new GetXASessionByApplicationName { BrowserName = "Calculator" }).Count());
+
+            PSDataCollection<ErrorRecord> errors;
+            var replication = new StartXAPrinterDriverReplicationByName(new[] { "HP Universal Printing PS" }, new[] { "XA-SRV03" }) { SourceServerName = "XA-SRV02", PassThru = true };
+            Assert.Empty(_runspace.ExecuteCommand(replication, out errors));
+            Assert.Equal("ReplicateDrivers", Assert.Single(errors).FullyQualifiedErrorId.Split(',')[0]);
+            replication.SourceServerName = "XA-SRV01";
+            Assert.Equal(new[] { "HP Universal Printing PS" }, _runspace.ExecuteCommand(replication));
+            Assert.Contains("XA-SRV03", _runspace.ExecuteCommand(new GetXAServerByPrinterDriver { DriverName = new[] { "HP Universal Printing PS" } }).Select(s => s.ServerName));
+        }
+
+        [Fact]
         public void WorkerGroupServers_AreListedAndRemoved()
         {
             _runspace.ExecuteCommand(new NewXAWorkerGroupByName("WG-SdkServers") { ServerNames = new[] { "XA-SRV01", "XA-SRV02" } }).ToList();

@@ -20,6 +20,13 @@ namespace Obrotro.XenApp.Commands
         }
 
         [ValidateNotNullOrEmpty]
+        [Parameter(ValueFromPipelineByPropertyName = true)]
+        public string SourceServerName
+        {
+            get;set;
+        }
+
+        [ValidateNotNullOrEmpty]
         [Alias("ServerName")]
         [Parameter(Mandatory = true, Position = 1, ValueFromPipelineByPropertyName=true)]
         public string[] TargetServerName
@@ -66,6 +73,7 @@ namespace Obrotro.XenApp.Commands
                 return;
             }
             ps.Driver = drivers;
+            ps.SourceServerName = SourceServerName;
             ps.TargetServerName = TargetServerName;
             // The switch is converted to bool once here and applies to every driver and target
             // server in this request.

@@ -12,6 +12,17 @@ namespace Obrotro.XenApp.Commands
     [XAOutputTypeAttribute(null)]
     public class StopSessionCommand : StopSessionBase
     {
+        /// <summary>
+        /// Every session of the application in the farm.
+        /// </summary>
+        [Parameter(Mandatory = true, ParameterSetName = ObrotroParameterSets.ApplicationName, ValueFromPipelineByPropertyName = true)]
+        [ValidateNotNullOrEmpty]
+        public string BrowserName
+        {
+            get { return Input.BrowserName; }
+            set { Input.BrowserName = value; }
+        }
+
         internal override SessionOperations SessionOperation 
         { 
             get 
