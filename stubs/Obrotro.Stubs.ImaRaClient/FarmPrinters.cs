@@ -498,6 +498,19 @@ namespace Obrotro.Stubs.ImaRaClient
         }
 
         /// <summary>
+        /// The driver that a client's printer of that driver gets in a session on the farm's
+        /// servers: the one the farm maps it to, else the universal driver.
+        /// </summary>
+        internal string SessionDriver(string clientDriver)
+        {
+            lock (this.sync)
+            {
+                PrinterMappingInfo mapping = this.mappings.FirstOrDefault(m => m.Platform == ServerPlatform && Same(m.ClientPrinterName, clientDriver));
+                return mapping == null ? "Obrotro Universal Printer" : mapping.ServerPrinterName;
+            }
+        }
+
+        /// <summary>
         /// Reads a print server's printers from the network into the farm (replacing what the farm
         /// had of it) and stamps the time; false when no such print server answers.
         /// </summary>

@@ -245,6 +245,7 @@ namespace Obrotro.Stubs.ImaRaClient
                 InputSpeedInBytesPerSec = active ? 2500 * n : 0,
             };
             StartSession(session);
+            LogOn(session);
         }
     }
 }

@@ -62,6 +62,19 @@ namespace Remoting.Tests
         }
 
         [Fact]
+        public void ProfileAndPrintersOfARemoteSessionAreRead()
+        {
+            // Alice's session on XA-SRV01: her profile on that server and the printers her client brought into it.
+            GetSessionProfileResults profile = this.client.GetSessionProfile(new GetSessionProfileParams { ParameterSetName = "ByName", ServerName = "XA-SRV01", SessionId = 1 });
+            Assert.Empty(profile.ErrorItems);
+            Assert.Equal(@"C:\Users\alice", Assert.Single(profile.Profile).Path);
+
+            GetSessionPrinterResults printers = this.client.GetSessionPrinter(new GetSessionPrinterParams { ParameterSetName = "ByName", ServerName = "XA-SRV01", SessionId = 1 });
+            Assert.Empty(printers.ErrorItems);
+            Assert.Contains(printers.Printers, p => p.PrinterName == "HP LaserJet 5 (from ALICE-PC) in session 1" && p.DriverName == "HP Universal Printing PCL 6");
+        }
+
+        [Fact]
         public void CommandThatFailsOnTheServerComesBackAsAFault()
         {
             // GetApp refuses a request without a parameter set; the service's exception reaches the client as a fault.
