@@ -158,7 +158,7 @@ namespace Obrotro.Stubs.ImaRaClient
                 return IMAResult.InvalidArgument;
             ImaContentDataObject3 item = content.Content3;
             if (String.IsNullOrEmpty(item.BrowserName))
-                item.BrowserName = item.FriendlyName;
+                item.BrowserName = FreeBrowserName(item.FriendlyName, item.FolderUid);
             if (String.IsNullOrEmpty(item.BrowserName))
                 return IMAResult.InvalidArgument;
             if (FolderDN(item.FolderUid) == null)

@@ -75,7 +75,7 @@ namespace Obrotro.Stubs.ImaRaClient
             calculator.App5.ServerTable.ServerArray = farm.Hosts.Where(h => h.Zone == "Zone-A").Select(h => h.Uid).ToArray();
             ulong uid;
             string browserName;
-            Write(0, ImaUtil.AppProtocolIca.ToString(System.Globalization.CultureInfo.InvariantCulture), calculator, out uid, out browserName);
+            Write(0, ImaUtil.AppProtocolIca.ToString(System.Globalization.CultureInfo.InvariantCulture), calculator, ImaUtil.ImaObjectMFApp, out uid, out browserName);
         }
 
         public ulong RootFolderUid { get; private set; }
@@ -105,17 +105,33 @@ namespace Obrotro.Stubs.ImaRaClient
             return this.apps.FirstOrDefault(a => a.AppUid == appUid);
         }
 
+        /// <summary>
+        /// The browser name the farm gives an application sent without one: its display name,
+        /// followed by a number where an application elsewhere has that name; none (null) where
+        /// an application in the same folder has that display name.
+        /// </summary>
+        private string FreeBrowserName(string displayName, ulong folderUid)
+        {
+            if (this.apps.Any(a => a.Details.App5.CommonAppFolder == folderUid && a.Details.App5.FriendlyName == displayName))
+                return null;
+            string name = displayName;
+            for (int number = 1; ByBrowserName(name) != null; number++)
+                name = String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}_{1}", displayName, number);
+            return name;
+        }
+
         public bool Remove(ulong appUid)
         {
             return this.apps.RemoveAll(a => a.AppUid == appUid) > 0;
         }
 
         /// <summary>
-        /// Publishes a new application (id 0) or replaces the details of an existing one. The
-        /// browser name must be unique in the farm, the folder must exist and every entry in the
-        /// server table must be a server or a worker group of the farm.
+        /// Publishes a new application (id 0; its uid of the given object type) or replaces the
+        /// details of an existing one. The browser name must be unique in the farm (when none is
+        /// sent, the farm makes one, see FreeBrowserName), the folder must exist and every entry
+        /// in the server table must be a server or a worker group of the farm.
         /// </summary>
-        public IMAResult Write(ulong id, string protocol, MFAppDetailsV6 details, out ulong appUid, out string browserName)
+        public IMAResult Write(ulong id, string protocol, MFAppDetailsV6 details, ushort objectType, out ulong appUid, out string browserName)
         {
             appUid = 0;
             browserName = String.Empty;
@@ -123,7 +139,7 @@ namespace Obrotro.Stubs.ImaRaClient
                 return IMAResult.InvalidArgument;
             MFAppDetailsV5 app = details.App5;
             if (String.IsNullOrEmpty(app.BrowserName))
-                app.BrowserName = app.FriendlyName;
+                app.BrowserName = FreeBrowserName(app.FriendlyName, app.CommonAppFolder);
             if (String.IsNullOrEmpty(app.BrowserName))
                 return IMAResult.InvalidArgument;
             if (FolderDN(app.CommonAppFolder) == null)
@@ -141,7 +157,7 @@ namespace Obrotro.Stubs.ImaRaClient
                 uint number = ++this.nextId;
                 published = new PublishedApplication
                 {
-                    AppUid = new UID(1, ImaUtil.ImaObjectMFApp, number).Value,
+                    AppUid = new UID(1, objectType, number).Value,
                     CommonUid = new UID(1, ImaUtil.ImaObjectCommonApp, number).Value,
                 };
                 this.apps.Add(published);
@@ -301,7 +317,7 @@ namespace Obrotro.Stubs.ImaRaClient
             out ulong appUid, out string browserName)
         {
             lock (this.applications.Sync)
-                return this.applications.Write(id, appProtocol, app, out appUid, out browserName);
+                return this.applications.Write(id, appProtocol, app, ImaUtil.ImaObjectMFApp, out appUid, out browserName);
         }
     }
 }

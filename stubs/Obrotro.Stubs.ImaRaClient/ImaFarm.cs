@@ -14,7 +14,7 @@
 // - FarmFolders.cs, .RenameAndMove.cs: the folder trees and the group subsystem (IGroup);
 // - FarmBrowser.cs, FarmPrinters.cs, FarmLoadManagement.cs, FarmPolicies.cs, .Resultant.cs,
 //   FarmStreamedApplications.cs, FarmStreaming.cs: browser, printers, load management, policies,
-//   offline users of streamed applications, streaming sessions.
+//   streamed applications and their offline users, streaming sessions.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -81,7 +81,7 @@ namespace Obrotro.Stubs.ImaRaClient
             AddService(new GroupService(this));
             AddService(new BrowserService(this));
             AddService(new PrinterService(this));
-            AddService(new StreamedApplicationService());
+            AddService(new StreamedApplicationService(applications));
             AddService(new ContentService(applications));
             AddService(new LoadManagementService(this));
             AddService(new PolicyService());

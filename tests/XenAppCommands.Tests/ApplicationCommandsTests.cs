@@ -8,7 +8,7 @@ namespace XenAppCommands.Tests
     /// <summary>
     /// The application cmdlets on the farm stand-in, one job group each: where applications are
     /// published (servers, worker groups), their file types, their per-server command lines, the
-    /// launch file, content items and the legacy import.
+    /// launch file, content items, streamed applications, copies and the legacy import.
     /// </summary>
     public sealed class ApplicationCommandsTests : IClassFixture<ModuleRunspace>
     {
@@ -90,6 +90,47 @@ namespace XenAppCommands.Tests
             Assert.Equal(new[] { "http://intranet.obrotro.test/" }, _pwsh.Strings("(Get-XAApplication Intranet).ContentAddress"));
 
             Assert.StartsWith("Error writing app: 'Intranet'", _pwsh.Error("New-XAApplication -ApplicationType Content -DisplayName Intranet -ContentAddress http://other.obrotro.test/").Exception.Message);
+        }
+
+        [Fact]
+        public void StreamedApplications_OfEachTypeArePublishedFromAProfileReadChangedListedAndRemoved()
+        {
+            string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string folder = Path.Combine(root, "Office");
+            Directory.CreateDirectory(folder);
+            try
+            {
+                File.WriteAllBytes(Path.Combine(folder, "icons.bin"), new byte[0]);
+                File.WriteAllText(Path.Combine(folder, "Office.profile"), "<Profile><Apps><App><Name>Writer</Name></App><App><Name>Sheet</Name></App></Apps></Profile>");
+                string[] types = { "StreamedToClient", "StreamedToServer", "StreamedToClientOrInstalled", "StreamedToClientOrStreamedToServer" };
+                string names = "'" + String.Join("','", types) + "'";
+                // the types that also run on servers name one, and the installed one its program too
+                _pwsh.Strings($"foreach ($t in {names}) {{ $a = @{{}}; if ($t -ne 'StreamedToClient') {{ $a.ServerNames = 'XA-SRV01' }}; if ($t -eq 'StreamedToClientOrInstalled') {{ $a.CommandLineExecutable = 'sheet.exe' }}; " +
+                    $"New-XAApplication -ApplicationType $t -DisplayName $t -ProfileLocation '{folder}/Office.profile' -ProfileProgramName Sheet @a }}");
+
+                Assert.Equal(types.Select(t => t + " " + t + " Sheet"), _pwsh.Strings($"Get-XAApplication {names} | ForEach-Object {{ \"$($_.BrowserName) $($_.ApplicationType) $($_.ProfileProgramName)\" }}"));
+                Assert.Equal(types.Select(t => "/x"), _pwsh.Strings($"Set-XAApplication {names} -ProfileProgramArguments /x -PassThru | ForEach-Object ProfileProgramArguments"));
+                Assert.Equal(types.Select(t => "/x"), _pwsh.Strings($"Get-XAApplicationReport {names} | ForEach-Object ProfileProgramArguments"));
+                Assert.Equal(types, _pwsh.Strings("(Get-ChildItem XenApp:/Applications).BrowserName").Intersect(types));
+
+                _pwsh.Strings($"Remove-XAApplication {names}");
+                Assert.Empty(_pwsh.Strings("(Get-ChildItem XenApp:/Applications).BrowserName").Intersect(types));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
+        public void Copy_ToAnotherFolderTakesABrowserNameThatTheFarmChooses()
+        {
+            _pwsh.Strings("New-XAApplication -ApplicationType ServerInstalled -DisplayName Jotter -CommandLineExecutable notepad.exe -ServerNames XA-SRV01");
+            string copy = Assert.Single(_pwsh.Strings("Copy-XAApplication Jotter -FolderPath Applications/Finance | ForEach-Object BrowserName"));
+
+            Assert.NotEqual("Jotter", copy);
+            Assert.Equal(new[] { "Jotter Applications/Finance" }, _pwsh.Strings($"Get-XAApplication '{copy}' | ForEach-Object {{ \"$($_.DisplayName) $($_.FolderPath)\" }}"));
+            Assert.StartsWith("Cannot find app browser name: 'NoSuchApp'", _pwsh.Error("Copy-XAApplication NoSuchApp -FolderPath Applications/Finance").Exception.Message);
         }
 
         [Fact]
