@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Obrotro.IMA;
 using Obrotro.IMA.Framework;
+using Obrotro.Streaming.Profiles;
 
 namespace Obrotro.Stubs.ImaRaClient
 {
@@ -188,6 +189,10 @@ namespace Obrotro.Stubs.ImaRaClient
 
         public IMAResult WriteApplicationV1(ImaCommonAppDetailsV1 comApp, RadeApplication radeApp, ulong appUid, bool notify, out ulong uid, out string browserName)
         {
+            uid = 0;
+            browserName = String.Empty;
+            if (!InProfile(radeApp))
+                return IMAResult.InvalidArgument;
             lock (this.applications.Sync)
                 return this.applications.WriteStreamed(appUid, comApp, radeApp, out uid, out browserName);
         }
@@ -219,8 +224,28 @@ namespace Obrotro.Stubs.ImaRaClient
 
         public IMAResult WriteRadeOnlyApplicationDetails(ulong appUid, string appProtocol, bool notify, RadeApplication radeApp, out ulong uid, out string browserName)
         {
+            uid = 0;
+            browserName = String.Empty;
+            if (!InProfile(radeApp))
+                return IMAResult.InvalidArgument;
             lock (this.applications.Sync)
                 return this.applications.WriteStreamedPart(appUid, radeApp, out uid, out browserName);
+        }
+
+        /// <summary>
+        /// A streamed application launches a program of its profile; a profile the farm cannot read
+        /// is taken as it is given.
+        /// </summary>
+        private static bool InProfile(RadeApplication radeApp)
+        {
+            try
+            {
+                return radeApp == null || ProfileReader.ReadProfileApps(radeApp.RadePrimaryPackageAddress).Any(a => a.Name == radeApp.ApplicationToLaunchFromPackage);
+            }
+            catch (Exception)
+            {
+                return true;
+            }
         }
 
         public IMAResult ReadRadeOnlyApplicationByBrowserName(string browserName, bool readFromLhc, out RadeApplication radeApp)

@@ -113,6 +113,8 @@ namespace XenAppCommands.Tests
                 Assert.Equal(types.Select(t => "/x"), _pwsh.Strings($"Get-XAApplicationReport {names} | ForEach-Object ProfileProgramArguments"));
                 Assert.Equal(types, _pwsh.Strings("(Get-ChildItem XenApp:/Applications).BrowserName").Intersect(types));
 
+                Assert.StartsWith("Error writing app: 'Odd'", _pwsh.Error($"New-XAApplication -ApplicationType StreamedToClient -DisplayName Odd -ProfileLocation '{folder}/Office.profile' -ProfileProgramName Paint").Exception.Message);
+
                 _pwsh.Strings($"Remove-XAApplication {names}");
                 Assert.Empty(_pwsh.Strings("(Get-ChildItem XenApp:/Applications).BrowserName").Intersect(types));
             }
