@@ -1,6 +1,7 @@
 // Stands in for the cloud REST services (AgentHub, Core, Customers, Registry, Trust, Identity Management,
-// connect-url, log shipping) on 127.0.0.1: PUT and POST store, GET returns, DELETE removes; the routes the
-// clients call for a look-up, merge, computation or refusal are answered by the services' files beside this one.
+// connect-url, log shipping) and the download container's address on 127.0.0.1: PUT and POST store, GET returns,
+// DELETE removes; the routes the clients call for a look-up, merge, computation or refusal are answered by the
+// services' files beside this one.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,6 +27,8 @@ namespace Obrotro.Stubs.CloudServices
     /// <list type="bullet">
     /// <item>The computed routes of <see cref="AgentHubRoutes"/>, <see cref="TrustRoutes"/>,
     /// <see cref="RegistryRoutes"/> and <see cref="CustomerRoutes"/> come first.</item>
+    /// <item>GET of the download container ("downloads") without restype=container names no blob, which the blob
+    /// service refuses with 400 InvalidUri.</item>
     /// <item>PUT stores the body at the route (query included) and answers it back; no body stores true.</item>
     /// <item>POST adds the body as a new child of the route, under its "id" (given, or a new one written
     /// into it), and answers it with 201; an id already there is 409.</item>
@@ -40,8 +43,12 @@ namespace Obrotro.Stubs.CloudServices
     /// </summary>
     public static class CloudServicesStandIn
     {
+        private static readonly ComputedRoute DownloadContainer = new ComputedRoute(HttpMethods.Get, "downloads", call => call.Query("restype").Length == 0
+            ? CloudServices.Answer.Fail(StatusCodes.Status400BadRequest, "InvalidUri", "The requested URI does not represent any resource on the server.")
+            : null);
+
         private static readonly ComputedRoute[] Routes =
-            AgentHubRoutes.Routes.Concat(TrustRoutes.Routes).Concat(RegistryRoutes.Routes).Concat(CustomerRoutes.Routes).ToArray();
+            AgentHubRoutes.Routes.Concat(TrustRoutes.Routes).Concat(RegistryRoutes.Routes).Concat(CustomerRoutes.Routes).Append(DownloadContainer).ToArray();
 
         public static WebApplication Build(string[] args, RouteStore store = null)
         {

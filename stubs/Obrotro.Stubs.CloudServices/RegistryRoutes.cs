@@ -8,9 +8,9 @@ using Microsoft.AspNetCore.Http;
 namespace Obrotro.Stubs.CloudServices
 {
     /// <summary>
-    /// The terms to agree to are the "mastertermsofservice" document under the customer's base path, else
-    /// under the root customer's ("root" in place of the customer); an agreement is kept per reseller, and the customer's terms answer the master terms
-    /// while an agreement to their version is missing, else nothing (an empty 200). Edge-proxy endpoints
+    /// The terms to agree to, which the customer also reads as its master terms, are the "mastertermsofservice"
+    /// document under the customer's base path, else under the root customer's ("root" in place of the customer);
+    /// an agreement is kept per reseller, and the customer's terms answer the master terms while an agreement to their version is missing, else nothing (an empty 200). Edge-proxy endpoints
     /// are kept per base path, one per path. A customer's feature is kept at
     /// "featurecustomer/{customer}/{feature}" for the whole service; one never set is disabled.
     /// </summary>
@@ -19,6 +19,7 @@ namespace Obrotro.Stubs.CloudServices
         public static readonly ComputedRoute[] Routes =
         {
             new ComputedRoute(HttpMethods.Get, "customertermsofservice", PendingTerms),
+            new ComputedRoute(HttpMethods.Get, "mastertermsofservice", call => MasterTerms(call) is { } master ? Answer.Ok(master) : null),
             new ComputedRoute(HttpMethods.Put, "customertermsofservice", Agree),
             new ComputedRoute(HttpMethods.Post, "customertermsofservice", Agree),
             new ComputedRoute(HttpMethods.Post, "edgeproxy", SetEdgeProxy),
@@ -30,9 +31,12 @@ namespace Obrotro.Stubs.CloudServices
             new ComputedRoute(HttpMethods.Get, "(?<customer>[^/]+)/featurecustomer/(?<feature>[^/]+)", call => Answer.Ok(FeatureCustomer(call)))
         };
 
+        private static JsonObject MasterTerms(Call call) =>
+            call.Read(call.Under("mastertermsofservice")) ?? call.Read(call.Prefix.Substring(0, call.Prefix.Length - call.Customer.Length) + "root/mastertermsofservice");
+
         private static Answer PendingTerms(Call call)
         {
-            var master = call.Read(call.Under("mastertermsofservice")) ?? call.Read(call.Prefix.Substring(0, call.Prefix.Length - call.Customer.Length) + "root/mastertermsofservice");
+            var master = MasterTerms(call);
             var agreement = call.Read(call.Under("customertermsofservice/" + WebUtility.UrlDecode(call.Query("reseller"))));
             return master == null || Call.Text(agreement, "version") == Call.Text(master, "version")
                 ? new Answer(StatusCodes.Status200OK, string.Empty)
