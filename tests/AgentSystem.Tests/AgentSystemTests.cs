@@ -231,6 +231,33 @@ namespace AgentSystem.Tests
         }
 
         [Fact]
+        public async Task ListPermissions_GivesTheRulesOfEachPath_AndTheErrorOfAMissingOne()
+        {
+            // The root of the file-system commands is a relative path off Windows, in the agent system's working folder: its own.
+            var root = Path.Combine(AppContext.BaseDirectory, @"C:\ProgramData\Obrotro\WorkspaceCloud");
+            var logs = Directory.CreateDirectory(Path.Combine(root, "Logs")).FullName;
+            File.WriteAllText(Path.Combine(logs, "agent.log"), "started");
+            File.SetUnixFileMode(Path.Combine(logs, "agent.log"), UnixFileMode.UserRead | UnixFileMode.UserWrite);
+            File.SetUnixFileMode(logs, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute | UnixFileMode.GroupRead);
+
+            using (var client = new PrivilegedCmdClient(_log))
+            {
+                var file = await client.ExecuteFileSystemApiCommand(new FileSystemCommand { Operation = FileSystemOperation.ListPermissions, SourceFileName = "Logs/agent.log" });
+                var folder = await client.ExecuteFileSystemApiCommand(new FileSystemCommand { Operation = FileSystemOperation.ListPermissions, SourceFileName = "Logs" });
+                var missing = await client.ExecuteFileSystemApiCommand(new FileSystemCommand { Operation = FileSystemOperation.ListPermissions, SourceFileName = "Logs/missing.log" });
+
+                // As the watchdog sends the result on, in JSON.
+                Assert.Equal("[{\"PermissionType\":\"Allow\",\"User\":\"" + Environment.UserName + "\",\"AccessType\":\"Write, Read\",\"Inherited\":false}]", Newtonsoft.Json.JsonConvert.SerializeObject(file.Message));
+                Assert.Equal(2, folder.Message.Count);
+                Assert.Contains("\"AccessType\":\"Read\"", Newtonsoft.Json.JsonConvert.SerializeObject(folder.Message[1]));
+                Assert.Equal(FileSystemOperationResult.Error, missing.OperationResult);
+                Assert.StartsWith("System.IO.FileNotFoundException : ", (string)Assert.Single(missing.Message));
+            }
+
+            Directory.Delete(root, true);
+        }
+
+        [Fact]
         public void PrivilegedCmd_GivesHealthDataAndProtectsData()
         {
             // The memory counter log as the data collector set writes it, in the agent system's temp folder.

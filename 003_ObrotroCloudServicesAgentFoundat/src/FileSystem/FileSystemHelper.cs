@@ -102,7 +102,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.FileSystem
 
                 foreach (FileSystemAccessRule permission in permissionsCollection)
                 {
-                    returnValues.Add(new
+                    returnValues.Add(new FileSystemPermission
                     {
                         PermissionType = permission.AccessControlType.ToString(),
                         User = permission.IdentityReference.Value,
