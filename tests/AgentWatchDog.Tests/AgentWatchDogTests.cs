@@ -159,6 +159,31 @@ namespace AgentWatchDog.Tests
         }
 
         [Fact]
+        public async Task UnreachableMessagingServiceIsWrittenAsDisablingTheConnector()
+        {
+            await using var cloud = await Cloud.StartAsync();
+            // Nothing listens on port 1, as when the SignalBus service is stopped.
+            await cloud.PutAsync("endpoints/connecturl", "{\"MessagingConnectUrl\":\"http://127.0.0.1:1/signalbus\"}");
+            var (privileged, _) = PrivilegedService.Start();
+            using var cancellation = new CancellationTokenSource();
+            using var host = new AgentWatchDogHost(cancellation.Token);
+            var run = Task.Run(() => host.StartAsync(AgentWatchDogMode.Normal));
+            try
+            {
+                // The status checker looks a minute after the start, by when the log folder is there.
+                await Task.Delay(TimeSpan.FromSeconds(55));
+                await WaitUntil(() => Logs().Contains("Disabled the connector because there were errors in retrieving the messaging service uri http://127.0.0.1:1/signalbus."), 60);
+            }
+            finally
+            {
+                cancellation.Cancel();
+                host.Stop();
+                await run;
+                privileged.Close();
+            }
+        }
+
+        [Fact]
         public async Task MessageLoopReportsAnEmptyMessageDoneAndAnUnsignedUpgradeFailed()
         {
             await using var cloud = await Cloud.StartAsync(pollingMilliseconds: 1000);

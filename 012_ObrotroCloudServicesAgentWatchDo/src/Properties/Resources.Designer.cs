@@ -267,8 +267,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to MESSAGING: The agentwatchdog has Disabled the connector because there were errors in retrieving the messaging service uri {0}.
-        ///{1}.
+        ///   Looks up a localized string similar to MESSAGING: The agentwatchdog has Disabled the connector because there were errors in retrieving the messaging service uri {0}..
         /// </summary>
         internal static string UnableToConnectToMessagingService {
             get {
