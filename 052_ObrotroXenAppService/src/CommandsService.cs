@@ -322,7 +322,8 @@ namespace Obrotro.XenApp.Service
             TaskResults results = GenerateNewName(input.AppTemplate, input.NewNamePrefix);
             if (results.ErrorItems.Length > 0) return results;
             // A duplicate goes through the same path as a new application, using the template that
-            // was just renamed.
+            // was just renamed, and under its new name.
+            input.Apps = new string[] { input.AppTemplate.DisplayName };
             return ProcessApp("DuplicateApp", input, true);
         }
 

@@ -93,7 +93,7 @@ namespace XenAppCommands.Tests
         }
 
         [Fact]
-        public void StreamedApplications_OfEachTypeArePublishedFromAProfileReadChangedListedAndRemoved()
+        public void StreamedApplications_OfEachTypeArePublishedFromAProfileReadChangedCopiedListedAndRemoved()
         {
             string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             string folder = Path.Combine(root, "Office");
@@ -112,10 +112,13 @@ namespace XenAppCommands.Tests
                 Assert.Equal(types.Select(t => "/x"), _pwsh.Strings($"Set-XAApplication {names} -ProfileProgramArguments /x -PassThru | ForEach-Object ProfileProgramArguments"));
                 Assert.Equal(types.Select(t => "/x"), _pwsh.Strings($"Get-XAApplicationReport {names} | ForEach-Object ProfileProgramArguments"));
                 Assert.Equal(types, _pwsh.Strings("(Get-ChildItem XenApp:/Applications).BrowserName").Intersect(types));
+                // a copy in the same folder takes a new name, also of the types that run from servers
+                Assert.Equal(types.Select(t => t + "-1"), _pwsh.Strings($"Copy-XAApplication {names} | ForEach-Object BrowserName"));
 
                 Assert.StartsWith("Error writing app: 'Odd'", _pwsh.Error($"New-XAApplication -ApplicationType StreamedToClient -DisplayName Odd -ProfileLocation '{folder}/Office.profile' -ProfileProgramName Paint").Exception.Message);
 
                 _pwsh.Strings($"Remove-XAApplication {names}");
+                _pwsh.Strings($"Remove-XAApplication {String.Join(",", types.Select(t => "'" + t + "-1'"))}");
                 Assert.Empty(_pwsh.Strings("(Get-ChildItem XenApp:/Applications).BrowserName").Intersect(types));
             }
             finally
