@@ -1,9 +1,11 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Management.Automation;
 using System.Management.Automation.Runspaces;
 using Obrotro.Management.Automation;
 using Obrotro.XenApp.Commands;
+using Obrotro.XenApp.Core;
 using Obrotro.XenApp.Sdk;
 using Xunit;
 
@@ -67,6 +69,28 @@ namespace XenAppSdk.Tests
 
             Assert.Equal("Text editor", changed.Description);
             Assert.Equal("Text editor", Assert.Single(_runspace.ExecuteCommand(new GetXAApplicationByName { BrowserName = new[] { "Notepad" } })).Description);
+        }
+
+        [Fact]
+        public void LegacyImportHandsBackEachNewApplication()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
+            var apps = new[] { "LegacyCalc", "LegacyNotes" }.Select(n => new AppCmoBaseState
+            {
+                AppName = n, BrowserName = n, CommandLine = n + ".exe", AppType = ApplicationType.ServerInstalled, AppTypes = new[] { AppProtocolTypes.InstalledIca },
+                ServerBindings = new[] { new AppServerBinding { ServerName = "XA-SRV01" } },
+            }).ToArray();
+            using (var writer = new StreamWriter(path)) new System.Xml.Serialization.XmlSerializer(typeof(AppCmoBaseState[])).Serialize(writer, apps);
+            try
+            {
+                var imported = _runspace.ExecuteCommand(new ImportXALegacyApplicationByName(path)).ToArray();
+
+                Assert.Equal(new[] { "LegacyCalc LegacyCalc.exe", "LegacyNotes LegacyNotes.exe" }, imported.Select(a => a.BrowserName + " " + a.CommandLineExecutable));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
         }
 
         [Fact]

@@ -89,7 +89,7 @@ namespace Obrotro.XenApp.Commands
                         // When the result is null, nothing is written for that application.
                         if (result != null)
                         {
-                            WriteObject(GetAppByName(result, appService, this));
+                            WriteObject(GetAppByName(result, appService, this), true);
                         }
                     }
                 }
