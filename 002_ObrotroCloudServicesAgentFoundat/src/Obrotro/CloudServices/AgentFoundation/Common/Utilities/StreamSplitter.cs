@@ -146,14 +146,14 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Utilities
                     continue;
                 }
 
-                // A broken match is appended as text and the current character is not tested as
-                // the start of a new match. Example: separator "ab" over "aab" keeps the second
-                // "a" as text, so no split happens there.
+                // A broken match is appended as text and the current character is tested again as
+                // the start of a new match. Example: separator "ab" over "aab" keeps the first
+                // "a" as text and splits at the following "ab".
                 if (_matchPosition > 0)
                 {
                     _builder.Append(_separator, 0, _matchPosition);
                     _matchPosition = 0;
-                    _builder.Append(c);
+                    i--;
                     continue;
                 }
 
