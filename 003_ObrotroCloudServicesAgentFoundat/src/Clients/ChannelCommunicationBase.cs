@@ -23,7 +23,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Clients
         SendTimeout = TimeSpan.FromMinutes(5),
         ReceiveTimeout = TimeSpan.FromMinutes(5),
         MaxReceivedMessageSize = 2000000000,
-        MaxBufferSize = 2097152,
+        MaxBufferSize = 2000000000,
         ReaderQuotas =
         {
           MaxDepth = 64,
