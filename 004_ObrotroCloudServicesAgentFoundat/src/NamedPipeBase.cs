@@ -55,11 +55,14 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.NamedPipe
 
                     var readTask = ReadFromPipeAsync(pipe, cancellationToken);
                     // This task never finishes on its own; it only ends, as canceled, when the
-                    // token fires. That lets WhenAny return without waiting for a pending read.
-                    var cancellationTask = Task.Delay(Timeout.Infinite, cancellationToken);
+                    // token fires or the iteration is done. That lets WhenAny return without
+                    // waiting for a pending read.
+                    using var iterationCts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
+                    var cancellationTask = Task.Delay(Timeout.Infinite, iterationCts.Token);
 
                     var completedTask = await Task.WhenAny(readTask, cancellationTask)
                         .ConfigureAwait(false);
+                    iterationCts.Cancel();
 
                     if (completedTask != readTask)
                     {
@@ -162,10 +165,12 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.NamedPipe
                 {
                     cancellationToken.ThrowIfCancellationRequested();
                     var readTask = ReadFromPipeAsync(pipe, cancellationToken);
-                    var cancellationTask = Task.Delay(Timeout.Infinite, cancellationToken);
+                    using var iterationCts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
+                    var cancellationTask = Task.Delay(Timeout.Infinite, iterationCts.Token);
 
                     var completedTask = await Task.WhenAny(readTask, cancellationTask)
                         .ConfigureAwait(false);
+                    iterationCts.Cancel();
 
                     if (completedTask != readTask)
                     {
