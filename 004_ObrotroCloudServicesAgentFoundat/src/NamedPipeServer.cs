@@ -262,25 +262,27 @@ public class NamedPipeServer : NamedPipeBase, IDisposable
     /// <exception cref="InvalidOperationException">MessageId is required.</exception>
     public async Task<IEnumerable<Message>> BroadcastMessageAsync(Message message)
     {
-        var tasks = _connections.Values.Select(client =>
+        var messageId = message.MessageId;
+        var tasks = _connections.Values.Select(async client =>
         {
-            if (string.IsNullOrEmpty(message.MessageId))
+            if (string.IsNullOrEmpty(messageId))
             {
                 throw new InvalidOperationException("MessageId is required.");
             }
 
-            message.MessageId += $"_{client.ConnectionId}";
+            var request = message.Clone();
+            request.MessageId = $"{messageId}_{client.ConnectionId}";
 
             try
             {
                 var cts = new CancellationTokenSource(TimeSpan.FromSeconds(10));
 
-                return SendRequestAsync(client.RequestPipe, message, cts.Token);
+                return await SendRequestAsync(client.RequestPipe, request, cts.Token).ConfigureAwait(false);
             }
             catch
             {
                 // Exception occurred, `x.Client` has been disconnected
-                return Task.FromResult<Message>(null);
+                return null;
             }
         });
 
@@ -316,6 +318,7 @@ public class NamedPipeServer : NamedPipeBase, IDisposable
 
             if (_cts != null)
             {
+                _cts.Cancel();
                 _cts.Dispose();
                 _cts = null;
             }
