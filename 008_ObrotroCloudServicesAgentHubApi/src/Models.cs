@@ -1448,7 +1448,7 @@ namespace Obrotro.CloudServices.AgentHub.Api
         /// </summary>
         [Obsolete("Use dependsOn instead of depends-on")]
         [JsonProperty("depends-on")]
-        public IEnumerable<string> LegacyDependsOn { get; }
+        public IEnumerable<string> LegacyDependsOn { get; private set; }
 
         /// <summary>
         /// Gets or sets the arbitrary properties of this provider. This structure is treated opaquely.
@@ -1476,7 +1476,7 @@ namespace Obrotro.CloudServices.AgentHub.Api
             {
                 // BaseType is missing from the initializer because it is an expression-bodied
                 // getter that always returns ConnectorApplianceProvider. LegacyDependsOn is
-                // get-only with no backing assignment, so it cannot be set here and reads as null.
+                // filled only by deserialization, so it is not set here and reads as null.
                 // Properties and Containers are left null. DateTime.Parse is called without a
                 // culture, so it uses the current culture; the ISO-style input still parses, and
                 // the result has Kind Unspecified. Id is in GUID form, as GuidDataType expects,
