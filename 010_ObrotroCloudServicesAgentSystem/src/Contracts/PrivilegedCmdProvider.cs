@@ -198,7 +198,7 @@ namespace Obrotro.CloudServices.AgentSystem.Contracts
                 {
                     path = IsPathRooted(path);
                     var logPath = GetLogPath(productName ?? Path.GetFileNameWithoutExtension(path));
-                    var arg = $"/I {path} /qn /L*V {logPath}";
+                    var arg = $"/I \"{path}\" /qn /L*V \"{logPath}\"";
                     if (!IsFileSignatureValid(path))
                     {
                         return 1603;
@@ -721,9 +721,28 @@ namespace Obrotro.CloudServices.AgentSystem.Contracts
                     ManagementBaseObject InParam = ManagementObjectService.GetMethodParameters("ChangeStartMode");
 
                     // Add the input parameters.
-                    InParam["startmode"] = startUpType.ToString();
+                    InParam["startmode"] = startUpType == ServiceStartupType.AutomaticDelayedStart ? "Automatic" : startUpType.ToString();
 
-                    ManagementObjectService.InvokeMethod("ChangeStartMode", InParam, null);
+                    ManagementBaseObject OutParam = ManagementObjectService.InvokeMethod("ChangeStartMode", InParam, null);
+                    var returnValue = Convert.ToUInt32(OutParam?["ReturnValue"]);
+                    if (returnValue != 0)
+                    {
+                        _logContext.Log.Error($"Failed to change the startup type. ChangeStartMode returned {returnValue}.");
+                        return false;
+                    }
+
+                    if (startUpType == ServiceStartupType.AutomaticDelayedStart)
+                    {
+                        using (var serviceKey = Registry.LocalMachine.OpenSubKey($@"SYSTEM\CurrentControlSet\Services\{service.ServiceName}", true))
+                        {
+                            if (serviceKey == null)
+                            {
+                                _logContext.Log.Error("Failed to change the startup type. Service registry key not found.");
+                                return false;
+                            }
+                            serviceKey.SetValue("DelayedAutostart", 1, RegistryValueKind.DWord);
+                        }
+                    }
 
                     return true;
                 }
@@ -1232,8 +1251,8 @@ namespace Obrotro.CloudServices.AgentSystem.Contracts
                     task.Settings.MultipleInstances = TaskInstancesPolicy.IgnoreNew;
 
                     var args =
-                        bootstrapperInstallerFullPath + 
-                        " " + backupBootstrapperInstallerFullPath+
+                        "\"" + bootstrapperInstallerFullPath + "\"" +
+                        " \"" + backupBootstrapperInstallerFullPath + "\"" +
                         " " + logQueueConnectionString +
                         $" {logQueueName} {disableVersionCompare} {_logContext.Transaction.Id}";
 
