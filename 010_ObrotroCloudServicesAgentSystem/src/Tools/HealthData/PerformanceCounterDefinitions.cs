@@ -179,7 +179,7 @@ namespace Obrotro.CloudServices.AgentSystem.Tools.HealthData
                                 CounterName = "Bytes Total/sec",
                                 CounterInstance = GetNetworkInstance(ni),
                                 UnitName = "Bytes Per Second",
-                                MaxValue = ni.Speed
+                                MaxValue = ni.Speed / 8f
                         }).ToList(),
                 Interval = TimeSpan.FromSeconds(settings.PerformanceCounterIntervalInSeconds),
                 MaxLogSizeInMb = settings.HealthDataCollectorMaxFileSizeInMb,
