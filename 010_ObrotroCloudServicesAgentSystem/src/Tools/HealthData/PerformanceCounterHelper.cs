@@ -330,7 +330,7 @@ namespace Obrotro.CloudServices.AgentSystem.Tools.HealthData
         {
             var ldp = new LiveDataPoint
             {
-                TimeStamp = PerformanceCounter.DataRows.Max(dr => dr.Time),
+                TimeStamp = PerformanceCounter.DataRows.Select(dr => dr.Time).DefaultIfEmpty().Max(),
                 Value = -1
             };
 
