@@ -79,10 +79,9 @@ namespace Obrotro.CloudServices.AgentSystem.Wcf
             _cancellableProvider = provider as ICancellableProvider;
             ChannelServicePath = servicePath;
             _claims = claims;
-            // This overwrites the value found by casting the provider just above, so a provider
-            // that is cancellable on its own is ignored unless it is also passed as
-            // cancellableProvider.
-            _cancellableProvider = cancellableProvider;
+            // A cancellableProvider passed in takes precedence over the value found by casting
+            // the provider just above; otherwise that value is kept.
+            _cancellableProvider = cancellableProvider ?? _cancellableProvider;
         }
 
         public override void Stop()
