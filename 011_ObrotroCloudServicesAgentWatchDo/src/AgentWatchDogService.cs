@@ -91,7 +91,7 @@ namespace Obrotro.CloudServices.AgentWatchDog
               return;
 
             WriteOutput(EventLogEntryType.Error,
-                string.Format("Exception occurred during agent watchdog startup: {0}", taskException.Flatten()));
+                "Exception occurred during agent watchdog startup: {0}", taskException.Flatten());
             // A nonzero exit code makes the service control manager treat this stop as a failure.
             this.ExitCode = 1064;
             this.Stop();
