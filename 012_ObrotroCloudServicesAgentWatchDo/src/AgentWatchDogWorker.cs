@@ -149,9 +149,8 @@ namespace Obrotro.CloudServices.AgentWatchDog
                             _downloadManager.DeleteInstallationExes();
                         }
                     }
-                    // Sits inside the try, so any exception above skips the delay and the loop
-                    // retries at once; only the OperationCanceledException path waits for nothing
-                    // either.
+                    // Sits inside the try; the error catches below wait one polling interval
+                    // before the retry, and only the OperationCanceledException path retries at once.
                     await Task.Delay(waitTimeSpan, cancellationToken).ConfigureAwait(false);
                 }
                 catch (OperationCanceledException)
@@ -168,6 +167,7 @@ namespace Obrotro.CloudServices.AgentWatchDog
                 catch (HttpResponseException httpResponseException)
                 {
                     _trace.Log.Error($"AutoUpdateWorker error: {(int)httpResponseException.Response.StatusCode} {httpResponseException.Response.ReasonPhrase} {httpResponseException.StackTrace}.");
+                    await WaitAfterErrorAsync(TimeSpan.FromMilliseconds(_agentWatchDogSettings.RegistrySettings.AgentHubPollingInterval), cancellationToken).ConfigureAwait(false);
                 }
                 catch (System.IO.IOException ioException)
                 {
@@ -175,18 +175,20 @@ namespace Obrotro.CloudServices.AgentWatchDog
                     // cleaned before the next retry.
                     FileSystemUtils.TryCleanTempFolder(_trace);
                     _trace.Log.Error($"AutoUpdateWorker error: IO exception occurred, message={ioException.Message} {ioException.StackTrace}");
+                    await WaitAfterErrorAsync(TimeSpan.FromMilliseconds(_agentWatchDogSettings.RegistrySettings.AgentHubPollingInterval), cancellationToken).ConfigureAwait(false);
                 }
                 catch (Exception ex)
                 {
                     _trace.Log.Error($"AutoUpdateWorker error: {ex.Message} {ex.StackTrace}");
+                    await WaitAfterErrorAsync(TimeSpan.FromMilliseconds(_agentWatchDogSettings.RegistrySettings.AgentHubPollingInterval), cancellationToken).ConfigureAwait(false);
                 }
             }
         }
 
         private async Task RunKeyRotationAsync(CancellationToken cancellationToken)
         {
-            // The try wraps the whole loop, so unlike the other loops any exception ends key
-            // rotation for good until the worker is started again.
+            // The outer try ends the loop on cancellation; a failed pass is logged and retried
+            // after the polling interval.
             try
             {
                 // Read once at start; a later change to the interval is not picked up by this
@@ -195,11 +197,23 @@ namespace Obrotro.CloudServices.AgentWatchDog
 
                 while (!cancellationToken.IsCancellationRequested)
                 {
-                    using (_trace.Transaction.Start())
+                    try
                     {
-                        _trace.Log.Information("Key rotation Checker: Starting new polling loop");
-                        await _keyRotationManager.CheckAndRotate(cancellationToken).ConfigureAwait(false);
-                        _trace.Log.Information("Key rotation Checker: Waiting for {0} hours", pollingInterval.TotalHours);
+                        using (_trace.Transaction.Start())
+                        {
+                            _trace.Log.Information("Key rotation Checker: Starting new polling loop");
+                            await _keyRotationManager.CheckAndRotate(cancellationToken).ConfigureAwait(false);
+                            _trace.Log.Information("Key rotation Checker: Waiting for {0} hours", pollingInterval.TotalHours);
+                        }
+                    }
+                    catch (HttpResponseException httpResponseException)
+                    {
+                        _trace.Log.Error($"KeyRotationManager error: {(int)httpResponseException.Response.StatusCode} {httpResponseException.Response.ReasonPhrase}.");
+                    }
+                    catch (Exception ex) when (!cancellationToken.IsCancellationRequested)
+                    {
+                        var message = (ex is AggregateException aggregateException) ? string.Join("\r\n\t", aggregateException.InnerExceptions.Select(x => x.Message)) : ex.Message;
+                        _trace.Log.Error("Key rotation polling for EdgeServer id {0} failed: {1}", _agentWatchDogSettings.RegistrySettings.EdgeServerId, message);
                     }
                     await Task.Delay(pollingInterval, cancellationToken).ConfigureAwait(false);
                 }
@@ -353,10 +367,10 @@ namespace Obrotro.CloudServices.AgentWatchDog
                                 throw new ArgumentOutOfRangeException();
                         }
                         // InLastMinutes takes the check interval, which the delay above reads as
-                        // seconds; the interval is used in both units.
+                        // seconds, converted to whole minutes rounded up.
                         HealthDataRequestJob job = new HealthDataRequestJob
                         {
-                            InLastMinutes = (int)_agentWatchDogSettings.RegistrySettings.AgentWatchDogCheckInterval,
+                            InLastMinutes = (int)Math.Ceiling(TimeSpan.FromSeconds(_agentWatchDogSettings.RegistrySettings.AgentWatchDogCheckInterval).TotalMinutes),
                             JobType = HealthDataJobType.Interval,
                             RequestId = Guid.NewGuid().ToString(),
                             HealthModel = type
@@ -377,6 +391,18 @@ namespace Obrotro.CloudServices.AgentWatchDog
                 {
                     _trace.Log.Error("RunConnectivityCheckAsync error: " + ex.Message);
                 }
+            }
+        }
+
+        private static async Task WaitAfterErrorAsync(TimeSpan delay, CancellationToken cancellationToken)
+        {
+            try
+            {
+                await Task.Delay(delay, cancellationToken).ConfigureAwait(false);
+            }
+            catch (OperationCanceledException)
+            {
+                // The loop condition sees the cancellation and ends the loop.
             }
         }
 
