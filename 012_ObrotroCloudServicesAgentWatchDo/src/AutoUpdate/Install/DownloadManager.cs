@@ -92,15 +92,17 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install
                 downloadLocation = DefaultDownloadLocation;
             }
 
-            var downloadUri = new Uri(descriptor.Location);
-            // The local file name is the last URI segment, so two packages whose URLs end in the
-            // same name share one local file and one backup slot.
-            var fileName = downloadUri.Segments.Last();
-            _fileSystem.Directory.CreateDirectory(downloadLocation);
-            var filePath = Path.Combine(downloadLocation, fileName);
+            string fileName = null;
 
             try
             {
+                var downloadUri = new Uri(descriptor.Location);
+                // The local file name is the last URI segment, so two packages whose URLs end in the
+                // same name share one local file and one backup slot.
+                fileName = downloadUri.Segments.Last();
+                _fileSystem.Directory.CreateDirectory(downloadLocation);
+                var filePath = Path.Combine(downloadLocation, fileName);
+
                 //// The if condition below suggests that the exe was already downloaded in a previous run.
                 //// File path alone cannot be used to avoid downloading because the same file can be overwritten in Azure Blob with different content.
                 //// Validate file path, file version and file content to suggest that installation exe is already downloaded.
@@ -170,10 +172,10 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install
         /// </summary>
         public async Task<FileDownloadJob> DownloadEntitiesAsync(IList<FileDownloadEntity> entities, CancellationToken cancellationToken)
         {
-            // An empty list, or any entity that is already resolved or failed, skips downloading
-            // and reports Succeeded = true. A batch with even one reused file therefore downloads
-            // nothing.
-            if (entities.Count == 0 || entities.Any(e => e.Status != FileDownloadStatus.NotStarted))
+            // Only entities that are NotStarted are downloaded. If none are pending, downloading
+            // is skipped and Succeeded = true is reported.
+            var pendingEntities = entities.Where(e => e.Status == FileDownloadStatus.NotStarted).ToList();
+            if (pendingEntities.Count == 0)
             {
                 return new FileDownloadJob
                 {
@@ -183,11 +185,11 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install
             }
 
             var newDownloadDisabled = _configuration.NewDownloadDisabled;
-            var filesDescription = string.Join(",", entities.Select(e => e.RemoteUrl));
+            var filesDescription = string.Join(",", pendingEntities.Select(e => e.RemoteUrl));
             _logger.Log.Information(
                 $"Starting download of files {filesDescription} using {(newDownloadDisabled ? "HttpClient" : "BITS")}");
 
-            var fileDownloaderResult = await FileDownloaderFactory(newDownloadDisabled).DownloadAsync(entities, cancellationToken).ConfigureAwait(false);
+            var fileDownloaderResult = await FileDownloaderFactory(newDownloadDisabled).DownloadAsync(pendingEntities, cancellationToken).ConfigureAwait(false);
 
             // In case it is the first attempt with BITS try to download it with another mechanism that could succeed
             if (!newDownloadDisabled && !fileDownloaderResult.Succeeded)
@@ -196,8 +198,10 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install
 
                 // The fallback downloads the full batch again, including files BITS may already
                 // have finished. Its result replaces the BITS result.
-                fileDownloaderResult = await FileDownloaderFactory(true).DownloadAsync(entities, cancellationToken).ConfigureAwait(false);
+                fileDownloaderResult = await FileDownloaderFactory(true).DownloadAsync(pendingEntities, cancellationToken).ConfigureAwait(false);
             }
+
+            fileDownloaderResult.Entities = entities;
 
             _logger.Log.Information($"Download of files {filesDescription} completed, result={fileDownloaderResult.Succeeded}, duration={(int)fileDownloaderResult.Elapsed.TotalSeconds} seconds");
 
