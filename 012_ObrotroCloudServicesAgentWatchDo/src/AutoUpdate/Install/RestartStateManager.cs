@@ -34,7 +34,8 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install
                 var state = JsonConvert.DeserializeObject<RestartState>(jsonString);
                 // The registry value is blanked after a read, so a later load finds nothing there.
                 _dataAccess.SetRegistryValue("SOFTWARE\\Obrotro\\CloudServices\\AgentFoundation", _propertyName, string.Empty);
-                return state;
+                if (state != null)
+                    return state;
             }
             catch (Exception e)
             {
