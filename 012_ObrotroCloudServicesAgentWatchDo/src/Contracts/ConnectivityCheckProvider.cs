@@ -93,9 +93,8 @@ namespace Obrotro.CloudServices.AgentWatchDog.Contracts
                         GetMessagingCheck(individualSource.Token),
                         GetCertificateChecks(aggregateSource.Token),
                         GetTenantChecks(aggregateSource.Token),
+                        GetFqdnChecks(aggregateSource.Token),
                     }.Select(AwaitAndProcessAsync);
-
-                    GetFqdnChecks(aggregateSource.Token);
 
                     foreach (var results in (await Task.WhenAll(checks).ConfigureAwait(false)))
                     {
