@@ -31,8 +31,17 @@ namespace Obrotro.CloudServices.AgentWatchDog.LocalConfiguration
                 return Task.FromResult(EdgeServerMessageStatus.Succeeded);
             // Items are applied oldest first by UpdatedDateTime, so a later change to the same
             // path or value wins; ToList forces every item to run before the results are checked.
-            var configureSettingsResult = ConfigureSettings(configurationInformation.Items.OrderBy(i => i.UpdatedDateTime))
-                .ToList();
+            List<RegistryProviderResponse> configureSettingsResult;
+            try
+            {
+                configureSettingsResult = ConfigureSettings(configurationInformation.Items.OrderBy(i => i.UpdatedDateTime))
+                    .ToList();
+            }
+            catch (Exception ex)
+            {
+                _logContext.Log.Error($"Encountered an unexpected exception : {ex.Message}");
+                return Task.FromResult(EdgeServerMessageStatus.Failed);
+            }
             // One failed item fails the whole message, but items that succeeded are not rolled
             // back.
             if (configureSettingsResult.Any(s => s.Status == RegistryStatus.Error))
@@ -53,6 +62,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.LocalConfiguration
             using (var registryClient = new RegistryClient(_logContext))
             {
                 var response = new List<RegistryProviderResponse>();
+                Exception valueTypeException = null;
                 // The type and action comparisons ignore case; items of any other type and unknown
                 // actions are skipped and count as success. A null Type or ActionType throws.
                 foreach (var item in items.Where(i => i.Type.ToLower() == "winregistry"))
@@ -66,10 +76,18 @@ namespace Obrotro.CloudServices.AgentWatchDog.LocalConfiguration
                             response.Add(registryClient.DeleteRegistryKey(item.Path));
                             break;
                         case "setvalue":
-                            // A bad value type throws out of the loop, so later items are not
-                            // applied and the exception escapes Configure instead of returning
-                            // Failed.
-                            var valueType = GetRegistryValue(item.ValueType);
+                            // A bad value type skips this item; later items are still applied and
+                            // the error is thrown once the loop ends, so Configure reports Failed.
+                            RegistryValueType valueType;
+                            try
+                            {
+                                valueType = GetRegistryValue(item.ValueType);
+                            }
+                            catch (Exception ex)
+                            {
+                                valueTypeException = valueTypeException ?? ex;
+                                break;
+                            }
                             response.Add(registryClient.SetRegistryKeyValue(item.Path, item.Name, valueType, item.Value));
                             break;
                         case "deletevalue":
@@ -77,6 +95,8 @@ namespace Obrotro.CloudServices.AgentWatchDog.LocalConfiguration
                             break;
                     }
                 }
+                if (valueTypeException != null)
+                    throw valueTypeException;
                 return response;
             }
         }
