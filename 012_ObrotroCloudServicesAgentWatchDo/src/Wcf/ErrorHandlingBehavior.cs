@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
@@ -14,6 +15,10 @@ namespace Obrotro.CloudServices.AgentWatchDog.Wcf
     public class AgentWatchDogFault : Exception
     {
         public AgentWatchDogFault(string message) : base(message)
+        {
+        }
+
+        protected AgentWatchDogFault(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
     }
