@@ -13,8 +13,8 @@ namespace Obrotro.CloudServices.ApiModels.Sanitize
     public sealed class AttributeParametersCache
     {
         /// <summary>
-        /// Keyed by HTTP method and local path, so routes whose path carries values get one entry
-        /// per distinct value.
+        /// Keyed by HTTP method and action descriptor id, so routes whose path carries values share
+        /// one entry per action.
         /// </summary>
         private readonly ConcurrentDictionary<Tuple<string, string>, List<AttributeParameter>> _cache = new ConcurrentDictionary<Tuple<string, string>, List<AttributeParameter>>();
 
@@ -24,8 +24,8 @@ namespace Obrotro.CloudServices.ApiModels.Sanitize
         public List<AttributeParameter> GetParametersMarketWith<T>(ActionExecutingContext actionContext) where T : Attribute
         {
             // As we store this list, we cannot store actionContext itself as we should not cache Http.Context
-            Tuple<string, string> key = new Tuple<string, string>(actionContext.HttpContext.Request.Method, GetRequestUri(actionContext.HttpContext.Request).LocalPath);
-            // Entries are never evicted or refreshed, so the first result for a method and path is
+            Tuple<string, string> key = new Tuple<string, string>(actionContext.HttpContext.Request.Method, actionContext.ActionDescriptor.Id);
+            // Entries are never evicted or refreshed, so the first result for a method and action is
             // kept for the process lifetime.
             if (_cache.TryGetValue(key, out List<AttributeParameter> value))
             {
@@ -55,8 +55,7 @@ namespace Obrotro.CloudServices.ApiModels.Sanitize
 
         public Uri GetRequestUri(HttpRequest request)
         {
-            // Built from the request parts without decoding; only LocalPath is used as the key, so
-            // the query string does not split entries.
+            // Built from the request parts without decoding.
             return new Uri(request.Scheme + "://" + request.Host.ToUriComponent() + request.PathBase.ToUriComponent() + request.Path.ToUriComponent() + request.QueryString.ToUriComponent());
         }
     }
