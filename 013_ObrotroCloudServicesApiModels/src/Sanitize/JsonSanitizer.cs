@@ -80,10 +80,16 @@ namespace Obrotro.CloudServices.ApiModels.Sanitize
 
             if (values is IList collection)
             {
-                // An IList is written back by index, because a cleaned string element is a new
-                // instance. A read-only or fixed-size list whose element changes will throw here.
+                // An IList is written back by index when an element changed, because a cleaned
+                // string element is a new instance. A read-only or fixed-size list whose element
+                // changes will throw here.
                 for (var i = 0; i < collection.Count; i++)
-                    collection[i] = Sanitize(collection[i]);
+                {
+                    var element = collection[i];
+                    var cleaned = Sanitize(element);
+                    if (!Equals(cleaned, element))
+                        collection[i] = cleaned;
+                }
 
                 isCollection = true;
             }
