@@ -37,9 +37,9 @@ namespace Obrotro.CloudServices.ApiModels.Sanitize
         protected override bool CanWriteType(Type type) => true;
 
         /// <summary>
-        /// Returning true claims every result, whatever content type was negotiated, so this
-        /// formatter writes JSON even for requests that asked for another type.
+        /// Defers to the base check, so only results matching a supported content type are
+        /// claimed and the selected content type is set on the response.
         /// </summary>
-        public override bool CanWriteResult(OutputFormatterCanWriteContext context) => true;
+        public override bool CanWriteResult(OutputFormatterCanWriteContext context) => base.CanWriteResult(context);
     }
 }
