@@ -80,7 +80,7 @@ namespace Obrotro.CloudServices.AutoUpdater.Logger
                         // The event log file is processed before the install logs, but a failure
                         // here does not stop the install log upload; both results are combined
                         // into the exit code.
-                        var uploadEventLogsSuccess = await ProcessEventViewerLogs(autoUpdaterEventLogPath, mode, logManager, registrySettings, loggingManager, cancellation).ConfigureAwait(false);
+                        var uploadEventLogsSuccess = autoUpdaterEventLogPath == null || await ProcessEventViewerLogs(autoUpdaterEventLogPath, mode, logManager, registrySettings, loggingManager, cancellation).ConfigureAwait(false);
                         var installLogUploadSuccess = await UploadInstallLogs(logManager, registrySettings, installLogPaths, AutoUpdaterLoggerLogType.Installation, cancellation).ConfigureAwait(false);
                         return uploadEventLogsSuccess && installLogUploadSuccess ? 0 : -1;
                     case AutoUpdaterLoggerMode.Copy:
