@@ -70,23 +70,23 @@ namespace Obrotro.CloudServices.ConnectivityCheck.Checks
                         // instance.
                         if (cause == Cause.Success)
                         {
-                            return ConnectivityCheckResult.Success(Target, Name, Name);
+                            return ConnectivityCheckResult.Success(Target, Label, Name);
                         }
 
-                        lastFailure = ConnectivityCheckResult.Failure(Target, Name, Name, cause);
+                        lastFailure = ConnectivityCheckResult.Failure(Target, Label, Name, cause);
                     }
                 }
                 catch (HttpRequestException ex)
                 {
-                    lastFailure = ConnectivityCheckResult.Failure(Target, Name, Name, new ExceptionFailureCause(ex.UnwrapWebException()));
+                    lastFailure = ConnectivityCheckResult.Failure(Target, Label, Name, new ExceptionFailureCause(ex.UnwrapWebException()));
                 }
                 catch (TaskCanceledException)
                 {
-                    return ConnectivityCheckResult.Failure(Target, Name, Name, new TimeoutFailureCause(Timeout));
+                    return ConnectivityCheckResult.Failure(Target, Label, Name, new TimeoutFailureCause(Timeout));
                 }
                 catch (Exception ex)
                 {
-                    lastFailure = ConnectivityCheckResult.Failure(Target, Name, Name, new ExceptionFailureCause(ex));
+                    lastFailure = ConnectivityCheckResult.Failure(Target, Label, Name, new ExceptionFailureCause(ex));
                 }
 
                 // Caller cancellation during this delay throws out of the method instead of
@@ -96,7 +96,7 @@ namespace Obrotro.CloudServices.ConnectivityCheck.Checks
 
             // lastFailure is always set after four failed attempts, so the fallback is only
             // defensive.
-            return lastFailure ?? ConnectivityCheckResult.Failure(Target, Name, Name, new UnknownFailureCause());
+            return lastFailure ?? ConnectivityCheckResult.Failure(Target, Label, Name, new UnknownFailureCause());
         }
 
 
