@@ -11,8 +11,9 @@ namespace Obrotro.CloudServices.ConnectivityCheck
 
         public static string ConvertServiceFormatUri(string sourceUri)
         {
-           // Replaces every "service" in the string, not only the host part.
-           return sourceUri.Replace("service", "*");
+           // Replaces only the first "service" in the string, which is the host part.
+           int index = sourceUri.IndexOf("service", StringComparison.Ordinal);
+           return index < 0 ? sourceUri : sourceUri.Substring(0, index) + "*" + sourceUri.Substring(index + "service".Length);
         }
     }
 }
