@@ -3193,9 +3193,9 @@ namespace Obrotro.CloudServices.Core.ApiClient
       ThrowIfNullOrEmpty(name, nameof(name));
       ThrowIfNullOrEmpty(userEmail, nameof(userEmail));
 
-      // The email is formatted straight into the userEmail query string, unencoded.
+      // The email is URL-encoded before it is formatted into the userEmail query string.
       using (await SendAsync(
-                       () => this.RawDeleteAsync(cancellationToken, string.Format(DeleteServiceProfilesUserUri, name, userEmail)))
+                       () => this.RawDeleteAsync(cancellationToken, string.Format(DeleteServiceProfilesUserUri, name, WebUtility.UrlEncode(userEmail))))
                    .ConfigureAwait(false))
       {
       }
