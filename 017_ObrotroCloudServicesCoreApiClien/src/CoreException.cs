@@ -40,9 +40,9 @@ namespace Obrotro.CloudServices.Core.ApiClient
             // deserialization fails to find the values.
             Reason = info.GetString(nameof(Reason));
             Detail = info.GetString(nameof(Detail));
-            // StatusCode is nullable, but it is read back as a plain int, so the value stored for
-            // a null status has to be readable as an int.
-            StatusCode = (HttpStatusCode)info.GetInt32(nameof(StatusCode));
+            // StatusCode is nullable, so a stored null is read back as null and any other value as an int.
+            var statusCode = info.GetValue(nameof(StatusCode), typeof(object));
+            StatusCode = statusCode == null ? (HttpStatusCode?)null : (HttpStatusCode)Convert.ToInt32(statusCode);
         }
 
         /// <inheritdoc />
@@ -54,7 +54,7 @@ namespace Obrotro.CloudServices.Core.ApiClient
             info.AddValue("Reason", Reason);
             info.AddValue("Detail", Detail);
             // The status code is stored as an int so that the deserializing constructor can read
-            // it back with GetInt32.
+            // it back as an int.
             info.AddValue("StatusCode", StatusCode, typeof(int));
         }
 
