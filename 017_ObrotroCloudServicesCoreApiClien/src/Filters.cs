@@ -53,6 +53,10 @@ namespace Obrotro.CloudServices.Core.ApiClient
             {
                 parameters.Add(new KeyValuePair<string, string>("nextToken", NextToken));
             }
+            if (IncludeIncomplete)
+            {
+                parameters.Add(new KeyValuePair<string, string>("includeIncomplete", "true"));
+            }
             if (!string.IsNullOrEmpty(ServiceProfile))
             {
                 parameters.Add(new KeyValuePair<string, string>("serviceProfile", ServiceProfile));
