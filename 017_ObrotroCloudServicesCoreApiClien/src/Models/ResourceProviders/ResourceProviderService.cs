@@ -52,8 +52,8 @@ namespace Obrotro.CloudServices.Core.ApiClient.Models.ResourceProviders
         /// <returns></returns>
         public ResourceProviderProfileModel ToResourceProviderProfileModel()
         {
-            // Copies the queues and Capabilities. UsesEntitlementQueues, Tags and
-            // IsProductionService are not carried over, and ServiceUI and Capabilities are
+            // Copies the queues and Capabilities. IsProductionService is not carried over,
+            // and ServiceUI and Capabilities are
             // assigned by reference, so both models share those objects.
             return new ResourceProviderProfileModel
             {
@@ -63,7 +63,9 @@ namespace Obrotro.CloudServices.Core.ApiClient.Models.ResourceProviders
                 ServiceUI = ServiceUI,
                 Capabilities = Capabilities,
                 Uri = Uri,
-                DeployedGeos = DeployedGeos
+                DeployedGeos = DeployedGeos,
+                Tags = Tags,
+                UsesEntitlementQueues = UsesEntitlementQueues
             };
         }
     }
