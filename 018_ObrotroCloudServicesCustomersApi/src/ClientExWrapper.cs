@@ -3,6 +3,7 @@ using Obrotro.CloudServices.Customers.ApiClient.Models;
 using Obrotro.CloudServices.Customers.ApiClient.Properties;
 using Obrotro.CloudServices.ServiceRuntime.ApiClient;
 using System;
+using System.Globalization;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Json;
@@ -66,12 +67,12 @@ namespace Obrotro.CloudServices.Customers.ApiClient
         {
             try
             {
-                // Convert.ChangeType uses the current culture, so a numeric or date body is parsed
-                // with local formatting; a FormatException here is rewrapped as 503 below.
+                // Convert.ChangeType uses the invariant culture, so a numeric or date body is parsed
+                // regardless of local formatting; a FormatException here is rewrapped as 503 below.
                 return (T)Convert.ChangeType(
                     await (await ResponseOrException(await _client.ReturnRaw(request, token)
                             .ConfigureAwait(false)))
-                        .Content.ReadAsStringAsync().ConfigureAwait(false), typeof(T));
+                        .Content.ReadAsStringAsync().ConfigureAwait(false), typeof(T), CultureInfo.InvariantCulture);
             }
             catch (Exception ex) when (ex is not CustomerException)
             {
