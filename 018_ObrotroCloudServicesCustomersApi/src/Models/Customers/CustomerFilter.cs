@@ -43,6 +43,11 @@ namespace Obrotro.CloudServices.Customers.ApiClient.Models.Customers
                 parameters.Add(new KeyValuePair<string, string>("nextToken", NextToken));
             }
 
+            if (IncludeIncomplete)
+            {
+                parameters.Add(new KeyValuePair<string, string>("includeIncomplete", "true"));
+            }
+
             if (!string.IsNullOrEmpty(ServiceProfile))
             {
                 parameters.Add(new KeyValuePair<string, string>("serviceProfile", ServiceProfile));
