@@ -78,11 +78,12 @@ namespace Obrotro.CloudServices.Redis
                 await _connectionInitializer.ConfigureAwait(false);
                 
                 // for this case connection task shouldn't be null 
-                if (_connectionInitializer.Status == TaskStatus.RanToCompletion)
+                if (_connectionInitializer.Status == TaskStatus.RanToCompletion &&
+                    ConnectionTask.Status == TaskStatus.RanToCompletion)
                 {
                     // Reached only if the initializer ran to completion, which may follow either a
                     // connection or cancellation; a cancelled loop never sets ConnectionTask, so
-                    // this await would not finish.
+                    // it is awaited only once it has completed.
                     var connection = await ConnectionTask.ConfigureAwait(false);
                 
                     if (connection != null)
