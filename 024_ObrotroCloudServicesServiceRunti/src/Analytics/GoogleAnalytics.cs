@@ -163,12 +163,13 @@ namespace Obrotro.CloudServices.ServiceRuntime.Analytics
                     writer.Write(postData);
                 }
 
-                // The response is not disposed, and outside debug mode its status is ignored.
-                var response = (HttpWebResponse)request.GetResponse();
-
-                if (_debug && response.StatusCode != HttpStatusCode.OK)
+                // Outside debug mode the response status is ignored.
+                using (var response = (HttpWebResponse)request.GetResponse())
                 {
-                    throw new HttpException((int)response.StatusCode, Resources.GoogleAnalyticsError);
+                    if (_debug && response.StatusCode != HttpStatusCode.OK)
+                    {
+                        throw new HttpException((int)response.StatusCode, Resources.GoogleAnalyticsError);
+                    }
                 }
             }
             catch (Exception exception)
