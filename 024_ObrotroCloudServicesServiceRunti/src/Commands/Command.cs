@@ -265,7 +265,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.Commands
                 // The last attempted command is the one that failed, or is still in flight, since
                 // Completed is only set after success.
                 var currentCommand = Commands.LastOrDefault(c => c.Attempted);
-                if (currentCommand != null)
+                if (currentCommand != null && !currentCommand.Completed)
                     await UndoSingle(currentCommand).ConfigureAwait(false);
             }
 
@@ -351,8 +351,17 @@ namespace Obrotro.CloudServices.ServiceRuntime.Commands
         private static async Task RunSingle(CommandBase command)
         {
             command.Attempted = true;
-            await command.RunAsync().ConfigureAwait(false);
-            command.Completed = true;
+            try
+            {
+                await command.RunAsync().ConfigureAwait(false);
+                command.Completed = true;
+            }
+            catch (Exception e)
+            {
+                Trace.TraceError(e.ToString());
+                if (!command.IgnoreResult)
+                    throw;
+            }
         }
     }
 }
