@@ -51,11 +51,11 @@ namespace Obrotro.CloudServices.ServiceRuntime.Logging
         public void WriteFormat(LoggingLevel loggingLevel, LoggingType loggingType, string format, params object[] args)
         {
             var method = StackTraceHelper.GetMethodFrameFromCaller();
-            // Only the format string is escaped and wrapped here; the args are filled in
-            // afterwards, so '=' inside them stays unescaped.
-            var fullMessage = ComposeLogMessage(null, format, loggingType, method.ToPropertyBag("SourceCode"));
+            // The args are filled in first, so '=' inside them is escaped along with the
+            // rest of the message.
+            var fullMessage = ComposeLogMessage(null, string.Format(format, args), loggingType, method.ToPropertyBag("SourceCode"));
 
-            _logger.WriteFormat(loggingLevel, fullMessage, args);
+            _logger.Write(fullMessage, loggingLevel);
         }
 
         private string ComposeLogMessage(string eventid,string message, LoggingType type, IDictionary<string, string> properties)
