@@ -48,14 +48,20 @@ namespace Obrotro.CloudServices.ServiceRuntime.Logging
                     if (value is JArray)
                     {
                         var jarray = new JArray();
-                        // Only objects inside an array are sanitized; nested arrays are copied as
-                        // they are, so secrets inside arrays of arrays are kept.
+                        // Objects inside an array are sanitized; nested arrays are sanitized
+                        // recursively.
                         foreach (var item in (JArray)value)
                         {
                             if (item is JObject)
                             {
                                 // double translation rather than copy so composite structures are removed 
                                 jarray.Add(JObject.Parse(SanitizeJson(item.ToString(Formatting.None))));
+                                continue;
+                            }
+
+                            if (item is JArray)
+                            {
+                                jarray.Add(SanitizeArray((JArray)item));
                                 continue;
                             }
 
@@ -79,6 +85,29 @@ namespace Obrotro.CloudServices.ServiceRuntime.Logging
                 // gets no sign that scrubbing failed.
                 return json;
             }
+        }
+
+        private static JArray SanitizeArray(JArray array)
+        {
+            var jarray = new JArray();
+            foreach (var item in array)
+            {
+                if (item is JObject)
+                {
+                    jarray.Add(JObject.Parse(SanitizeJson(item.ToString(Formatting.None))));
+                    continue;
+                }
+
+                if (item is JArray)
+                {
+                    jarray.Add(SanitizeArray((JArray)item));
+                    continue;
+                }
+
+                jarray.Add(item);
+            }
+
+            return jarray;
         }
     }
 }
