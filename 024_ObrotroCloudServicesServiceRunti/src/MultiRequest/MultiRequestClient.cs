@@ -37,9 +37,9 @@ namespace Obrotro.CloudServices.ServiceRuntime.MultiRequest
             if (serviceClientFactory == null) throw new ArgumentNullException(nameof(serviceClientFactory));
             if (serviceUris == null) throw new ArgumentNullException(nameof(serviceUris));
 
-            // The clients are made on first use, not here; the Select is deferred, so each
-            // enumeration of ServiceClients calls the factory again and builds new clients.
-            _serviceClients = new Lazy<IEnumerable<IServiceClient>>(() => serviceUris.Select(serviceUri => serviceClientFactory.CreateClient(serviceUri, requestSettings, httpMessageHandler, disposeHandler)));
+            // The clients are made on first use, not here; the list is built once, so every
+            // enumeration of ServiceClients returns the same clients.
+            _serviceClients = new Lazy<IEnumerable<IServiceClient>>(() => serviceUris.Select(serviceUri => serviceClientFactory.CreateClient(serviceUri, requestSettings, httpMessageHandler, disposeHandler)).ToList());
         }
 
         public void Dispose()
@@ -47,8 +47,8 @@ namespace Obrotro.CloudServices.ServiceRuntime.MultiRequest
             if (_disposed)
                 return;
             
-            // Because the Lazy holds a deferred Select, this loop can create fresh clients only to
-            // dispose them, and those are not the instances used by earlier requests.
+            // If no request has run yet, this loop creates the clients only to dispose them;
+            // otherwise it disposes the instances used by earlier requests.
             foreach (var serviceClient in ServiceClients)
             {
                 serviceClient?.Dispose();
