@@ -43,7 +43,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.Strings
             return string.Join(", ",
                 modelType
                     .GetProperties(BindingFlags.Instance | BindingFlags.Public)
-                    .Where(p => !Scrubber.IsSecret(p.Name))
+                    .Where(p => p.GetIndexParameters().Length == 0 && !Scrubber.IsSecret(p.Name))
                     .Select(p => $"{p.Name}: {p.GetValue(model)}"));
         }
 
@@ -123,7 +123,8 @@ namespace Obrotro.CloudServices.ServiceRuntime.Strings
                 // Simple types are compared by their ToString text, ignoring case. So "ABC" equals
                 // "abc", and two DateTimes equal to the second but differing in milliseconds can
                 // compare equal.
-                if (property.PropertyType == typeof(string) || property.PropertyType == typeof(Uri) || property.PropertyType == typeof(DateTime) || property.PropertyType.IsEnum || property.PropertyType.IsPrimitive)
+                var propertyType = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+                if (propertyType == typeof(string) || propertyType == typeof(Uri) || propertyType == typeof(DateTime) || propertyType == typeof(Guid) || propertyType == typeof(decimal) || propertyType.IsEnum || propertyType.IsPrimitive)
                 {
                     if (!string.Equals(model1Value.ToString(), model2Value.ToString(), StringComparison.OrdinalIgnoreCase))
                     {
@@ -246,7 +247,8 @@ namespace Obrotro.CloudServices.ServiceRuntime.Strings
                     continue;
                 }
 
-                if (property.PropertyType == typeof(string) || property.PropertyType == typeof(Uri) || property.PropertyType == typeof(DateTime) || property.PropertyType.IsEnum || property.PropertyType.IsPrimitive)
+                var propertyType = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+                if (propertyType == typeof(string) || propertyType == typeof(Uri) || propertyType == typeof(DateTime) || propertyType == typeof(Guid) || propertyType == typeof(decimal) || propertyType.IsEnum || propertyType.IsPrimitive)
                 {
                     if (!string.Equals(model1Value.ToString(), model2Value.ToString(), StringComparison.OrdinalIgnoreCase))
                         differences.Add(property.Name);
