@@ -6,13 +6,15 @@ namespace Obrotro.CloudServices.ServiceRuntime.Strings
     {
         public static string ReplaceEx(this string self, string oldString, string newString, StringComparison comparison)
         {
-            // Every occurrence is replaced. Each search restarts from the beginning of the updated
-            // string.
+            // Every occurrence is replaced. Each search resumes just after the text inserted by the
+            // previous replacement.
             int prevIndex = self.IndexOf(oldString, comparison);
+            if (oldString.Length == 0)
+                return self;
             while (prevIndex != -1)
             {
                 self = self.Remove(prevIndex, oldString.Length).Insert(prevIndex, newString);
-                prevIndex = self.IndexOf(oldString, comparison);
+                prevIndex = self.IndexOf(oldString, prevIndex + newString.Length, comparison);
             }
             return self;
         }
