@@ -2479,6 +2479,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.ApiClient
                     {
                         // The synthetic 503 carries no body. Typed calls turn it into an
                         // HttpResponseException.
+                        response.Dispose();
                         return new HttpResponseMessage(HttpStatusCode.ServiceUnavailable) { ReasonPhrase = "Max Redirects Reached" };
                     }
 
@@ -2502,6 +2503,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.ApiClient
                     // Each hop is a full RawSendAsync with its own retry loop under the stored
                     // settings. It is sent through this same client and so passes through this
                     // handler again. Its result replaces the 302 for the outer caller.
+                    response.Dispose();
                     return await _serviceClient.RawSendAsync(() =>
                     {
                         // The original factory is reused, so the method and body of the first
@@ -2510,7 +2512,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.ApiClient
                         var message = state.RequestFactory();
                         // Location is used absolute or relative as sent; relative ones are joined
                         // in BuildRequest.
-                        message.RequestUri = response.Headers.Location;
+                        message.RequestUri = location;
                         // The state must be attached before BuildRequest runs, so that it is
                         // reused rather than replaced with a fresh one.
                         message.Properties[RequestState.PropertyName] = state;
