@@ -170,10 +170,10 @@ namespace Obrotro.CloudServices.SetupTools.CustomActions.Actions
 
             // Update Bearer token and Admin email
             installAuthenticationModel.BearerToken = cwsToken;
-            // Blocks on the async registration. Properties.Add throws if AuthenticationPrivateKey
-            // already exists, so a repeated run with saved properties fails before saving.
+            // Blocks on the async registration. An AuthenticationPrivateKey already in the
+            // properties is replaced by the new one.
             var privateKey = GeneratePrivateKey(installAuthenticationModel, adminEmail, properties).Result;
-            properties.Add("AuthenticationPrivateKey", privateKey);
+            properties["AuthenticationPrivateKey"] = privateKey;
 
             SaveSharedProperties(properties);
         }
