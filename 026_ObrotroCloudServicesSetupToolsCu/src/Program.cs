@@ -60,7 +60,7 @@ namespace Obrotro.CloudServices.SetupTools.CustomActions
             {
                 // A Win32Exception's error code becomes the process exit code; any other exception
                 // gives -2.
-                return winex.ErrorCode;
+                return winex.NativeErrorCode;
             }
             catch (Exception)
             {
