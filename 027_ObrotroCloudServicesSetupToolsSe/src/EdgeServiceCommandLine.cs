@@ -224,7 +224,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup
             {
                 returnedRegistryArgs["GeoServiceAddressFormat"] = commandLineArguments.GeoServiceAddressFormat;
             }
-            else if (connectAsService)
+            else if (connectAsService && (!string.IsNullOrWhiteSpace(parameters.ServiceAddressFormat) || !string.IsNullOrWhiteSpace(commandLineArguments.ServiceAddressFormat)))
             {
                 returnedRegistryArgs["GeoServiceAddressFormat"] = !string.IsNullOrWhiteSpace(parameters.ServiceAddressFormat)
                                                                ? parameters.ServiceAddressFormat
@@ -239,7 +239,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup
             {
                 returnedRegistryArgs["ServiceAddressFormatGlobal"] = commandLineArguments.ServiceAddressFormatGlobal;
             }
-            else if (connectAsService)
+            else if (connectAsService && (!string.IsNullOrWhiteSpace(parameters.ServiceAddressFormat) || !string.IsNullOrWhiteSpace(commandLineArguments.ServiceAddressFormat)))
             {
                 returnedRegistryArgs["ServiceAddressFormatGlobal"] = !string.IsNullOrWhiteSpace(parameters.ServiceAddressFormat)
                                                                ? parameters.ServiceAddressFormat
@@ -335,10 +335,10 @@ namespace Obrotro.CloudServices.SetupTools.Setup
             }
 
             // Both keys come from the defaults for Staging and production, but the Test defaults
-            // set neither, so a Test install without them on the switches or in the file throws
-            // KeyNotFoundException here, before the quiet-mode check can list them.
-            DownloadUrl = returnedRegistryArgs["DownloadUrl"];
-            GalnozoServiceFormat = returnedRegistryArgs["ServiceAddressFormat"];
+            // set neither, so a Test install without them on the switches or in the file leaves
+            // these null here, and the quiet-mode check lists them.
+            DownloadUrl = returnedRegistryArgs.TryGetValue("DownloadUrl", out var downloadUrl) ? downloadUrl : null;
+            GalnozoServiceFormat = returnedRegistryArgs.TryGetValue("ServiceAddressFormat", out var serviceAddressFormat) ? serviceAddressFormat : null;
 
             if (quietMode)
             {
