@@ -148,14 +148,15 @@ namespace Obrotro.CloudServices.SetupTools.Setup
           {
             // Parameters must be parsed and saved to the shared property host before the proxy and
             // action steps read them. On a parse failure with no earlier errors the engine is
-            // asked to quit, but execution continues below, so later steps must tolerate a nonzero
-            // ExitCode.
+            // asked to quit and Run returns; with earlier errors execution continues below, so
+            // later steps must tolerate a nonzero ExitCode.
             if (!InitializeCommandLineParameters(applicationIdString, deploymentLocation)
               && ErrorListToPropagate.Count == 0)
             {
               // Close the splash screen and try exiting.
               Engine.CloseSplashScreen();
               Engine.Quit(ExitCode);
+              return;
             }
 
             // Configure the proxy based on the command line
