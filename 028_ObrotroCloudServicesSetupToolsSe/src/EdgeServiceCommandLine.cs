@@ -55,9 +55,9 @@ namespace Obrotro.CloudServices.SetupTools.Setup
             // install path.
             CommandLineParserResults results = CommandLineParser.Parse(parsedOptions, commandLineParameters);
 
-            // Each argument is split on every '='. A value that itself holds '=' keeps only the
-            // text before the second '='. An argument with no '=' makes commandParameter[1] throw.
-            foreach (var commandParameter in commandLineParameters.Select(singleParameter => singleParameter.Split('=')))
+            // Each argument is split on the first '=' only, so a value may itself hold '='. An
+            // argument with no '=' is skipped.
+            foreach (var commandParameter in commandLineParameters.Select(singleParameter => singleParameter.Split(new[] { '=' }, 2)).Where(parts => parts.Length == 2))
             {
                 // A key that appears more than once overwrites the earlier value, so the last
                 // occurrence wins. This runs before the install check, so the variables are set on
