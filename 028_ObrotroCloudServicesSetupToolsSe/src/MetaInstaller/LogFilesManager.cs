@@ -67,15 +67,15 @@ namespace Obrotro.CloudServices.SetupTools.Setup.MetaInstaller
                         var src = new FileInfo(file);
                         var copiedPath = Path.Combine(programDataFolder, src.Name);
 
-                        // Give network services read access to log files in programdata.
-                        FileSecurity fileSecurity = src.GetAccessControl();
-                        // The Read rule is added to the source log's ACL and saved before the copy
-                        // is made.
-                        fileSecurity.AddAccessRule(new FileSystemAccessRule("NETWORK SERVICE", FileSystemRights.Read, AccessControlType.Allow));
-                        src.SetAccessControl(fileSecurity);
                         // Overwrite is on, so a log with the same name from an earlier run is
                         // replaced.
-                        src.CopyTo(copiedPath, true);
+                        FileInfo copied = src.CopyTo(copiedPath, true);
+                        // Give network services read access to log files in programdata.
+                        FileSecurity fileSecurity = copied.GetAccessControl();
+                        // The Read rule is added to the copied log's ACL and saved after the copy
+                        // is made.
+                        fileSecurity.AddAccessRule(new FileSystemAccessRule("NETWORK SERVICE", FileSystemRights.Read, AccessControlType.Allow));
+                        copied.SetAccessControl(fileSecurity);
                     }
                 }
             }
