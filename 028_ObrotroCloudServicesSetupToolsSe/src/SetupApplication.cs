@@ -185,9 +185,10 @@ namespace Obrotro.CloudServices.SetupTools.Setup
                         if (InitializeCommandLineParameters(id) == false)
                         {
                             Engine.CloseSplashScreen();
-                            // Quit is called here, but execution continues into the switch below;
+                            // Quit is called here and Run returns without reaching the switch below;
                             // ExitCode is already 1603 from the failed parameter setup.
                             Engine.Quit(ExitCode);
+                            return;
                         }
 
                         switch (Command.Action)
