@@ -253,7 +253,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup.UI.NewUI.CustomerSelectPage
             try
             {
                 // The page is locked while saving and fetching. On an exception these two flags
-                // are not restored.
+                // are restored in the catch.
                 WizardPage.IsEnabled = false;
                 WizardPage.IsProgress = true;
 
@@ -302,6 +302,8 @@ namespace Obrotro.CloudServices.SetupTools.Setup.UI.NewUI.CustomerSelectPage
             catch (System.Exception ex)
             {
                 // Any failure stops navigation and shows only the exception message.
+                WizardPage.IsEnabled = true;
+                WizardPage.IsProgress = false;
                 var setupDialog = new SetupDialogWindowModel()
                 {
                     Caption = "Exception",
