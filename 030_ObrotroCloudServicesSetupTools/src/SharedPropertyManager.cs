@@ -111,7 +111,8 @@ namespace Obrotro.CloudServices.SetupTools
             catch (AbandonedMutexException)
             {
                 // An abandoned mutex is reported as an error even though ownership has passed to
-                // this thread, and here it is not released.
+                // this thread, so it is released before reporting.
+                mutex.ReleaseMutex();
                 throw new SharedPropertyException(Resources.SharedProperties_InvalidLockState);
             }
 
