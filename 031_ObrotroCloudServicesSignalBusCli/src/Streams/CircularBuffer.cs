@@ -391,12 +391,12 @@ namespace Obrotro.CloudServices.SignalBus.Client.Streams
             {
                 return StreamControlFlags.None;
             }
-            // The search window is exactly the literal's length, starting just after ';', so a
+            // The search window is at most the literal's length, starting just after ';', so a
             // literal matches only right after the separator; such a match is at index 2 or
             // higher, so the > 0 test holds whenever it is found.
             if (header.IndexOf(Constants.EndOfStreamLiteral,
                     separatorIndex + 1,
-                    Constants.EndOfStreamLiteral.Length,
+                    Math.Min(Constants.EndOfStreamLiteral.Length, header.Length - separatorIndex - 1),
                     StringComparison.Ordinal)
                 > 0)
             {
@@ -406,7 +406,7 @@ namespace Obrotro.CloudServices.SignalBus.Client.Streams
             // End of stream is tested first, so at most one flag is returned.
             if (header.IndexOf(Constants.ResetLiteral,
                     separatorIndex + 1,
-                    Constants.ResetLiteral.Length,
+                    Math.Min(Constants.ResetLiteral.Length, header.Length - separatorIndex - 1),
                     StringComparison.Ordinal)
                 > 0)
             {
