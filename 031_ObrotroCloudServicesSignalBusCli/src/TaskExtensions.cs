@@ -109,6 +109,7 @@ namespace Obrotro.CloudServices.SignalBus.Client
             if (task == await Task.WhenAny(task, Task.Delay(timeout, cancelTimeout.Token)).ConfigureAwait(false))
             {
                 cancelTimeout.Cancel();
+                await task.ConfigureAwait(false);
             }
             else
             {
