@@ -441,6 +441,8 @@ namespace Obrotro.CloudServices.SignalBus.Client.Transport
                     _internalState = TransportState.Closed;
                 }
 
+                // Clean up any incomplete sends, to unblock anyone waiting on Completed
+                _processor.Abort();
                 _disconnectCts.Cancel();
                 OnClose();
                 return;
