@@ -22,8 +22,8 @@ namespace Obrotro.CloudServices.WindowsInstaller.Tools
 			{
 				if (mode == VersionComparisonMode.MajorMinorBuild || mode == VersionComparisonMode.ExactBuildMatch)
 				{
-					currentVersion = new Version(currentVersion.Major, currentVersion.Minor, currentVersion.Build);
-					expectedVersion = new Version(expectedVersion.Major, expectedVersion.Minor, expectedVersion.Build);
+					currentVersion = currentVersion.Build < 0 ? new Version(currentVersion.Major, currentVersion.Minor) : new Version(currentVersion.Major, currentVersion.Minor, currentVersion.Build);
+					expectedVersion = expectedVersion.Build < 0 ? new Version(expectedVersion.Major, expectedVersion.Minor) : new Version(expectedVersion.Major, expectedVersion.Minor, expectedVersion.Build);
 				}
 
 				if (mode == VersionComparisonMode.ExactBuildMatch && currentVersion != expectedVersion)
