@@ -114,7 +114,7 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
                 {
                     // Only new conditions need a name and insertion; edited nodes are already in
                     // the set.
-                    if (FilterNode == null)
+                    if (FilterNode == null && !FilterSet.Filters.Any(x => x.Filter == Filter))
                     {
                         // Apply proposed name
                         var filter = Filter;
