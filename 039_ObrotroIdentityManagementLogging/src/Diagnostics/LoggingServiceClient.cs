@@ -41,7 +41,7 @@ namespace Obrotro.IdentityManagement.Logging.Diagnostics
             CheckDisposed();
 
             // All sends start before any is awaited, so the services run at the same time.
-            Task[] sendTasks = new Task[_clients.Length];
+            Task<bool>[] sendTasks = new Task<bool>[_clients.Length];
             bool overallSuccess = true;
 
             for (int i = 0; i < _clients.Length; ++i)
@@ -67,12 +67,16 @@ namespace Obrotro.IdentityManagement.Logging.Diagnostics
             // Null slots come from sends that threw while starting and were already counted.
             for (int i = 0; i < sendTasks.Length; ++i)
             {
-                Task sendTask = sendTasks[i];
+                Task<bool> sendTask = sendTasks[i];
                 if (sendTask != null)
                 {
                     try
                     {
-                        await sendTask.ConfigureAwait(false);
+                        if (!await sendTask.ConfigureAwait(false))
+                        {
+                            overallSuccess = false;
+                            System.Diagnostics.Trace.WriteLine($"{GetType().Name}: {_clients[i].GetType().Name}.SendAsync returned false.");
+                        }
                     }
                     catch (OperationCanceledException)
                     {
