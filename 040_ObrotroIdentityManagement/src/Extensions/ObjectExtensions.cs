@@ -85,9 +85,18 @@ namespace Obrotro.IdentityManagement.Extensions
 
                     // Simple values are compared as text ignoring case, so "ABC" and "abc" count
                     // as equal.
-                    if (prop.PropertyType == typeof(string) || prop.PropertyType == typeof(Uri) || prop.PropertyType.IsEnum || prop.PropertyType.IsPrimitive)
+                    Type simpleType = Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType;
+                    if (prop.PropertyType == typeof(string) || prop.PropertyType == typeof(Uri) || simpleType.IsEnum || simpleType.IsPrimitive)
                     {
                         if (!String.Equals(value1.ToString(), value2.ToString(), StringComparison.OrdinalIgnoreCase))
+                        {
+                            differentProperty = prop.Name;
+                            return false;
+                        }
+                    }
+                    else if (value1 is decimal || value1 is Guid || value1 is DateTime || value1 is DateTimeOffset)
+                    {
+                        if (!value1.Equals(value2))
                         {
                             differentProperty = prop.Name;
                             return false;
