@@ -79,9 +79,9 @@ namespace Obrotro.IdentityManagement.Helpers
 
                 if (!String.IsNullOrEmpty(cookieName))
                 {
-                    // Add throws on a duplicate cookie name, for example "language=en;
-                    // language=fr".
-                    cookies.Add(cookieName, cookieValue);
+                    // On a duplicate cookie name, for example "language=en;
+                    // language=fr", the first occurrence is kept.
+                    if (!cookies.ContainsKey(cookieName)) cookies.Add(cookieName, cookieValue);
                 }
             }
 
