@@ -116,7 +116,7 @@ namespace Obrotro.IMA.DynamicStore
 					retVal = this.svc.Impl.GetFirstAttribute(hAttrSet, out name, out value);
 					IMAException.ThrowIfError(retVal);
 					yield return new AttributeRecord(new AttributeName(name), value);
-					while (this.svc.Impl.GetNextAttribute(hAttrSet, out name, out value) != IMAResult.EntryNotFound) {
+					while ((retVal = this.svc.Impl.GetNextAttribute(hAttrSet, out name, out value)) != IMAResult.EntryNotFound) {
 						IMAException.ThrowIfError(retVal);
 						yield return new AttributeRecord(new AttributeName(name), value);
 					}
