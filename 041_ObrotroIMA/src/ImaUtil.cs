@@ -219,7 +219,7 @@ namespace Obrotro.IMA
 
         public static long ConvertFileTime(uint t32)
         {
-            DateTime dt = new DateTime(1970, 1, 1);
+            DateTime dt = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             dt = dt.AddSeconds(t32);
 
             return dt.ToFileTime();
@@ -644,7 +644,7 @@ namespace Obrotro.IMA
         {
             long ticks = JavaTimeToBaseTime(time);
             DateTime temp = DateTime.FromFileTimeUtc(ticks);
-            DateTime result = temp + System.TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
+            DateTime result = temp.ToLocalTime();
             return result;
         }
 
