@@ -113,7 +113,7 @@ namespace Obrotro.IMA.PersistentStore
             attributes = new Dictionary<string, DirectoryAttribute>();
             // Sets DN before ContextId, so both attributes exist even when empty; AddressByDN
             // still stays false until a non-empty DN is given.
-            DistinguishedName = "";
+            DistinguishedName = dn;
             ContextId = cid;
         }
 

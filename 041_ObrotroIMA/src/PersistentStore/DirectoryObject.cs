@@ -72,8 +72,6 @@ namespace Obrotro.IMA.PersistentStore
         /// <summary>Creates a DirectoryEntry object from this instance by marshalling its properties into attributes.</summary>
         public DirectoryEntry Pack()
         {
-            // That constructor drops the DN argument; the DN comes in through the
-            // DistinguishedName property below, since it carries the attribute.
             DirectoryEntry entry = new DirectoryEntry(ContextId, DistinguishedName);
 
             Type type = GetType();
