@@ -93,8 +93,8 @@ namespace Obrotro.IMA.PersistentStore
                     DirectoryAttribute da;
                     if (propInfo.PropertyType.IsArray) {
                         Array values = (Array)propInfo.GetValue(this, null);
-                        // Throws NullReferenceException if the array property is null.
-                        object[] attrValues = new object[values.GetLength(0)];
+                        // A null array property is packed as an attribute with no values.
+                        object[] attrValues = new object[values == null ? 0 : values.GetLength(0)];
                         for (int i = 0; i < attrValues.Length; i++) {
                             attrValues[i] = values.GetValue(i);
                         }
