@@ -899,10 +899,10 @@ namespace Obrotro.IMA
                         // Only the last argument is written without a length prefix. The receiver
                         // can only find its end at the end of the message, so a byte array in any
                         // other position keeps its length.
-                        if (i == args.Length - 1)
+                        if (i == args.Length - 1 && args[i] is byte[])
                         {
-                            // If the last parameter is not a byte array, the as-cast passes null
-                            // to WriteNoLength.
+                            // The last parameter is a byte array here, so the as-cast is never
+                            // null.
                             message.Writer.WriteNoLength(args[i] as byte[]);
                         }
                         else
