@@ -137,20 +137,23 @@ namespace Obrotro.IMA.Interop
         public override Message MarshalResponse(object returnValue, object[] args, int firstArg, Message request)
         {
             EventHandlerAttribute customAttribute = EventHandlerAttribute.GetCustomAttribute(this.MethodInfo);
-            // Every reply written here starts with an IMAResult.
+            // Every reply written here starts with an IMAResult, unless the method is marked NoImaResult.
             Message reply = request.CreateReply(customAttribute.ReplyVersion);
+            bool writeImaResult = Attribute.GetCustomAttribute(this.MethodInfo, typeof(NoImaResultAttribute)) == null;
             // unless explicitly told not to, we always assume that EVERY method will return an IMA Result as its first 
             // return value. We made this choice in an effort to simply the server-side marshalling code.
             if (this.MethodInfo.ReturnType == typeof(IMAResult))
             {
                 // returnValue must be a boxed IMAResult, because unboxing null throws.
-                reply.Writer.Write((IMAResult)returnValue);
+                if (writeImaResult)
+                    reply.Writer.Write((IMAResult)returnValue);
             }
             else
             {
-                // methods whose return type is not IMAResult still report success first,
-                // followed by their own return value
-                reply.Writer.Write(IMAResult.Success);
+                // methods whose return type is not IMAResult still report success first
+                // (unless marked NoImaResult), followed by their own return value
+                if (writeImaResult)
+                    reply.Writer.Write(IMAResult.Success);
                 if (this.MethodInfo.ReturnType != typeof(void))
                 {
                     if (returnValue == null)
