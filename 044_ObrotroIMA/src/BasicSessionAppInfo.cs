@@ -25,5 +25,10 @@ namespace Obrotro.IMA
             // Throws if this RecordName is null, and throws when other is null.
             return RecordName.Equals(other.RecordName);
         }
+
+        public override int GetHashCode()
+        {
+            return RecordName == null ? 0 : RecordName.GetHashCode();
+        }
     }
 }
