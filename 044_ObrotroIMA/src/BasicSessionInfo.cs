@@ -10,31 +10,32 @@ namespace Obrotro.IMA
     public class BasicSessionInfo : ImaCustomData, IComparable<BasicSessionInfo>, IEquatable<BasicSessionInfo>, IEquatable<DetailedSessionInfo>
     {
         /// <summary>
-        /// Throws for a null argument, because GetType is called on it before any check, and throws
-        /// InvalidCastException for any type other than the two session types. Matching is by exact
-        /// type, so a BasicSessionFilter argument also throws.
+        /// Returns false for a null argument and for any type other than the two session types.
+        /// Matching accepts derived types of either session type.
         /// </summary>
         public override bool Equals(object obj)
         {
-            if (obj.GetType() == typeof(DetailedSessionInfo))
+            if (obj == null)
+            {
+                return false;
+            }
+            if (obj is DetailedSessionInfo)
             {
                 return this.Equals(obj as DetailedSessionInfo);
             }
-            else if (obj.GetType() == typeof(BasicSessionInfo))
+            else if (obj is BasicSessionInfo)
             {
                 return this.Equals(obj as BasicSessionInfo);
             }
             else
             {
-                throw new InvalidCastException("Object of type: " + obj.GetType() + " cannot be compared to: " + this.GetType());
+                return false;
             }
         }
         public override int GetHashCode()
         {
-            // Throws if SessionGuid or RecordName is null. RecordName is hashed even though Equals
-            // lets an empty name match any name, so two records that are equal can still hash
-            // differently.
-            return (this.SessionId.GetHashCode() ^ this.SessionGuid.GetHashCode() ^ this.RecordName.GetHashCode());
+            // RecordName is not hashed, because Equals lets an empty name match any name.
+            return (this.SessionId.GetHashCode() ^ (this.SessionGuid == null ? 0 : this.SessionGuid.GetHashCode()));
         }
         public int CompareTo(BasicSessionInfo other)
         {
