@@ -943,12 +943,16 @@ namespace Obrotro.IMA
             int bufSize = getDMvar(Buffer, "dmSize");
 
             // A buffer whose recorded dmSize is shorter than the layout is copied into a new
-            // 220-byte array, so that writes at later offsets, such as dmFormName at byte 102,
-            // stay in range. dmSize is then raised to match.
+            // array with a 220-byte public part followed by the driver bytes, so that writes at
+            // later offsets, such as dmFormName at byte 102, stay in range. dmSize is then raised
+            // to match.
             if (bufSize < devModeStructSize)
             {
-                byte[] bigger = new byte[devModeStructSize];
-                Array.Copy(Buffer, 0, bigger, 0, Buffer.Length);
+                int publicSize = Math.Min(bufSize, Buffer.Length);
+                int extraSize = Buffer.Length - publicSize;
+                byte[] bigger = new byte[devModeStructSize + extraSize];
+                Array.Copy(Buffer, 0, bigger, 0, publicSize);
+                Array.Copy(Buffer, publicSize, bigger, devModeStructSize, extraSize);
                 setDMvar(bigger, "dmSize", devModeStructSize);
                 Buffer = bigger;
             }
