@@ -92,7 +92,7 @@ namespace Obrotro.Management.Automation
         [SuppressMessage("Microsoft.Reliability", "CA2000:Dispose objects before losing scope", Justification = "Object is returned to caller.")]
         public static RunspacePool CreateLocalRunspacePool()
         {
-            var sessionState = InitialSessionState.Create();
+            var sessionState = InitialSessionState.CreateDefault();
             sessionState.ImportPSModule(SnapInModules());
             var pool = RunspaceFactory.CreateRunspacePool(sessionState);
             pool.Open();
