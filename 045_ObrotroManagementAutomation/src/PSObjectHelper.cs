@@ -287,7 +287,7 @@ namespace Obrotro.Management.Automation
                     // The false argument stops GetArray from calling back into single-value
                     // conversion, which would otherwise recurse between these two methods.
                     var array = GetArray(t, pso, propInfo, false, out hadArray);
-                    if (hadArray && array != null)
+                    if (hadArray && array != null && (array.Length > 0 || t == typeof(string)))
                     {
                         found = true;
                         // A string target gets the elements joined with commas, for example
