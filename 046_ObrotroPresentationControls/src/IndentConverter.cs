@@ -77,10 +77,9 @@ namespace Obrotro.Presentation.Controls
 				throw new ArgumentException(Properties.Resources.ConverterTargetTypeInvalid(typeof(Double).FullName), "targetType");
 			}
 
-			// Base 4, Multiplier 16, level 2 gives 4 + 2 × 16 = 36. The sum is computed in int and
-			// boxed as int even though the target is Double; a large level or multiplier wraps on
-			// overflow.
-			return Base + (inValue * Multiplier);
+			// Base 4, Multiplier 16, level 2 gives 4 + 2 × 16 = 36. The sum is computed in double and
+			// boxed as double to match the target.
+			return (double)Base + ((double)inValue * Multiplier);
 		}
 
 		/// <summary>
