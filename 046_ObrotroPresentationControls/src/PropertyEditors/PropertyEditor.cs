@@ -32,7 +32,9 @@ namespace Obrotro.Presentation.Controls.PropertyEditors
             SelectPageCommand = new SimpleCommand<PropertyEditorPage>(x => SelectPage(x));
             // The default button is chosen only while the navigation pane is visible, so toggling
             // the pane must recompute it.
-            WhenPropertyChanges(() => IsNavigationPaneVisible, _ => UpdateDefaultButton());
+            WhenPropertyChanges(() => IsNavigationPaneVisible, _ => { UpdateDefaultButton(); UpdateBasicProperties(); });
+            WhenPropertyChanges(() => IsOrientationPaneVisible, _ => UpdateBasicProperties());
+            WhenPropertyChanges(() => IsChromeVisible, _ => UpdateBasicProperties());
             WhenPropertyChanges(() => IsEnabled, _ => UpdateBasicProperties());
             WhenPropertyChanges(() => IsProgress, _ => UpdateBasicProperties());
         }
@@ -189,9 +191,17 @@ namespace Obrotro.Presentation.Controls.PropertyEditors
             if (Pages != null)
             {
                 // The old page is deselected before its owner is cleared, so its deselect
-                // callbacks still run while it is owned; a vetoed deselect is ignored here and the
-                // pages are replaced anyway.
-                SelectPage(null);
+                // callbacks still run while it is owned; a vetoed deselect still clears the
+                // selection here and the pages are replaced anyway.
+                if (!SelectPage(null) && selectedPage != null)
+                {
+                    selectedPage.IsSelected = false;
+                    selectedPage = null;
+                    selectedPageIndex = -1;
+                    RaisePropertyChanged(() => SelectedPage);
+                    RaisePropertyChanged(() => SelectedPageIndex);
+                    UpdateBasicProperties();
+                }
                 SetOwner(PageList, null);
             }
 
