@@ -448,12 +448,12 @@ namespace Obrotro.Presentation.Controls.PropertyEditors
         }
 
         /// <summary>
-        /// Disabled or not-Visible elements are skipped before the scope check, so they do not use
-        /// up a scope's single focus request.
+        /// Disabled or not-Visible elements, and radio buttons that are not checked, are skipped
+        /// before the scope check, so they do not use up a scope's single focus request.
         /// </summary>
         private static void SetInitialFocusInternal(UIElement element)
         {
-            if (!element.IsEnabled || element.Visibility != Visibility.Visible)
+            if (!element.IsEnabled || element.Visibility != Visibility.Visible || (element is RadioButton && ((RadioButton)element).IsChecked != true))
             {
                 return;
             }
