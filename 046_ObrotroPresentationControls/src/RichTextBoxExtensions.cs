@@ -46,7 +46,7 @@ namespace Obrotro.Presentation.Controls
             if (richTextBox == null)
                 return;
 
-            richTextBox.Document = e.NewValue as FlowDocument;
+            richTextBox.Document = e.NewValue as FlowDocument ?? new FlowDocument();
         }
     }
 }
