@@ -110,7 +110,7 @@ namespace Obrotro.XenApp.Commands
 
         /// <summary>
         /// Returns the text between the key, matched case-insensitively, and the next ';'. A value
-        /// that ends at the closing "}" without a ';' after it is not found and gives null.
+        /// that ends at the closing "}" without a ';' after it runs up to that brace.
         /// Example: "@{Name=.jpg;Description=type}" with key "Name=" gives ".jpg".
         /// </summary>
         private static string GetDeserializedTypeByKey(string account, string key)
@@ -124,6 +124,10 @@ namespace Obrotro.XenApp.Commands
                 if (loc != -1)
                 {
                     result = aaStr.Substring(0, loc);
+                }
+                else if (aaStr.EndsWith("}", StringComparison.Ordinal))
+                {
+                    result = aaStr.Substring(0, aaStr.Length - 1);
                 }
             }
             return result != null ? result : null;   
