@@ -119,7 +119,7 @@ namespace Obrotro.XenApp.Commands
                 {
                     // StreamWriter(path) overwrites an existing file and writes UTF-8. Each
                     // returned line is ended with the platform newline.
-                    using (TextWriter tw = new StreamWriter(FilePath))
+                    using (TextWriter tw = new StreamWriter(Path.Combine(SessionState.Path.CurrentFileSystemLocation.ProviderPath, FilePath)))
                     {
                         foreach (string line in returnValue.IcaFile)
                         {
