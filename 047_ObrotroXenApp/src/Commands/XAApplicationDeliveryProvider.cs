@@ -62,7 +62,7 @@ namespace Obrotro.XenApp.Commands
 
         protected override void GetItem(string path)
         {
-            WriteObject(path, false, GetItems(path, false).FirstOrDefault());
+            WriteObject(GetItems(path, false).FirstOrDefault(), path, false);
         }
 
         protected override bool ItemExists(string path)
@@ -186,7 +186,7 @@ namespace Obrotro.XenApp.Commands
         {
             foreach (var obj in objs)
             {
-                WriteObject(obj, path, isContainer);
+                WriteObject(obj, MakePath(path, obj.ToString()), isContainer);
             }
         }
 
