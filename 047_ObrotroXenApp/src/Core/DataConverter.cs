@@ -165,7 +165,7 @@ namespace Obrotro.XenApp.Core
         private static AlternateProfile GetAlternateProfileFromInputString(string str)
         {
             return IsDeserializedType(str) ? 
-                new AlternateProfile { IPRange = GetDeserializedTypeByKey(str, "IPRange="), ProfileLocation = GetDeserializedTypeByKey(str, "ProfileLocation=") } :
+                new AlternateProfile { IPRange = GetDeserializedTypeByKey(str.Substring(0, str.Length - 1) + ";", "IPRange="), ProfileLocation = GetDeserializedTypeByKey(str.Substring(0, str.Length - 1) + ";", "ProfileLocation=") } :
                 new AlternateProfile(str);
         }
 
