@@ -35,7 +35,7 @@ namespace Obrotro.XenApp.Commands
 			// Any first part other than the localized Allowed text yields a denied rule, not just
 			// the Denied text.
 			IsAllowed = strs[0] == Data.LocalizedStrings.Allowed;
-			IPRanges = strs[1].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+			IPRanges = strs[1].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()).ToArray();
 		}
 
 		#region Public Properties
