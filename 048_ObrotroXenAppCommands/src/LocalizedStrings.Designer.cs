@@ -158,7 +158,7 @@ public static string Format(string format, params object[] args)
         ///   similar to The value for this rule must be between {0} and {1}. The value you specified was outside the range {0} to {1}..
         /// </summary>
         public static string ErrorOutOfRange(string paramName, int min, int max) {
-            return Format(Raw.ErrorOutOfRange, paramName, min, max);
+            return Format(Raw.ErrorOutOfRange, min, max);
         }
 
         /// <summary>
