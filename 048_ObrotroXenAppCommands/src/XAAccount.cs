@@ -142,7 +142,7 @@ namespace Obrotro.XenApp.Commands
         }
         public override int GetHashCode()
         {
-            return this.ToString().GetHashCode();
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(this.ToString());
         }
         #endregion
     }
