@@ -24,8 +24,8 @@ namespace Obrotro.XenApp.Commands.Remoting
         IFarmTasksService, IServerTasksService
     {
         /// <summary>
-        /// Created with the instance. It collects request chunks until the final one arrives, so
-        /// Dispose can use it without a null check.
+        /// Created with the instance and again after each reply. It collects request chunks until
+        /// the final one arrives, so Dispose can use it without a null check.
         /// </summary>
         private MemoryStream InputBuffer = new MemoryStream();
         /// <summary>
@@ -152,8 +152,8 @@ namespace Obrotro.XenApp.Commands.Remoting
             where TOutput : TaskResults, new()
         {
             // A null OutputChunks means the request is still being received. OutputChunks is
-            // assigned only below and not cleared here, so once a reply has been built, every
-            // later call on this instance only advances that reply and does not read its input.
+            // assigned below and cleared once the last reply chunk is sent, so while a reply is
+            // being handed out, each call only advances that reply and does not read its input.
             if (OutputChunks == null)
             {
                 // A chunk may carry no data. Nothing is appended then, but its InProgress flag
@@ -209,6 +209,8 @@ namespace Obrotro.XenApp.Commands.Remoting
             if (!chunk.InProgress)
             {
                 OutputBuffer.Close();
+                OutputChunks = null;
+                InputBuffer = new MemoryStream();
             }
             return chunk;
         }
