@@ -193,7 +193,7 @@ namespace Obrotro.XenApp.Service
                     // One batch call runs per authority, and infos lines up with queryDns by
                     // index. A group that fails is reported and skipped while the other groups go
                     // on, so the result can be shorter than dns.
-                    IMAResult result = ImaInterop.User.BatchResolveDNToAccountNameExt2(AccountAuthorityConverter.ToImaAccountAuthorityType(aa.AccountAuthorityType), aa.AliasName, new ImaCredential(), ToImaAccountDNArray(queryDns), out domain, out infos);
+                    IMAResult result = ImaInterop.User.BatchResolveDNToAccountNameExt2(AccountAuthorityConverter.ToImaAccountAuthorityType(aa.AccountAuthorityType), aa.AliasName, cred, ToImaAccountDNArray(queryDns), out domain, out infos);
                     if (handler.CheckImaError(result, LocalizedStrings.ErrorResolvingAccounts(aa.PrimaryName), "BatchResolveDNToAccountNameExt", aa.PrimaryName))
                     {
                         for (int i = 0; i < queryDns.Length; i++)
