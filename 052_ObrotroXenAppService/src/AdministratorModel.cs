@@ -371,9 +371,9 @@ namespace Obrotro.XenApp.Service
                     // Any error is left to ToImaAdminCreateInfo.
                     if (info == null || string.IsNullOrEmpty(info.User.UserDN)) continue;
 
-                    // The admin is created with no folder tasks. Folder privileges can be added
-                    // afterwards through SetAdminPrivilege.
-                    if (!this.Handler.CheckImaError(Obrotro.IMA.Interop.ImaInterop.AdminTool.AddUsers3(new Obrotro.IMA.ImaAdminCreateInfo[] { info }, new Obrotro.IMA.ImaFolderTask[] { }), LocalizedStrings.ErrorCreatingAdministrator(acct.AccountDisplayName), "AddUsers3", acct.AccountDisplayName))
+                    // The admin is created with the folder tasks that ToImaAdminCreateInfo built
+                    // from the template's folder privileges.
+                    if (!this.Handler.CheckImaError(Obrotro.IMA.Interop.ImaInterop.AdminTool.AddUsers3(new Obrotro.IMA.ImaAdminCreateInfo[] { info }, info.Folders), LocalizedStrings.ErrorCreatingAdministrator(acct.AccountDisplayName), "AddUsers3", acct.AccountDisplayName))
                     {
                         continue;
                     }
