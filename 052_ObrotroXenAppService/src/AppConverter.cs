@@ -1407,7 +1407,7 @@ namespace Obrotro.XenApp.Service
         {
             MFAppIcaFile result = new MFAppIcaFile()
             {
-                AbsoluteWindowSize = input.WindowType != null && input.WindowType.Contains("X"),
+                AbsoluteWindowSize = input.WindowType != null && input.WindowType.IndexOf("x", StringComparison.OrdinalIgnoreCase) >= 0,
                 AudioLevel = input.SoundType == null ? (byte)1 : MiscConverter.ToImaSoundType((AudioType)input.SoundType),
                 ColorDepth = input.ColorDepth == null ? (byte)1 : ToImaWindowColor((ColorDepth)input.ColorDepth),
                 EncryptionLevel = input.EncryptionLevel == null ? (byte)1 : MiscConverter.ToImaEncryptionLevel((EncryptionLevel)input.EncryptionLevel),
