@@ -88,7 +88,7 @@ namespace Obrotro.XenApp.Service
         /// <param name="input">Input</param>
         internal void SetAppFileTypes(AppTaskParams input)
         {
-            if (!ValidateFileTypes(input, Handler))
+            if (!ValidateFileTypes(input, Handler) || input.FileTypes == null)
             {
                 return;
             }
