@@ -72,7 +72,7 @@ namespace Obrotro.XenApp.Service
                 // is replicated to several servers. A driver whose name could not be resolved has
                 // a null DriverName, and Equals on it throws.
                 XAAutoReplicatedPrinterDriver reportedDriver = allDrivers.Where(d => d.DriverName.Equals(driver, StringComparison.OrdinalIgnoreCase)
-                    && (serverName == null || d.ServerName.Equals(serverName, StringComparison.OrdinalIgnoreCase))).FirstOrDefault();
+                    && (serverName == null || String.Equals(d.ServerName, serverName, StringComparison.OrdinalIgnoreCase))).FirstOrDefault();
                 if (reportedDriver != null)
                 {
                     yield return reportedDriver;
