@@ -120,11 +120,15 @@ namespace Obrotro.XenApp.Service
                             return;
                         }
 
+                        IMAResult result;
                         string errMsg;
-                        // Both the call's return value and its out result land in result, so the
-                        // value checked is the one returned by the call.
-                        IMAResult result = Interop.ImaInterop.ComSrv.StoreLoggingConfiguration(log, out result, out errMsg);
-                        Handler.CheckImaError(result, LocalizedStrings.ErrorWritingConfigLogSetting, "StoreLoggingConfiguration", null);
+                        // The call itself and the outcome it reports are checked separately; the
+                        // second check uses the message the call returned.
+                        if (Handler.CheckImaError(Interop.ImaInterop.ComSrv.StoreLoggingConfiguration(log, out result, out errMsg),
+                            LocalizedStrings.ErrorWritingConfigLogSetting, "StoreLoggingConfiguration", null))
+                        {
+                            Handler.CheckImaError(result, errMsg, "StoreLoggingConfiguration", null);
+                        }
                     };
 
                 MiscConverter.PerformSecureStringTask(sec, task);
