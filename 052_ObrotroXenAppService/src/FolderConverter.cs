@@ -255,7 +255,8 @@ namespace Obrotro.XenApp.Service
             {
                 WorkerGroupFolder folder;
                 res = ImaInterop.WorkerGroup.ReadFolder(uid, out folder);
-                parentUid = folder.ParentFolderID;
+                if (!res.IsError)
+                    parentUid = folder.ParentFolderID;
             }
 
             // One check covers whichever tree's read was made. If none matched, the result stays
