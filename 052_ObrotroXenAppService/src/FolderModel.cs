@@ -478,14 +478,14 @@ namespace Obrotro.XenApp.Service
         {
             // Equivalent behaviors between regular input parameter and piped input is annoying
             // to justify all these input normalizations.
-            path = NormalizePath(path);
+            path = NormalizePath(path).TrimEnd('/');
 
             foreach (var folder in this.GetAllFolders())
             {
                 // The folder itself is excluded and descendants are found by a case-insensitive
-                // prefix match on the normalized path.
+                // prefix match on the normalized path followed by a separator.
                 if ((0 != string.Compare(folder.FolderPath, path, StringComparison.CurrentCultureIgnoreCase)) &&
-                     folder.FolderPath.StartsWith(path, StringComparison.CurrentCultureIgnoreCase))
+                     folder.FolderPath.StartsWith(path + "/", StringComparison.CurrentCultureIgnoreCase))
                 {
                     if (!this.Recurse)
                     {
