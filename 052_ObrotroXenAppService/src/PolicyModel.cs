@@ -113,12 +113,12 @@ namespace Obrotro.XenApp.Service
                     imaPol = PolicyConverter.ToImaPolicy(name, template, Handler);
                     if (imaPol != null)
                     {
-                        // A failed write stops the loop, so the names after it are not processed.
+                        // A failed write skips this name, and the names after it are still processed.
                         if (!Handler.CheckImaError(ImaInterop.Policy.SetPolicyBaseDetails(imaPol),
                             LocalizedStrings.ErrorWritingPolicy(name), 
                             "SetPolicyBaseDetails", name))
                         {
-                            break;
+                            continue;
                         }
                         Handler.AddPassThruItem(imaPol.Name);
                     }
