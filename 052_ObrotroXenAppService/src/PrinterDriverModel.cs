@@ -167,9 +167,9 @@ namespace Obrotro.XenApp.Service {
                     Handler.CheckImaError(ImaUtil.ImaResultEntryNotFound,
                         LocalizedStrings.CannotFindDriver(driver), "EnumFarmDrivers",
                         driver);
-                    // A missing driver stops the loop, so the drivers after it in the list are not
-                    // processed either.
-                    break;
+                    // A missing driver is skipped, and the drivers after it in the list are still
+                    // processed.
+                    continue;
                 }
 
                 ulong driverUid = GetDriverUidByName(driver, Handler);
