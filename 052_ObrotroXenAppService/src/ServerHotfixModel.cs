@@ -23,14 +23,14 @@ namespace Obrotro.XenApp.Service
         {
             foreach (var server in servers)
             {
-                // A server that cannot be resolved ends the whole loop with break, so servers
-                // after it are not read.
+                // A server that cannot be resolved is skipped, and the servers
+                // after it are still read.
                 ulong uid = ServerConverter.GetServerUid(server, Handler);
                 if (uid == 0)
-                    break;
+                    continue;
 
                 ImaServerProperty4 hotfixes;
-                // A failed property read also stops processing of all remaining servers.
+                // A failed property read stops processing of all remaining servers.
                 if (!Handler.CheckImaError(
                     Interop.ImaInterop.MFSrv.GetServerPropertyOffline4(uid, 0, out hotfixes),
                     LocalizedStrings.ErrorReadingCountersForServer(server), "GetServerPropertyOffline4", server))
