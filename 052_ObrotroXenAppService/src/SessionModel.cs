@@ -394,16 +394,26 @@ namespace Obrotro.XenApp.Service
             {
                 throw new ArgumentNullException("results");
             }
+            // The sessions written to the XML, in the same order, with duplicates and nulls skipped.
+            List<XASession> written = new List<XASession>();
+            HashSet<String> keys = new HashSet<String>();
+            foreach (XASession s in obrotroSessions)
+            {
+                if (s != null && keys.Add(String.Format(CultureInfo.InstalledUICulture, "{0}:{1}",
+                    s.ServerName, s.SessionId)))
+                {
+                    written.Add(s);
+                }
+            }
             int i = 0;
             foreach (uint ret in results)
             {
-                // Each result is paired with the input session at the same index, which assumes
-                // the order matches the input. Because duplicates and nulls were removed from the
-                // XML, the indexes can shift.
+                // Each result is paired with the session written to the XML at the same index,
+                // which assumes the order matches the XML.
                 IMAResult innerResult = new IMAResult((int)ret);
-                err = LocalizedStrings.OneSessionNotProcessed((int)obrotroSessions[i].SessionId, 
-                    obrotroSessions[i].ServerName);
-                Handler.CheckImaError(innerResult, err, "BatchInnerError", obrotroSessions[i]);
+                err = LocalizedStrings.OneSessionNotProcessed((int)written[i].SessionId, 
+                    written[i].ServerName);
+                Handler.CheckImaError(innerResult, err, "BatchInnerError", written[i]);
                 i++;
             }
         }
