@@ -73,8 +73,23 @@ namespace Obrotro.CloudServices.AgentLogger
                 // StartAsync.
                 Task.Run(async () =>
                          {
-                             _agentLoggerHost = new AgentLoggerHost(_cancellationTokenSource.Token);
-                             await _agentLoggerHost.StartAsync();
+                             try
+                             {
+                                 _agentLoggerHost = new AgentLoggerHost(_cancellationTokenSource.Token);
+                                 await _agentLoggerHost.StartAsync();
+                             }
+                             catch (Exception ex) when (!_cancellationTokenSource.IsCancellationRequested)
+                             {
+                                 if (IsConsole)
+                                 {
+                                     Console.Error.WriteLine(ex);
+                                 }
+                                 else
+                                 {
+                                     EventLog.WriteEntry(ex.ToString(), EventLogEntryType.Error);
+                                     Stop();
+                                 }
+                             }
                          },
                          _cancellationTokenSource.Token);
             }
