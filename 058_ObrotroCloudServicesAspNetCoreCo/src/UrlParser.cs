@@ -24,7 +24,7 @@ namespace Obrotro.CloudServices.AspNetCore.Common
             {
                 return string.Empty;
             }
-            return new Uri(url).PathAndQuery
+            return new Uri(url).AbsolutePath
                 .Trim('/')
                 .Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries)
                 .FirstOrDefault() ?? string.Empty;
