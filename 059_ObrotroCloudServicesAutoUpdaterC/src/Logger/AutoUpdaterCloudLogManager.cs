@@ -61,9 +61,9 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Logger
         /// </summary>
         public async Task<bool> UploadAsync(string logFile, AutoUpdaterLoggerLogType logType, CancellationToken cancellationToken)
         {
-            // Starts at 1 with a strict less-than, so a limit of 3 gives two outer attempts and a
-            // limit of 1 or less gives none.
-            for(int retries = 1; retries < _registrySettings.AutoUpdaterLoggerRetryLimit; retries++)
+            // Starts at 0 with a strict less-than, so a limit of 3 gives three outer attempts and a
+            // limit of 0 or less gives none.
+            for(int retries = 0; retries < _registrySettings.AutoUpdaterLoggerRetryLimit; retries++)
             {
                 try
                 {
