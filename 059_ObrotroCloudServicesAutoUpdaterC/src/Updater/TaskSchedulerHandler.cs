@@ -82,10 +82,10 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
                         td.Triggers.Add(timeTrigger);
                     }
 
-                    // Restart without practical limit, run as soon as possible after a missed
+                    // Restart as many times as the scheduler allows, run as soon as possible after a missed
                     // start, and drop a new run while one is still going, so uploads never
                     // overlap.
-                    td.Settings.RestartCount = int.MaxValue;
+                    td.Settings.RestartCount = 999;
                     td.Settings.StartWhenAvailable = true;
                     td.Settings.MultipleInstances = TaskInstancesPolicy.IgnoreNew;
 
