@@ -136,10 +136,8 @@ namespace Obrotro.Common.Commands
                         WriteVerbose(LocalizedStrings.ScriptSucceeded(oneFile.FileName, name));
                         if (PassThru)
                         {
-                            // The FileInfo is built from the bare script name, so its path is
-                            // relative to the current directory rather than the output log's
-                            // location.
-                            FileInfo info = new FileInfo(oneFile.FileName);
+                            // The FileInfo is built from the full path of the output log.
+                            FileInfo info = new FileInfo(outputFile);
                             WriteObject(info);
                         }
                     }
