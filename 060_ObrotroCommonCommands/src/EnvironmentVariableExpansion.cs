@@ -23,7 +23,7 @@ namespace Obrotro.Common.Commands
         #region Constants
         /// <summary>
         /// Registry value names under this key are read as-is, so REG_EXPAND_SZ values come back
-        /// with their own %...% references unexpanded.
+        /// with their own %...% references, which GetRemoteEnvironmentVariable then expands.
         /// </summary>
         private const string NormalSystemEnvironmentVariableKey = @"SYSTEM\CurrentControlSet\Control\Session Manager\Environment";
         private const string SysRootEnvironmentVariableKey = @"SOFTWARE\Microsoft\Windows NT\CurrentVersion";
@@ -317,7 +317,15 @@ namespace Obrotro.Common.Commands
                     var result = sysEnvVarKey.GetValue(varName, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
                     // Once the environment key is open, a missing value returns an empty string
                     // without trying anything else.
-                    return result != null ? result.ToString() : string.Empty;
+                    if (result == null)
+                    {
+                        return string.Empty;
+                    }
+
+                    // Expand nested references against the same server; a value that refers to
+                    // itself sees an empty string for that reference.
+                    _variables[varName] = string.Empty;
+                    return ExpandEnvironmentVariables(result.ToString());
                 }
             }
             catch (SecurityException)
