@@ -112,7 +112,7 @@ namespace Obrotro.Common.Commands
             if (this.ParameterSetName == "ByFolderPath")
             {
                 // read the config log from the db.udl
-                using (StreamReader reader = File.OpenText(this.DataLinkPath))
+                using (StreamReader reader = File.OpenText(this.SessionState.Path.GetUnresolvedProviderPathFromPSPath(this.DataLinkPath)))
                 {
                     // the connection string we want is actually on the 3rd line of the file
                     reader.ReadLine();
