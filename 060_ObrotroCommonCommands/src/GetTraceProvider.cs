@@ -48,7 +48,7 @@ namespace Obrotro.Common.Commands
 
             IntPtr ptr = providers.Providers;
 
-            for (int i = 0, offset = (int)ptr; i < providers.numOfProviders;
+            for (long i = 0, offset = ptr.ToInt64(); i < providers.numOfProviders;
                 i++, offset += Marshal.SizeOf(typeof(CdfSvcLib._TRACE_PROVIDER)))
             {
                 // Each element is copied into managed memory so the data stays valid after
@@ -106,6 +106,7 @@ namespace Obrotro.Common.Commands
         /// </summary>
         protected override void ProcessRecordInternal()
         {
+            TraceProviders.Clear();
             // With no server given, the local machine is used.
             if (ServerName == null)
             {
