@@ -79,6 +79,11 @@ namespace Obrotro.Common.Commands
             {
                 // A failed call, an empty result or access denied at both levels all give an empty
                 // dictionary.
+                if (outBufferPointer != IntPtr.Zero)
+                {
+                    NativeMethods.NetApiBufferFree(outBufferPointer);
+                }
+
                 return shareNameToPath;
             }
 
@@ -117,6 +122,8 @@ namespace Obrotro.Common.Commands
                     }
                 }
             }
+
+            NativeMethods.NetApiBufferFree(outBufferPointer);
 
             return shareNameToPath;
         }
@@ -263,6 +270,12 @@ namespace Obrotro.Common.Commands
                 ref int entriesread,
                 ref int totalentries,
                 ref int resume_handle);
+
+            /// <summary>
+            /// The NetApiBufferFree function frees the memory that the NetApiBufferAllocate function allocates.
+            /// </summary>
+            [DllImport("Netapi32.dll")]
+            public static extern int NetApiBufferFree(IntPtr Buffer);
         }
         #endregion
     }
