@@ -263,6 +263,7 @@ namespace Obrotro.Common.Commands
                     LogDBConnection.ProviderVersion = Convert.ToDecimal(LogDBConnection.ProviderVersionString.Substring(0, d2), provider);
                     LogDBConnection.ProviderVersionLevel = Convert.ToDecimal(LogDBConnection.ProviderVersionString.Substring(d2 + 1), provider);
                 }
+                rsc.Close();
             }
             else
             {
@@ -362,6 +363,7 @@ namespace Obrotro.Common.Commands
                     arrOwners.Add(owner);
                 }
             } while (rso.NextResult());
+            rso.Close();
 
             foreach (string owner in arrOwners)
             {
@@ -393,6 +395,7 @@ namespace Obrotro.Common.Commands
                 {
                     SchemaInfoRec siRec = new SchemaInfoRec();
                     System.Diagnostics.Trace.WriteLine("GetAvailableSchemas(): Calling '" + cmd.CommandText + "'");
+                    cmd.ExecuteNonQuery();
                     siRec.owner = owner;
                     // These casts depend on the output parameters holding Int32 values. If they do
                     // not, the catch records failureStoredProcCall and moves on to the next owner.
@@ -464,6 +467,7 @@ namespace Obrotro.Common.Commands
 							// name, as in "owner.CtxLog_AdminTask__GetFarmData".
 							LogDBConnection.m_OwnerPrefix = rso.GetString(0) + ".";
 						}
+						rso.Close();
 					}
 					catch(Exception ex)
 					{
@@ -506,6 +510,7 @@ namespace Obrotro.Common.Commands
 						farmName = rsc.GetString(2);
 						cnt++;
 					}
+					rsc.Close();
 				}
 				catch(Exception ex)
 				{
@@ -519,8 +524,11 @@ namespace Obrotro.Common.Commands
                 // The array is replaced by this single record, matching the single-schema rule
                 // noted on m_SchemaInfo.
                 LogDBConnection.m_arrSchemaInfoRecs.Clear();
-				LogDBConnection.m_DatabaseType = LogDatabaseType.SQLServer;
-				p_SchemaInfo.databaseType = (int)LogDatabaseType.SQLServer;
+				if (LogDBConnection.m_DatabaseType == LogDatabaseType.None)
+				{
+					LogDBConnection.m_DatabaseType = LogDatabaseType.SQLServer;
+				}
+				p_SchemaInfo.databaseType = (int)LogDBConnection.m_DatabaseType;
 				p_SchemaInfo.farmName = farmName;
 				p_SchemaInfo.schemaVersion = schemaVersion;
 				// owner stores the prefix including its trailing dot, or an empty string when no
@@ -1204,6 +1212,8 @@ namespace Obrotro.Common.Commands
                 RecCount[0]  = rsci.GetInteger(0);
                 RecCount[1]  = rsci.GetInteger(1);
                 RecCount[2]  = rsci.GetInteger(2);
+                rsci.Dispose();
+                rsc.Close();
 
                 return LogDBConnection.ConfigLogError.success;
             }
