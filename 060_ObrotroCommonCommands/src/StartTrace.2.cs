@@ -89,7 +89,7 @@ namespace Obrotro.Common.Commands
                 return traceProviders;
             }
 
-            int walk = (int)buffer;
+            long walk = buffer.ToInt64();
 
             int dataType = GetDataType();
 
