@@ -257,8 +257,11 @@ namespace Obrotro.Collections
             {
                 // Remove then Add keeps each name once, ordered by its latest change: changes A,
                 // B, A replay as B, A.
-                _pendingChanges.Remove(name);
-                _pendingChanges.Add(name);
+                lock (_sync)
+                {
+                    _pendingChanges.Remove(name);
+                    _pendingChanges.Add(name);
+                }
                 return;
             }
 
