@@ -84,9 +84,9 @@ namespace Obrotro.Collections
 		/// </summary>
 		bool ICollection<KeyValuePair<TSecond, TFirst>>.Remove(KeyValuePair<TSecond, TFirst> item) 
 		{
-			// The pair goes straight to the hook, so in the base class its value is not compared
-			// with the stored one.
-			return InternalRemove(item.Value, item.Key);
+			// The pair reaches the hook only when both its key and value match a stored entry.
+			return ((ICollection<KeyValuePair<TSecond, TFirst>>)this).Contains(item)
+				&& InternalRemove(item.Value, item.Key);
 		}
 
 		#endregion
