@@ -146,7 +146,8 @@ namespace Obrotro.ComponentModel
             PropertyInfo dst;
             // Names not in the map return quietly, for example PropertyChanged for an unrelated
             // property or a null or empty name.
-            if (!_srcPropertyMap.TryGetValue(propertyName, out src)
+            if (null == propertyName
+                || !_srcPropertyMap.TryGetValue(propertyName, out src)
                 || !_dstPropertyMap.TryGetValue(propertyName, out dst))
                 return;
 
