@@ -92,12 +92,13 @@ namespace Obrotro.Linq.ActiveCollectionWorkers
                     break;
                 case NotifyCollectionChangedAction.Reset:
                     // Removes only the first _numItemsInList1 items, so list2's part stays. The
-                    // new contents of list1 are not read back here.
+                    // new contents of list1 are then read back in ahead of list2's part.
                     for (int i = 0; i < _numItemsInList1; i++)
                     {
                         Items.RemoveAt(0);
                     }
                     _numItemsInList1 = 0;
+                    _list1.ForEach(x => Items.Insert(_numItemsInList1++, x));
                     break;
             }
         }
@@ -140,12 +141,13 @@ namespace Obrotro.Linq.ActiveCollectionWorkers
                     }
                     break;
                 case NotifyCollectionChangedAction.Reset:
-                    // Removes everything after list1's part, leaving the result holding only
-                    // list1's items.
+                    // Removes everything after list1's part, then appends list2's current
+                    // items.
                     while (Items.Count > _numItemsInList1)
                     {
                         Items.RemoveAt(_numItemsInList1);
                     }
+                    _list2.ForEach(x => Items.Add(x));
                     break;
             }
         }
