@@ -67,7 +67,8 @@ namespace Obrotro.Linq.ActiveCollectionWorkers
                     RemoveItems(e.OldStartingIndex, e.OldItems.Count, true);
                     break;
                 case NotifyCollectionChangedAction.Replace:
-                    FixUp();
+                    RemoveItems(e.OldStartingIndex, e.OldItems.Count, false);
+                    AddItems(e.NewItems.Cast<T>(), e.NewStartingIndex);
                     break;
                 case NotifyCollectionChangedAction.Reset:
                     Items.Clear();
