@@ -125,7 +125,11 @@ namespace Obrotro.Linq.ActiveCollectionWorkers
                 return;
             }
 
-            this.Items.Remove(item);
+            int index = this.Items.IndexOf(item, _comparer);
+            if (index >= 0)
+            {
+                this.Items.RemoveAt(index);
+            }
         }
 
         #endregion
