@@ -141,7 +141,7 @@ namespace Obrotro.Linq.ActiveCollectionWorkers
                 // mapping to determine if it comes before (doesn't need incrementing)
                 // otherwise we keep incrementing through the elements.
                 //
-                while (binaryInsert < this.Items.Count - 1
+                while (binaryInsert < this.Items.Count
                     && _comparer.Compare(itemKey, keySelectorResults[binaryInsert]) == 0
                     && this.ReverseMap(binaryInsert) < startIndex)
                 {
