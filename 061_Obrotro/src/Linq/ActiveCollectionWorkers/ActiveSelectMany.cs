@@ -195,7 +195,7 @@ namespace Obrotro.Linq.ActiveCollectionWorkers
             }
 
             _sourceItemLength.RemoveAt(oldIdx);
-            _sourceItemLength.Insert(newIdx, length);
+            _sourceItemLength.Insert(incrementalShift ? newIdx : newIdx - 1, length);
         }
 
         private int GetOffset(int sourceIndex)
