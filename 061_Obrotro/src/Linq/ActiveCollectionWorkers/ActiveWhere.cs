@@ -53,7 +53,7 @@ namespace Obrotro.Linq.ActiveCollectionWorkers
                         // indices advance by the count already moved.
                         var reverse = e.NewStartingIndex < e.OldStartingIndex;
                         var oldDestIndex = DestIndex(e.OldStartingIndex);
-                        var newDestIndex = DestIndex(e.NewStartingIndex);
+                        var newDestIndex = reverse ? DestIndex(e.NewStartingIndex - 1) + 1 : DestIndex(e.NewStartingIndex);
                         var adjust_by = 0;
                         for (var i = 0; i < e.OldItems.Count; i++)
                         {
@@ -79,7 +79,6 @@ namespace Obrotro.Linq.ActiveCollectionWorkers
                     RemoveItems(e.OldStartingIndex, e.OldItems.Count);
                     break;
                 case NotifyCollectionChangedAction.Replace:
-                    var skew_dest_by = 0;
                     for (var i = 0; i < e.OldItems.Count; i++)
                     {
                         var old_item = (T)e.OldItems[i];
@@ -88,15 +87,15 @@ namespace Obrotro.Linq.ActiveCollectionWorkers
                         var new_pass = _predicate(new_item);
                         if (old_pass && new_pass)
                         {
-                            // skew_dest_by counts replaced items still shown before this one,
-                            // keeping the lookup on the run's current layout.
-                            var dest = DestIndex(e.OldStartingIndex + skew_dest_by++);
+                            // The lookup uses this item's own source position, whose earlier flags
+                            // are current.
+                            var dest = DestIndex(e.OldStartingIndex + i);
                             Items[dest] = new_item;
 
                         }
                         else if (old_pass)
                         {
-                            var dest = DestIndex(e.OldStartingIndex + skew_dest_by);
+                            var dest = DestIndex(e.OldStartingIndex + i);
                             Items.RemoveAt(dest);
                             // Cleared after the removal; DestIndex read the old flag to find the
                             // item's slot.
@@ -107,7 +106,7 @@ namespace Obrotro.Linq.ActiveCollectionWorkers
                             // Set before DestIndex so the count includes this item and points at
                             // its insertion slot.
                             _included[e.NewStartingIndex + i] = true;
-                            var dest = DestIndex(e.NewStartingIndex + skew_dest_by++);
+                            var dest = DestIndex(e.NewStartingIndex + i);
                             Items.Insert(dest, new_item);
                         }
                     }
