@@ -62,7 +62,7 @@ namespace Obrotro.CloudServices.ConnectivityCheck.Shared.UI
                 }
                 try
                 {
-                    connectivityChecks.AddRange(InitialTests(eventAction));
+                    connectivityChecks.AddRange(await InitialTests(eventAction));
                     foreach (var res in await Task.WhenAll(connectivityChecks))
                     {
                         results.Add(new ResultItemViewModel(res));
@@ -137,7 +137,7 @@ namespace Obrotro.CloudServices.ConnectivityCheck.Shared.UI
                 }
                 try
                 {
-                    connectivityChecks.AddRange(InitialTests(eventAction));
+                    connectivityChecks.AddRange(await InitialTests(eventAction));
                     connectivityChecks.AddRange(CertificateChecks(eventAction));
                     connectivityChecks.AddRange(FqdnChecks(eventAction));
                     connectivityChecks.AddRange(ActiveDirectoryChecks(eventAction));
@@ -188,7 +188,7 @@ namespace Obrotro.CloudServices.ConnectivityCheck.Shared.UI
         /// Each check task is started as soon as the list is built, so the checks already run in
         /// parallel before WhenAll.
         /// </summary>
-        private IList<Task<ConnectivityCheckResult>> InitialTests(Action<string, string, Task<ConnectivityCheckResult>>? eventAction, CancellationToken token = default)
+        private async Task<IList<Task<ConnectivityCheckResult>>> InitialTests(Action<string, string, Task<ConnectivityCheckResult>>? eventAction, CancellationToken token = default)
         {
             var connectivityCheckItems = new List<Task<ConnectivityCheckResult>>
                 {
@@ -200,10 +200,9 @@ namespace Obrotro.CloudServices.ConnectivityCheck.Shared.UI
             {
                 if (eventAction != null)
                 {
-                    // checkItem.Result blocks until that check finishes, which serialises the
-                    // notifications. Because the caller awaits after this, it can deadlock under a
-                    // UI synchronization context if ExecuteAsync resumes on that context.
-                    eventAction.Invoke(checkItem.Result.Target, Resources.Connectivity_group_initial, checkItem);
+                    // Awaiting each check in turn keeps the notifications in order without
+                    // blocking the caller's thread.
+                    eventAction.Invoke((await checkItem).Target, Resources.Connectivity_group_initial, checkItem);
                 }
             }
             return connectivityCheckItems;
