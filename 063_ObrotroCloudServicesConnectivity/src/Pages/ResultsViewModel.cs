@@ -181,6 +181,7 @@ public class ResultsViewModel : PageViewModel
         ShowConnectivityCheckFailed = ConnCheckSharedData.Results.Any(result => !string.IsNullOrEmpty(result.Uri) && result.IsConnectivity && !result.IsProviderConnectivity && !result.IsSuccess);
         ShowProviderConnectivityCheckFailed = ConnCheckSharedData.Results.Any(result => !string.IsNullOrEmpty(result.Uri) && !result.IsConnectivity && result.IsProviderConnectivity && !result.IsSuccess);
 
+        ShowCheckFailed = false;
         // Always null at this point, so a copy after a normal refresh uses the lists.
         CheckFailedMessage = ConnCheckSharedData.CheckFailedErrorMessage;
         // Grouping by Uri shows each address once with its first failure's Target, in order of
