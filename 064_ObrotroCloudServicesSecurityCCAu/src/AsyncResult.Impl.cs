@@ -159,7 +159,22 @@ namespace Obrotro.CloudServices.Security.CCAuth
 		/// </summary>
 		private void AsyncCheckAccessCompletionCallbackImpl(IntPtr asyncResult, IntPtr cbData)
 		{
-			ThrowIfDisposed();
+			try
+			{
+				ThrowIfDisposed();
+			}
+			catch (ObjectDisposedException)
+			{
+				// Disposed before the native check completed: end the task and free the converted data.
+				_tcs.TrySetCanceled();
+				_convert.FreeNativeQueryContext(_nativeContext);
+				foreach (var policy in _nativePolicies)
+				{
+					_convert.FreeNativePolicy(policy);
+				}
+				_ccauthHandle.ReleaseAsyncCheckAccess(this);
+				return;
+			}
 
 			// ignore callbacks for handles other than our own
 			if (asyncResult != _asyncResult)
