@@ -160,7 +160,17 @@ namespace Obrotro.CloudServices.Security.CCAuth
 		/// </summary>
 		private void AsyncValidateIdentityCompletionCallbackImpl(IntPtr asyncResult, IntPtr cbData)
 		{
-			ThrowIfDisposed();
+			try
+			{
+				ThrowIfDisposed();
+			}
+			catch (ObjectDisposedException)
+			{
+				// already disposed: complete the task and release us from the ccauthhandle
+				_tcs.TrySetCanceled();
+				_ccauthHandle.ReleaseAsyncValidateIdentity(this);
+				return;
+			}
 
 			// ignore callbacks for handles other than our own
 			if (asyncResult != _asyncResult)
