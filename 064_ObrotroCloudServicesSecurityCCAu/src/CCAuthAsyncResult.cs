@@ -34,7 +34,7 @@ namespace Obrotro.CloudServices.Security.CCAuth
 			// Without a cancellable token no registration is made. Cancellation only asks the
 			// native side to stop.
 			if (_token != CancellationToken.None)
-				_token.Register(HandleCancellation);
+				_cancellationRegistration = _token.Register(HandleCancellation);
 		}
 		/// <summary>
 		/// Finalizes an instance of the <see cref="CCAuthAsyncResult{T}"/> class.
@@ -59,6 +59,9 @@ namespace Obrotro.CloudServices.Security.CCAuth
 			// nothing.
 			if (_disposed)
 				return;
+
+			if (disposing)
+				_cancellationRegistration.Dispose();
 
 			if (_asyncResult != IntPtr.Zero)
 			{
@@ -93,6 +96,7 @@ namespace Obrotro.CloudServices.Security.CCAuth
 		protected IntPtr _nativeHandle;
 		protected readonly TaskCompletionSource<T> _tcs;
 		protected CancellationToken _token;
+		private CancellationTokenRegistration _cancellationRegistration;
         private bool _disposed = false;
         private readonly NativeMethods _nativeMethods;
 	}
