@@ -530,6 +530,8 @@ namespace Obrotro.CloudServices.Security.CCAuth
 
             IntPtr serviceKeyPtr = IntPtr.Zero;
             ExceptionHelper.EnsureIsSuccessCode(_nativeMethods.CreateServiceKey(_handle, algorithm, ref nativeRequest, ref serviceKeyPtr), "Could not create native service key.");
+            GC.KeepAlive(contentCallback);
+            GC.KeepAlive(headerCallback);
 
             try
             {
@@ -634,10 +636,12 @@ namespace Obrotro.CloudServices.Security.CCAuth
                 caller_service_instance = validationContext.CallerServiceInstanceId
             };
 
+            ResponseCallback contentCallback = null;
+            HeaderCallback headerCallback = null;
             if (request != null)
             {
-                var contentCallback = GetContentCallback(request.Content);
-                var headerCallback = GetHeaderCallback(request.Headers);
+                contentCallback = GetContentCallback(request.Content);
+                headerCallback = GetHeaderCallback(request.Headers);
                 nativeRequest.method = (int)request.Method;
                 nativeRequest.url = request.Uri;
                 nativeRequest.userdata = IntPtr.Zero;
@@ -662,6 +666,8 @@ namespace Obrotro.CloudServices.Security.CCAuth
             ExceptionHelper.EnsureIsSuccessCode(_enableProofOfIdentity && !string.IsNullOrEmpty(proofOfIdentity)
                 ? _nativeMethods.ValidateIdentityWithPoi(_handle, authorizationHeader, proofOfIdentity, ref nativeRequest, ref nativeContext, ref validationResultPtr)
                 : _nativeMethods.ValidateIdentity(_handle, authorizationHeader, ref nativeRequest, ref nativeContext, ref validationResultPtr), "Could not get native identity result.");
+            GC.KeepAlive(contentCallback);
+            GC.KeepAlive(headerCallback);
 
 
             try
