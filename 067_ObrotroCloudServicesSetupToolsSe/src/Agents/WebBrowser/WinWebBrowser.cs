@@ -122,6 +122,13 @@ namespace Obrotro.CloudServices.SetupTools.Setup.AuthTokenProvider.Agents.WebBro
 
                     return;
                 }
+
+                // The shell handed the address to an already running browser, so no new process is returned
+                _logger?.Log(LogLevel.Standard, "Web browser opened by an existing process.");
+
+                _browserProcesses = Array.Empty<Process>();
+
+                return;
             }
             catch (Exception e)
             {
