@@ -145,10 +145,9 @@ namespace Obrotro.CloudServices.AgentLogger.Core.Logging.Local
                 _logContext.Log.Information($"LocalLogManager: Archive administrator detected a condition where logs files are needed to be deleted, {VerificationResultsToString(usedSpace, freeSpace, minFreeSpaceBytes, initialMaxLogSpaceBytes, maxLogSpaceBytes)}");
                 // We want to delete the minimum amount of oldest files possible, so we always
                 // set this variable to be the margin over the limit
-                long spaceToRemove = (long)(usedSpace - initialMaxLogSpaceBytes);
-                // When only the free-space rule triggered, used space can be below the base limit
-                // and this unsigned subtraction wraps before the cast, so the amount passed on is
-                // not the distance to the limit.
+                // When only the free-space rule triggered, used space can be at or below the base
+                // limit, so the shortfall against the minimum free space is requested instead.
+                long spaceToRemove = usedSpace > initialMaxLogSpaceBytes ? (long)(usedSpace - initialMaxLogSpaceBytes) : (long)(minFreeSpaceBytes - freeSpace);
                 long deleteLogFilesResult = await DeleteLogFiles(chunk, localLogManager, LogFileLocation.Archive, spaceToRemove, cancellationToken);
                 // The logs folder is tried only when the archive pass freed nothing, which is also
                 // what a failed or empty pass returns.
