@@ -167,10 +167,12 @@ namespace Obrotro.CloudServices.AgentLogger.Core.Logging.Local
                     _archiveAdministrator.UpdateSize(LogFileLocation.Archive, fileInfo.Length);
                     _archiveAdministrator.UpdateSize(LogFileLocation.Logs, -fileInfo.Length);
                 }
-                catch (IOException)
+                catch (IOException) when (File.Exists(archiveFilename))
                 {
                     // This is not an error.
+                    var length = fileInfo.Length;
                     fileInfo.Delete();
+                    _archiveAdministrator.UpdateSize(LogFileLocation.Logs, -length);
                     return false;
                 }
 
