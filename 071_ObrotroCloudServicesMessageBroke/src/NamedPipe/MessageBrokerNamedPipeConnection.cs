@@ -113,14 +113,15 @@ namespace Obrotro.CloudServices.MessageBroker.NamedPipe
         private async Task ReadPipeAsync(INamedPipe pipe)
         {
             _logContext.Log.Information($"[Provider connection] listening Topic={Topic} ConnectionId={ConnectionId} IsConnected={_clientPipe.IsConnected}");
+            var disconnectToken = _disconnectCts.Token;
             while (pipe.IsConnected)
             {
                 try
                 {
                     // Checked before each read so that a StopAsync already in progress ends the
                     // loop without starting another read.
-                    _disconnectCts.Token.ThrowIfCancellationRequested();
-                    var message = await pipe.ReadMessageAsync(_disconnectCts.Token).ConfigureAwait(false);
+                    disconnectToken.ThrowIfCancellationRequested();
+                    var message = await pipe.ReadMessageAsync(disconnectToken).ConfigureAwait(false);
                     // A null message means the pipe is broken. Leaving the loop leads to StopAsync
                     // below.
                     if (message == null)
@@ -150,13 +151,16 @@ namespace Obrotro.CloudServices.MessageBroker.NamedPipe
             }
 
             // After read
-            await StopAsync(CancellationToken.None).ConfigureAwait(false);
+            if (!disconnectToken.IsCancellationRequested)
+            {
+                await StopAsync(CancellationToken.None).ConfigureAwait(false);
+            }
         }
 
         public async Task StopAsync(CancellationToken cancellationToken)
         {
-            // Cancels first so the read loop stops before the pipe is disposed. The read loop also
-            // calls StopAsync when it ends.
+            // Cancels first so the read loop stops before the pipe is disposed. The read loop
+            // calls StopAsync only when it ends without this cancellation.
             _disconnectCts.Cancel();
 
             try
