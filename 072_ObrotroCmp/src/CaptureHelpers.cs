@@ -80,11 +80,11 @@ namespace Obrotro.Cmp
                                     string key = entry.Substring(0, position).Trim();
                                     string value = null;
                                     // With end = Length - 1, a value is read only when at least
-                                    // two characters follow the colon. For "a:b" (position 1, end
-                                    // 2) the value stays null. For "a:bc" (position 1, end 3) the
-                                    // value is "bc".
+                                    // one character follows the colon. For "a:" (position 1, end
+                                    // 1) the value stays null. For "a:b" (position 1, end 2) the
+                                    // value is "b".
                                     int end = entry.Length - 1;
-                                    if (position < (end - 1))
+                                    if (position < end)
                                     {
                                         // The length end - position covers everything after the
                                         // colon through the last character. For "id: x" that is "
