@@ -1059,8 +1059,8 @@ namespace Obrotro.Cmp
                 {
                     Guid id = ReportID;
                     LocationReportStatus status = iLocation.GetReportStatus(ref id);
-                    // Only Running counts as a usable report. Initializing and every other status
-                    // throw, so the caller falls back to waiting for the first report.
+                    // Only Running counts as a usable report. Initializing returns false, so the
+                    // caller falls back to waiting for the first report; every other status throws.
                     if (status == LocationReportStatus.Running)
                     {
                         // Get report returns a variable of type ILocationReport but which is actually an ICivicAddress
@@ -1070,7 +1070,7 @@ namespace Obrotro.Cmp
                         result = DoCivicQuery(civicReport);
                         civicAddressResult = true;
                     }
-                    else
+                    else if (status != LocationReportStatus.Initializing)
                     {
                         throw LocationReportHelper.StatusToException(status);
                     }
