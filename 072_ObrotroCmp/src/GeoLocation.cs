@@ -71,8 +71,7 @@ namespace Obrotro.Cmp {
             }
             try {
                 // Any of these reads may throw InvalidComObjectException. That exception is caught
-                // below, leaving this value and every later one at its default of 0 or
-                // DateTime.MinValue rather than NaN.
+                // below, where every value is set to NaN so the location reads as unknown.
                 source.GetAltitude(out altitude);
                 source.GetLatitude(out latitude);
                 // Out-of-range coordinates are logged and replaced with NaN. NaN.Equals(NaN) is
@@ -101,6 +100,11 @@ namespace Obrotro.Cmp {
             } 
             catch (InvalidComObjectException) {
                 // this exception (can/does possibly?) get thrown when the GeoLocation service is disabled on the laptop
+                altitude = double.NaN;
+                course = double.NaN;
+                latitude = double.NaN;
+                longitude = double.NaN;
+                speed = double.NaN;
             }
         }
 
