@@ -121,9 +121,9 @@ namespace Obrotro.Cmp
                                                        // stays balanced even when registration throws.
                                                        IncrementGetLatLong();
                  
-                                                    // TryGetGeoLocation either returns true or throws,
-                                                    // so in practice the else branch is only reached if
-                                                    // it returns false. A status other than Running
+                                                    // TryGetGeoLocation returns false while the status is
+                                                    // Initializing, and the else branch then waits for
+                                                    // the first report. A status other than Running or Initializing
                                                     // reaches the catch blocks below as a
                                                     // LocationException and does not fall through to the
                                                     // wait.
@@ -1213,7 +1213,8 @@ namespace Obrotro.Cmp
       }
 
       /// <summary>
-      /// Returns true with a result when the status is Running, and throws for any other status. A
+      /// Returns true with a result when the status is Running, false when it is Initializing, and
+      /// throws for any other status. A
       /// report without lat-long data yields Unknown and still returns true.
       /// </summary>
       private bool TryGetGeoLocation(out GeoLocation result)
@@ -1237,6 +1238,11 @@ namespace Obrotro.Cmp
 
                       result = DoGeoLocationQuery(report);
                       operationTerminated = true;
+                  }
+                  else if (LocationReportStatus.Initializing == repStatus)
+                  {
+                      // No report yet; the caller waits for the first one.
+                      operationTerminated = false;
                   }
                   else // there is an error we need to report on
                   {
