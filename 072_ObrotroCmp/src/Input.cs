@@ -1421,10 +1421,14 @@ namespace Obrotro.Cmp
         /// <returns>The current redirection target</returns>
         public ButtonTarget GetButtonTarget(ButtonId button)
         {
-            // This runs DoGetButtonTarget directly on the caller's thread. It does not dispatch
-            // through InternalDispatch.
-            Exception error;
-            ButtonTarget target = DoGetButtonTarget(button, out error);
+            // The work is run on the CMP thread through InternalDispatch, and any error is
+            // rethrown on the caller's thread.
+            Exception error = null;
+            ButtonTarget target = ButtonTarget.Unsupported;
+            sdkParent.InternalDispatch(() =>
+            {
+                target = DoGetButtonTarget(button, out error);
+            });
             if (error != null)
             {
                 throw error;
@@ -1478,8 +1482,7 @@ namespace Obrotro.Cmp
         public void SetButtonTarget(ButtonId button, ButtonTarget target)
         {
             Exception error = null;
-            // The set runs on the CMP thread, while GetButtonTarget above runs on the caller's
-            // thread.
+            // The set runs on the CMP thread, as GetButtonTarget above does.
             sdkParent.InternalDispatch(() =>
             {
                 DoSetButtonTarget(button, target, out error);
@@ -1637,7 +1640,13 @@ namespace Obrotro.Cmp
                 // This throws ArgumentOutOfRangeException for an unknown button, which is caught
                 // below.
                 ButtonId buttonId = CmpToLocalButtonId(Button);
-                ButtonTarget target = GetButtonTarget(buttonId);
+                Exception error;
+                ButtonTarget target = DoGetButtonTarget(buttonId, out error);
+                if (error != null)
+                {
+                    throw error;
+                }
+
                 if (target == ButtonTarget.Server)
                 {
                     // Subscribers are invoked on the external dispatcher, with the converted
