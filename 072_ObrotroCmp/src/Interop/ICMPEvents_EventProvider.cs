@@ -333,18 +333,21 @@ namespace Obrotro.Cmp.Interop
 				// cookie.
 				add
 				{
-					if(m_ConnectionPoint == null)
-						Init();
+					lock(this)
+					{
+						if(m_ConnectionPoint == null)
+							Init();
 
-					/* Advise connection point to call delegate for event 'ButtonPressed'. */
-					ICMPEvents_SinkHelper SinkHelper = new ICMPEvents_SinkHelper();
-					int nCookie = 0;
-					m_ConnectionPoint.Advise(SinkHelper, out nCookie);
+						/* Advise connection point to call delegate for event 'ButtonPressed'. */
+						ICMPEvents_SinkHelper SinkHelper = new ICMPEvents_SinkHelper();
+						int nCookie = 0;
+						m_ConnectionPoint.Advise(SinkHelper, out nCookie);
 
-					/* Add newly connected sink helper to list of sink helpers. */
-					SinkHelper.m_dwCookie = nCookie;						
-					SinkHelper.m_ButtonPressedDelegate = value;
-				    m_aEventSinkHelpers.Add(SinkHelper);
+						/* Add newly connected sink helper to list of sink helpers. */
+						SinkHelper.m_dwCookie = nCookie;						
+						SinkHelper.m_ButtonPressedDelegate = value;
+					    m_aEventSinkHelpers.Add(SinkHelper);
+					}
 				}
 			    // Matching is by Delegate.Equals on the ButtonPressed field only, and the loop
 			    // stops after the first match.
