@@ -137,9 +137,9 @@ namespace Obrotro.Cmp
             get { return this.keyboardType; }
             set
             {
-                // Once the type is Unknown or Physical, every new value is ignored. The type
-                // therefore changes only from a type that was requested.
-                if (this.keyboardType != KeyboardType.Unknown && this.keyboardType != KeyboardType.Physical && this.keyboardType != value)
+                // Unknown and Physical are ignored as new values, so they can only arrive through
+                // the interop constructor.
+                if (value != KeyboardType.Unknown && value != KeyboardType.Physical && this.keyboardType != value)
                 {
                     this.keyboardType = value;
                 }
