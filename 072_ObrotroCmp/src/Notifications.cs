@@ -155,6 +155,7 @@ namespace Obrotro.Cmp
             this.sdkParent.BeginInternalDispatch(() =>
             {
                 var notificationRejected = false;
+                var registered = false;
 
                 Exception failure;
                 if (!this.sdkParent.SessionManager.IsCmpAvailable)
@@ -184,6 +185,7 @@ namespace Obrotro.Cmp
                                 // the entry were added afterwards, that early completion would
                                 // find no entry and the caller would never be completed.
                                 this.pendingOperations[pendingOp.Id] = new KeyValuePair<CmpAsync, PendingNotification>(ar, pendingOp);
+                                registered = true;
                             }
 
                             var retVal = notificationInterface.NotifyUser(pendingOp.Id,
@@ -218,7 +220,11 @@ namespace Obrotro.Cmp
                     // Do this under lock as this data-structure also used in event-handler on SDK thread
                     lock (this.stateLock)
                     {
-                        this.pendingOperations.Remove(pendingOp.Id);
+                        if (!this.pendingOperations.Remove(pendingOp.Id) && registered)
+                        {
+                            // Already completed by a disconnect while the call was in progress
+                            return;
+                        }
                     }
 
                     ar.SetCompleted(failure);
