@@ -106,6 +106,7 @@ namespace Obrotro.Cmp
             this.sdkParent.BeginInternalDispatch(() =>
             {
                 Exception ex;
+                bool recorded = false;
                 if (!this.sdkParent.SessionManager.IsCmpAvailable)
                 {
                     ex = new CmpException(Properties.Resources.CmpUnavailableExceptionMsg);
@@ -129,6 +130,7 @@ namespace Obrotro.Cmp
                                 // this Id finds the entry even if it arrives before StartPhoneCall
                                 // returns.
                                 this.pendingOperations[state.Id] = new KeyValuePair<CmpAsync, PhoneCall>(ar, state);
+                                recorded = true;
                             }
 
                             int rc = phone.StartPhoneCall(phoneNumber, state.Id);
@@ -159,11 +161,14 @@ namespace Obrotro.Cmp
                 if (ex != null)
                 {
                     // Without this, a failed request would stay pending and be completed again on
-                    // disconnect. If the error came before the entry was added, Remove does
-                    // nothing.
+                    // disconnect. If the error came before the entry was added, Remove is not
+                    // called; if the entry is already gone, the request was completed elsewhere.
                     lock (this.stateLock)
                     {
-                        this.pendingOperations.Remove(state.Id);
+                        if (recorded && !this.pendingOperations.Remove(state.Id))
+                        {
+                            return;
+                        }
                     }
 
                     // Completed before the callback is queued, so the callback's EndStartPhoneCall
