@@ -130,12 +130,16 @@ namespace Obrotro.Cmp
         private readonly Boolean isCmpAvailable;
         private readonly Boolean isXenDesktop;
 
-        private EventWaitHandle hotCacheChanged = null;
+        [ThreadStatic]
+        private static EventWaitHandle hotCacheChanged;
         private EventWaitHandle cancelWaitEvent = null;
-        private EventWaitHandle[] waitHandles = null;
+        [ThreadStatic]
+        private static EventWaitHandle[] waitHandles;
 
-        private IntPtr hotCacheMemMappedFile = IntPtr.Zero;
-        private IntPtr hotCacheViewOfFile = IntPtr.Zero;
+        [ThreadStatic]
+        private static IntPtr hotCacheMemMappedFile;
+        [ThreadStatic]
+        private static IntPtr hotCacheViewOfFile;
 
         /// <summary>
         /// Null until the first state is read, so the first reading only records the state and
@@ -220,6 +224,8 @@ namespace Obrotro.Cmp
                 return;
             }
             
+            SystemEvents.SessionSwitch -= SystemEvents_SessionSwitch;
+
             if (cmpCom2 != null)
             {
                 cmpCom2.CloseSession();
