@@ -1957,11 +1957,11 @@ namespace Obrotro.Cmp
           velocity = velocity * (scroller.Friction);
 
           bool hitHorizontalEdge = false;
-          if (scrollTarget.X > 0 && scroller.HorizontalOffset >= scroller.ScrollableWidth)
+          if (velocity.X > 0 && scroller.HorizontalOffset >= scroller.ScrollableWidth)
           {
             hitHorizontalEdge = true;
           }
-          else if (scrollTarget.X < 0 && scroller.HorizontalOffset <= 0)
+          else if (velocity.X < 0 && scroller.HorizontalOffset <= 0)
           {
             hitHorizontalEdge = true;
           }
@@ -1972,11 +1972,11 @@ namespace Obrotro.Cmp
           }
 
           bool hitVerticalEdge = false;
-          if (scrollTarget.Y > 0 && scroller.VerticalOffset >= scroller.ScrollableHeight)
+          if (velocity.Y > 0 && scroller.VerticalOffset >= scroller.ScrollableHeight)
           {
             hitVerticalEdge = true;
           }
-          else if (scrollTarget.Y < 0 && scroller.VerticalOffset <= 0)
+          else if (velocity.Y < 0 && scroller.VerticalOffset <= 0)
           {
             hitVerticalEdge = true;
           }
