@@ -508,7 +508,15 @@ namespace Obrotro.Cmp
 
             foreach (Window window in windows)
             {
-                LayoutWindow(window, viewport, connectionState);
+                Window target = window;
+                if (target.CheckAccess())
+                {
+                    LayoutWindow(target, viewport, connectionState);
+                }
+                else
+                {
+                    target.Dispatcher.BeginInvoke(new Action(() => LayoutWindow(target, viewport, connectionState)));
+                }
             }
         }
 
