@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Collections.ObjectModel;
+using System.Collections.Generic;
 
 using System.DirectoryServices;
 using System.DirectoryServices.AccountManagement;
@@ -11,6 +12,8 @@ namespace Obrotro.XenApp.PublishFromAppv
 {
     public partial class GroupUserSelect : Window
     {
+        // Full distinguished name of each loaded OU, kept alongside the shared OU list.
+        private static readonly Dictionary<GUS_OU, String> _OUdnByOU = new Dictionary<GUS_OU, String>();
 
         private void OU_CB_SelectionChanged_1(object sender, SelectionChangedEventArgs e)
         {
@@ -39,6 +42,7 @@ namespace Obrotro.XenApp.PublishFromAppv
 
                     dsSearcher.SearchScope = SearchScope.Subtree;
                     dsSearcher.PropertiesToLoad.Add("name");
+                    dsSearcher.PropertiesToLoad.Add("distinguishedName");
 
                     // Enumerate the child objects under deBase
                     SearchResultCollection results = dsSearcher.FindAll();
@@ -60,7 +64,7 @@ namespace Obrotro.XenApp.PublishFromAppv
                             // Only an OU whose name is exactly "Domain Controllers" is left out;
                             // the comparison is case-sensitive.
                             if (!name2.Equals("Domain Controllers"))
-                            { _AD_OUlist.Add(new GUS_OU(resEnt.GetDirectoryEntry(), name2)); }
+                            { GUS_OU oneOU = new GUS_OU(resEnt.GetDirectoryEntry(), name2); _AD_OUlist.Add(oneOU); _OUdnByOU[oneOU] = (String)resEnt.Properties["distinguishedName"][0]; }
                         }
                         catch { }
                     }
@@ -137,7 +141,9 @@ namespace Obrotro.XenApp.PublishFromAppv
                         if (ou.IsSelected == true)
                         {
                             //create a context
-                            PrincipalContext contextDomain = new PrincipalContext(ContextType.Domain, null, "OU=" + ou.Name + "," + myDN);
+                            String ouDN;
+                            if (!_OUdnByOU.TryGetValue(ou, out ouDN)) { ouDN = "OU=" + ou.Name + "," + myDN; }
+                            PrincipalContext contextDomain = new PrincipalContext(ContextType.Domain, null, ouDN);
 
                             //create the group of interest
                             GroupPrincipal qbeGroup = new GroupPrincipal(contextDomain);
