@@ -848,6 +848,7 @@ namespace Obrotro.XenApp.PublishFromAppv
                     { item.IsChecked = false; }
                 }
                 cb.IsChecked = true;
+                lb.SelectedItem = cb;
             }
             catch (Exception ex)
             {
