@@ -77,6 +77,23 @@ namespace AgentFoundation.Tests
         }
 
         [Fact]
+        public async Task Server_Broadcast_ToTwoClients_SendsEachItsOwnId()
+        {
+            var name = Guid.NewGuid().ToString("N").Substring(0, 8);
+            var answer = new Handler(MessageType.HealthData, m => { });
+            using var server = new NamedPipeServer("server" + name, Array.Empty<IMessageHandler>(), 2);
+            await server.StartAsync(CancellationToken.None);
+            using var first = new NamedPipeClient("server" + name, "first" + name, new IMessageHandler[] { answer }, null, 10);
+            await first.StartAsync(CancellationToken.None);
+            using var second = new NamedPipeClient("server" + name, "second" + name, new IMessageHandler[] { answer }, null, 10);
+            await second.StartAsync(CancellationToken.None);
+
+            var replies = (await server.BroadcastMessageAsync(new Message { MessageId = "health", MessageType = MessageType.HealthData })).ToList();
+
+            Assert.Equal(new[] { "health_first" + name, "health_second" + name }, replies.Select(r => r?.MessageId).OrderBy(id => id));
+        }
+
+        [Fact]
         public async Task Request_WithoutHandler_GetsErrorReply()
         {
             var (server, client) = await ConnectAsync(Array.Empty<IMessageHandler>(), Array.Empty<IMessageHandler>());
