@@ -356,12 +356,29 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Updater
 				using (var managementObject = new System.Management.ManagementObject(managementPath))
 				{
 					System.Management.ManagementBaseObject inputParameters = managementObject.GetMethodParameters("ChangeStartMode");
-					// The enum name is passed as the ChangeStartMode start mode, so enum names
-					// must match the values that method accepts.
-					inputParameters["startmode"] = startUpType.ToString();
-					// The method's return value is not read, so a start mode that WMI rejects
-					// without throwing still returns true.
-					managementObject.InvokeMethod("ChangeStartMode", inputParameters, null);
+					// ChangeStartMode has no delayed mode: it sets Automatic and the delay is the
+					// service's DelayedAutostart registry value.
+					inputParameters["startmode"] = startUpType == ServiceStartupType.AutomaticDelayedStart ? "Automatic" : startUpType.ToString();
+					var outParameters = managementObject.InvokeMethod("ChangeStartMode", inputParameters, null);
+					var returnValue = Convert.ToUInt32(outParameters?["ReturnValue"]);
+					if (returnValue != 0)
+					{
+						this._logContext.Log.Error("Failed to change the startup type. ChangeStartMode returned " + returnValue + ".");
+						return false;
+					}
+
+					if (startUpType == ServiceStartupType.AutomaticDelayedStart)
+					{
+						using (var serviceKey = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\" + service.ServiceName, true))
+						{
+							if (serviceKey == null)
+							{
+								this._logContext.Log.Error("Failed to change the startup type. Service registry key not found.");
+								return false;
+							}
+							serviceKey.SetValue("DelayedAutostart", 1, RegistryValueKind.DWord);
+						}
+					}
 				}
 				return true;
 			}
