@@ -53,11 +53,12 @@ namespace Obrotro.CloudServices.AgentHub.ApiClient
         public IEnumerable<string> DependsOn { get; set; }
 
         /// <summary>
-        /// Has no setter, so System.Text.Json writes it but ignores the legacy key when reading.
+        /// Set only when reading, so a manifest that still uses the legacy key keeps its list.
         /// </summary>
         [Obsolete("Use dependsOn instead of depends-on")]
         [JsonPropertyName("depends-on")]
-        public IEnumerable<string> LegacyDependsOn { get; }
+        [JsonInclude]
+        public IEnumerable<string> LegacyDependsOn { get; private set; }
 
         /// <summary>
         /// Typed as object, so the JSON is kept without a fixed shape.
