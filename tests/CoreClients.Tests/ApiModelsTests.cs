@@ -53,6 +53,28 @@ namespace CoreClients.Tests
             Assert.IsType<ManifestReleaseInfo>(plain);
         }
 
+        public class SanitizedItem
+        {
+            [Sanitize]
+            public string Name { get; set; }
+        }
+
+        public class SanitizedHolder
+        {
+            [Sanitize]
+            public IReadOnlyList<SanitizedItem> Items { get; set; }
+        }
+
+        [Fact]
+        public void JsonSanitizer_CleansModelsInAReadOnlyList()
+        {
+            var holder = new SanitizedHolder { Items = new List<SanitizedItem> { new SanitizedItem { Name = "a\u0008b" } }.AsReadOnly() };
+
+            new JsonSanitizer().Sanitize(holder);
+
+            Assert.Equal("ab", holder.Items.Single().Name);
+        }
+
         [Fact]
         public async Task SanitizingFormatters_StripControlCharacters_InAnMvcHost()
         {
