@@ -34,5 +34,19 @@ namespace Obrotro.Tests.AgentFoundation
             }
             File.Delete(path);
         }
+
+        [Fact]
+        public void StreamSplitterSplitsWhenTheSeparatorFollowsItsOwnFirstCharacter()
+        {
+            var path = Path.GetTempFileName();
+            File.WriteAllText(path, "one<<end>two");
+            using (var splitter = new StreamSplitter(path, "<end>"))
+            {
+                Assert.Equal("one<", splitter.ReadNext());
+                Assert.Equal("two", splitter.ReadNext());
+                Assert.Null(splitter.ReadNext());
+            }
+            File.Delete(path);
+        }
     }
 }
