@@ -56,10 +56,10 @@ namespace Obrotro.CloudServices.ServiceRuntime.Logging
         {
             var method = StackTraceHelper.GetMethodFrameFromCaller();
 
-            var logMessage = ComposeLogMessage(null, format, loggingType, method.ToPropertyBag("SourceCode"));
-            // Only "=" in the message is escaped, not braces; a literal brace in the format must
-            // already be doubled.
-            _logger.WriteFormat(loggingLevel, logMessage, args);
+            // The args are filled in first, so "=" inside them is escaped along with the rest of
+            // the message.
+            var logMessage = ComposeLogMessage(null, string.Format(format, args), loggingType, method.ToPropertyBag("SourceCode"));
+            _logger.Write(logMessage, loggingLevel);
         }
 
         private string ComposeLogMessage(string eventid, string message, LoggingType type, IDictionary<string, string> properties)
