@@ -90,6 +90,24 @@ namespace Diagnostics.Tests
         }
 
         [Fact]
+        public async Task A_web_url_check_reports_its_friendly_name_as_the_label()
+        {
+            using (var server = new LocalServer(HttpStatusCode.OK, "ok"))
+            {
+                var result = await CheckConnectivity.ForWebUrl(server.Uri, "Workspace portal").ExecuteAsync(CancellationToken.None);
+
+                Assert.Equal("Workspace portal", result.Label);
+                Assert.Equal("Connector Web URL Connectivity Check", result.Name);
+            }
+        }
+
+        [Fact]
+        public void A_service_address_format_on_a_services_domain_keeps_its_domain_in_the_label()
+        {
+            Assert.Equal("https://*.cloudservices.example", Label.ConvertServiceFormatUri("https://service.cloudservices.example"));
+        }
+
+        [Fact]
         public async Task Blob_storage_check_fails_on_200_after_four_attempts_naming_the_codes()
         {
             using (var server = new LocalServer(HttpStatusCode.OK, "ok"))
