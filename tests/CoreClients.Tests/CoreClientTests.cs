@@ -1,8 +1,11 @@
 using System;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
+using System.Web;
 using Obrotro.CloudServices.Core.ApiClient;
 using Obrotro.CloudServices.Core.ApiClient.Models;
 using Obrotro.CloudServices.Core.ApiClient.Models.Customers;
@@ -118,6 +121,28 @@ namespace CoreClients.Tests
             Assert.Equal("ServiceUnavailable", e.Reason);
             Assert.Equal(HttpStatusCode.ServiceUnavailable, e.StatusCode);
             Assert.Equal("The requested service is unavailable. Please try again later.", e.Message);
+        }
+
+        [Fact]
+        public async Task ServiceProfileUser_WithPlusInEmail_IsRemovedByItsExactAddress()
+        {
+            var handler = new RecordingHandler();
+            using var client = new CoreClient(_core, handler, true);
+
+            await client.DeleteServiceProfileUserAsync("gold", "ann+ops@acme.test", CancellationToken.None);
+
+            Assert.Equal("ann+ops@acme.test", HttpUtility.ParseQueryString(handler.Request.RequestUri.Query)["userEmail"]);
+        }
+
+        private sealed class RecordingHandler : HttpMessageHandler
+        {
+            public HttpRequestMessage Request { get; private set; }
+
+            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            {
+                Request = request;
+                return Task.FromResult(new HttpResponseMessage(HttpStatusCode.OK));
+            }
         }
     }
 }
