@@ -62,5 +62,32 @@ namespace ServiceRuntime.Tests
             Assert.Equal(42, id.Value);
             Assert.Equal(new[] { "create account", "create mailbox", "delete mailbox", "delete account" }, log);
         }
+
+        [Fact]
+        public async Task Undoing_a_successful_run_undoes_each_step_once()
+        {
+            var log = new List<string>();
+            var command = new CompositeCommand { UndoFailedCommands = true };
+            command.Add(() => Task.CompletedTask, () => { log.Add("delete account"); return Task.CompletedTask; });
+            command.Add(() => Task.CompletedTask, () => { log.Add("delete mailbox"); return Task.CompletedTask; });
+
+            await command.RunAsync();
+            await command.UndoAsync();
+
+            Assert.Equal(new[] { "delete mailbox", "delete account" }, log);
+        }
+
+        [Fact]
+        public async Task A_parallel_step_marked_ignore_result_may_fail_without_a_rollback()
+        {
+            var log = new List<string>();
+            var command = new ParallelCompositeCommand();
+            command.Add(() => Task.CompletedTask, () => { log.Add("delete account"); return Task.CompletedTask; });
+            command.Add(() => throw new InvalidOperationException("no welcome mail"), () => Task.CompletedTask, ignoreResult: true);
+
+            await command.RunAsync();
+
+            Assert.Empty(log);
+        }
     }
 }
