@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -5,6 +6,7 @@ using System.Threading.Tasks;
 using Obrotro.CloudServices.Logging;
 using Obrotro.CloudServices.ServiceRuntime;
 using Obrotro.CloudServices.ServiceRuntime.Logging;
+using Obrotro.CloudServices.ServiceRuntime.Strings;
 using Xunit;
 
 namespace ServiceRuntime.Tests
@@ -41,6 +43,53 @@ namespace ServiceRuntime.Tests
             Assert.Equal(HttpStatusCode.TooManyRequests, response.StatusCode);
             Assert.Equal("{\"Error\":{\"Type\":\"TooManyRequests\",\"Message\":\"Too many requests have been received from this client. Please try again later.\"}}",
                 await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public void Format_arguments_holding_an_equals_sign_are_escaped_like_the_message()
+        {
+            var folder = Path.Combine(TestEnvironment.Folder, "logs");
+            LoggingConfiguration.IsLocalLoggingEnabled = true;
+            LoggingConfiguration.LocalLoggingDirectory = folder;
+
+            new ServiceLogger(new ServiceLoggerContext()).WriteFormat(LoggingLevel.Info, LoggingType.Diagnostic, "service filter {0} applied", "geo=us");
+            new ApiRequestLogger(new ApiRequestLoggerContext()).WriteFormat(LoggingLevel.Info, LoggingType.Diagnostic, "request filter {0} applied", "geo=eu");
+
+            var lines = ReadLines(Path.Combine(folder, "ServiceRuntime.log"));
+            Assert.Contains(lines, l => l.EndsWith(@"Message=service filter geo\=us applied"));
+            Assert.Contains(lines, l => l.EndsWith(@"Message=request filter geo\=eu applied"));
+        }
+
+        [Fact]
+        public void Secrets_inside_nested_arrays_are_removed_from_logged_json()
+        {
+            var json = ScrubberHelper.SanitizeJson("{\"batches\":[[{\"user\":\"ann\",\"password\":\"hunter2\"}]]}");
+
+            Assert.Equal("{\"batches\":[[{\"user\":\"ann\"}]]}", json);
+        }
+
+        [Fact]
+        public void Models_differing_in_a_nullable_number_are_reported_different()
+        {
+            var first = new Quota { Name = "mail", Limit = 5 };
+            var second = new Quota { Name = "mail", Limit = 7 };
+
+            Assert.False(ObjectExtensions.ComparePublicProperties(first, second, out var differentProperty));
+            Assert.Equal("Limit", differentProperty);
+            Assert.Equal(new[] { "Limit" }, ObjectExtensions.FindDifferences(first, second));
+        }
+
+        [Fact]
+        public void A_list_is_logged_as_safe_text()
+        {
+            Assert.Equal("Capacity: 4, Count: 2", new List<string> { "a", "b" }.AsSafeString());
+        }
+
+        public class Quota
+        {
+            public string Name { get; set; }
+
+            public int? Limit { get; set; }
         }
 
         private static string[] ReadLines(string path)
