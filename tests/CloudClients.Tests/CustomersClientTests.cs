@@ -1,8 +1,14 @@
+using System;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
+using System.Web;
 using Obrotro.CloudServices.Customers.ApiClient;
 using Obrotro.CloudServices.Customers.ApiClient.Models.Customers;
+using Obrotro.CloudServices.ServiceRuntime.ApiClient;
 using Xunit;
 
 namespace CloudClients.Tests
@@ -43,6 +49,28 @@ namespace CloudClients.Tests
 
             Assert.Equal(HttpStatusCode.NotFound, error.StatusCode);
             Assert.Contains("customers/nosuch", error.Detail);
+        }
+
+        [Fact]
+        public async Task Listing_with_incomplete_customers_asks_the_service_for_them()
+        {
+            var handler = new RecordingHandler();
+            using var client = new CustomersClient(new Uri("http://127.0.0.1/customers/"), new RequestSettings(), handler);
+
+            await client.GetCustomersAsync(new CustomerFilter { IncludeIncomplete = true });
+
+            Assert.Equal("true", HttpUtility.ParseQueryString(handler.Request.RequestUri.Query)["includeIncomplete"]);
+        }
+
+        private sealed class RecordingHandler : HttpMessageHandler
+        {
+            public HttpRequestMessage Request { get; private set; }
+
+            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            {
+                Request = request;
+                return Task.FromResult(new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent("{}", Encoding.UTF8, "application/json") });
+            }
         }
     }
 }
