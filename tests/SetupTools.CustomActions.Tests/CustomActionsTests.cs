@@ -93,6 +93,19 @@ namespace SetupTools.CustomActions.Tests
         }
 
         [Fact]
+        public void AuthenticateCwsUser_RepeatedRun_ReplacesTheSavedConnectorKey()
+        {
+            _cloud.Put("root/customers/again", "{\"name\":\"again\",\"orgId\":\"org-3\"}");
+            var properties = Properties("again");
+            properties["AuthenticationPrivateKey"] = "old-key";
+
+            var (exitCode, saved) = Run("AuthenticateCwsUser", properties);
+
+            Assert.Equal(0, exitCode);
+            Assert.NotEqual("old-key", saved["AuthenticationPrivateKey"]);
+        }
+
+        [Fact]
         public void AuthenticateCwsUser_ManualInstall_FailsTheConfiguration()
         {
             var (exitCode, properties) = Run("AuthenticateCwsUser", Properties("manual"), quiet: false);
