@@ -96,6 +96,27 @@ namespace SetupTools.Tests
         }
 
         [Fact]
+        public void ADownloadUrlAloneKeepsTheDefaultGeoAndGlobalAddresses()
+        {
+            var arguments = Parse(false, "DownloadUrl=http://127.0.0.1/downloads").CommandLineArguments;
+
+            Assert.Equal("http://127.0.0.1/downloads", arguments["DownloadUrl"]);
+            Assert.Equal(CwsDefaults.GeoServiceUri, arguments["GeoServiceAddressFormat"]);
+            Assert.Equal(CwsDefaults.CwsServiceUri, arguments["ServiceAddressFormatGlobal"]);
+        }
+
+        [Fact]
+        public void QuietTestInstallWithoutAddressesNamesTheMissingParameters()
+        {
+            var commandLine = new EdgeServiceCommandLine(new NullLogger());
+
+            var e = Assert.Throws<ArgumentNullException>(() =>
+                commandLine.Setup(new[] { "Test=true", "ClientSecret=secret", "CustomerName=acme" }, new ParametersFile("{}"), true, true, DeploymentLocation.Commercial));
+
+            Assert.Equal("ServiceAddressFormat,DownloadUrl,", e.ParamName);
+        }
+
+        [Fact]
         public void WithoutReconfigureTheMachineSettingsAreKeptAndTheEnvironmentIsInferred()
         {
             using (var key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).CreateSubKey(@"Software\Obrotro\CloudServices\AgentFoundation"))
