@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Net;
 using Obrotro.IdentityManagement.Context;
 using Obrotro.IdentityManagement.Crypto;
+using Obrotro.IdentityManagement.Extensions;
 using Obrotro.IdentityManagement.Helpers;
 using Obrotro.IdentityManagement.Interfaces;
 using Xunit;
@@ -59,6 +60,29 @@ namespace Identity.Tests
             Assert.Equal("en-US", LocalizationHelpers.ReadLocale(headers));
             Assert.Equal("nl-NL", LocalizationHelpers.ReadLocale(headers, forWorkspace: true));
             Assert.Equal(string.Empty, LocalizationHelpers.ReadLocale(new Dictionary<string, string[]>()));
+        }
+
+        [Fact]
+        public void ReadLocale_RepeatedLanguageCookie_TakesTheFirst()
+        {
+            var headers = new Dictionary<string, string[]> { { "Cookie", new[] { "language=nl; language=fr" } } };
+
+            Assert.Equal("nl-NL", LocalizationHelpers.ReadLocale(headers, forWorkspace: true));
+        }
+
+        private sealed class Reading
+        {
+            public DateTime Taken { get; set; }
+            public int? Value { get; set; }
+        }
+
+        [Fact]
+        public void ComparePublicProperties_SameDateDifferentNullableNumber_NamesTheNumber()
+        {
+            var taken = new DateTime(2024, 5, 1);
+
+            Assert.False(ObjectExtensions.ComparePublicProperties(new Reading { Taken = taken, Value = 1 }, new Reading { Taken = taken, Value = 2 }, out var property));
+            Assert.Equal("Value", property);
         }
     }
 }
