@@ -27,6 +27,12 @@ namespace WindowsInstaller.Tests
         }
 
         [Fact]
+        public void VersionComparison_MajorMinorBuild_TakesATwoPartVersion()
+        {
+            Assert.True(VersionComparison.Compare("7.1", "7.1.2.0", VersionComparisonMode.MajorMinorBuild, (a, b) => a < b));
+        }
+
+        [Fact]
         public void VersionComparison_UnreadableVersion_IsFalse()
         {
             Assert.False(VersionComparison.Compare("not a version", "7.1.2.0", VersionComparisonMode.Full, (a, b) => true));
