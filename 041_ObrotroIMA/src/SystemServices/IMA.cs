@@ -1216,13 +1216,17 @@ namespace Obrotro.IMA
         {
             EventHandlerAttribute handlerAttribute = EventHandlerAttribute.GetCustomAttribute(MethodInfo);
             Message reply = request.CreateReply(handlerAttribute.ReplyVersion);
+            // Methods marked NoImaResult carry no leading result, as UnMarshalResponse reads them.
+            bool writeResult = (Attribute.GetCustomAttribute(MethodInfo, typeof(NoImaResultAttribute)) == null);
             if (MethodInfo.ReturnType == typeof(IMAResult))
             {
-                reply.Writer.Write((IMAResult)returnValue);
+                if (writeResult)
+                    reply.Writer.Write((IMAResult)returnValue);
             }
             else
             {
-                reply.Writer.Write(IMAResult.Success);
+                if (writeResult)
+                    reply.Writer.Write(IMAResult.Success);
                 if (MethodInfo.ReturnType != typeof(void))
                 {
                     if (returnValue == null)
