@@ -11,26 +11,22 @@ namespace Obrotro.IMA
         /// Overriding object equals method
         /// </summary>
         /// <param name="obj">Type DetailedSessionInfo or BasicSessionInfo</param>
-        /// <returns>true if equal, else false</returns>
-        /// <exception cref="InvalidCastException">Thrown if obj is not type
-        /// DetailedSessionInfo or BasicSessionInfo</exception>
+        /// <returns>true if equal, else false; false for null or any other type</returns>
         public override bool Equals(object obj)
         {
-            // obj can only be of type DetailedSessionInfo or BasicSessionInfo
-            if (obj.GetType() == typeof(DetailedSessionInfo))
+            // obj can only be of type DetailedSessionInfo or BasicSessionInfo, or a subclass
+            if (obj is DetailedSessionInfo)
             {
-                // The type test is exact, so a subclass of either type falls through to the
-                // exception rather than being compared.
                 return Equals(obj as DetailedSessionInfo);
             }
-            else if (obj.GetType() == typeof(BasicSessionInfo))
+            else if (obj is BasicSessionInfo)
             {
                 // A DetailedSessionInfo and a BasicSessionInfo count as equal when their
                 // SessionGuid and SessionId match.
                 return Equals(obj as BasicSessionInfo);
             }
-            // type other than DetailedSessionInfo or BasicSessionInfo
-            throw new InvalidCastException("Object of type: " + obj.GetType() + " cannot be compared to: " + GetType());
+            // null, or type other than DetailedSessionInfo or BasicSessionInfo
+            return false;
         }
 
         /// <summary>
