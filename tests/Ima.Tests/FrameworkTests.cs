@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Obrotro.IMA;
 using Obrotro.IMA.Framework;
 using Obrotro.IMA.PersistentStore;
@@ -61,6 +62,67 @@ namespace Ima.Tests
             Assert.Equal("appentry", copy.ObjectClass);
             Assert.Equal(7u, copy.ContextId);
             Assert.Equal(new object[] { 5u, 8u }, copy.Attributes["launchTimes"].Values.ToArray());
+        }
+
+        [Fact]
+        public void ObjectWithAnUnsetArrayIsPacked()
+        {
+            DirectoryEntry entry = new AppObject { DistinguishedName = "apps/word" }.Pack();
+
+            Assert.Equal(0, entry.Attributes["LaunchTimes"].ValueCount);
+        }
+
+        [Fact]
+        public void PrinterSettingsKeepTheDriverBytesAfterAShortPublicPart()
+        {
+            byte[] received = new byte[156 + 100];
+            received[68] = 156; // dmSize
+            received[70] = 100; // dmDriverExtra
+            for (int i = 156; i < received.Length; i++)
+                received[i] = 0xAB;
+            PrinterDevMode devMode = new PrinterDevMode();
+            devMode.FromByteArray(received);
+
+            devMode.UpdateByteArray();
+
+            Assert.Equal(220 + 100, devMode.Buffer.Length);
+            Assert.All(devMode.Buffer.Skip(220), b => Assert.Equal(0xAB, b));
+        }
+
+        [Fact]
+        public void NoImaResultReplyIsReadBackByTheCustomMarshaller()
+        {
+            System.Reflection.MethodInfo method = typeof(ICounter).GetMethod("GetCount");
+            Message request = new Message(new BufferedMessageImpl(EventHandlerAttribute.GetMessageCode(method), 0x0100, null), 48);
+
+            Message reply = new Counter().HandleMessage(request);
+            Message received = new Message(new BufferedMessageImpl(reply.MessageCode, reply.Version, reply.Impl.GetBuffer()), 48);
+
+            Assert.Equal(5u, EventMarshaller.SelectMarshaller(method, null).UnMarshalResponse(new object[0], 0, received));
+        }
+    }
+
+    [DirectoryObjectClass("appentry")]
+    public class AppObject : DirectoryObject
+    {
+        [DirectoryAttribute(DirectoryAttributeType.UInt32)]
+        public uint[] LaunchTimes { get; set; }
+    }
+
+    [SubSystemInterface(SubSystemId.Runtime)]
+    public interface ICounter
+    {
+        [EventHandler(7, Routing = EventRouting.Best)]
+        [NoImaResult]
+        [CustomEventMarshaller(typeof(ImaCustomMarshaller))]
+        uint GetCount();
+    }
+
+    public sealed class Counter : SubSystem, ICounter
+    {
+        public uint GetCount()
+        {
+            return 5;
         }
     }
 }
