@@ -55,6 +55,19 @@ namespace Presentation.Tests
         }
 
         [Fact]
+        public void HidingTheChromeHidesThePanesOfAStartedSheet()
+        {
+            var sheet = new PropertySheet();
+            sheet.InitializePages(new[] { new PropertySheetPage() });
+            sheet.Start();
+
+            sheet.IsChromeVisible = false;
+
+            Assert.False(sheet.ActualIsChromeVisible);
+            Assert.False(sheet.ActualIsNavigationPaneVisible);
+        }
+
+        [Fact]
         public async Task PropertySheetAcceptRunsPreviewsThenPageActionsThenItsOwn()
         {
             var calls = new List<string>();
