@@ -113,14 +113,15 @@ namespace Obrotro.CloudServices.Security.CCAuth
 			{
 				// Native code receives function pointers for these callbacks, so it can pull the
 				// request content and headers.
-				var contentCallback = _ccauthHandle.GetContentCallback(request.Content, null);
-				var headerCallback = _ccauthHandle.GetHeaderCallback(request.Headers);
+				// Held in fields so they stay reachable until the native completion callback.
+				_contentCallback = _ccauthHandle.GetContentCallback(request.Content, null);
+				_headerCallback = _ccauthHandle.GetHeaderCallback(request.Headers);
 
 				requestInfo.method = (int)request.Method;
 				requestInfo.url = request.Uri;
 				requestInfo.userdata = IntPtr.Zero;
-				requestInfo.content_callback = contentCallback != null ? Marshal.GetFunctionPointerForDelegate(contentCallback) : IntPtr.Zero;
-				requestInfo.header_callback = headerCallback != null ? Marshal.GetFunctionPointerForDelegate(headerCallback) : IntPtr.Zero;
+				requestInfo.content_callback = _contentCallback != null ? Marshal.GetFunctionPointerForDelegate(_contentCallback) : IntPtr.Zero;
+				requestInfo.header_callback = _headerCallback != null ? Marshal.GetFunctionPointerForDelegate(_headerCallback) : IntPtr.Zero;
 			}
 
 			// Both structures are copied into native memory before the call. They stay allocated
@@ -228,6 +229,8 @@ namespace Obrotro.CloudServices.Security.CCAuth
 		#endregion Private Methods
 
 		private readonly ValidateIdentityCompletionCallback _validateIdentityCompletionCallback;
+		private ResponseCallback _contentCallback;
+		private HeaderCallback _headerCallback;
 		private readonly NativeMethods _nativeMethods;
 
 		private IdentityValidationContext _validationContext;
