@@ -48,6 +48,17 @@ namespace AutoUpdater.Tests
         }
 
         [Fact]
+        public void RetryLimitOfOne_UploadsOnce()
+        {
+            using var machine = new TestMachine();
+            TestMachine.SetMachineValue(TestMachine.AgentAdministration, "AutoUpdaterLoggerRetryLimit", 1, RegistryValueKind.DWord);
+            File.WriteAllText(Path.Combine(machine.InstallLogFolder, "GALNOZOConnector_20261201093000_1234_x64.log"), "bundle installed\r\n");
+
+            Assert.Equal(0, machine.Run(Logger, TestMachine.ConnectionString, TestMachine.QueueName, "tx-logger").ExitCode);
+            Assert.Contains("LogEntry=bundle installed", Assert.Single(QueuedMessages(machine)));
+        }
+
+        [Fact]
         public void UpdaterEntriesAndNewInstallLogs_AreUploaded_AndTheCutoffsMoveForward()
         {
             using var machine = new TestMachine();
