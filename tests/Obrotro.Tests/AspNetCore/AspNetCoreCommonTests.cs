@@ -36,5 +36,13 @@ namespace Obrotro.Tests.AspNetCore
             Assert.Equal("trust", parser.GetServiceName("https://trust.example.net/"));
             Assert.Equal(string.Empty, parser.GetCustomerId(" "));
         }
+
+        [Fact]
+        public void UrlParserLeavesTheQueryOutOfTheCustomerId()
+        {
+            IUrlParser parser = new UrlParser();
+            Assert.Equal("acme", parser.GetCustomerId("https://core-eastus.example.net/acme?x=1"));
+            Assert.Equal(string.Empty, parser.GetCustomerId("https://core-eastus.example.net/?x=1"));
+        }
     }
 }
