@@ -1246,7 +1246,7 @@ namespace Obrotro.CloudServices.AgentSystem.Contracts
                         }
                     }
 
-                    task.Settings.RestartCount = int.MaxValue;
+                    task.Settings.RestartCount = 999;
                     task.Settings.StartWhenAvailable = true;
                     task.Settings.MultipleInstances = TaskInstancesPolicy.IgnoreNew;
 
