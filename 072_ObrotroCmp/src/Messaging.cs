@@ -89,6 +89,7 @@ namespace Obrotro.Cmp
 			this.sdkParent.BeginInternalDispatch(() =>
 			{
 				Exception error;
+				bool queued = false;
 				if (!this.sdkParent.SessionManager.IsCmpAvailable)
 				{
 					error = new CmpException(Properties.Resources.CmpUnavailableExceptionMsg);
@@ -112,6 +113,7 @@ namespace Obrotro.Cmp
 								// still find this entry.
 								this.pendingOperations[sms.Id] =
 									new KeyValuePair<CmpAsync, Sms>(ar, sms);
+								queued = true;
 							}
 
 							int rc = messageObject.SendSMS(phoneNumber, sms.Id, smsText);
@@ -141,7 +143,11 @@ namespace Obrotro.Cmp
 				{
 					lock (this.stateLock)
 					{
-						this.pendingOperations.Remove(sms.Id);
+						if (queued && !this.pendingOperations.Remove(sms.Id))
+						{
+							// Already completed by a disconnect or reply while the call was in progress
+							return;
+						}
 					}
 
 					// Callback on any exception
