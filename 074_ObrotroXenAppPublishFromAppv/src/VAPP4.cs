@@ -119,6 +119,7 @@ namespace Obrotro.XenApp.PublishFromAppv {
                 Bitmap Bitmap = sysIcon.ToBitmap();
 
                 Bitmap.Save(memstream,ImageFormat.Bmp);
+                memstream.Seek(0, SeekOrigin.Begin );
                 MyBitmapImage.BeginInit();
                 MyBitmapImage.StreamSource = memstream;
                 MyBitmapImage.EndInit();
