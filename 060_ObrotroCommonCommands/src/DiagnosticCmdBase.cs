@@ -108,7 +108,7 @@ namespace Obrotro.Common.Commands
 
             IntPtr raw = sessions.Sessions;
 
-            for (int i = 0, offset = (int)raw; i < sessions.numOfSessions;
+            for (long i = 0, offset = raw.ToInt64(); i < sessions.numOfSessions;
                 i++, offset += Marshal.SizeOf(typeof(CdfSvcLib._TRACE_SESSIONS)))
             {
                 // No need to destroy recursively because all fields are basic types.
@@ -181,7 +181,7 @@ namespace Obrotro.Common.Commands
             // address plus i times the struct size.
             IntPtr ptr = providers.Providers;
 
-            for (int i = 0, offset = (int)ptr; i < providers.numOfProviders;
+            for (long i = 0, offset = ptr.ToInt64(); i < providers.numOfProviders;
                 i++, offset += Marshal.SizeOf(typeof(CdfSvcLib._TRACE_PROVIDER)))
             {
                 // No need to destroy recursively because all fields are basic types.
