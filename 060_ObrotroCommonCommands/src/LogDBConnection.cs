@@ -318,6 +318,7 @@ namespace Obrotro.Common.Commands
                         LogDBConnection.ProviderVersion = Convert.ToDecimal(LogDBConnection.ProviderVersionString.Substring(0, d2), provider);
                         LogDBConnection.ProviderVersionLevel = Convert.ToDecimal(LogDBConnection.ProviderVersionString.Substring((d2 + 1), (d4 - d2 - 1)), provider);
                     }
+                    rso.Close();
                 }
             }
 
