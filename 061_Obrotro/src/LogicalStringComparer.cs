@@ -46,7 +46,8 @@ namespace Obrotro
                 throw new System.ArgumentNullException(nameof(obj));
             }
 
-            return obj.GetHashCode();
+            // Logical equality ignores case and numeric formatting, so only a constant hash agrees with Equals.
+            return 0;
         }
 
         public bool Equals(string x, string y)
