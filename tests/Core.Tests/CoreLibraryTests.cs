@@ -1,9 +1,12 @@
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Obrotro;
+using Obrotro.Collections;
 using Obrotro.ComponentModel;
 using Obrotro.Linq;
 using Xunit;
@@ -24,7 +27,23 @@ namespace Core.Tests
             public bool Open { get => _open; set { _open = value; Raise(); } }
             public string Name { get => _name; set { _name = value; Raise(); } }
 
+            public void RaiseAll() => Raise(null);
+
             private void Raise([CallerMemberName] string name = null) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+        }
+
+        private sealed class Reloading : ObservableCollection<int>
+        {
+            public Reloading(params int[] items) : base(items)
+            {
+            }
+
+            public void Reload(params int[] items)
+            {
+                Items.Clear();
+                items.ToList().ForEach(Items.Add);
+                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+            }
         }
 
         private sealed class Target
@@ -117,6 +136,98 @@ namespace Core.Tests
 
                 source.Name = "second";
                 Assert.Equal("SECOND", target.Label);
+            }
+        }
+
+        [Fact]
+        public void ActiveConcat_ReadsBackAListThatWasReloaded()
+        {
+            var first = new Reloading(1, 2);
+            var second = new Reloading(3);
+            var view = first.ActiveConcat(second);
+
+            first.Reload(4, 5);
+            Assert.Equal(new[] { 4, 5, 3 }, view);
+
+            second.Reload(6, 7);
+            Assert.Equal(new[] { 4, 5, 6, 7 }, view);
+        }
+
+        [Fact]
+        public void ActiveWhere_KeepsOrderWhenAShownItemMovesOntoAHiddenOne()
+        {
+            var items = new ObservableCollection<int> { 1, 5, 0, 7 };
+            var view = items.ActiveWhere(i => i > 2);
+
+            items.Move(3, 2);
+
+            Assert.Equal(new[] { 5, 7 }, view);
+        }
+
+        [Fact]
+        public void ActiveSelectMany_MovesABlockToTheEnd()
+        {
+            var items = new ObservableCollection<int> { 1, 2, 3 };
+            var view = items.ActiveSelectMany(i => new[] { i, i * 10 });
+
+            items.Move(0, 2);
+
+            Assert.Equal(new[] { 2, 20, 3, 30, 1, 10 }, view);
+        }
+
+        [Fact]
+        public void ActiveOrderBy_KeepsSourceOrderForAnAppendedEqualKey()
+        {
+            var items = new ObservableCollection<Notifying> { new Notifying { N = 1, Name = "a" } };
+            var sorted = items.ActiveOrderBy(i => i.N);
+
+            items.Add(new Notifying { N = 1, Name = "b" });
+
+            Assert.Equal(new[] { "a", "b" }, sorted.Select(i => i.Name));
+        }
+
+        [Fact]
+        public void ActiveExcept_ShowsAReplacedItem()
+        {
+            var items = new ObservableCollection<int> { 1, 2, 3 };
+            var view = items.ActiveExcept(new[] { 2 });
+
+            items[0] = 4;
+
+            Assert.Equal(new[] { 4, 3 }, view);
+        }
+
+        [Fact]
+        public void ActiveIntersect_DropsAnItemEqualUnderTheComparer()
+        {
+            var second = new ObservableCollection<string> { "A" };
+            var view = new[] { "a", "b" }.ActiveIntersect(second, StringComparer.OrdinalIgnoreCase);
+
+            second.Remove("A");
+
+            Assert.Empty(view);
+        }
+
+        [Fact]
+        public void ReverseDictionary_RemovesAPairOnlyWhenItsValueMatches()
+        {
+            ICollection<KeyValuePair<int, string>> names = new ReverseDictionary<string, int> { { 1, "one" } };
+
+            Assert.False(names.Remove(new KeyValuePair<int, string>(1, "two")));
+            Assert.True(names.Remove(new KeyValuePair<int, string>(1, "one")));
+            Assert.Empty(names);
+        }
+
+        [Fact]
+        public void PropertyRelay_IgnoresAChangeOfAllProperties()
+        {
+            var source = new Notifying { Name = "first" };
+            var target = new Target();
+
+            using (source.ConnectProperty("Name", target, "Label"))
+            {
+                source.RaiseAll();
+                Assert.Equal("first", target.Label);
             }
         }
     }
