@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using Microsoft.Win32;
+using Obrotro.Common.Commands;
 using Obrotro.Common.Commands.Data;
 using Xunit;
 
@@ -203,6 +204,43 @@ namespace CommonCommands.Tests
             var error = Assert.Single(errors);
             Assert.Equal("Provider=SQLOLEDB.1;Data Source=127.0.0.1", error.TargetObject);
             Assert.Equal("An unexpected error occurred while reading the configuration log.\nSystem.Data.OleDb is not supported on this platform.", error.Exception.Message);
+        }
+
+        [Fact]
+        public void GetCtxConfigurationLogReport_FindsADataLinkFileRelativeToTheShellLocation()
+        {
+            File.WriteAllText(Path.Combine(_dir, "log.udl"), "[oledb]\r\n; Everything after this line is an OLE DB initstring\r\nProvider=SQLOLEDB.1;Data Source=127.0.0.1\r\n");
+
+            _pwsh.Run($"Push-Location '{_dir}'; try {{ Get-CtxConfigurationLogReport -DataLinkPath log.udl -ItemType Application }} finally {{ Pop-Location }}", out var errors);
+
+            Assert.Equal("Provider=SQLOLEDB.1;Data Source=127.0.0.1", Assert.Single(errors).TargetObject);
+        }
+
+        [Fact]
+        public void EnvironmentVariableExpansion_ExpandsTheReferencesInARemoteValue()
+        {
+            var previousRoot = Environment.GetEnvironmentVariable("OBROTRO_REGISTRY_ROOT");
+            Environment.SetEnvironmentVariable("OBROTRO_REGISTRY_ROOT", Path.Combine(_dir, "registry"));
+            try
+            {
+                using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion"))
+                {
+                    key.SetValue("SystemRoot", @"C:\Windows");
+                }
+                using (var key = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\Session Manager\Environment"))
+                {
+                    key.SetValue("TEMP", @"%SystemRoot%\TEMP", RegistryValueKind.ExpandString);
+                }
+
+                using (var expansion = new EnvironmentVariableExpansion("localhost"))
+                {
+                    Assert.Equal(@"C:\Windows\TEMP\setup.exe", expansion.ExpandEnvironmentVariables(@"%TEMP%\setup.exe"));
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("OBROTRO_REGISTRY_ROOT", previousRoot);
+            }
         }
     }
 }
