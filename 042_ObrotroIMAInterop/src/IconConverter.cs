@@ -92,6 +92,11 @@ namespace Obrotro.IMA.Interop
             
             if (wApiRetval != NativeMethods.ERROR_SUCCESS || iEntriesRead == 0)
             {
+                if (strResult != IntPtr.Zero)
+                {
+                    NativeMethods.NetApiBufferFree(strResult);
+                }
+
                 return results;
             }
 
@@ -139,6 +144,8 @@ namespace Obrotro.IMA.Interop
                     }
                 }
             }
+
+            NativeMethods.NetApiBufferFree(strResult);
 
             return results;
         }
@@ -197,6 +204,10 @@ namespace Obrotro.IMA.Interop
                 ref int entriesread,
                 ref int totalentries,
                 ref int resume_handle);
+
+            /// <summary>Frees the buffer that NetShareEnum allocates.</summary>
+            [DllImport("Netapi32.dll")]
+            public static extern int NetApiBufferFree(IntPtr Buffer);
 
             /// <summary>SHARE_INFO_1 share information structure.</summary>
             public struct SHARE_INFO_1
