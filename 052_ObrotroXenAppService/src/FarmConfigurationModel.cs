@@ -1015,7 +1015,8 @@ namespace Obrotro.XenApp.Service
             string resultString = null;
             result = ImaInterop.ComSrv.StoreLoggingConfiguration(loggingConfiguration, out outputResult, out resultString);
 
-            Handler.CheckImaError(result, LocalizedStrings.ErrorWritingFarmConfiguration, "SetFarmMemoryOptSetting", null);
+            if (Handler.CheckImaError(result, LocalizedStrings.ErrorWritingFarmConfiguration, "SetFarmMemoryOptSetting", null))
+                Handler.CheckImaError(outputResult, resultString, "StoreLoggingConfiguration", null);
         }
         #endregion
         #region SaveMemorySettings
