@@ -98,6 +98,15 @@ namespace XenAppCommands.Tests
             Assert.Contains("Accessories", applications.Select(o => o.BaseObject.ToString()));
         }
 
+        /// <summary>A folder whose name begins a sibling's name holds none of that sibling's folders.</summary>
+        [Fact]
+        public void Folders_UnderAFolderAreNotThoseOfASiblingItsNameBegins()
+        {
+            _pwsh.Strings("New-XAFolder Applications/Fin; New-XAFolder Applications/Fin/Reports");
+            Assert.Equal(new[] { "Applications/Fin/Reports" }, _pwsh.Strings("(Get-XAFolder Applications/Fin -Recurse).FolderPath"));
+            _pwsh.Strings("Remove-XAFolder Applications/Fin/Reports; Remove-XAFolder Applications/Fin");
+        }
+
         [Fact]
         public void WorkerGroups_TakeServersAndMoveBetweenFolders()
         {

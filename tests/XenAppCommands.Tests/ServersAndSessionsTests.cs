@@ -44,6 +44,15 @@ namespace XenAppCommands.Tests
             Assert.Equal("SetServerData", _pwsh.ErrorId("Set-XAServerEdition NO-SUCH-SRV -Edition Platinum"));
         }
 
+        /// <summary>A server name that names no server does not keep the hotfixes of the next ones from being read.</summary>
+        [Fact]
+        public void Hotfixes_OfTheServersAfterAnUnknownNameAreRead()
+        {
+            Assert.Equal(new[] { "XA650W2K8R2X64R01" },
+                _pwsh.Run("(Get-XAServerHotfix -ServerName NO-SUCH-SRV,XA-SRV03).HotfixName", out var errors).Select(o => o.ToString()));
+            Assert.Equal("GetUidByName", Assert.Single(errors).FullyQualifiedErrorId.Split(',')[0]);
+        }
+
         [Fact]
         public void Counters_OfAServerAreItsSessionsTotalsAndACapIsKept()
         {

@@ -26,6 +26,13 @@ namespace XenAppCommands.Tests
             Assert.Equal(new[] { "Zone-A", "Zone-B" }, _pwsh.Strings("(Get-ChildItem XenApp:/Zones).ZoneName | Sort-Object"));
         }
 
+        /// <summary>Each child of a XenApp: folder is written with its own path, not its parent's.</summary>
+        [Fact]
+        public void DriveChildren_CarryTheirOwnPaths()
+        {
+            Assert.Equal(new[] { "Zone-A", "Zone-B" }, _pwsh.Strings("(Get-ChildItem XenApp:/Zones).PSChildName | Sort-Object"));
+        }
+
         [Fact]
         public void Servers_AreSelectedByZoneAndByWildcard()
         {
