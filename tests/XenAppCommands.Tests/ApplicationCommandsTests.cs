@@ -81,6 +81,15 @@ namespace XenAppCommands.Tests
             }
         }
 
+        /// <summary>A relative ICA file path is taken from the current location.</summary>
+        [Fact]
+        public void IcaFile_WithARelativePathIsWrittenInTheCurrentLocation()
+        {
+            string dir = Directory.CreateTempSubdirectory().FullName;
+            Assert.Equal(new[] { "True" }, _pwsh.Strings($"Push-Location '{dir}'; New-XAIcaFile Calculator -FilePath launch.ica; Pop-Location; Test-Path '{dir}/launch.ica'"));
+            Directory.Delete(dir, true);
+        }
+
         [Fact]
         public void ContentItems_ArePublishedAndChanged()
         {
