@@ -77,6 +77,15 @@ namespace XenAppCommands.Tests
             Assert.Equal("BatchResolveAccountNameToDN", _pwsh.ErrorId(@"Add-XAApplicationAccount Ledger OBROTRO\nobody"));
         }
 
+        /// <summary>An account given as an object's "@{...}" text, as Import-Csv rows give, is read from its last property.</summary>
+        [Fact]
+        public void ApplicationAccounts_GivenAsObjectTextAreAdded()
+        {
+            _pwsh.Strings("New-XAApplication -ApplicationType ServerInstalled -DisplayName Journal -CommandLineExecutable journal.exe -ServerNames XA-SRV02");
+            var report = _pwsh.Run(@"(Add-XAApplicationAccount Journal ([pscustomobject]@{ AccountDisplayName = 'OBROTRO\carol' })).Accounts | ForEach-Object AccountDisplayName", out _);
+            Assert.Equal(new[] { @"OBROTRO\carol" }, report.Select(o => o.BaseObject.ToString()));
+        }
+
         [Fact]
         public void Folders_AreCreatedListedMovedAndRemoved()
         {
