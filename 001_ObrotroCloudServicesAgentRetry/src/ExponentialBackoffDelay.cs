@@ -55,10 +55,10 @@ namespace Obrotro.CloudServices.Agent.Retry
 
 			// Spread is plus or minus one third of the value; for 4000 ms the result falls between
 			// about 2667 and 5333 ms.
-			double quarter = value / 3;
-			double randomWithinQuarter = (_rand.NextDouble() - 0.5) * (quarter * 2);
+			double third = value / 3;
+			double randomWithinThird = (_rand.NextDouble() - 0.5) * (third * 2);
 
-			return TimeSpan.FromMilliseconds(value + randomWithinQuarter);
+			return TimeSpan.FromMilliseconds(value + randomWithinThird);
 		}
 	}
 }
