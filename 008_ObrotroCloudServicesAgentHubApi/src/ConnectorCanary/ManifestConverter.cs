@@ -34,14 +34,14 @@ namespace Obrotro.CloudServices.AgentHub.Api.ConnectorCanary
             // connector shape; ManifestReleaseInfo has no such property. Its presence counts even
             // when its value is null.
             var bootstrapperVersion = jobject.GetValue(nameof(ConnectorManifest.BootstrapperVersion), StringComparison.OrdinalIgnoreCase);
-            var objectType1 = bootstrapperVersion is null ? typeof(ManifestReleaseInfo) : typeof(ConnectorNewManifest);
+            var manifestType = bootstrapperVersion is null ? typeof(ManifestReleaseInfo) : typeof(ConnectorNewManifest);
 
             // A caller-supplied instance is reused only when it already has the chosen type;
             // otherwise a fresh one is built through the resolver so serializer settings still
             // apply.
-            if (existingValue is null || existingValue.GetType() != objectType1)
+            if (existingValue is null || existingValue.GetType() != manifestType)
             {
-                var contract = serializer.ContractResolver.ResolveContract(objectType1);
+                var contract = serializer.ContractResolver.ResolveContract(manifestType);
                 existingValue = contract.DefaultCreator();
             }
 

@@ -30,13 +30,13 @@ namespace Obrotro.CloudServices.AgentHub.Api.ConnectorCanary
             // PreRequisiteMandatory, matched case-insensitively, exists only on ConnectorManifest,
             // so its presence selects that type; without it only Id is read.
             var mandatory = jobject.GetValue(nameof(ConnectorManifest.PreRequisiteMandatory), StringComparison.OrdinalIgnoreCase);
-            var objectType1 = mandatory is null ? typeof(StableManifestReleaseInfo) : typeof(ConnectorManifest);
+            var manifestType = mandatory is null ? typeof(StableManifestReleaseInfo) : typeof(ConnectorManifest);
 
             // An existing instance is kept only if its type matches the choice; otherwise the
             // resolver's default creator builds one.
-            if (existingValue is null || existingValue.GetType() != objectType1)
+            if (existingValue is null || existingValue.GetType() != manifestType)
             {
-                var contract = serializer.ContractResolver.ResolveContract(objectType1);
+                var contract = serializer.ContractResolver.ResolveContract(manifestType);
                 existingValue = contract.DefaultCreator();
             }
 
