@@ -84,9 +84,9 @@ namespace Obrotro.CloudServices.AgentWatchDog.ServiceBus
                 _logContext.Log.Error("Get EdgeServer " + _settings.RegistrySettings.EdgeServerId + " failed for edgeServer : " + ex.Response.ReasonPhrase);
                 throw;
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                _logContext.Log.Error("Get EdgeServer " + _settings.RegistrySettings.EdgeServerId + " unexpected failed for edgeServer : " + ex2.Message);
+                _logContext.Log.Error("Get EdgeServer " + _settings.RegistrySettings.EdgeServerId + " unexpected failed for edgeServer : " + ex.Message);
                 throw;
             }
         }

@@ -189,7 +189,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.ServiceBus
                     _trace.Log.Information("Started On Premise WCF interface " + ServicePath);
                     opened = true;
                 }
-                catch (Exception ex6)
+                catch (Exception ex)
                 {
                     if (!opened)
                     {
@@ -197,7 +197,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.ServiceBus
                         // new one.
                         _host?.Abort();
                     }
-                    _trace.Log.Critical(Resources.AgentFoundationServiceBusError + ex6?.ToString());
+                    _trace.Log.Critical(Resources.AgentFoundationServiceBusError + ex?.ToString());
                 }
                 if (!opened)
                 {
@@ -243,9 +243,9 @@ namespace Obrotro.CloudServices.AgentWatchDog.ServiceBus
             {
                 _trace.Log.Critical(string.Format(Resources.TimeoutStopingService, tex));
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                _trace.Log.Critical(string.Format(Resources.HostingStopError, ex2));
+                _trace.Log.Critical(string.Format(Resources.HostingStopError, ex));
             }
             finally
             {
