@@ -84,8 +84,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Contracts
                 return endpoints;
             }
 
-            var empty = new List<string>();
-            return empty;
+            return new List<string>();
         }
     }
 }

@@ -7,8 +7,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.Registry
     {
         public IRegistry Create()
         {
-            var registry = new RegistryWrap();
-            return registry;
+            return new RegistryWrap();
         }
     }
 }
