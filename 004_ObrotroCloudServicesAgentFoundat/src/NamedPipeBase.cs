@@ -139,8 +139,7 @@ namespace Obrotro.CloudServices.AgentFoundation.Common.NamedPipe
                 });
 
                 await WriteToPipeAsync(pipe, message, cancellationToken).ConfigureAwait(false);
-                var response = await responseTask.Task.ConfigureAwait(false);
-                return response;
+                return await responseTask.Task.ConfigureAwait(false);
             }
             catch (TimeoutException ex)
             {

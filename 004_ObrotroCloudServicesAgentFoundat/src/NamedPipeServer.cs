@@ -286,9 +286,7 @@ public class NamedPipeServer : NamedPipeBase, IDisposable
             }
         });
 
-        var result = await Task.WhenAll(tasks).ConfigureAwait(false);
-
-        return result;
+        return await Task.WhenAll(tasks).ConfigureAwait(false);
     }
 
     /// <inheritdoc />
