@@ -31,15 +31,13 @@ namespace Obrotro.CloudServices.AgentFoundation.OnPremiseCommon.ProxyManager
         public bool SetProxy(string proxy, string bypassList)
         {
             ServiceWebProxy webProxy = new ServiceWebProxy();
-            bool setProxySuccess = webProxy.SetProxy(proxy, bypassList);
-            return setProxySuccess;
+            return webProxy.SetProxy(proxy, bypassList);
         }
 
         public bool ClearProxy()
         {
             ServiceWebProxy webProxy = new ServiceWebProxy();
-            bool clearSuccess = webProxy.ClearProxy();
-            return clearSuccess;
+            return webProxy.ClearProxy();
         }
     }
 }
