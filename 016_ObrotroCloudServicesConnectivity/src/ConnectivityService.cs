@@ -26,8 +26,7 @@ namespace Obrotro.CloudServices.ConnectivityCheck
             if (serviceBusUri != null)
                 return CheckConnectivity.ForServiceBus(serviceBusUri);
 
-            IConnectivityCheck check = new NopConnectivityCheck("Pre-Registration Servicebus Connectivity Check");
-            return check;
+            return new NopConnectivityCheck("Pre-Registration Servicebus Connectivity Check");
         }
 
         public IConnectivityCheck ForWorkspacesApi(Uri galnozoServiceUri, string friendlyName)
