@@ -1111,8 +1111,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Contracts
         {
             serviceControllerWrapperFactory = serviceControllerWrapperFactory ?? new ServiceControllerWrapperFactory();
 
-            var scService = serviceControllerWrapperFactory.GetServices().FirstOrDefault(x => x.ServiceName.ToLowerInvariant().Equals(serviceName.ToLowerInvariant()));
-            return scService;
+            return serviceControllerWrapperFactory.GetServices().FirstOrDefault(x => x.ServiceName.ToLowerInvariant().Equals(serviceName.ToLowerInvariant()));
         }
     }
 }

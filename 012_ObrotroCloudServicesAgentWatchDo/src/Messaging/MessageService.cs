@@ -213,9 +213,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Messaging
                         // Call reboot edge server API to avoid soft connect due to address format change.
                         await agentHubClient.RebootEdgeServer(new EdgeServerRebootModel { EdgeServerId = this._settings.RegistrySettings.EdgeServerId, CustomerId = this._settings.RegistrySettings.CustomerName}, cancellationToken).ConfigureAwait(false);
                     }
-                    var messageResponse = new MessageResponse { EdgeServerMessageResponse = response, HttpStatusCode = HttpStatusCode.OK };
-
-                    return messageResponse;
+                    return new MessageResponse { EdgeServerMessageResponse = response, HttpStatusCode = HttpStatusCode.OK };
                 }
             }
             catch (OperationCanceledException)
@@ -230,8 +228,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Messaging
                 this._logContext.Log.Error("Encountered an unexpected exception while posting the current status to AgentHub. : {0}", responseContent);
                 // Keeps only the status code, which ToMessagingEvent maps to Deleted or
                 // Disconnected.
-                var messageResponse = new MessageResponse { HttpStatusCode = ex.Response?.StatusCode };
-                return messageResponse;
+                return new MessageResponse { HttpStatusCode = ex.Response?.StatusCode };
             }
             catch (Exception ex)
             {

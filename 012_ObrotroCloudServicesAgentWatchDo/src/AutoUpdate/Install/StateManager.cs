@@ -46,8 +46,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.AutoUpdate.Install
             {
                 // A missing value reads back as an empty string, which deserializes to null here.
                 var dataStr = _dataAccess.GetRegistryValue("SOFTWARE\\Obrotro\\CloudServices\\AgentFoundation", _propertyName, string.Empty);
-                var state = JsonConvert.DeserializeObject<T>(dataStr);
-                return state;
+                return JsonConvert.DeserializeObject<T>(dataStr);
             }
             catch (Exception e)
             {
