@@ -51,7 +51,7 @@ namespace Obrotro.CloudServices.AgentSystem
 
                                 // Only the first upgrade code is compared, and the comparison
                                 // ignores case.
-                                string receivedUpgradeCode = (upgradeCodes.Length == 0) ? (string)null : upgradeCodes[0];
+                                string receivedUpgradeCode = (upgradeCodes.Length == 0) ? null : upgradeCodes[0];
 
                                 if (receivedUpgradeCode == null ||
                                     !upgradeCode.Equals(receivedUpgradeCode, StringComparison.OrdinalIgnoreCase))
