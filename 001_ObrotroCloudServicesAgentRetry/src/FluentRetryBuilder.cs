@@ -40,7 +40,7 @@ namespace Obrotro.CloudServices.Agent.Retry
 		{
 			// Zero is the policy's unlimited-attempts marker, matching
 			// RetryPolicy.UnlimitedAttempts.
-			_maxTries = 0;
+			_maxTries = RetryPolicy.UnlimitedAttempts;
 			return this;
 		}
 

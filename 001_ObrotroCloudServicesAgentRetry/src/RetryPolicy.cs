@@ -17,7 +17,7 @@ namespace Obrotro.CloudServices.Agent.Retry
 			if (algorithm == null) throw new ArgumentNullException(nameof(algorithm));
 			if (detector == null) throw new ArgumentNullException(nameof(detector));
 			// Zero means unlimited; any other value must be at least 1.
-			if (maxTries != 0 && maxTries < 1) throw new ArgumentOutOfRangeException(nameof(maxTries));
+			if (maxTries != UnlimitedAttempts && maxTries < 1) throw new ArgumentOutOfRangeException(nameof(maxTries));
 
 			DelayAlgorithm = algorithm;
 			Detector = detector;
@@ -28,7 +28,7 @@ namespace Obrotro.CloudServices.Agent.Retry
 		{
 			// With a limit of 3, attempts 1 and 2 may retry and the error from attempt 3 is
 			// rethrown.
-			return (_maxAttempts == 0 || attempt < _maxAttempts) 
+			return (_maxAttempts == UnlimitedAttempts || attempt < _maxAttempts) 
 				&& Detector.IsTransient(error);
 		}
 
