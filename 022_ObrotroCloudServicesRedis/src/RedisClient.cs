@@ -140,9 +140,7 @@ namespace Obrotro.CloudServices.Redis
                 return (T)(object)result.ToString();
             }
 
-            var returnVal = JsonConvert.DeserializeObject<T>(result);
-
-            return returnVal;
+            return JsonConvert.DeserializeObject<T>(result);
         }
 
         /// <summary>
@@ -409,9 +407,7 @@ namespace Obrotro.CloudServices.Redis
 
             var database = await GetDatabase(cancellationToken).ConfigureAwait(false);
 
-            var returnVal = await database.SetContainsAsync(key, value).ConfigureAwait(false);
-
-            return returnVal;
+            return await database.SetContainsAsync(key, value).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -582,8 +578,7 @@ namespace Obrotro.CloudServices.Redis
 
             var database = await GetDatabase(cancellationToken).ConfigureAwait(false);
             // Returns false when the key did not exist.
-            var returnVal = await database.KeyDeleteAsync(key).ConfigureAwait(false);
-            return returnVal;
+            return await database.KeyDeleteAsync(key).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -612,8 +607,7 @@ namespace Obrotro.CloudServices.Redis
 
             var database = await GetDatabase(cancellationToken).ConfigureAwait(false);
             // Null when the key or the member does not exist.
-            var returnVal = await database.SortedSetScoreAsync(key, value).ConfigureAwait(false);
-            return returnVal;
+            return await database.SortedSetScoreAsync(key, value).ConfigureAwait(false);
         }
 
         /// <summary>
