@@ -868,11 +868,11 @@ namespace Obrotro.CloudServices.Redis
             // Each value is converted to RedisValue through dynamic dispatch, so only types that
             // RedisValue converts from implicitly (such as string, numbers, bool and byte[]) are
             // accepted. Other types throw at runtime.
-            var values2 = values?.Select(v => (RedisValue)(dynamic)v).ToArray();
+            var redisValues = values?.Select(v => (RedisValue)(dynamic)v).ToArray();
 
             // RedisResult is cast to T through its explicit conversion operators, resolved at
             // runtime in the same way as the arguments.
-            dynamic result = await database.ScriptEvaluateAsync(script, redisKeys, values2).ConfigureAwait(false);
+            dynamic result = await database.ScriptEvaluateAsync(script, redisKeys, redisValues).ConfigureAwait(false);
 
             return (typeof(T) == typeof(CacheResult))
                 // T is Nullable<U> - wrap the result
