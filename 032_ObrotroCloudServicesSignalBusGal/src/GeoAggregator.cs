@@ -237,8 +237,7 @@ namespace Obrotro.CloudServices.SignalBus.Galnozo
         {
             // Regions appear once per connected entry, so a region can repeat if it has more than
             // one address.
-            var resultListToReturn = _connections.Where(x => x.Value.IsConnected).Select(x => x.Key.Geo).ToList();
-            return resultListToReturn;
+            return _connections.Where(x => x.Value.IsConnected).Select(x => x.Key.Geo).ToList();
         }
         internal bool AddConnection(MessagingGeoConnectUrl geoConnectUrl, MessagingGeoConnection messagingGeoConnection)
         {
