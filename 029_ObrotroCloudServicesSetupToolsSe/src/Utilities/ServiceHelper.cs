@@ -95,8 +95,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup.UI.Utilities
             {
                 using (var registryClient = GetRegistryTermsOfServiceClient(customerName))
                 {
-                    var termsOfServiceAgreementModel = await registryClient.SetCustomerTermsOfService(agreement);
-                    return termsOfServiceAgreementModel;
+                    return await registryClient.SetCustomerTermsOfService(agreement);
                 }
             }
             catch (Exception ex)
@@ -152,10 +151,9 @@ namespace Obrotro.CloudServices.SetupTools.Setup.UI.Utilities
 
             var token = sharedProperties.GetSharedProperty<string, string>("CwsToken");
 
-            var registryClient = new RegistryCustomerTermsOfServiceClient(
+            return new RegistryCustomerTermsOfServiceClient(
                 serviceUri,
                 new RequestSettings { BearerToken = token });
-            return registryClient;
         }
 
         /// <summary>
