@@ -4029,10 +4029,10 @@ namespace Obrotro.CloudServices.Core.ApiClient
 
         // Ids are sent as one comma-separated query value, for example "a,b,c".
         var idList = string.Join(",", ids);
-        var params1 = new KeyValuePair<string, string>("ids", idList);
+        var idsParameter = new KeyValuePair<string, string>("ids", idList);
 
         using (var response = await SendAsync(
-          () => this.RawGetAsync(cancellationToken, BaseCustomerLookupUri, params1)
+          () => this.RawGetAsync(cancellationToken, BaseCustomerLookupUri, idsParameter)
           )
           .ConfigureAwait(false))
         {
