@@ -25,11 +25,11 @@ namespace Obrotro.CloudServices.SetupTools
 
                 // The Global\ prefix makes the name visible across all sessions. Format "N" gives
                 // 32 hex digits without hyphens.
-                string str = "Global\\ObrotroCloudServicesSetupTools-SingleInstanceManager-" + applicationId.ToString("N");
+                string eventName = "Global\\ObrotroCloudServicesSetupTools-SingleInstanceManager-" + applicationId.ToString("N");
 
                 // Manual reset, initially not signaled. createdNew is false when another instance
                 // already created the event.
-                EventWaitHandle = EventWaitHandleAcl.Create(false, EventResetMode.ManualReset, str, out bool createdNew, security);
+                EventWaitHandle = EventWaitHandleAcl.Create(false, EventResetMode.ManualReset, eventName, out bool createdNew, security);
                 // The handle stays open until Dispose. While any instance holds it, later
                 // instances see false here.
                 IsFirstInstance = createdNew;
