@@ -51,9 +51,9 @@ namespace Obrotro.CloudServices.SetupTools.Setup.MetaInstaller.Internal
             {
                 LocalTrace.WriteLine("BundleCondition: Id={0}, Condition={1}, Message={2}", condition.Id, condition.Condition, condition.Message);
             }
-            foreach (KeyValuePair<string, BundlePackageProperties> pair2 in PackagePropertiesMap.OrderBy((KeyValuePair<string, BundlePackageProperties> x) => x.Key))
+            foreach (KeyValuePair<string, BundlePackageProperties> packageEntry in PackagePropertiesMap.OrderBy((KeyValuePair<string, BundlePackageProperties> x) => x.Key))
             {
-                LocalTrace.WriteLine("PackageProperties: Package={0}, DisplayName={1}, LogPathVariable={2}, RollbackLogPathVariable={3}", pair2.Value.Package, pair2.Value.DisplayName, pair2.Value.LogPathVariable, pair2.Value.RollbackLogPathVariable);
+                LocalTrace.WriteLine("PackageProperties: Package={0}, DisplayName={1}, LogPathVariable={2}, RollbackLogPathVariable={3}", packageEntry.Value.Package, packageEntry.Value.DisplayName, packageEntry.Value.LogPathVariable, packageEntry.Value.RollbackLogPathVariable);
             }
         }
 
