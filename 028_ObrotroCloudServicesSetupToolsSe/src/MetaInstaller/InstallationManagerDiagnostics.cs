@@ -17,7 +17,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup.MetaInstaller
             this.Bootstrapper = bootstrapper;
             // Subscription happens first so that events raised after construction are traced; the
             // command and variables are logged once here, at construction.
-            this.TraceEvents((object) bootstrapper, "Bootstrapper");
+            this.TraceEvents(bootstrapper, "Bootstrapper");
             this.TraceCommand(bootstrapper);
             this.TraceVariables(bootstrapper);
         }
@@ -27,7 +27,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup.MetaInstaller
             // Formatting is skipped when there are no arguments, so a message containing braces
             // but no arguments is logged as is instead of throwing FormatException.
             string message = args == null || args.Length == 0 ? format : string.Format(format, args);
-            LocalTrace.WriteLine(string.Format("{0}: {1}", (object) level, (object) message));
+            LocalTrace.WriteLine(string.Format("{0}: {1}", level, message));
             this.Bootstrapper.Engine.Log(level, message);
         }
 
@@ -44,7 +44,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup.MetaInstaller
                 // CreateDelegate binds the proxy's Invoke to each event's own handler type; this
                 // only works while every event's delegate takes (object, an EventArgs-derived
                 // type), otherwise it throws and the constructor fails.
-                System.Delegate eventHandler = System.Delegate.CreateDelegate(@event.EventHandlerType, (object) proxy, method);
+                System.Delegate eventHandler = System.Delegate.CreateDelegate(@event.EventHandlerType, proxy, method);
                 @event.AddEventHandler(source, eventHandler);
             }
         }
@@ -55,7 +55,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup.MetaInstaller
             // Events whose arguments have no public properties log just "Source.Event", with no
             // trailing separator.
             string argumentsSeparator = string.IsNullOrEmpty(argumentsString) ? string.Empty : " - " + argumentsString;
-            this.Log(LogLevel.Verbose, "{0}.{1}{2}", (object) sourceName, (object) eventName, (object) argumentsSeparator);
+            this.Log(LogLevel.Verbose, "{0}.{1}{2}", sourceName, eventName, argumentsSeparator);
         }
 
         private static string TraceEventArgs(System.EventArgs eventArgs)
@@ -74,13 +74,13 @@ namespace Obrotro.CloudServices.SetupTools.Setup.MetaInstaller
 
         private void TraceCommand(BootstrapperApplication bootstrapper)
         {
-            this.Log(LogLevel.Verbose, "Command.Action={0}", (object) bootstrapper.Command.Action);
-            this.Log(LogLevel.Verbose, "Command.Display={0}", (object) bootstrapper.Command.Display);
-            this.Log(LogLevel.Verbose, "Command.LayoutDirectory={0}", (object) bootstrapper.Command.LayoutDirectory);
-            this.Log(LogLevel.Verbose, "Command.Passthrough={0}", (object) bootstrapper.Command.Passthrough);
-            this.Log(LogLevel.Verbose, "Command.Relation={0}", (object) bootstrapper.Command.Relation);
-            this.Log(LogLevel.Verbose, "Command.Restart={0}", (object) bootstrapper.Command.Restart);
-            this.Log(LogLevel.Verbose, "Command.Resume={0}", (object) bootstrapper.Command.Resume);
+            this.Log(LogLevel.Verbose, "Command.Action={0}", bootstrapper.Command.Action);
+            this.Log(LogLevel.Verbose, "Command.Display={0}", bootstrapper.Command.Display);
+            this.Log(LogLevel.Verbose, "Command.LayoutDirectory={0}", bootstrapper.Command.LayoutDirectory);
+            this.Log(LogLevel.Verbose, "Command.Passthrough={0}", bootstrapper.Command.Passthrough);
+            this.Log(LogLevel.Verbose, "Command.Relation={0}", bootstrapper.Command.Relation);
+            this.Log(LogLevel.Verbose, "Command.Restart={0}", bootstrapper.Command.Restart);
+            this.Log(LogLevel.Verbose, "Command.Resume={0}", bootstrapper.Command.Resume);
 
             // The index is kept so each argument is logged as its own numbered entry, e.g.
             // "Command.CommandLineArgs[0]=/quiet".
