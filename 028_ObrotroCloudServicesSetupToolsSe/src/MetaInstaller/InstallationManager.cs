@@ -571,7 +571,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup.MetaInstaller
             {
                 // This status maps to cancellation; any other non-zero value becomes a
                 // Win32Exception with that code.
-                if (status == unchecked((Int32)0x80070642))
+                if (status == InstallationManagerResultCode.Canceled)
                 {
                     // Thrown and caught right away so the returned exception carries a stack
                     // trace.
