@@ -40,7 +40,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup
                 validationErrors.Add(Resources.MissingHotfix(requiredHotFixes));
             }
 
-            // CWSUPGRADE-836: check if highly skewed date and time present in machine 
+            // Check whether the machine's date and time are highly skewed.
             var nonUtcTimeErrorMessage = CheckIsConnectorTimeOutOfSync(agentHubUrl);
             // An empty message means either the clock is within tolerance or the check itself
             // failed.
