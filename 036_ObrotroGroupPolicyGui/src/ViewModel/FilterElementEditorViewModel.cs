@@ -54,7 +54,7 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
             FilterFacade = new BindingFacade<IFilter>(Filter);
             // Maps Mode to a selector index: Exclude is 1 and every other mode is 0; writing 1
             // sets Exclude and any other value sets Include.
-            FilterFacade.AddProperty("ModeIndex", f => ((int)f.Mode == 1) ? 1 : 0, (f, v) => f.Mode = (v == 1) ? Mode.Exclude : Mode.Include);
+            FilterFacade.AddProperty("ModeIndex", f => (f.Mode == Mode.Exclude) ? 1 : 0, (f, v) => f.Mode = (v == 1) ? Mode.Exclude : Mode.Include);
             Title = isNew ? Strings.FilterElementEditor_NewTitle : Strings.FilterElementEditor_EditTitle;
             HeaderImageId = ImageId.FilterElement;
             HeaderText =
