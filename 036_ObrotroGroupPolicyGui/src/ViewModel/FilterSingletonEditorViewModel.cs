@@ -91,7 +91,7 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
             // any other value sets Exclude. For example, writing 0 sets Exclude.
             FilterFacade.AddProperty(
                 "ModeIndex",
-                f => ((int)f.Mode == (int)Mode.Include) ? 1 : 0,
+                f => (f.Mode == Mode.Include) ? 1 : 0,
                 (f, v) => f.Mode = (v == 1) ? Mode.Include : Mode.Exclude);
             // Create captions and labels
             Title           = FilterNode == null ? Strings.FilterEditor_NewTitle : Strings.FilterEditor_EditTitle;
