@@ -1670,8 +1670,7 @@ namespace Obrotro.CloudServices.Core.ApiClient
         // parameter.
         using (var response = await SendAsync(() => this.RawPostJsonAsync(cancellationToken, AllEntitlementsRefreshUri, string.Empty, uriParameters)).ConfigureAwait(false))
         {
-            EntitlementRefreshResultModel result = await this.ReadContentAsync<EntitlementRefreshResultModel>(response, cancellationToken).ConfigureAwait(false);
-            return result;
+            return await this.ReadContentAsync<EntitlementRefreshResultModel>(response, cancellationToken).ConfigureAwait(false);
         }
     }
 
