@@ -200,7 +200,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup.UI.Pages.FailurePage
         {
             try
             {
-                using Process process1 = Process.Start(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System), "notepad.exe"), path);
+                using Process notepad = Process.Start(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System), "notepad.exe"), path);
             }
             catch (Exception ex)
             {
