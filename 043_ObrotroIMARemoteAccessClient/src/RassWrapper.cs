@@ -141,7 +141,7 @@ namespace Obrotro.IMA.RemoteAccessClient
                 int result = UnsafeNativeMethods.IMA_EnumerateHosts(zoneName, out buffer, out count);
                 CheckAndThrowIMAException(result);
 
-                // BZ#272594 It is legitimate for the Service Locator to return success but provide null buffer 
+                // It is legitimate for the Service Locator to return success but provide null buffer 
                 // if the Zone Name provided is valid but does not have an online master. This is a special 
                 // case causing the marshaling logic below to break.
                 if (buffer == IntPtr.Zero)
@@ -174,7 +174,7 @@ namespace Obrotro.IMA.RemoteAccessClient
                 int result = UnsafeNativeMethods.IMA_EnumerateAllZonesAndServers(useCache, out actualZoneCount, out hostCount, out buffer);
                 CheckAndThrowIMAException(result);
 
-                // BZ#272594 It is legitimate for the Service Locator to return success but provide null buffer 
+                // It is legitimate for the Service Locator to return success but provide null buffer 
                 // if the Zone Name provided is valid but does not have an online master. This is a special 
                 // case causing the marshaling logic below to break.
                 if (buffer == IntPtr.Zero)
@@ -210,7 +210,7 @@ namespace Obrotro.IMA.RemoteAccessClient
                 int result = UnsafeNativeMethods.IMA_EnumerateOnlineHosts(zoneName, out buffer, out count);
                 CheckAndThrowIMAException(result);
 
-                // BZ#272594 It is legitimate for the Service Locator to return success but provide null buffer 
+                // It is legitimate for the Service Locator to return success but provide null buffer 
                 // if the Zone Name provided is valid but does not have an online master. This is a special 
                 // case causing the marshaling logic below to break.
                 if (buffer == IntPtr.Zero)
