@@ -126,7 +126,7 @@ namespace Obrotro.XenApp.Service
                 if (Handler.CheckImaError(ImaInterop.ComSrv.ChangeZoneForHosts(zone, hostNames, hostRankings), LocalizedStrings.ErrorChangingZoneForServers, "ChangeZoneForHosts", servers))
                 {
                     Handler.AddPassThruItems(hostNames);
-                    //Workaround for ZS bug 288956.
+                    //Workaround for a ZS bug.
                     //Enumerating servers in all zones here means that if we immediately call MFIISAdmin AddPSServerData, 
                     //it will already know about all the servers in all zones
                     ImaZoneData[] zoneData;
