@@ -245,7 +245,7 @@ namespace Obrotro.IMA.RemoteAccessClient
             uint offset = 0;
             for (int i = 0; i < count; i++)
             {
-                IntPtr hostAddress = new IntPtr((long)buffer.ToInt64() + offset);
+                IntPtr hostAddress = new IntPtr(buffer.ToInt64() + offset);
 
                 HostRecordStruct recordStruct = (HostRecordStruct)Marshal.PtrToStructure(hostAddress, typeof(HostRecordStruct));
 
@@ -271,7 +271,7 @@ namespace Obrotro.IMA.RemoteAccessClient
             uint offset = 0;
             for (int i = 0; i < count; i++)
             {
-                IntPtr hostAddress = new IntPtr((long)buffer.ToInt64() + offset);
+                IntPtr hostAddress = new IntPtr(buffer.ToInt64() + offset);
 
                 HostIdAndNameStruct recordStruct = (HostIdAndNameStruct)Marshal.PtrToStructure(hostAddress, typeof(HostIdAndNameStruct));
 
@@ -294,7 +294,7 @@ namespace Obrotro.IMA.RemoteAccessClient
             uint offset = 0;
             for (int i = 0; i < count; i++)
             {
-                IntPtr hostAddress = new IntPtr((long)buffer.ToInt64() + offset);
+                IntPtr hostAddress = new IntPtr(buffer.ToInt64() + offset);
                 ZoneRecordStruct recordStruct = (ZoneRecordStruct)Marshal.PtrToStructure(hostAddress, typeof(ZoneRecordStruct));
                 records[i] = recordStruct.ZoneName;
 
@@ -315,7 +315,7 @@ namespace Obrotro.IMA.RemoteAccessClient
             uint offset = 0;
             for (int i = 0; i < count; i++)
             {
-                IntPtr tableAddress = new IntPtr((long)buffer.ToInt64() + offset);
+                IntPtr tableAddress = new IntPtr(buffer.ToInt64() + offset);
                 string record = Marshal.PtrToStringUni(tableAddress, 256);
 
                 records.Add(record);
