@@ -167,7 +167,7 @@ namespace Obrotro.Management.Automation
                 // A copy: disposing the PowerShell clears its own error collection.
                 errors = new PSDataCollection<ErrorRecord>(powerShell.Streams.Error);
 
-                return results.Select(item => (T)PSObjectHelper.ConvertTo<T>(item));
+                return results.Select(item => PSObjectHelper.ConvertTo<T>(item));
             }
         }
     }
