@@ -169,7 +169,7 @@ namespace Obrotro.XenApp.Commands.Remoting
                 // for the non-session channel, matching its unlimited message size.
                 foreach (OperationDescription operationDescription in channelFactory.Endpoint.Contract.Operations)
                 {
-                    DataContractSerializerOperationBehavior dataContractBehavior = operationDescription.Behaviors.Find<DataContractSerializerOperationBehavior>() as DataContractSerializerOperationBehavior;
+                    DataContractSerializerOperationBehavior dataContractBehavior = operationDescription.Behaviors.Find<DataContractSerializerOperationBehavior>();
 
                     // Operations without the DataContractSerializer behavior keep their default
                     // limit.
