@@ -24,9 +24,7 @@ namespace Obrotro.IMA
         private PropertyInfo[] GetProperties()
         {
             Type t = this.GetType();
-            System.Reflection.PropertyInfo[] properties = t.GetProperties(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public);
-
-            return properties;
+            return t.GetProperties(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public);
         }
 
         public void Marshal(MessageWriter writer)

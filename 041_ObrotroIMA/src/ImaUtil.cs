@@ -643,9 +643,7 @@ namespace Obrotro.IMA
         public static DateTime? JavaTimeToLocalTime(ulong time)
         {
             long ticks = JavaTimeToBaseTime(time);
-            DateTime temp = DateTime.FromFileTimeUtc(ticks);
-            DateTime result = temp.ToLocalTime();
-            return result;
+            return DateTime.FromFileTimeUtc(ticks).ToLocalTime();
         }
 
         public static DateTime? StringOfJavaTimeToUniversalTime(string str)

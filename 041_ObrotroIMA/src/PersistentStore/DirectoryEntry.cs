@@ -387,8 +387,7 @@ namespace Obrotro.IMA.PersistentStore
         {
             // Only captures the arguments; nothing is read from the store until the collection is
             // enumerated.
-            DirectorySearchCollection dsc = new DirectorySearchCollection (directoryContext, ContextId, DistinguishedName, scope, filter);
-            return dsc;
+            return new DirectorySearchCollection (directoryContext, ContextId, DistinguishedName, scope, filter);
         }
 
         /// <summary>
