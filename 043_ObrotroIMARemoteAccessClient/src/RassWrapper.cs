@@ -149,8 +149,7 @@ namespace Obrotro.IMA.RemoteAccessClient
                     return new HostRecord[0];
                 }
 
-                HostRecord[] records = UnmarshalHostRecords(buffer, count);
-                return records;
+                return UnmarshalHostRecords(buffer, count);
             }
             finally
             {
@@ -182,8 +181,7 @@ namespace Obrotro.IMA.RemoteAccessClient
                     return new HostRecord[0];
                 }
 
-                HostRecord[] records = UnmarshalHostRecords(buffer, actualZoneCount);
-                return records;
+                return UnmarshalHostRecords(buffer, actualZoneCount);
             }
             finally
             {
@@ -218,8 +216,7 @@ namespace Obrotro.IMA.RemoteAccessClient
                     return new HostIdAndName[0];
                 }
 
-                HostIdAndName[] records = UnmarshalHostIdAndNameRecords(buffer, count);
-                return records;
+                return UnmarshalHostIdAndNameRecords(buffer, count);
             }
             finally
             {
@@ -343,8 +340,7 @@ namespace Obrotro.IMA.RemoteAccessClient
                 int result = UnsafeNativeMethods.IMA_EnumerateZones(out buffer, out count);
                 CheckAndThrowIMAException(result);
 
-                string[] records = UnmarshalZoneRecords(buffer, count);
-                return records;
+                return UnmarshalZoneRecords(buffer, count);
             }
             finally
             {
