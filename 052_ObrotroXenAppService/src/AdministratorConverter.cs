@@ -92,8 +92,7 @@ namespace Obrotro.XenApp.Service
             {
                 // Unlike GetFarmPrivileges, unmapped codes are not filtered here and come back as
                 // FarmPrivilege.Unknown entries.
-                var result = (from p in privs select ToAdministratorFarmPrivilege(p)).ToArray();
-                return result;
+                return (from p in privs select ToAdministratorFarmPrivilege(p)).ToArray();
             }
             return null;
         }
@@ -136,8 +135,7 @@ namespace Obrotro.XenApp.Service
             {
                 // Folder paths are resolved one at a time through FolderConverter, which reports
                 // its own failures to the handler.
-                var result = (from f in folders select ToAdministratorFolder(admin, f, handler)).ToArray();
-                return result;
+                return (from f in folders select ToAdministratorFolder(admin, f, handler)).ToArray();
             }
             return null;
         }

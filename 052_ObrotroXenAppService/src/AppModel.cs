@@ -888,8 +888,7 @@ namespace Obrotro.XenApp.Service
                 return null;
             }
 
-            ulong[] fileTypeUids = MiscConverter.GetFileTypeUids(input.FileTypes, model.Handler);
-            return fileTypeUids;
+            return MiscConverter.GetFileTypeUids(input.FileTypes, model.Handler);
         }
 
         /// <summary>

@@ -523,8 +523,7 @@ namespace Obrotro.XenApp.Service
                 var index = commandLine.IndexOf("\"", 1, StringComparison.OrdinalIgnoreCase);
                 if (index > 1 && index < commandLine.Length)
                 {
-                    var exeFile = commandLine.Substring(1, index - 1);
-                    return exeFile;
+                    return commandLine.Substring(1, index - 1);
                 }
             }
             else

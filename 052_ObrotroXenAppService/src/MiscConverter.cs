@@ -495,8 +495,7 @@ namespace Obrotro.XenApp.Service
                 // Ipv4 without splitting multiple times
                 IPAddress ipAddr = IPAddress.Parse(ip);
                 var ipBytes = ipAddr.GetAddressBytes();
-                var result = (uint)ipBytes[0] << 24 | (uint)ipBytes[1] << 16 | (uint)ipBytes[2] << 8 | ipBytes[3];
-                return result;
+                return (uint)ipBytes[0] << 24 | (uint)ipBytes[1] << 16 | (uint)ipBytes[2] << 8 | ipBytes[3];
             }
             catch (FormatException)
             {

@@ -21,7 +21,7 @@ namespace Obrotro.XenApp.Service
     {
         public static XAWorkerGroup ToXAWorkerGroup(WorkerGroup wg, ErrorHandler handler)
         {
-            var xawg = new XAWorkerGroup
+            return new XAWorkerGroup
             {
                 WorkerGroupName = wg.Data.Name,
                 WorkerGroupId = ImaUtil.ToUidString(wg.UID),
@@ -31,8 +31,6 @@ namespace Obrotro.XenApp.Service
                 ServerGroups = SidsToServerGroups(wg.Data.ServerGroups),
                 OUs = GuidsToOUs(wg.Data.OUs, null),
             };
-
-            return xawg;
         }
 
         public static XAWorkerGroup GetWorkerGroupByName(string name, ErrorHandler handler)

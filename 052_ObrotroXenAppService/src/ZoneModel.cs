@@ -17,12 +17,11 @@ namespace Obrotro.XenApp.Service
         {
             get
             {
-                var retArray = new GetZoneResults()
+                return new GetZoneResults()
                     {
                         Zones = Items,
                         ErrorItems = Handler.Errors,
                     };
-                return retArray;
             }
         }
 
