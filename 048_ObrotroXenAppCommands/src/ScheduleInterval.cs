@@ -32,14 +32,14 @@ namespace Obrotro.XenApp.Commands
                 throw new ArgumentException(Data.LocalizedStrings.InvalidStringRepresentation, "str");
 
 		    // Times stay as text and are not checked here, unlike in the other constructor.
-		    string[] strs2 = strs[1].Split(new[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-		    if (strs2.Length != 2)
+		    string[] times = strs[1].Split(new[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+		    if (times.Length != 2)
 		        throw new ArgumentException(Data.LocalizedStrings.InvalidStringRepresentation, "str");
 
             // The day must be an English DayOfWeek name or number, whatever the UI culture.
             DayOfWeek = (DayOfWeek)Enum.Parse(typeof(DayOfWeek), strs[0]);
-            StartTime = strs2[0];
-            EndTime = strs2[1];
+            StartTime = times[0];
+            EndTime = times[1];
 		}
 
         /// <summary>
