@@ -98,7 +98,7 @@ namespace Obrotro.XenApp.Service
                         // and de-duplicated for that folder only. An admin on two of the given
                         // folders is added once for each.
                         foreach (ulong id in perms.SelectMany(perm => perm.AdminUids,
-                                                              (perm, uid1) => uid1).Distinct())
+                                                              (perm, adminUid) => adminUid).Distinct())
                         {
                             // A UID that cannot be read back is skipped. The error is recorded by
                             // the handler.
