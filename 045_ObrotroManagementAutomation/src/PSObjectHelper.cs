@@ -535,10 +535,10 @@ namespace Obrotro.Management.Automation
             }
 
             // Handle PSObject with arrays
-            var pso2 = propInfo.Value as PSObject;
-            if (pso2 != null)
+            var valuePso = propInfo.Value as PSObject;
+            if (valuePso != null)
             {
-                var q = ConvertPSObjectToArray(t, pso2, out found);
+                var q = ConvertPSObjectToArray(t, valuePso, out found);
                 if (found)
                     return q;
             }
