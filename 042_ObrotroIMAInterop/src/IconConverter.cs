@@ -55,7 +55,7 @@ namespace Obrotro.IMA.Interop
             StringBuilder serverNamePath = new StringBuilder(@"\\");
             serverNamePath.Append(serverName);
 
-            var strResult = IntPtr.Zero;
+            var shareBuffer = IntPtr.Zero;
             int iEntriesRead = 0;
             int iTotalEntries = 0;
             int iResumeHandle = 0;
@@ -69,7 +69,7 @@ namespace Obrotro.IMA.Interop
             var wApiRetval = NativeMethods.NetShareEnum(
                                                 serverNamePath,
                                                 iLevel,
-                                                ref strResult,
+                                                ref shareBuffer,
                                                 uint.MaxValue,
                                                 ref iEntriesRead,
                                                 ref iTotalEntries,
@@ -83,7 +83,7 @@ namespace Obrotro.IMA.Interop
                 wApiRetval = NativeMethods.NetShareEnum(
                                                 serverNamePath,
                                                 iLevel,
-                                                ref strResult,
+                                                ref shareBuffer,
                                                 uint.MaxValue,
                                                 ref iEntriesRead,
                                                 ref iTotalEntries,
@@ -92,9 +92,9 @@ namespace Obrotro.IMA.Interop
             
             if (wApiRetval != NativeMethods.ERROR_SUCCESS || iEntriesRead == 0)
             {
-                if (strResult != IntPtr.Zero)
+                if (shareBuffer != IntPtr.Zero)
                 {
-                    NativeMethods.NetApiBufferFree(strResult);
+                    NativeMethods.NetApiBufferFree(shareBuffer);
                 }
 
                 return results;
@@ -109,7 +109,7 @@ namespace Obrotro.IMA.Interop
             for (int i = 0; i < iEntriesRead; i++)
             {
                 // Enumerate entries.
-                IntPtr itr = new IntPtr(strResult.ToInt64() + (i * iIncrement));
+                IntPtr itr = new IntPtr(shareBuffer.ToInt64() + (i * iIncrement));
                 if (iLevel == 2)
                 {
                     
@@ -145,7 +145,7 @@ namespace Obrotro.IMA.Interop
                 }
             }
 
-            NativeMethods.NetApiBufferFree(strResult);
+            NativeMethods.NetApiBufferFree(shareBuffer);
 
             return results;
         }
