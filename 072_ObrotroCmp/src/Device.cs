@@ -332,22 +332,22 @@ namespace Obrotro.Cmp
             ICapabilities safeCom = sessionMgr.SafeCom as ICapabilities;
             if (safeCom != null)
             {
-                bool flag = false;
+                bool enabled = false;
                 ushort val = 0;
-                ushort num2 = 0;
-                ushort num3 = 0;
-                ushort num4 = 0;
-                ushort num5 = 0;
+                ushort osVerHigh = 0;
+                ushort osVerLow = 0;
+                ushort osVerMinor = 0;
+                ushort osVerBuild = 0;
                 ushort type = 0;
-                int returnValue = safeCom.GetCapabilityBool(CMP_CAP_ID.CAPID_DEVICE_INFO, (short)DeviceCaps.CAP_DEVICE_ENABLE, out flag);
+                int returnValue = safeCom.GetCapabilityBool(CMP_CAP_ID.CAPID_DEVICE_INFO, (short)DeviceCaps.CAP_DEVICE_ENABLE, out enabled);
                 // If the enable query fails, the out value is not trusted, so the flag is forced
                 // to false and the OS, version and type queries below are skipped.
-                flag = CmpStatus.Succeeded(returnValue) ? flag : false;
+                enabled = CmpStatus.Succeeded(returnValue) ? enabled : false;
                 if (!CmpStatus.Succeeded(returnValue))
                 {
                     Diagnostics.TraceCmpComError(System.Reflection.MethodBase.GetCurrentMethod(), "GetCapabilityBool: CAP_DEVICE_ENABLE", returnValue);
                 }
-                if (flag)
+                if (enabled)
                 {
                     returnValue = safeCom.GetCapabilityUInt16(CMP_CAP_ID.CAPID_DEVICE_INFO, (short)DeviceCaps.CAP_DEVICE_OS, out val);
                     // A failed individual query is only traced; its out value is still used below,
@@ -356,22 +356,22 @@ namespace Obrotro.Cmp
                     {
                         Diagnostics.TraceCmpComError(System.Reflection.MethodBase.GetCurrentMethod(), "GetCapabilityUInt16: CAP_DEVICE_OS", returnValue);
                     }
-                    returnValue = safeCom.GetCapabilityUInt16(CMP_CAP_ID.CAPID_DEVICE_INFO, (short)DeviceCaps.CAP_DEVICE_OS_VER_HIGH, out num2);
+                    returnValue = safeCom.GetCapabilityUInt16(CMP_CAP_ID.CAPID_DEVICE_INFO, (short)DeviceCaps.CAP_DEVICE_OS_VER_HIGH, out osVerHigh);
                     if (!CmpStatus.Succeeded(returnValue))
                     {
                         Diagnostics.TraceCmpComError(System.Reflection.MethodBase.GetCurrentMethod(), "GetCapabilityUInt16: CAP_DEVICE_OS_VER_HIGH", returnValue);
                     }
-                    returnValue = safeCom.GetCapabilityUInt16(CMP_CAP_ID.CAPID_DEVICE_INFO, (short)DeviceCaps.CAP_DEVICE_OS_VER_LOW, out num3);
+                    returnValue = safeCom.GetCapabilityUInt16(CMP_CAP_ID.CAPID_DEVICE_INFO, (short)DeviceCaps.CAP_DEVICE_OS_VER_LOW, out osVerLow);
                     if (!CmpStatus.Succeeded(returnValue))
                     {
                         Diagnostics.TraceCmpComError(System.Reflection.MethodBase.GetCurrentMethod(), "GetCapabilityUInt16: CAP_DEVICE_OS_VER_LOW", returnValue);
                     }
-                    returnValue = safeCom.GetCapabilityUInt16(CMP_CAP_ID.CAPID_DEVICE_INFO, (short)DeviceCaps.CAP_DEVICE_OS_VER_MINOR, out num4);
+                    returnValue = safeCom.GetCapabilityUInt16(CMP_CAP_ID.CAPID_DEVICE_INFO, (short)DeviceCaps.CAP_DEVICE_OS_VER_MINOR, out osVerMinor);
                     if (!CmpStatus.Succeeded(returnValue))
                     {
                         Diagnostics.TraceCmpComError(System.Reflection.MethodBase.GetCurrentMethod(), "GetCapabilityUInt16: CAP_DEVICE_OS_VER_MINOR", returnValue);
                     }
-                    returnValue = safeCom.GetCapabilityUInt16(CMP_CAP_ID.CAPID_DEVICE_INFO, (short)DeviceCaps.CAP_DEVICE_OS_VER_BUILD, out num5);
+                    returnValue = safeCom.GetCapabilityUInt16(CMP_CAP_ID.CAPID_DEVICE_INFO, (short)DeviceCaps.CAP_DEVICE_OS_VER_BUILD, out osVerBuild);
                     if (!CmpStatus.Succeeded(returnValue))
                     {
                         Diagnostics.TraceCmpComError(System.Reflection.MethodBase.GetCurrentMethod(), "GetCapabilityUInt16: CAP_DEVICE_OS_VER_BUILD", returnValue);
@@ -392,7 +392,7 @@ namespace Obrotro.Cmp
                 // one load paired with a version or type from another.
                 lock (this.stateLock)
                 {
-                    // With flag false, val is 0 and the OS maps through the same check as any
+                    // With enabled false, val is 0 and the OS maps through the same check as any
                     // other raw value.
                     DeviceOS nos = this.CmpToLocalOsType(val);
                     if (this.deviceOs != nos)
@@ -402,22 +402,22 @@ namespace Obrotro.Cmp
                     // A null version marks the capability block as unavailable; when the enable
                     // flag is false, no version is built even though val and type default to 0.
                     Version version = null;
-                    if (flag)
+                    if (enabled)
                     {
                         // The COM reports four parts but Version takes (major, minor, build,
                         // revision), so HIGH becomes Major, LOW becomes Minor, BUILD becomes Build
                         // and MINOR becomes Revision. For example HIGH=10, LOW=3, MINOR=7,
                         // BUILD=1200 gives 10.3.1200.7.
-                        version = new Version(num2, num3, num5, num4);
+                        version = new Version(osVerHigh, osVerLow, osVerBuild, osVerMinor);
                     }
                     if (this.osVersion != version)
                     {
                         this.osVersion = version;
                     }
-                    DeviceType type2 = this.CmpToLocalDeviceType(type);
-                    if (this.deviceType != type2)
+                    DeviceType newType = this.CmpToLocalDeviceType(type);
+                    if (this.deviceType != newType)
                     {
-                        this.deviceType = type2;
+                        this.deviceType = newType;
                     }
                 }
             }
