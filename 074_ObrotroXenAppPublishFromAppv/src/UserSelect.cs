@@ -114,11 +114,10 @@ namespace Obrotro.XenApp.PublishFromAppv
         {
         }
 
-        public void Add(string path, string upnname, bool isgroup)
+        public void Add(string name, string distinguishedname, bool isgroup)
         {
-            // The path argument goes into VUSER's name parameter and upnname into its DN
-            // parameter, so the domain is read from upnname.
-            VUSER oneuser = new VUSER(path, upnname, isgroup);
+            // The domain shown for the entry is read from distinguishedname.
+            VUSER oneuser = new VUSER(name, distinguishedname, isgroup);
             MyUserList.Add(oneuser);
 
         }
