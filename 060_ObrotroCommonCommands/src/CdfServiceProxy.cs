@@ -51,8 +51,7 @@ namespace Obrotro.Common.Commands
                 Marshal.ThrowExceptionForHR(hr);
             }
 
-            IFastCallCdf cdfInterface = (IFastCallCdf)theInterfaceInstance;
-            return cdfInterface;
+            return (IFastCallCdf)theInterfaceInstance;
         }
 
         #region ICdfService Members
@@ -112,8 +111,7 @@ namespace Obrotro.Common.Commands
             p.Start();
 
             p.WaitForExit();
-            int ret = p.ExitCode;
-            return ret;
+            return p.ExitCode;
         }
 
         #endregion

@@ -336,9 +336,7 @@ namespace Obrotro.Common.Commands
         {
             try
             {
-                IEnumerable<byte[]> icons = IconItf.ExtractIconsFromFileType(extension);
-
-                return icons;
+                return IconItf.ExtractIconsFromFileType(extension);
             }
             catch (NotSupportedException)
             {
@@ -358,8 +356,7 @@ namespace Obrotro.Common.Commands
             try
             {
                 // Extract the icon for the specified temporary file only.
-                IList<byte[]> faviconList = IconItf.ExtractIconsFromUri(uri);
-                return faviconList;
+                return IconItf.ExtractIconsFromUri(uri);
             }
             catch (WebException)
             {
@@ -559,9 +556,7 @@ namespace Obrotro.Common.Commands
                 // is returned.
                 if (index > 1 && index < commandLine.Length)
                 {
-                    string item = commandLine.Substring(1, index - 1);
-
-                    return item;
+                    return commandLine.Substring(1, index - 1);
                 }
             }
             else
