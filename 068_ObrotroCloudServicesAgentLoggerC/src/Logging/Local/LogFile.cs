@@ -114,8 +114,7 @@ namespace Obrotro.CloudServices.AgentLogger.Core.Logging.Local
 
             // Length is zero even for a reloaded file that already has content, so callers call
             // Refresh to get the real size.
-            var lf = new LogFile {FilePath = filePath, Length = 0, CreationTimeUtc = DateTime.UtcNow, LastWriteTimeUtc = DateTime.UtcNow};
-            return lf;
+            return new LogFile {FilePath = filePath, Length = 0, CreationTimeUtc = DateTime.UtcNow, LastWriteTimeUtc = DateTime.UtcNow};
         }
 
         /// <summary>
