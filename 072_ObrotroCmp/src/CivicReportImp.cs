@@ -230,8 +230,7 @@ namespace Obrotro.Cmp
             CmpAsync.EndAsyncOperation(asyncResult, GetCivicReportAsyncTag);
             // AsyncState holds the result passed to SetCompleted. The 'as' cast yields null
             // instead of throwing if the state is not a CivicAddress.
-            CivicAddress result = asyncResult.AsyncState as CivicAddress;
-            return result;
+            return asyncResult.AsyncState as CivicAddress;
         }
 
         /// <summary>

@@ -203,8 +203,7 @@ namespace Obrotro.Cmp
 		  // read.
 		  CmpAsync.EndAsyncOperation(asyncResult, GetGeoLocationReportAsyncTag);
 		  // The `as` cast yields null if the stored state is not a GeoLocation.
-		  var result = asyncResult.AsyncState as GeoLocation;
-		  return result;
+		  return asyncResult.AsyncState as GeoLocation;
 	  }
 
       /// <summary>

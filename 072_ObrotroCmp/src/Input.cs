@@ -666,8 +666,7 @@ namespace Obrotro.Cmp
             CmpAsync.EndAsyncOperation(asyncResult, GetKeyboardAsyncType);
             // On failure AsyncState holds no KeyboardState, so this returns null after
             // EndAsyncOperation has dealt with the error.
-            KeyboardState state = asyncResult.AsyncState as KeyboardState;
-            return state;
+            return asyncResult.AsyncState as KeyboardState;
         }
 
         /// <summary>
