@@ -39,10 +39,9 @@ namespace Obrotro.Cmp.Skinning
             // The resolver is created inside the new domain from this same assembly. Because
             // SkinBamlResolver derives from MarshalByRefObject, calls to it go through a
             // cross-domain proxy.
-            ISkinBamlResolver resolver = (ISkinBamlResolver)
+            return (ISkinBamlResolver)
                 assemblySkinDomain.CreateInstanceAndUnwrap(Assembly.GetExecutingAssembly().FullName,
                                                            typeof(SkinBamlResolver).FullName);
-            return resolver;
         }
 
         protected override void PostLoadResources()

@@ -61,10 +61,9 @@ namespace Obrotro.Cmp.Skinning
             // The extension and the name are both matched case-insensitively. Example: the name
             // "themes/dark.baml" matches the key "Themes/Dark.baml", while "themes/dark.xaml"
             // never matches.
-            bool res = fileExt.Equals(".baml", StringComparison.OrdinalIgnoreCase) &&
+            return fileExt.Equals(".baml", StringComparison.OrdinalIgnoreCase) &&
                    entry.Value is Stream && (String.IsNullOrEmpty(resourceName) ||
                                              resourceName.Equals(key, StringComparison.OrdinalIgnoreCase));
-            return res;
         }
 
         #endregion
