@@ -115,8 +115,7 @@ namespace Obrotro.XenApp.PublishFromAppv {
                 // The last subkey name is taken as the client version; any failure, including no
                 // subkeys, returns null.
                 RegistryKey vKey = msKey.OpenSubKey(versionKeys[versionKeys.Count() - 1]);
-                RegistryKey appsKey = vKey.OpenSubKey("Client\\Applications");
-                return appsKey;
+                return vKey.OpenSubKey("Client\\Applications");
             }
             catch { }
             return null;
@@ -134,8 +133,7 @@ namespace Obrotro.XenApp.PublishFromAppv {
                 String[] versionKeys = msKey.GetSubKeyNames();
 
                 RegistryKey vKey = msKey.OpenSubKey(versionKeys[versionKeys.Count() - 1]);
-                RegistryKey appsKey = vKey.OpenSubKey("Client\\Applications");
-                return appsKey;
+                return vKey.OpenSubKey("Client\\Applications");
             }
             catch { }
             return null;
@@ -156,8 +154,7 @@ namespace Obrotro.XenApp.PublishFromAppv {
                 String[] versionKeys = msKey.GetSubKeyNames();
 
                 RegistryKey vKey = msKey.OpenSubKey(versionKeys[versionKeys.Count() - 1]);
-                RegistryKey appsKey = vKey.OpenSubKey("Client\\Configuration");
-                return appsKey;
+                return vKey.OpenSubKey("Client\\Configuration");
             }
             catch { }
             return null;
