@@ -185,7 +185,7 @@ namespace Obrotro.Cmp
             {
                 // Compared in UTC ticks, the same clock SetDueTime uses, so local clock changes do
                 // not move the deadline.
-                return (Int64)DateTime.UtcNow.Ticks >= (Int64)DueTime.Ticks;
+                return DateTime.UtcNow.Ticks >= DueTime.Ticks;
             }
         }
 

@@ -267,7 +267,7 @@ namespace Obrotro.Cmp
                         Guid id = ReportID;
                         // The desired accuracy is read for the civic report type only, which is
                         // identified by ReportID.
-                        accuracy = (LocationAccuracy)iLocation.GetDesiredAccuracy(ref id);
+                        accuracy = iLocation.GetDesiredAccuracy(ref id);
                     }
                     else
                     {

@@ -39,7 +39,7 @@ namespace Obrotro.Cmp
         {
             // The raw code is kept so callers can inspect the component and error after the
             // message has been formatted.
-            this.status = new CmpStatus((int)cmpStatus);
+            this.status = new CmpStatus(cmpStatus);
         }
 
         /// <summary>
@@ -143,7 +143,7 @@ namespace Obrotro.Cmp
         /// </param>
         private static string FormatMessage(int status)
         {
-            var cmpStatus = new CmpStatus((int)status);
+            var cmpStatus = new CmpStatus(status);
             // Codes outside CmpError are shown as NotFound, so the message never fails because of
             // an unknown code.
             return Properties.Resources.CmpCallFailedExceptionPrefix(cmpStatus.Error.ToString());

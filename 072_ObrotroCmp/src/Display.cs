@@ -1915,19 +1915,19 @@ namespace Obrotro.Cmp
                             {
                                 if (capsNativeDpiAvailable)
                                 {
-                                    tempDpiX = (int)tempSettings.HorizontalPixelsPerInch;
-                                    tempDpiY = (int)tempSettings.VerticalPixelsPerInch;
+                                    tempDpiX = tempSettings.HorizontalPixelsPerInch;
+                                    tempDpiY = tempSettings.VerticalPixelsPerInch;
                                 }
 
                                 if (capsNormalisedDpiAvailable)
                                 {
-                                    tempNormalised = (int)tempSettings.PixelsPerInch;
+                                    tempNormalised = tempSettings.PixelsPerInch;
                                 }
                             }
 
                             // The physical size is always passed as a value here. Whether it is
                             // kept depends only on the cached capability flag.
-                            asyncState = BuildDisplayState(tempSettings.PixelWidth, tempSettings.PixelHeight, tempSettings.ColorDepth, tempDpiX, tempDpiY, tempNormalised, (int)tempSettings.WidthMilliInches, (int)tempSettings.HeightMilliInches);
+                            asyncState = BuildDisplayState(tempSettings.PixelWidth, tempSettings.PixelHeight, tempSettings.ColorDepth, tempDpiX, tempDpiY, tempNormalised, tempSettings.WidthMilliInches, tempSettings.HeightMilliInches);
                         }
                         else
                         {
@@ -1975,7 +1975,7 @@ namespace Obrotro.Cmp
 
                         if (CmpStatus.Succeeded(result))
                         {
-                            tempState = new OrientationState(data.DeviceOrientation, data.AppOrientation, (short)data.OrientationFlags);
+                            tempState = new OrientationState(data.DeviceOrientation, data.AppOrientation, data.OrientationFlags);
                         }
                         else
                         {
