@@ -119,7 +119,7 @@ namespace Obrotro.Common.Commands
 
             // The count is set only after every entry has been written, so a zero count always
             // means the buffer was not filled.
-            traceProviders.numOfProviders = (int)ProviderGuids.GetLength(0);
+            traceProviders.numOfProviders = ProviderGuids.GetLength(0);
             traceProviders.Providers = buffer;
 
             return traceProviders;
