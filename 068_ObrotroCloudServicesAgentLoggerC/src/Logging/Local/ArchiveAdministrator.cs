@@ -250,7 +250,7 @@ namespace Obrotro.CloudServices.AgentLogger.Core.Logging.Local
                 localLogManager.WriteLogMessageToBuffer(message);
 
                 // Then we see how much did we delete this time to calculate how much more to keep removing.
-                long deletedBytes = (long)bytesDeleted;
+                long deletedBytes = bytesDeleted;
                 // Clamped at zero so a deletion that overshoots the target does not return a
                 // negative remainder.
                 long newSpaceToRemove = spaceToRemove - deletedBytes;
@@ -260,7 +260,7 @@ namespace Obrotro.CloudServices.AgentLogger.Core.Logging.Local
                 }
                 _logContext.Log.Verbose($"LocalLogManager: {deletedBytes} bytes are cleaned up in order to make {spaceToRemove} bytes disk space");
                 // We update the sizes we are keeping track of.
-                UpdateSize(location, -(long)bytesDeleted);
+                UpdateSize(location, -bytesDeleted);
                 return newSpaceToRemove;
             }
             catch (Exception e)
