@@ -104,7 +104,6 @@ namespace Obrotro.Common.Commands
             }
 
             // If a server has no active tracing, the problem is reported via write-error and the remaining servers are still processed.
-            // see bug 99869
             foreach (string name in ServerName)
             {
                 CtxTraceSession serverSession = DiagnosticCmdBase.GetServerSession(name);
