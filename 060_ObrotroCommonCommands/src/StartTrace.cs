@@ -95,25 +95,25 @@ namespace Obrotro.Common.Commands
 
             foreach (CtxTraceProvider provider in ProviderGuids)
             {
-                _TRACE_PROVIDER provider2 = new _TRACE_PROVIDER();
+                _TRACE_PROVIDER traceProvider = new _TRACE_PROVIDER();
                 // A provider is sent either by Guid when one is given, or by name; the other field
                 // is left empty.
                 if (string.IsNullOrEmpty(provider.Guid))
                 {
-                    provider2.ProviderName = provider.ProviderName;
-                    provider2.Guid = "";
+                    traceProvider.ProviderName = provider.ProviderName;
+                    traceProvider.Guid = "";
                 }
                 else
                 {
-                    provider2.ProviderName = "";
-                    provider2.Guid = provider.Guid;
+                    traceProvider.ProviderName = "";
+                    traceProvider.Guid = provider.Guid;
                 }
-                provider2.Flag = dataType;
+                traceProvider.Flag = dataType;
                 // Level has a value here because ProcessRecordInternal fills in Info before any
                 // session is started.
-                provider2.Level = (int)Level.Value;
+                traceProvider.Level = (int)Level.Value;
 
-                System.Runtime.InteropServices.Marshal.StructureToPtr((object)provider2, (IntPtr)walk, false);
+                System.Runtime.InteropServices.Marshal.StructureToPtr((object)traceProvider, (IntPtr)walk, false);
                 walk += System.Runtime.InteropServices.Marshal.SizeOf(typeof(_TRACE_PROVIDER));
             }
 

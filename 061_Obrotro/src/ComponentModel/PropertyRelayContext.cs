@@ -163,11 +163,11 @@ namespace Obrotro.ComponentModel
             }
 
             // Make sure the source object is still there.
-            var src2 = _source.Target as INotifyPropertyChanged;
+            var sourceObject = _source.Target as INotifyPropertyChanged;
             // If the source has been collected, nothing is relayed, but the relay stays connected.
-            if (null != src2)
+            if (null != sourceObject)
             {
-                object value = src.GetValue(src2, null);
+                object value = src.GetValue(sourceObject, null);
                 // The predicate sees the raw source value before conversion. A rejected value
                 // leaves the destination unchanged.
                 if (null == _predicate || _predicate(value))
