@@ -47,28 +47,9 @@ namespace Obrotro.CloudServices.ServiceRuntime.Logging
 
                     if (value is JArray)
                     {
-                        var jarray = new JArray();
                         // Objects inside an array are sanitized; nested arrays are sanitized
                         // recursively.
-                        foreach (var item in (JArray)value)
-                        {
-                            if (item is JObject)
-                            {
-                                // double translation rather than copy so composite structures are removed 
-                                jarray.Add(JObject.Parse(SanitizeJson(item.ToString(Formatting.None))));
-                                continue;
-                            }
-
-                            if (item is JArray)
-                            {
-                                jarray.Add(SanitizeArray((JArray)item));
-                                continue;
-                            }
-
-                            jarray.Add(item);
-                        }
-
-                        child.Value = jarray;
+                        child.Value = SanitizeArray((JArray)value);
                     }
                 }
 
@@ -94,6 +75,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.Logging
             {
                 if (item is JObject)
                 {
+                    // double translation rather than copy so composite structures are removed 
                     jarray.Add(JObject.Parse(SanitizeJson(item.ToString(Formatting.None))));
                     continue;
                 }
