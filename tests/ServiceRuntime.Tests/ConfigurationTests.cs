@@ -47,6 +47,20 @@ namespace ServiceRuntime.Tests
         }
 
         [Fact]
+        public void A_malformed_break_duration_gives_the_default()
+        {
+            Environment.SetEnvironmentVariable("Obrotro.WorkspaceServices.Resiliency.BreakDuration", "ten minutes");
+            try
+            {
+                Assert.Equal(TimeSpan.FromMinutes(1), ServiceConfiguration.Instance.Resolver.GetResiliencyBreakDuration());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("Obrotro.WorkspaceServices.Resiliency.BreakDuration", null);
+            }
+        }
+
+        [Fact]
         public void A_negative_throttle_limit_means_no_limit()
         {
             Assert.Equal(long.MaxValue, ServiceConfiguration.Instance.Resolver.GetThrottleMaxRequests());

@@ -326,7 +326,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.Configuration
                     result = converter.ConvertFromInvariantString(content);
                     return true;
                 }
-                catch (NotSupportedException)
+                catch (Exception ex) when (ex is NotSupportedException || ex is FormatException || ex is OverflowException)
                 {
                     //Just fail it
                 }
