@@ -69,6 +69,13 @@ namespace ServiceRuntime.Tests
         }
 
         [Fact]
+        public void Secrets_are_removed_from_logged_json_whose_top_level_is_an_array_or_that_does_not_parse()
+        {
+            Assert.Equal("[{\"user\":\"ann\"}]", ScrubberHelper.SanitizeJson("[{\"user\":\"ann\",\"password\":\"hunter2\"}]"));
+            Assert.DoesNotContain("hunter2", ScrubberHelper.SanitizeJson("{\"user\":\"ann\",\"password\":\"hunter2\""));
+        }
+
+        [Fact]
         public void Models_differing_in_a_nullable_number_are_reported_different()
         {
             var first = new Quota { Name = "mail", Limit = 5 };

@@ -14,14 +14,20 @@ namespace Obrotro.CloudServices.ServiceRuntime.Logging
         /// Scrub secrets from a JSON string before logging them for diagnostics. 
         /// </summary>
         /// <param name="json">the json to be sanitized</param>
-        /// <returns>The JSON post-sanitization, or the original JSON if any errors occurred</returns>
+        /// <returns>The JSON post-sanitization, or the text scrubbed line by line if it is not JSON</returns>
         public static string SanitizeJson(string json)
         {
             try
             {
-                // Input must be a JSON object; an array or an invalid string throws, and the catch
-                // below then returns the input unchanged.
-                var json_ = JObject.Parse(json);
+                // A top-level array is sanitized item by item; any other non-object or an invalid
+                // string throws, and the catch below then scrubs the text line by line.
+                var token = JToken.Parse(json);
+                if (token is JArray)
+                {
+                    return SanitizeArray((JArray)token).ToString(Formatting.None);
+                }
+
+                var json_ = (JObject)token;
                 var secretPropertyNames = new List<string>();
                 foreach (var child in json_.Properties())
                 {
@@ -62,9 +68,9 @@ namespace Obrotro.CloudServices.ServiceRuntime.Logging
             }
             catch (Exception)
             {
-                // On any failure the original text, secrets included, is returned, so the caller
-                // gets no sign that scrubbing failed.
-                return json;
+                // Text that cannot be sanitized as JSON goes through the log line scrubber, so
+                // no secret is returned unscrubbed.
+                return Scrubber.ScrubSecrets(json);
             }
         }
 
