@@ -228,6 +228,17 @@ namespace AgentWatchDog.Tests
             }
         }
 
+        [Fact]
+        public void OnlyAdministratorsMayRecreateAServiceHostWhileNetworkServiceKeepsTheConfigurationReads()
+        {
+            var claims = new Obrotro.CloudServices.AgentWatchDog.Wcf.AgentWatchDogContractClaims();
+
+            // The authorization policy looks the caller's SIDs up: S-1-5-20 is NetworkService, S-1-5-32-544 the Administrators.
+            Assert.DoesNotContain("/Foundation/Recovery/RecreateServiceHost", claims.Get("S-1-5-20"));
+            Assert.Contains("/Foundation/GetCloudConfiguration/GetCustomerName", claims.Get("S-1-5-20"));
+            Assert.Contains("/Foundation/Recovery/RecreateServiceHost", claims.Get("S-1-5-32-544"));
+        }
+
         [Theory]
         [InlineData("trust", false, "https://trust.branch.example/acme")]
         [InlineData("agenthub", true, "https://agenthub.global.example/acme")]

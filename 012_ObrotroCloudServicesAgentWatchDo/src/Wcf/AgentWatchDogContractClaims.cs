@@ -62,9 +62,8 @@ namespace Obrotro.CloudServices.AgentWatchDog.Wcf
             Add(ContractClaimType.BuiltInAdministrators, "/AgentWatchDog/Messaging/SendMessage");
 
             // Recovery Channel
-            Add(ContractClaimType.NetworkService, "/Foundation/Recovery/RecreateServiceHost");
-            // RecreateServiceHost is granted to NetworkService as well as BuiltInAdministrators, the same as the
-            // configuration reads.
+            // RecreateServiceHost tears down and rebuilds a service host, so, like SendMessage, it is granted to
+            // BuiltInAdministrators only.
             Add(ContractClaimType.BuiltInAdministrators, "/Foundation/Recovery/RecreateServiceHost");
         }
     }
