@@ -102,20 +102,20 @@ namespace Obrotro.CloudServices.AgentWatchDog.Settings
         //
         // Summary:
         //     Gets the milliseconds elapsed since the system started
-        public int BootMilliseconds
+        public long BootMilliseconds
         {
             get
             {
                 try
                 {
-                    // Environment.TickCount wraps to negative after about 24.9 days of uptime, so
-                    // callers comparing this value must allow for a negative result.
-                    return Environment.TickCount;
+                    // Environment.TickCount64 does not wrap, so a machine up for more than about
+                    // 24.9 days still gives its real boot time.
+                    return Environment.TickCount64;
                 }
                 catch (Exception)
                 {
                     // If reading the tick count throws, int.MaxValue is returned, so the machine
-                    // looks as if it has been up as long as possible.
+                    // looks as if it has been up for about 24.9 days.
                     return int.MaxValue;
                 }
             }

@@ -12,7 +12,7 @@ namespace Obrotro.CloudServices.AgentWatchDog.Settings
         /// <summary>
         /// Time values carry their unit in the member name.
         /// </summary>
-        int BootMilliseconds { get; }
+        long BootMilliseconds { get; }
         int UpgradeDelayInSeconds { get; }
         uint BitsMinimumRetryDelayInSeconds { get; }
         uint BitsNoProgressTimeoutInSeconds { get; }
