@@ -164,6 +164,23 @@ namespace AgentSystem.Tests
             Assert.Equal(1024UL * 1024, administrator.GetSize(LogFileLocation.Archive));
         }
 
+        [Fact]
+        public void InProgressLog_BatchOverTheMaximumSize_RollsOverInsteadOfGrowingPastIt()
+        {
+            var logs = Path.Combine(TestEnvironment.Folder("rollover"), "logs");
+            TestEnvironment.SetMachineValue(AdministrationKey, "LogFileLocation", logs, RegistryValueKind.String);
+            TestEnvironment.SetMachineValue(AdministrationKey, "MaximumLogFileSizeBytes", 100, RegistryValueKind.DWord);
+            TestEnvironment.SetMachineValue(AdministrationKey, "MaximumSecondsBeforeUploadable", 3600, RegistryValueKind.DWord);
+            var settings = SettingsFactory.CreateSettings(new TestLogContext(), CancellationToken.None);
+
+            // Five lines of 40 bytes: two fit in a file of at most 100 bytes.
+            new LogFileAccessor(settings).WriteLogsToInProgressLogFile(Enumerable.Range(0, 5).Select(i => new string((char)('a' + i), 40)));
+
+            var files = Directory.GetFiles(logs, "AgentLoggerLog*.log", SearchOption.AllDirectories);
+            Assert.Equal(3, files.Length);
+            Assert.All(files, f => Assert.True(new FileInfo(f).Length <= 100, f + " is " + new FileInfo(f).Length + " bytes"));
+        }
+
         private sealed class BufferOnlyLocalLogManager : ILocalLogManager
         {
             public System.Collections.Generic.List<string> Lines { get; } = new System.Collections.Generic.List<string>();

@@ -26,8 +26,9 @@ namespace Obrotro.CloudServices.AgentLogger.Core.Logging.Local
         /// This method returns last log file metadata.
         /// </summary>
         /// <param name="settings">Logger settings</param>
+        /// <param name="full">The caller's next line does not fit the file; a file with content is rolled over.</param>
         /// <returns>Returns last log file metadata</returns>
-        public static LogFile GetCurrentLogFile(ILoggerSettings settings)
+        public static LogFile GetCurrentLogFile(ILoggerSettings settings, bool full = false)
         {
             // Ensure we have a logfile.
             if (_instance == null || !File.Exists(_instance.FilePath))
@@ -41,9 +42,9 @@ namespace Obrotro.CloudServices.AgentLogger.Core.Logging.Local
             _instance.Refresh();
             // We might have to create a new file if reaching maximum age or maximum length.
             var minutesTimeSpan = TimeSpan.FromSeconds(settings.RegistrySettings.MaximumSecondsBeforeUploadable);
-            // Rolls over when the file is older than MaximumSecondsBeforeUploadable or has reached
-            // the maximum size.
-            if (_instance.CreationTimeUtc + minutesTimeSpan < DateTime.UtcNow || _instance.Length >= (long)settings.RegistrySettings.MaximumLogFileSizeBytes)
+            // Rolls over when the file is older than MaximumSecondsBeforeUploadable, has reached
+            // the maximum size, or is full for the caller's next line.
+            if (_instance.CreationTimeUtc + minutesTimeSpan < DateTime.UtcNow || _instance.Length >= (long)settings.RegistrySettings.MaximumLogFileSizeBytes || (full && _instance.Length > 0))
             {
                 // Move current in progress file inside log directory.
                 MoveFile(_instance, settings);

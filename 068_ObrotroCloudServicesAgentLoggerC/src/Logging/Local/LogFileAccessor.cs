@@ -87,13 +87,14 @@ namespace Obrotro.CloudServices.AgentLogger.Core.Logging.Local
                 }
 
                 // When the first message alone exceeds the limit, this flushes an empty buffer and
-                // the message is still written to the next file whole.
+                // the message is still written whole, to the current file if that is empty.
                 logFileMetaData.AppendLines(bufferFile);
-                // The new file is normally empty, but spaceLeftInFile keeps the first file's
-                // length, so later limit checks still count those bytes.
-                logFileMetaData = LogFile.GetCurrentLogFile(_settings);
+                // The file cannot take this message, so a file with content is rolled over, and the
+                // checks go on from the length of the file now current and the message carried.
+                logFileMetaData = LogFile.GetCurrentLogFile(_settings, true);
+                spaceLeftInFile = logFileMetaData.Length;
                 bufferFile.Clear();
-                bufferSize = 0;
+                bufferSize = logsMetadata[i].size;
                 bufferFile.Add(logsMetadata[i].message);
             }
 
