@@ -134,6 +134,22 @@ namespace MessageBroker.Tests
         }
 
         [Fact]
+        public async Task CancelledProviderStartFreesNoTopicLockItDidNotTake()
+        {
+            var log = new TestLogContext();
+            var configuration = new ConfigurationManager();
+            var cache = new ClientConnectionCache();
+            using var locks = new TopicLocks();
+            using var manager = new ConnectionManager(new SignalBusHostKernelFactory(configuration, cache, log), new NamedPipeConnectionFactory(log), cache, configuration, log, new NamedPipeFactory(), locks);
+            var held = locks.GetTopicSemaphore("sales");
+            await held.WaitAsync();
+
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => manager.EstablishConnections(new CancellationToken(true), "sales", "1"));
+
+            Assert.Equal(0, held.CurrentCount);
+        }
+
+        [Fact]
         public async Task MessagesWrittenBackToBackAreReadWholeOneByOne()
         {
             var name = "framing-" + Guid.NewGuid().ToString("N").Substring(0, 8);

@@ -225,12 +225,11 @@ namespace Obrotro.CloudServices.MessageBroker.Services
                 () => RemoveCloudConnection(topic, cancellationToken));
 
             bool isSuccess;
+            // Starting under the topic lock keeps it from overlapping a cloud add or remove,
+            // or a removal, for the same topic. A wait ended by cancellation took no lock to release.
+            await _topicLocks.GetTopicSemaphore(topic).WaitAsync(cancellationToken).ConfigureAwait(false);
             try
             {
-                // Starting under the topic lock keeps it from overlapping a cloud add or remove,
-                // or a removal, for the same topic.
-                await _topicLocks.GetTopicSemaphore(topic).WaitAsync(cancellationToken).ConfigureAwait(false);
-
                 _logContext.Log.Information($"[Provider connection] starting Topic={topic} ConnectionId={connectionId}");
                 isSuccess = await clientConnection.StartAsync(cancellationToken).ConfigureAwait(false);
             }
