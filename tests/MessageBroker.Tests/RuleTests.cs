@@ -7,6 +7,7 @@ using Microsoft.Win32;
 using Obrotro.CloudServices.Agent;
 using Obrotro.CloudServices.CustomMetrics;
 using Obrotro.CloudServices.CustomMetrics.MessageBroker;
+using Obrotro.CloudServices.CustomMetrics.WebRelayAgent;
 using Obrotro.CloudServices.MessageBroker.Configuration;
 using Obrotro.CloudServices.MessageBroker.Interfaces;
 using Obrotro.CloudServices.MessageBroker.NamedPipe;
@@ -83,6 +84,22 @@ namespace MessageBroker.Tests
             cts.Cancel();
             await running;
             Assert.True(store.IsEmpty());
+        }
+
+        [Fact]
+        public void StatisticsAddedTwiceInOneIntervalLogTheirMeanNotASumOfAverages()
+        {
+            var store = WebRelayAgentMetricStore.Instance;
+            store.Reset();
+            MessageStatistics.Instance.Reset();
+
+            MessageStatistics.Instance.SampleStreamingResponseDurationMs(10);
+            store.Add(MessageStatistics.Instance);
+            MessageStatistics.Instance.SampleStreamingResponseDurationMs(20);
+            store.Add(MessageStatistics.Instance);
+
+            Assert.Contains("\"ASRD\":15", store.ToLogLine());
+            MessageStatistics.Instance.Reset();
         }
 
         [Fact]

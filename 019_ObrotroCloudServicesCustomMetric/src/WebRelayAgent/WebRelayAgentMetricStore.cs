@@ -19,15 +19,15 @@ namespace Obrotro.CloudServices.CustomMetrics.WebRelayAgent
         }
 
         /// <summary>
-        /// Aggregate runs first so the average reflects the collected samples; the average is added
-        /// to the counter, so two calls in one interval log the sum of both averages.
+        /// Aggregate runs first so the average reflects the collected samples; the counter is set to
+        /// that average, so a later call in the same interval replaces it rather than adding to it.
         /// </summary>
         public override void Add(MessageStatistics messageStatistics)
         {
             messageStatistics.Aggregate();
             IncrementMetric(
                 WebRelayAgentMetricNames.AvgStreamingResponseDurationMs,
-                messageStatistics.GetAvgStreamingResponseDuration()
+                messageStatistics.GetAvgStreamingResponseDuration() - GetMetricValue(WebRelayAgentMetricNames.AvgStreamingResponseDurationMs)
             );
         }
 
