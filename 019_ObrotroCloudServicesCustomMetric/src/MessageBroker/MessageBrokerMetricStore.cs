@@ -63,19 +63,19 @@ namespace Obrotro.CloudServices.CustomMetrics.MessageBroker
         }
 
         /// <summary>
-        /// Aggregate runs before either average is read. Both averages are added, not replaced, so
-        /// several calls before a send add up.
+        /// Aggregate runs before either average is read. Both counters are set to the averages, so
+        /// a later call before a send replaces them rather than adding to them.
         /// </summary>
         public override void Add(MessageStatistics messageStatistics)
         {
             messageStatistics.Aggregate();
             IncrementMetric(
                 MessageBrokerMetricNames.AvgNonStreamingResponseDurationMs, 
-                messageStatistics.GetAvgNonStreamingResponseDuration()
+                messageStatistics.GetAvgNonStreamingResponseDuration() - GetMetricValue(MessageBrokerMetricNames.AvgNonStreamingResponseDurationMs)
             );
             IncrementMetric(
                 MessageBrokerMetricNames.AvgStreamingResponseDurationMs, 
-                messageStatistics.GetAvgStreamingResponseDuration()
+                messageStatistics.GetAvgStreamingResponseDuration() - GetMetricValue(MessageBrokerMetricNames.AvgStreamingResponseDurationMs)
                 );
         }
     }
