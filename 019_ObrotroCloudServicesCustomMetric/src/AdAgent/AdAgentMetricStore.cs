@@ -19,15 +19,15 @@ namespace Obrotro.CloudServices.CustomMetrics.AdAgent
         }
 
         /// <summary>
-        /// Aggregate runs first; the average is added to the counter, so two calls in one interval
-        /// log the sum of both averages.
+        /// Aggregate runs first; the counter is set to the average, so a later call in the same
+        /// interval replaces it rather than adding to it.
         /// </summary>
         public override void Add(MessageStatistics messageStatistics)
         {
             messageStatistics.Aggregate();
             IncrementMetric(
                 AdAgentMetricNames.AvgNonStreamingResponseDurationMs,
-                messageStatistics.GetAvgNonStreamingResponseDuration()
+                messageStatistics.GetAvgNonStreamingResponseDuration() - GetMetricValue(AdAgentMetricNames.AvgNonStreamingResponseDurationMs)
             );
         }
 
