@@ -19,15 +19,15 @@ namespace Obrotro.CloudServices.CustomMetrics.AgentDiscovery
         }
 
         /// <summary>
-        /// Aggregate runs first so the average reflects the collected samples; the average is added
-        /// to the counter, so two calls in one interval log their sum.
+        /// Aggregate runs first so the average reflects the collected samples; the counter is set to
+        /// that average, so a later call in the same interval replaces it rather than adding to it.
         /// </summary>
         public override void Add(MessageStatistics messageStatistics)
         {
             messageStatistics.Aggregate();
             IncrementMetric(
                 AgentDiscoveryMetricNames.AvgNonStreamingResponseDurationMs,
-                messageStatistics.GetAvgNonStreamingResponseDuration()
+                messageStatistics.GetAvgNonStreamingResponseDuration() - GetMetricValue(AgentDiscoveryMetricNames.AvgNonStreamingResponseDurationMs)
             );
         }
 
