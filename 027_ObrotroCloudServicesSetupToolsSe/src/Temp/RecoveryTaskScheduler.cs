@@ -13,8 +13,9 @@ namespace Obrotro.CloudServices.SetupTools.Setup.Temp
     using AgentFoundation.Common.Logging;
 
     /// <summary>
-    /// Copies the updater to a temporary folder and registers a repeating task that runs it as
-    /// SYSTEM against the bootstrapper.
+    /// Copies the updater to a new folder under the recovery folder (RecoveryMsiFolderLocation, in
+    /// Program Files, which only administrators can write) and registers a repeating task that runs
+    /// it as SYSTEM against the bootstrapper.
     /// </summary>
     public sealed class RecoveryTaskScheduler : IRecoveryTaskScheduler
     {
@@ -100,11 +101,9 @@ namespace Obrotro.CloudServices.SetupTools.Setup.Temp
 
         private string GetTempDirectoryName()
         {
-            // GetTempFileName creates a unique empty file; deleting it frees the name so it can be
-            // reused as a directory.
-            var tempDir = Path.GetTempFileName();
-            File.Delete(tempDir);
-            return tempDir + @"\";
+            // A unique folder under the recovery folder, where no user but an administrator can plant
+            // or replace the files that the task runs as SYSTEM.
+            return Path.Combine(new Settings(_logContext).RecoveryMsiFolderLocation, Guid.NewGuid().ToString("N"));
         }
         /// <summary>
         /// Handles copying files and directories over to the updater's directory so that the bootstrapper can access them.
