@@ -68,7 +68,7 @@ namespace Obrotro.CloudServices.SetupTools.Setup.Temp
                         TimeSpan.Zero);
 
                 task.Triggers.Add(timeTrigger);
-                task.Settings.RestartCount = int.MaxValue;
+                task.Settings.RestartCount = 999;
                 task.Settings.StartWhenAvailable = true;
                 // IgnoreNew stops a slow run from overlapping the next trigger.
                 task.Settings.MultipleInstances = TaskInstancesPolicy.IgnoreNew;
