@@ -84,9 +84,7 @@ namespace Obrotro.CloudServices.SignalBus.Client
         {
             if (IsEnabled(EventLevel.Error, EventKeywords.None))
             {
-                // The connection id is written as a string here while the Event method takes an
-                // int, so the payload type differs from the declared parameter.
-                WriteEvent(ErrorId, message ?? string.Empty, transactionId ?? string.Empty, operationId.ToString());
+                WriteEvent(ErrorId, message ?? string.Empty, transactionId ?? string.Empty, operationId);
             }
         }
 
@@ -95,7 +93,7 @@ namespace Obrotro.CloudServices.SignalBus.Client
         {
             if (IsEnabled(EventLevel.Warning, EventKeywords.None))
             {
-                WriteEvent(WarningId, message ?? string.Empty, transactionId ?? string.Empty, connectionId.ToString());
+                WriteEvent(WarningId, message ?? string.Empty, transactionId ?? string.Empty, connectionId);
             }
         }
 
@@ -145,7 +143,7 @@ namespace Obrotro.CloudServices.SignalBus.Client
             // Throws on a null exception, since ToString is called before any null check.
             if (IsEnabled(EventLevel.Error, EventKeywords.None))
             {
-                WriteEvent(ConnectionReceiveErrorId, exception.ToString(), transactionId ?? string.Empty, connectionId.ToString());
+                WriteEvent(ConnectionReceiveErrorId, exception.ToString(), transactionId ?? string.Empty, connectionId);
             }
         }
 
@@ -156,7 +154,7 @@ namespace Obrotro.CloudServices.SignalBus.Client
             {
                 // Unlike most events, the message is passed as is, not replaced with empty when
                 // null.
-                WriteEvent(ConnectionReceiveErrorId, message, transactionId ?? string.Empty, connectionId.ToString());
+                WriteEvent(ConnectionReceiveErrorId, message, transactionId ?? string.Empty, connectionId);
             }
         }
 
@@ -251,7 +249,7 @@ namespace Obrotro.CloudServices.SignalBus.Client
         {
             if (IsEnabled(EventLevel.Error, EventKeywords.None))
             {
-                WriteEvent(TransportReceiveErrorId, exception, transactionId ?? string.Empty, connectionId.ToString());
+                WriteEvent(TransportReceiveErrorId, exception, transactionId ?? string.Empty, connectionId);
             }
         }
 
