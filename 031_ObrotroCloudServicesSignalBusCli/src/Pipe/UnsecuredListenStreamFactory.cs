@@ -3,7 +3,7 @@ using System.IO.Pipes;
 namespace Obrotro.CloudServices.SignalBus.Client.Pipe
 {
     /// <summary>
-    /// An ACL unsecured publisher stream
+    /// A publisher stream without an explicit ACL; only the current user may connect to it
     /// </summary>
     public class UnsecuredListenStreamFactory : IListenStreamFactory
     {
@@ -13,7 +13,7 @@ namespace Obrotro.CloudServices.SignalBus.Client.Pipe
                 PipeDirection.InOut, 
                 1, 
                 PipeStreamExtensions.TransmissionMode,
-                PipeOptions.Asynchronous);
+                PipeOptions.Asynchronous | PipeOptions.CurrentUserOnly);
         }
     }
 }
