@@ -202,6 +202,18 @@ namespace Obrotro.GroupPolicy.DataModel
             OnPropertyChanged("Configured");
         }
 
+        /// <summary>Takes the setting out of the policy again, so it is no longer written with it.</summary>
+        public void SetNotConfigured()
+        {
+            if (!_configured)
+            {
+                return;
+            }
+            _configured = false;
+            Transaction.Record(() => _configured = true);
+            OnPropertyChanged("Configured");
+        }
+
         /// <summary>Takes the setting back to the inherited state with the default value.</summary>
         public void RevertToDefault()
         {

@@ -129,10 +129,10 @@ namespace Obrotro.GroupPolicy.Gui.ViewModel
                 return false;
             }
 
-            // The setting is reset to its default and then marked as configured, so the reverted
-            // value still counts as configured.
+            // The setting is reset to its default and then marked as not configured, so it is
+            // taken out of the policy.
             setting.RevertToDefault();
-            setting.SetConfigured();
+            setting.SetNotConfigured();
             return true;
         }
 
