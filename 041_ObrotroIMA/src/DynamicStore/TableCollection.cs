@@ -90,9 +90,8 @@ namespace Obrotro.IMA.DynamicStore
         {
             if (disposing && currentTable != null)
             {
-                // Only the current Table is disposed. Tables the enumerator returned earlier stay
-                // the caller's to dispose.
-                currentTable.Dispose();
+                // The current Table was handed to the caller like the earlier ones, so it is
+                // only dropped here and stays the caller's to dispose.
                 currentTable = null;
             }
         }
