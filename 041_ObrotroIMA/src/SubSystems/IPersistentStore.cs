@@ -92,7 +92,7 @@ namespace Obrotro.IMA.SubSystems
         IMAResult DestroyDataContext(string name);
 
 
-        [EventHandler(0x0061)]
+        [EventHandler(0x005F)]
         IMAResult GetContextChangeNumber(uint cid, out uint changeNumber);
 
         [EventHandler(0x0060)]
