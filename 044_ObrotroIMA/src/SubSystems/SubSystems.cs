@@ -256,7 +256,7 @@ namespace Obrotro.IMA.SubSystems
 		[EventHandler(1819, Routing = EventRouting.Best)]
 		IMAResult LogonNotify(
 				uint SessionId,
-				string SessionGuid               // GUID to associate with this user's sessions.
+				ref string SessionGuid           // GUID to associate with this user's sessions.
 											     // If empty. farm server will generate one,
 											     // and return it in this response.
 				);
