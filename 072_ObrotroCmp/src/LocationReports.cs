@@ -63,11 +63,8 @@ namespace Obrotro.Cmp
         [MethodImpl(MethodImplOptions.PreserveSig)]
         int GetCountryRegion([MarshalAs(UnmanagedType.BStr)] out string countryRegion);
 
-        /// <summary>
-        /// Returns the value directly rather than an HRESULT.
-        /// </summary>
         [MethodImpl(MethodImplOptions.PreserveSig)]
-        uint GetDetailLevel();
+        int GetDetailLevel(out uint detailLevel);
     }
 
     /// <summary>
