@@ -148,14 +148,14 @@ namespace Obrotro.XenApp.Service
             // table, but as a different enum type with code 71.
             table.AddPriv(61, FarmPrivilege.ViewFarm);
             table.AddPriv(63, FarmPrivilege.EditZone);
-            table.AddPriv(64, FarmPrivilege.EditConfigurationLog);
-            table.AddPriv(65, FarmPrivilege.EditFarmOther);
+            table.AddPriv(64, FarmPrivilege.EditFarmOther);
+            table.AddPriv(65, FarmPrivilege.EditConfigurationLog);
             table.AddPriv(21, FarmPrivilege.ViewAdmins);
             table.AddPriv(23, FarmPrivilege.LogOnConsole);
             table.AddPriv(24, FarmPrivilege.LogOnWIConsole);
             table.AddPriv(41, FarmPrivilege.ViewLoadEvaluators);
-            table.AddPriv(42, FarmPrivilege.AssignLoadEvaluators);
-            table.AddPriv(43, FarmPrivilege.EditLoadEvaluators);
+            table.AddPriv(42, FarmPrivilege.EditLoadEvaluators);
+            table.AddPriv(43, FarmPrivilege.AssignLoadEvaluators);
             table.AddPriv(111, FarmPrivilege.ViewLoadBalancingPolicies);
             table.AddPriv(112, FarmPrivilege.EditLoadBalancingPolicies);
             table.AddPriv(31, FarmPrivilege.ViewPrinterDrivers);
@@ -180,10 +180,10 @@ namespace Obrotro.XenApp.Service
             table.AddPriv(86, FolderPrivilege.TerminateProcess);
             table.AddPriv(71, FolderPrivilege.ViewSessions);
             table.AddPriv(72, FolderPrivilege.ConnectSessions);
-            table.AddPriv(73, FolderPrivilege.DisconnectSessions);
+            table.AddPriv(73, FolderPrivilege.SendMessages);
             table.AddPriv(74, FolderPrivilege.LogOffSessions);
-            table.AddPriv(75, FolderPrivilege.ResetSessions);
-            table.AddPriv(76, FolderPrivilege.SendMessages);
+            table.AddPriv(75, FolderPrivilege.DisconnectSessions);
+            table.AddPriv(76, FolderPrivilege.ResetSessions);
             table.AddPriv(140, FolderPrivilege.ViewWorkerGroups);
             table.AddPriv(141, FolderPrivilege.AssignApplicationsToWorkerGroups);
 

@@ -165,6 +165,27 @@ namespace XenAppService.Tests
             Assert.All(sessions.Sessions, s => Assert.Equal("XA-SRV01", s.ServerName));
         }
 
+        [Fact]
+        public void PrivilegesAreStoredUnderTheFarmsOwnTaskCodes()
+        {
+            AdministratorPrivilegeParams privileges = new AdministratorPrivilegeParams
+            {
+                Names = new[] { @"OBROTRO\operator" },
+                FarmPrivileges = new[] { FarmPrivilege.EditConfigurationLog, FarmPrivilege.AssignLoadEvaluators },
+                FolderPrivileges = new[] { FolderPrivilege.SendMessages, FolderPrivilege.DisconnectSessions },
+                FolderPath = new[] { "Servers" },
+            };
+            Assert.Empty(this.service.AddAdministratorPrivilege(privileges).ErrorItems);
+            string id = this.service.GetAdministrator(new GetAdministratorParams { ParameterSetName = "ByName", Name = new[] { @"OBROTRO\operator" } }).Administrators.Single().AdministratorId;
+            Obrotro.IMA.Interop.ImaInterop.AdminTool.GetPrivilege3(Obrotro.IMA.ImaUtil.UidStringToUInt64(id), out Obrotro.IMA.ImaAdminUpdateInfo stored);
+            this.service.RemoveAdministratorPrivilege(privileges);
+
+            Assert.Contains((uint)Obrotro.IMA.ImaUtil.AdminCapEditConfigurationLogging, stored.Info.Privileges);
+            Assert.Contains((uint)Obrotro.IMA.ImaUtil.AdminCapAssignLoadEvaluators, stored.Info.Privileges);
+            Assert.Contains((uint)Obrotro.IMA.ImaUtil.AdminCapSendMessage, stored.Folders.Single().TaskArray);
+            Assert.Contains((uint)Obrotro.IMA.ImaUtil.AdminCapDisconnectUser, stored.Folders.Single().TaskArray);
+        }
+
         /// <summary>Sets a data member as the contract's deserializer does (its setters are internal).</summary>
         private static void Set(object target, string property, object value)
         {
