@@ -222,16 +222,16 @@ namespace Obrotro.XenApp.Service
                 result.AccountDisplayName = string.IsNullOrEmpty(s.DomainName) ? s.UserName : s.DomainName + "\\" + s.UserName;
             }
             result.BasePriority = (int)p.BasePriority;
-            // Ids 0 and 4 get no creation, kernel or user time, matching their exclusion from the
-            // CPU total.
+            // Ids 0 and 4 get no creation, kernel or user time and no CPU share, matching their
+            // exclusion from the CPU total.
             if (result.ProcessId != 0 && result.ProcessId != 4)
             {
                 result.CreationTime = ImaUtil.JavaTimeToUniversalTime(p.CreateTime, true);
                 result.KernelTime = (int)(ImaUtil.JavaTimeToBaseTime(p.KernelTime) / 10000L);
                 result.UserTime = (int)(ImaUtil.JavaTimeToBaseTime(p.UserTime) / 10000L);
+                // If the total is zero the division yields NaN or infinity instead of throwing.
+                result.PercentCpuLoad = Math.Round(GetSessionCpu(p) * 100D / totalCpu, 2);
             }
-            // If the total is zero the division yields NaN or infinity instead of throwing.
-            result.PercentCpuLoad = Math.Round(GetSessionCpu(p) * 100D / totalCpu, 2);
             result.CurrentPagedPoolQuota = (int)p.QuotaPagedPoolUsage;
             result.CurrentVirtualSize = (int)p.VirtualSize;
             result.CurrentWorkingSetSize = (int)p.WorkingSetSize;

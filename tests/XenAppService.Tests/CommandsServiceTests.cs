@@ -186,6 +186,19 @@ namespace XenAppService.Tests
             Assert.Contains((uint)Obrotro.IMA.ImaUtil.AdminCapDisconnectUser, stored.Folders.Single().TaskArray);
         }
 
+        [Fact]
+        public void IdleProcessLeftOutOfTheCpuTotalGetsNoShareOfIt()
+        {
+            System.Reflection.MethodInfo convert = typeof(CommandsService).Assembly.GetType("Obrotro.XenApp.Service.SessionProcessModel")
+                .GetMethod("ToXASessionProcess", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            Obrotro.IMA.ImaProcessMinimum minimum = new Obrotro.IMA.ImaProcessMinimum { ProcessId = 0, ImageName = "Idle", State = "run" };
+            Obrotro.IMA.ImaProcess idle = new Obrotro.IMA.ImaProcess { UniqueProcessId = 0 };
+
+            XASessionProcess process = (XASessionProcess)convert.Invoke(null, new object[] { "XA-SRV01", minimum, idle, null, null, 1000D });
+
+            Assert.Null(process.PercentCpuLoad);
+        }
+
         /// <summary>Sets a data member as the contract's deserializer does (its setters are internal).</summary>
         private static void Set(object target, string property, object value)
         {
