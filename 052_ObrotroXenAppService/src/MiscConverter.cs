@@ -663,7 +663,7 @@ namespace Obrotro.XenApp.Service
         /// <returns>XenAppPowerShell value to return from.</returns>
         internal static LogOnMode ToLogOnMode(byte mode)
         {
-            // Bytes 4 and above read as Prohibited.
+            // Bytes 4 and above read as Unknown.
             switch (mode)
             {
                 case 0:
@@ -686,7 +686,7 @@ namespace Obrotro.XenApp.Service
         /// <returns>IMA value to return.</returns>
         internal static byte ToLogOnControl(this LogOnMode mode)
         {
-            // Prohibited has no IMA code here and is written as 0, which is RoundRobin.
+            // Unknown has no IMA code and is written as 0, which is AllowLogOns.
             switch (mode)
             {
                 case LogOnMode.AllowLogOns:
