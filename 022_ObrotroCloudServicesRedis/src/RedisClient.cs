@@ -214,13 +214,13 @@ namespace Obrotro.CloudServices.Redis
             {
                 throw new ArgumentNullException(nameof(value));
             }
-            // The value is always stored as JSON, so a string "abc" is stored as "\"abc\"", quotes
-            // included.
+            // A string is stored as is, so that GetAsync of string reads it back unchanged; any
+            // other value is stored as JSON.
             if (!TrySerializeObject(value, out var valueString))
             {
                 throw new ArgumentException("Could not serialize value for key.", nameof(value));
             }
-            return SetInternalAsync(key, valueString, expiration, when, cancellationToken);
+            return SetInternalAsync(key, typeof(T) == typeof(string) ? (string)(object)value : valueString, expiration, when, cancellationToken);
         }
 
         /// <summary>

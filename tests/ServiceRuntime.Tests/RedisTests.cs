@@ -80,5 +80,16 @@ namespace ServiceRuntime.Tests
             Assert.Equal(1, receivers);
             Assert.Contains("\"Visits\":5", message.Message.ToString());
         }
+
+        [Fact]
+        public async Task A_cached_string_is_read_back_as_it_was_stored()
+        {
+            var client = RedisClientFactory.Create();
+            var key = NewKey("text");
+
+            await client.SetAsync(key, "abc", TimeSpan.FromMinutes(1), null);
+
+            Assert.Equal("abc", await client.GetAsync<string>(key, null));
+        }
     }
 }
