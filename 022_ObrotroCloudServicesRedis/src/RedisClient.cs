@@ -728,7 +728,7 @@ namespace Obrotro.CloudServices.Redis
                 throw new ArgumentNullException(nameof(channel));
             }
             // A null message is not rejected. It serializes to the text "null" and is published as
-            // that.
+            // that. A string message is published as is, as SubscribeUnorderedAsync of string reads it.
             if (!TrySerializeObject(message, out var messageString))
             {
                 throw new ArgumentException(nameof(message));
@@ -738,7 +738,7 @@ namespace Obrotro.CloudServices.Redis
 
             // Returns the number of subscribers that received the message, as reported by Redis
             // PUBLISH. The result is 0 when nobody is listening.
-            return await publisher.PublishAsync(channel, messageString).ConfigureAwait(false);
+            return await publisher.PublishAsync(channel, message is string text && typeof(T) == typeof(string) ? text : messageString).ConfigureAwait(false);
         }
 
         /// <summary>

@@ -91,5 +91,20 @@ namespace ServiceRuntime.Tests
 
             Assert.Equal("abc", await client.GetAsync<string>(key, null));
         }
+
+        [Fact]
+        public async Task A_published_string_reaches_an_unordered_string_subscriber_as_it_was_sent()
+        {
+            var client = RedisClientFactory.Create();
+            var channel = NewKey("text-channel");
+            var received = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
+            await client.SubscribeUnorderedAsync<string>(channel, (chann, text) => { received.TrySetResult(text); return Task.CompletedTask; }, null);
+
+            await client.PublishAsync(channel, "abc", null);
+            var message = await received.Task.WaitAsync(TimeSpan.FromSeconds(10));
+            await client.UnsubscribeAsync(channel, null);
+
+            Assert.Equal("abc", message);
+        }
     }
 }
