@@ -90,8 +90,9 @@ namespace Obrotro.CloudServices.Redis
         /// <inheritdoc/>
         public event ConnectionEventHandler ConnectionFailed
         {
-            // Handlers are attached to the connection manager itself, so they stay attached as
-            // long as the manager does, not only for the life of this client.
+            // Handlers are attached through the connection manager to its connection context, so
+            // they stay attached as long as that context does (for a shared connection, the life of
+            // the process), not only for the life of this client.
             add { _connectionManager.ConnectionFailed += value; }
             remove { _connectionManager.ConnectionFailed -= value; }
         }

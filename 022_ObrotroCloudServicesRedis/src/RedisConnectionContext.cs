@@ -50,6 +50,24 @@ namespace Obrotro.CloudServices.Redis
         /// </summary>
         [NotNull] public Task<IConnectionMultiplexer> ConnectionTask => CompletionSource.Task;
 
+        /// <summary>
+        /// Raised for the connection of this context; the managers that share the context add
+        /// their handlers here.
+        /// </summary>
+        public event ConnectionEventHandler ConnectionFailed;
+
+        public event ConnectionEventHandler ConnectionRestored;
+
+        public void OnConnectionFailed(object sender, ConnectionEventArgs e)
+        {
+            ConnectionFailed?.Invoke(sender, e);
+        }
+
+        public void OnConnectionRestored(object sender, ConnectionEventArgs e)
+        {
+            ConnectionRestored?.Invoke(sender, e);
+        }
+
         public void Dispose()
         {
             // Shareable contexts live in a static cache used by many managers, so Dispose does

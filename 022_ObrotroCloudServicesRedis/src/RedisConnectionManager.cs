@@ -48,10 +48,20 @@ namespace Obrotro.CloudServices.Redis
 
         /// <summary>
         /// Raised from library callbacks on library threads; handlers should return quickly.
+        /// Handlers are kept by the connection context, so every manager sharing it gets the events
+        /// of the shared connection; the sender is that connection.
         /// </summary>
-        public event ConnectionEventHandler ConnectionFailed;
+        public event ConnectionEventHandler ConnectionFailed
+        {
+            add { ConnectionContext.ConnectionFailed += value; }
+            remove { ConnectionContext.ConnectionFailed -= value; }
+        }
 
-        public event ConnectionEventHandler ConnectionRestored;
+        public event ConnectionEventHandler ConnectionRestored
+        {
+            add { ConnectionContext.ConnectionRestored += value; }
+            remove { ConnectionContext.ConnectionRestored -= value; }
+        }
 
         public ILogger Log { get; set; }
 
@@ -93,9 +103,9 @@ namespace Obrotro.CloudServices.Redis
         /// <summary>
         /// Turns library enums into strings so subscribers do not need StackExchange.Redis types.
         /// </summary>
-        private void OnConnectionFailed(ConnectionFailedEventArgs args)
+        private static void OnConnectionFailed(RedisConnectionContext connectionContext, object sender, ConnectionFailedEventArgs args)
         {
-            ConnectionFailed?.Invoke(this, new ConnectionEventArgs
+            connectionContext.OnConnectionFailed(sender, new ConnectionEventArgs
             {
                 ConnectionFailureType = args?.FailureType.ToString(),
                 ConnectionType = args?.ConnectionType.ToString(),
@@ -103,9 +113,9 @@ namespace Obrotro.CloudServices.Redis
             });
         }
 
-        private void OnConnectionRestored(ConnectionFailedEventArgs args)
+        private static void OnConnectionRestored(RedisConnectionContext connectionContext, object sender, ConnectionFailedEventArgs args)
         {
-            ConnectionRestored?.Invoke(this, new ConnectionEventArgs
+            connectionContext.OnConnectionRestored(sender, new ConnectionEventArgs
             {
                 ConnectionFailureType = args?.FailureType.ToString(),
                 ConnectionType = args?.ConnectionType.ToString(),
@@ -141,9 +151,9 @@ namespace Obrotro.CloudServices.Redis
             
             var connectionId = GetConnectionId(configuration);
 
-            // The first manager to create the entry binds the shared connect loop to its own
-            // instance. Later managers with the same key get that context, and failure and restore
-            // events go to the first manager's handlers.
+            // The first manager to create the entry runs the shared connect loop with its own
+            // settings and logger. Later managers with the same key get that context, and their
+            // failure and restore handlers are kept by it, so they get its events too.
             return Connections.GetOrAdd(connectionId, _ => CreateShareableConnection()).Value;
         }
 
@@ -177,8 +187,8 @@ namespace Obrotro.CloudServices.Redis
                         // the two raises no event.
                         connectionContext.CompletionSource.SetResult(connection);
 
-                        connection.ConnectionFailed += (sender, args) => { OnConnectionFailed(args); };
-                        connection.ConnectionRestored += (sender, args) => { OnConnectionRestored(args); };
+                        connection.ConnectionFailed += (sender, args) => { OnConnectionFailed(connectionContext, sender, args); };
+                        connection.ConnectionRestored += (sender, args) => { OnConnectionRestored(connectionContext, sender, args); };
                         
                         return;
                     }

@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Obrotro.CloudServices.Redis;
@@ -105,6 +108,39 @@ namespace ServiceRuntime.Tests
             await client.UnsubscribeAsync(channel, null);
 
             Assert.Equal("abc", message);
+        }
+
+        [Fact]
+        public async Task A_second_manager_sharing_a_connection_gets_its_failure_events()
+        {
+            // A relay of its own in front of the server gives the two managers a connection no other test shares, and
+            // closing the relayed sockets breaks that connection as a lost network would.
+            var relayed = new List<TcpClient>();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            _ = Task.Run(async () =>
+            {
+                while (true)
+                {
+                    var inbound = await listener.AcceptTcpClientAsync();
+                    var outbound = new TcpClient();
+                    await outbound.ConnectAsync(IPAddress.Loopback, int.Parse(TestEnvironment.RedisEndpoint.Split(':')[1]));
+                    lock (relayed) { relayed.Add(inbound); relayed.Add(outbound); }
+                    _ = inbound.GetStream().CopyToAsync(outbound.GetStream());
+                    _ = outbound.GetStream().CopyToAsync(inbound.GetStream());
+                }
+            });
+            var configuration = new RedisConfiguration("127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port, TestEnvironment.RedisPassword);
+            var first = RedisConnectionManager.Create(configuration);
+            var second = RedisConnectionManager.Create(configuration);
+            var failed = new TaskCompletionSource<ConnectionEventArgs>(TaskCreationOptions.RunContinuationsAsynchronously);
+            second.ConnectionFailed += (sender, e) => failed.TrySetResult(e);
+            await second.GetConnectionAsync(CancellationToken.None);
+
+            lock (relayed) { relayed.ForEach(client => client.Close()); }
+
+            Assert.NotNull(await failed.Task.WaitAsync(TimeSpan.FromSeconds(10)));
+            GC.KeepAlive(first);
         }
     }
 }
