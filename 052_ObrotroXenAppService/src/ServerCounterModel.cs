@@ -34,7 +34,7 @@ namespace Obrotro.XenApp.Service
                 uint hostId = ServerConverter.ResolveHostId(server, Handler);
                 if (hostId == 0)
                 {
-                    break;
+                    continue;
                 }
  
                 SmcServerCountersRequest req = new SmcServerCountersRequest();

@@ -53,6 +53,15 @@ namespace XenAppCommands.Tests
             Assert.Equal("GetUidByName", Assert.Single(errors).FullyQualifiedErrorId.Split(',')[0]);
         }
 
+        /// <summary>A server name that names no server does not keep the counters of the next ones from being read.</summary>
+        [Fact]
+        public void Counters_OfTheServersAfterAnUnknownNameAreRead()
+        {
+            Assert.Equal(new[] { "XA-SRV01" },
+                _pwsh.Run("(Get-XAServerCounter -ServerName NO-SUCH-SRV,XA-SRV01).ServerName", out var errors).Select(o => o?.ToString()));
+            Assert.Contains("NO-SUCH-SRV", Assert.Single(errors).Exception.Message);
+        }
+
         [Fact]
         public void Counters_OfAServerAreItsSessionsTotalsAndACapIsKept()
         {
