@@ -214,6 +214,10 @@ namespace Obrotro.XenApp.Service
         /// </summary>
         public static XAAccount[] ToXAAccountArray(string[] dns, ErrorHandler handler)
         {
+            if (dns == null)
+            {
+                return new XAAccount[0];
+            }
             List<XAAccount> accts = new List<XAAccount>();
             AccountsByAA aas = GroupDnsByAuthority(dns);
             foreach (KeyValuePair<string, List<string>> pair in aas.aas)
