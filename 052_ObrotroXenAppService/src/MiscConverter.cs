@@ -29,8 +29,8 @@ namespace Obrotro.XenApp.Service
         /// <returns>IMA audio level value.</returns>
         public static byte ToImaSoundType(AudioType soundType)
         {
-            // Low and any unlisted value map to AUDIO_HIGH, so Low does not survive a round trip
-            // through ToSoundType.
+            // Unknown and any unlisted value map to basic audio, so Unknown does not survive a round
+            // trip through ToSoundType.
             switch (soundType)
             {
                 case AudioType.Basic:
@@ -49,7 +49,7 @@ namespace Obrotro.XenApp.Service
         /// <returns>Obrotro.XenApp.Commands.AudioType equivalent.</returns>
         public static AudioType ToSoundType(byte imaSoundType)
         {
-            // Any byte other than high or medium reads back as Low.
+            // Any byte other than basic or none reads back as Unknown.
             switch (imaSoundType)
             {
                 case (byte)ImaUtil.PNDataSoundTypeBasic:
