@@ -59,6 +59,17 @@ namespace AutoUpdater.Tests
         }
 
         [Fact]
+        public void NoQueueConnection_ReportsFailure_AndKeepsTheCutoff()
+        {
+            using var machine = new TestMachine();
+            File.WriteAllText(Path.Combine(machine.InstallLogFolder, "GALNOZOConnector_20261201093000_1234_x64.log"), "bundle installed\r\n");
+
+            // No sender can be built without a connection string, so nothing is sent and the run must not claim success.
+            Assert.Equal(-1, (sbyte)machine.Run(Logger, "", TestMachine.QueueName, "tx-logger").ExitCode);
+            Assert.Null(TestMachine.GetMachineValue(TestMachine.AgentFoundation, "LastInstallLogUploadedTimeStamp"));
+        }
+
+        [Fact]
         public void UpdaterEntriesAndNewInstallLogs_AreUploaded_AndTheCutoffsMoveForward()
         {
             using var machine = new TestMachine();

@@ -93,8 +93,9 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Logger
         }
 
         /// <summary>
-        /// Returns without sending, and without error, when no sender can be built or logFile is
-        /// null; the caller then still reports success.
+        /// Throws when no sender can be built, so the caller reports the upload as failed. Returns
+        /// without sending, and without error, when logFile is null; the caller then still reports
+        /// success.
         /// </summary>
         private async Task UploadAvailableLogFile(string logFile, AutoUpdaterLoggerLogType logType, CancellationToken cancellationToken)
         {
@@ -103,7 +104,7 @@ namespace Obrotro.CloudServices.AutoUpdater.Core.Logger
             _messageSender = _messageSender ?? await MessageSenderFactory.CreateAsync(_settings, _logContext, cancellationToken).ConfigureAwait(false);
             if(_messageSender == null)
             {
-                return;
+                throw new InvalidOperationException("CloudLogManager : No message sender could be created for the log queue.");
             }
 
             try
