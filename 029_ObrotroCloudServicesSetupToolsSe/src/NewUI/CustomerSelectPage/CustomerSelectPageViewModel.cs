@@ -267,24 +267,15 @@ namespace Obrotro.CloudServices.SetupTools.Setup.UI.NewUI.CustomerSelectPage
                 SharedPropertyManager sharedPropertyManager = new SharedPropertyManager(SharedData.ApplicationId);
                 var properties = sharedPropertyManager.Load();
 
-                // Values already in the saved properties win over the current selection.
-                // CustomerName, CustomerOrgId and ServiceProfileName are added together, keyed
-                // only on CustomerName. If CustomerName is missing but either of the others
-                // already exists, Add throws.
-                if (!properties.ContainsKey("CustomerName"))
-                {
-                    properties.Add("CustomerName", SharedData.Configuration.SelectedCustomerName);
-                    properties.Add("CustomerOrgId", SharedData.Configuration.SelectedCustomerOrgId);
-                    properties.Add("ServiceProfileName", SharedData.Configuration.SelectedServiceProfile);
-                }
+                // The current selection replaces any customer and location already in the saved
+                // properties, so they match the geo the template below is built from.
+                properties["CustomerName"] = SharedData.Configuration.SelectedCustomerName;
+                properties["CustomerOrgId"] = SharedData.Configuration.SelectedCustomerOrgId;
+                properties["ServiceProfileName"] = SharedData.Configuration.SelectedServiceProfile;
+                properties["Location"] = SharedData.Configuration.SelectedLocationId;
 
-                if (!properties.ContainsKey("Location"))
-                {
-                    properties.Add("Location", SharedData.Configuration.SelectedLocationId);
-                }
-
-                // Always overwritten, unlike the keys above. The template is derived from the
-                // selected customer's geo and the loaded properties.
+                // The template is derived from the selected customer's geo and the loaded
+                // properties.
                 properties["ServiceAddressFormat"] = CwsDefaults.GetGeoServiceTemplate(SelectedCustomerName.Geo, properties);
 
                 // Properties are saved before the terms of service are fetched. A failed fetch
