@@ -33,6 +33,13 @@ namespace XenAppCommands.Tests
             Assert.Equal(new[] { "Zone-A", "Zone-B" }, _pwsh.Strings("(Get-ChildItem XenApp:/Zones).PSChildName | Sort-Object"));
         }
 
+        /// <summary>Each item that Get-Item expands a XenApp: pattern to is the one its path names.</summary>
+        [Fact]
+        public void DriveItems_AreTheOnesTheirPathsName()
+        {
+            Assert.Equal(new[] { "Zone-A", "Zone-B" }, _pwsh.Strings("(Get-Item XenApp:/Zones/Zone-*).ZoneName"));
+        }
+
         [Fact]
         public void Servers_AreSelectedByZoneAndByWildcard()
         {

@@ -193,8 +193,7 @@ namespace Obrotro.XenApp.Commands
         private object[] GetItems(string path, bool isContainer)
         {
             var itemInfo = new PathInfo(path);
-            // For a folder, list what it holds. For a leaf, look it up by its last segment. The
-            // other top folders ignore the path and always return everything.
+            // For a folder, list what it holds. For a leaf, look it up by its last segment.
             if (itemInfo.Type == "Applications")
                 if (isContainer)
                     return GetAppCmdlet.EnumAppsInternal(this, itemInfo.Path, null).ToArray();
@@ -206,17 +205,17 @@ namespace Obrotro.XenApp.Commands
                 else
                     return GetServerCmdlet.EnumServersInternal(this, null, itemInfo.Item).ToArray();
             else if (itemInfo.Type == "LoadEvaluators")
-                return GetLoadEvaluatorCmdlet.EnumLoadEvaluatorsInternal(this, null).ToArray();
+                return GetLoadEvaluatorCmdlet.EnumLoadEvaluatorsInternal(this, isContainer ? null : itemInfo.Item).ToArray();
             else if (itemInfo.Type == "Administrators")
-                return GetAdministratorCmdlet.EnumAdministratorsInternal(this, null).ToArray();
+                return GetAdministratorCmdlet.EnumAdministratorsInternal(this, isContainer ? null : itemInfo.Item).ToArray();
             else if (itemInfo.Type == "Policies")
-                return GetPolicyCmdlet.EnumPoliciesInternal(this, null).ToArray();
+                return GetPolicyCmdlet.EnumPoliciesInternal(this, isContainer ? null : itemInfo.Item).ToArray();
             else if (itemInfo.Type == "Printers")
-                return GetPrinterCmdlet.EnumPrintersInternal(this, null).ToArray();
+                return GetPrinterCmdlet.EnumPrintersInternal(this, isContainer ? null : itemInfo.Item).ToArray();
             else if (itemInfo.Type == "PrinterDrivers")
-                return GetPrinterDriverCmdlet.EnumDriversInternal(this, null).ToArray();
+                return GetPrinterDriverCmdlet.EnumDriversInternal(this, isContainer ? null : itemInfo.Item).ToArray();
             else if (itemInfo.Type == "Zones")
-                return GetZoneCmdlet.EnumZonesInternal(this).ToArray();
+                return GetZoneCmdlet.EnumZonesInternal(this).Where(z => isContainer || string.Equals(z.ZoneName, itemInfo.Item, System.StringComparison.OrdinalIgnoreCase)).ToArray();
             else
                 return new object[] { };
         }
