@@ -40,6 +40,13 @@ namespace XenAppCommands.Tests
             Assert.Equal(new[] { "Zone-A", "Zone-B" }, _pwsh.Strings("(Get-Item XenApp:/Zones/Zone-*).ZoneName"));
         }
 
+        /// <summary>An item of the XenApp: drive is found by its plain path.</summary>
+        [Fact]
+        public void DriveItems_AreFoundByTheirPaths()
+        {
+            Assert.Equal(new[] { "Zone-B" }, _pwsh.Strings("(Get-Item XenApp:/Zones/Zone-B).ZoneName"));
+        }
+
         [Fact]
         public void Servers_AreSelectedByZoneAndByWildcard()
         {

@@ -77,9 +77,10 @@ namespace Obrotro.XenApp.Commands
                 // Probing existence must not print farm errors for paths that turn out to be
                 // missing.
                 showErrors = false;
-                // Below the top level, a path exists only if it is a folder under Applications or
-                // Servers.
-                var exists = IsItemContainer(path);
+                // Below the top level, a path exists if its last segment names an item, or if it
+                // is a folder under Applications or Servers. The item lookup comes first, since
+                // IsItemContainer turns reporting back on.
+                var exists = GetItems(path, false).Length > 0 || IsItemContainer(path);
                 showErrors = true;
                 return exists;
             }
