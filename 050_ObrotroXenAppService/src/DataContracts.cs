@@ -149,9 +149,9 @@ namespace Obrotro.XenApp.Service
     }
 
     /// <summary>
-    /// User name and password passed with a request. Password is a SecureString marked as a
-    /// DataMember, so changing its type changes the wire contract for every request that embeds
-    /// this record.
+    /// User name and password passed with a request. Password is a SecureString, which the data
+    /// contract serializer writes without its characters, so it travels as the Password element
+    /// of PasswordText, a string, for every request that embeds this record.
     /// </summary>
     [DataContract]
     public class ObrotroCredential
@@ -164,8 +164,14 @@ namespace Obrotro.XenApp.Service
 
         /** SecureString */
 
-        [DataMember]
         public SecureString Password { get; set; }
+
+        [DataMember(Name = "Password")]
+        private String PasswordText
+        {
+            get { return Password == null ? null : new System.Net.NetworkCredential(String.Empty, Password).Password; }
+            set { Password = value == null ? null : new System.Net.NetworkCredential(String.Empty, value).SecurePassword; }
+        }
 
     }
 }

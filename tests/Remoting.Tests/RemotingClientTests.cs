@@ -81,6 +81,20 @@ namespace Remoting.Tests
             Assert.Throws<FaultException>(() => this.client.GetApp(new GetAppParams()));
         }
 
+        [Fact]
+        public void CredentialOfARequestReachesTheServiceWithItsPassword()
+        {
+            // Connect-XASession's request, serialized as the client sends it and read as the service reads it.
+            System.Security.SecureString password = new System.Security.SecureString();
+            foreach (char c in "s3cret")
+                password.AppendChar(c);
+            ConnectSessionParams sent = new ConnectSessionParams { Credential = new ObrotroCredential { UserName = @"OBROTRO\alice", Password = password } };
+
+            ConnectSessionParams received = RemotingServiceContract.DeserializeData<ConnectSessionParams>(RemotingServiceContract.SerializeData(sent));
+
+            Assert.Equal("s3cret", new System.Net.NetworkCredential(string.Empty, received.Credential.Password).Password);
+        }
+
         /// <summary>Sets a data member as the contract's deserializer does (its setters are internal).</summary>
         private static void Set(object target, string property, object value)
         {
